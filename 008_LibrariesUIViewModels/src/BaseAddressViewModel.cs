@@ -1,0 +1,393 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.ComponentModel;
+using Libraries.Models;
+using Libraries.UI.Framework;
+using Libraries.ModelServices.Impl;
+using Libraries.ModelServices.Interfaces;
+using System.Resources;
+
+namespace Libraries.UI.ViewModels
+{
+    public class BaseAddressViewModel : BaseEntity
+    {
+        #region Type Definition
+
+        protected enum MailMemberCommandType
+        {
+            None,
+            Add,
+            Modify,
+            NewMailMemberModified
+        };
+
+        #endregion
+
+        #region Protected Properties
+
+        protected IMailMemberService mailMemberService; 
+        private AuthenticationModel authenticationDataModel;
+        private AuthenticationModel tempAuthenticationDataModel;
+        private ObservableCollection<MailMember> mailMembers;
+        private int selectedSearchNameTypeIndex;
+        private string nameSearchText;
+        private string searchMember;
+        private MailMember mailMember;
+        protected ObservableCollection<MailMember> selectedldapMailMembers;
+        private bool showCircularProgressBar;
+        private System.ComponentModel.BackgroundWorker backgrdCircularProgressWorker;
+        private BaseLauncherModelService baseVMS;
+        private ObservableCollection<MailMember> ldapmembers;
+
+        #endregion
+
+        #region Public Properties
+
+        protected MailMemberCommandType mailMemberCommand;
+        public ICommand OkCommand { get; set; }
+        public ICommand FindCommand { get; set; }
+        public ICommand AuthenticationCancelCommand { get; set; }
+        public ICommand AuthenticationOkCommand { get; set; }
+        public ICommand LdapCancelCommand { get; set; }
+        public ICommand UpdatePasswordData { get; set; }
+        public ICommand CancelAddMailmember { get; set; }
+        public ICommand LdapOkCommand { get; set; }
+        public ICommand LdapMemberSelectionCommand { get; set; }
+        public ICommand ImportCommand { get; set; }
+        public ICommand SearchCommand { get; set; }
+        public ICommand RememberPasswordCommand { get; set; }
+        public ICommand LoadedCommand { get; set; }
+        public ICommand SignOutCommand { get; set; }
+        public bool AccessWindow { get; set; }
+        public string Title { get; set; }
+        public AuthenticationModel AuthenticationDataModel
+        {
+            get
+            {
+                return authenticationDataModel;
+            }
+
+            set
+            {
+                authenticationDataModel = value;
+            }
+        }
+        public ObservableCollection<MailMember> MailMembers
+        {
+            get
+            {
+                return mailMembers;
+            }
+
+            set
+            {
+                mailMembers = value;
+            }
+        }
+        public int SelectedSearchNameTypeIndex
+        {
+            get
+            {
+                return selectedSearchNameTypeIndex;
+            }
+
+            set
+            {
+                selectedSearchNameTypeIndex = value;
+                Notify("SelectedSearchNameTypeIndex");
+            }
+        }
+        public List<OrganizationUnitData> OrganizationUnitDataCollection { get; set; }
+        public bool ShowAuthenticationStatus { get; set; }
+        public string OrganizationUnitName { get; set; }
+        public int OrganizationUnitIndex { get; set; }
+        public string NameSearchText
+        {
+            get
+            {
+                return nameSearchText;
+            }
+
+            set
+            {
+                nameSearchText = value;
+                Notify("NameSearchText");
+            }
+        }
+        public bool LdapOkEnablestatus { get; set; }
+        public bool LDAPSearchIsEnable { get; set; }
+
+        public string SearchMember
+        {
+            get
+            {
+                return searchMember;
+            }
+
+            set
+            {
+                searchMember = value;
+                Notify("SearchMember");
+                // The filtered view depends on the search text, so bindings to Ldapmembers are
+                // told to re-read it too.
+                Notify("Ldapmembers");
+            }
+        }
+
+        public MailMember SelectedMailMember
+        {
+            get
+            {
+                return mailMember;
+            }
+            set
+            {
+                mailMember = value;
+            }
+        }
+        public bool ShowCircularProgressBar
+        {
+            get
+            {
+                return showCircularProgressBar;
+            }
+            set
+            {
+                showCircularProgressBar = value;
+                Notify("ShowCircularProgressBar");
+            }
+        }
+        /// <summary>
+        /// With a search text set, this returns a new filtered collection built on each read; with
+        /// no search text it returns the backing collection itself. Index 0 matches on first name
+        /// and index 1 on last name, both as case-insensitive substrings; any other index yields an
+        /// empty result. Null backing data gives null.
+        /// </summary>
+        public ObservableCollection<MailMember> Ldapmembers
+        {
+            get
+            {
+                ObservableCollection<MailMember> data = null;
+                if (ldapmembers != null)
+                {
+                    if(!String.IsNullOrEmpty(SearchMember))
+                    {
+                         data = new ObservableCollection<MailMember>();
+                        ldapmembers.ToList().ForEach(contactData =>
+                        {
+                            switch (SelectedSearchNameTypeIndex)
+                            {
+                                case 0:
+                                    if (!String.IsNullOrEmpty(contactData.FirstName) && contactData.FirstName.ToLower().Contains(SearchMember.ToLower()))
+                                        data.Add(contactData);
+                                    break;
+
+                                case 1:
+                                    if (!String.IsNullOrEmpty(contactData.LastName) && contactData.LastName.ToLower().Contains(SearchMember.ToLower()))
+                                        data.Add(contactData);
+                                    break;
+
+                            }
+                        });
+                    }
+                    else
+                    {
+                        data = ldapmembers;
+                    }
+                   
+                }
+                return data;
+            }
+            set
+            {
+                ldapmembers = value;
+            }
+        }
+        #endregion
+
+        #region Protected Fields
+
+        protected System.Resources.ResourceManager resourceMgr;
+
+        #endregion
+
+        #region Private Fields
+
+        private readonly System.Windows.Threading.Dispatcher dispatcher;
+        private Action<MailMember> AddMailMemberAction;
+        private Action<bool> ClearMailMembersAction;
+        private LicenseRegistration.ILicenseController licenseContoller;
+        #endregion
+
+        #region Worker Task
+
+        /// <summary>
+        /// Unpacks the list built in DoWork by position: result[0] is passed on to the cancel
+        /// command and result[1] is the sign-in outcome.
+        /// </summary>
+        private void BackgrdSendMailWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        {
+            ShowCircularProgressBar = false;
+            var result = (ObservableCollection<object>)e.Result;
+
+            // The credentials are handed to the service whether or not sign-in succeeded.
+            mailMemberService.SetLdapAuthenticationData(new ObservableCollection<AuthenticationModel>() {
+                authenticationDataModel
+            });
+
+            if ((bool)(result[1]))
+            {
+                Ldapmembers = new ObservableCollection<MailMember>();
+                Notify("Ldapmembers");
+                // Sets the field rather than the property, so no change notification is raised for
+                // the cleared search text.
+                searchMember = String.Empty;
+                // Keeps a separate copy of the credentials that just signed in.
+                tempAuthenticationDataModel = new AuthenticationModel(authenticationDataModel);
+                AuthenticationCancelCommand.Execute(result[0]);
+                Utilities.ActiveWindow = Application.Current.MainWindow;
+                baseVMS.LaunchAddressBookWindow();
+                return;
+            }
+            
+            // Reached only on failed sign-in; the notification is raised by hand because this
+            // property has no notifying setter.
+            ShowAuthenticationStatus = true;
+            Notify("ShowAuthenticationStatus");
+
+        }
+     
+        private void BackgrdSendMailWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            ObservableCollection<object> parameters = new ObservableCollection<object>();
+            parameters.Add(e.Argument);
+            ShowCircularProgressBar = true;
+            bool authenicationStatus = true;
+            
+            // Only the LDAP model service performs a real sign-in; every other service is treated
+            // as authenticated, so the status stays true.
+            if (baseVMS.mailModelService.GetType() == typeof(LDAPModelService))
+            {
+                authenicationStatus = mailMemberService.Authenticate(authenticationDataModel.Domain, authenticationDataModel.UserName, authenticationDataModel.Port, authenticationDataModel.Password);
+            }
+            // The order of this list is what the completion handler reads: slot 0 is the worker
+            // argument and slot 1 is the authentication status.
+            parameters.Add(authenicationStatus);
+            e.Result = parameters;
+            ShowCircularProgressBar = false;
+        }
+
+        #endregion
+
+        #region Virtual Methods
+
+        public virtual void ProcessSelectedMailMembers()
+        { 
+        }
+
+        #endregion
+
+        #region View Activity Methods
+
+        /// <summary>
+        /// The resource string is a format pattern with the address as argument 0.
+        /// </summary>
+        internal void RecordAlreadyExist(string address)
+        {
+            CustomMessageBox.Show(String.Format(resourceMgr.GetString("RecordAlreadyExist"), address), resourceMgr.GetString("ApplicationTitle"), MessageBoxButton.OK, Libraries.UI.Framework.MessageBoxImage.Information);
+        }
+        /// <summary>
+        /// The list is read by position, so the order of search type, credentials, search text and
+        /// callback must stay as shown. Results arrive through AddMailMember from a background
+        /// thread.
+        /// </summary>
+        internal void FillMail()
+        {
+            Task.Run(() =>
+            {
+                istaskBusy = true;
+                AddMailMemberAction = new Action<MailMember>(AddMailMember);
+                baseVMS.GetMailIds(new List<object>() {
+                    SelectedSearchNameTypeIndex,
+                    authenticationDataModel,
+                    NameSearchText,
+                    AddMailMemberAction
+                });
+            });
+
+        }
+        /// <summary>
+        /// Called from the background load, so all work is pushed onto the dispatcher thread that
+        /// owns the collection and the grid.
+        /// </summary>
+        private void AddMailMember(MailMember mailMemberItem)
+        {
+
+            dispatcher.BeginInvoke(new Action(() =>
+            {
+                // A null item marks the end of the load: the progress row (row 2) is collapsed and
+                // the busy flag cleared.
+                if (null == mailMemberItem)
+                {
+                    grdContentCtrl.RowDefinitions[2].Height = new GridLength(0.0);
+                    istaskBusy = false;
+                    return;
+                }
+                // Members without an email address are dropped.
+                if (!String.IsNullOrEmpty(mailMemberItem.EmailAddress))
+                {
+                    Ldapmembers.Add(mailMemberItem);
+                    Notify("Ldapmembers");
+                }
+            }));
+        }
+
+        private Grid grdContentCtrl;
+
+        /// <summary>
+        /// Shows the progress row at 25 pixels when asked, empties the current list, then starts a
+        /// fresh load through FillMail.
+        /// </summary>
+        private void ClearMailMemberList(bool showProgressBar)
+        {
+            dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (showProgressBar)
+                {
+                    grdContentCtrl.RowDefinitions[2].Height = new GridLength(25, GridUnitType.Pixel);
+                }
+                istaskBusy = false;
+                Ldapmembers.Clear();
+                Notify("Ldapmembers");
+                FillMail();
+            }));
+        }
+        private bool istaskBusy, isterminated;
+
+
+        /// <summary>
+        /// Clears the busy flag and empties the list on the dispatcher thread; the status argument
+        /// is not read.
+        /// </summary>
+        private void StopSearchingMailMembers(bool status)
+        {
+            dispatcher.BeginInvoke(new Action(() =>
+            {
+                istaskBusy = false;
+                Ldapmembers.Clear();
+                Notify("Ldapmembers");
+            }));
+
+        }
+
+        #endregion
+
+    }
+}

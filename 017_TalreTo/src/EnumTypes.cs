@@ -1,0 +1,30 @@
+namespace TalreTo
+{
+    class EnumTypes
+    {
+        public enum WatchFormat
+        {
+            all,
+            ext
+        }
+        public enum NoticeTiming
+        {
+            FileAmount,
+            AnyTime
+        }
+        public enum StartUp
+        {
+            Execute,
+            NotExecute
+        }
+        public enum AppTypes
+        {
+            /// <summary>
+            /// None is the zero default, so an unset sendAppType means no target app.
+            /// </summary>
+            None,
+            PenSoft,
+            PenMobile
+        }
+    }
+}

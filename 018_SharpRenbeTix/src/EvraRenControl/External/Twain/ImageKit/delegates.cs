@@ -1,0 +1,9 @@
+using System;
+
+namespace Sharp.RenbeTix.EvraRenControl.External.Twain.ImageKit
+{
+	/// <summary>
+	/// The bool returned goes back to the native scanner library.
+	/// </summary>
+	internal delegate bool IKAfterScanProc(IntPtr hDIB, IntPtr hORG, int nCount, short sBitOrder);
+}

@@ -1,0 +1,13 @@
+using Sharp.RenbeTix.EvraRenDataAccess.Types;
+
+namespace Sharp.RenbeTix.EvraRenControl
+{
+	internal interface ISearchControl
+	{
+		SearchTypes SearchType { get; }
+		/// <summary>
+		/// Takes an untyped sentence so each search type can read its own source object.
+		/// </summary>
+		string GetSearchText(object sentence);
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Sharp.RenbeTix.EvraRenData
+{
+/// <summary>
+/// Empty settings holder kept as a serializable type.
+/// </summary>
+[Serializable]
+internal class PenSetting : DataDefinition
+{
+}
+
+}

@@ -1,0 +1,7 @@
+namespace Sharp.RenbeTix.EvraRenDataAccess
+{
+	internal interface INotifiable
+	{
+		void Notify();
+	}
+}

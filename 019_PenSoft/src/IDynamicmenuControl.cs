@@ -1,0 +1,20 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using SquareMenu;
+using PenSoft.FormFunctions;
+
+namespace PenSoft
+{
+    /// <summary>
+    /// Submenu control whose buttons are built at run time.
+    /// </summary>
+    public interface IDynamicmenuControl : ISMSubmenuControl
+    {
+        event EventHandler<SubmenuTypeEventargs> OnSubmenuTypeChanged;
+        void UpdateControlList();
+        void InitDynamicmenuButtons();
+        void InitSubmenuList();
+    }
+
+}
