@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Schema;
-using UCInfoItem = System.Collections.Generic.KeyValuePair<uint, aldeTec.UnicodeNs.UnicodeCharInfo>;
 using CAItem = System.Collections.Generic.KeyValuePair<uint, int>;
 
 namespace aldeTec.UnicodeNs

@@ -1,11 +1,20 @@
 using System.Collections.Generic;
+using System.Reflection;
 using System.Xml.Serialization;
 namespace aldeTec.UnicodeNs
 {
     public partial class Unicode {
         /// <summary>
-        /// Static, so one table is shared by all instances and threads.
+        /// Static, so one table is shared by all instances and threads. Filled once from the
+        /// const char members of the nested letter classes, named as they are declared.
         /// </summary>
-        private static Dictionary<char, string> _charNames;
+        static Unicode()
+        {
+            _charNames = new Dictionary<char, string>();
+            foreach (var nested in typeof(Unicode).GetNestedTypes())
+                foreach (var field in nested.GetFields(BindingFlags.Public | BindingFlags.Static))
+                    if (field.IsLiteral && field.FieldType == typeof(char))
+                        _charNames[(char)field.GetRawConstantValue()] = field.Name;
+        }
     }
 }
