@@ -383,6 +383,7 @@ namespace Sharp.RenbeTix.PenPressureLib
         //! エラーコード
 
         public const int DLL_SUCCEEDED = 0x00000001;			// エラー無し(正常終了)
+        public const uint NoError = DLL_SUCCEEDED;
         public const int DLL_ERROR_PEN_ID = 0x0000000A;	// ペンIDミス
         public const int DLL_ERROR_DONGLE_ID = 0x0000000B;	// ドングルIDミス
         public const int DLL_ERROR_OUT_OF_RANGE = 0x0000000C;	// 設定値がパラメータ範囲外
@@ -475,6 +476,10 @@ namespace Sharp.RenbeTix.PenPressureLib
         public const int MODE_PENONLY = 0x01;		// Pen Only
         public const int MODE_FINGER = 0x02;		// Finger Touch
         public const int MODE_PENDIGITIZER = 0x03;	// PenDigitizer (USB MultiTouch)
+
+        // Input modes as the callers name them.
+        public const uint INPUTMDPEN = MODE_PENONLY;
+        public const uint INPUTMDDG = MODE_PENDIGITIZER;
 
         // Structure alignment
         const int PackValue = 8;  //8Byte align
@@ -731,5 +736,15 @@ namespace Sharp.RenbeTix.PenPressureLib
             return _GetWideBoardMode(ref mode, ref displaynum);
         }
         #endregion
+    }
+}
+namespace Sharp.RenbeTix.PenPressureLib
+{
+    /// <summary>
+    /// Result codes of the pen driver calls, as the callers compare them.
+    /// </summary>
+    public static class PenIoErrCodes
+    {
+        public const uint Success = PenIODllAPI.DLL_SUCCEEDED;
     }
 }
