@@ -16,7 +16,6 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Xml;
 using System.Xml.Linq;
-using SquareMenu.View.Submenucontrols;
 using Timer = System.Timers.Timer;
 
 namespace SquareMenu
