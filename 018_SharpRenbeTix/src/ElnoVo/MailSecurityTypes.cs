@@ -1,4 +1,4 @@
-using Sharp.RenbeTix.EvraRenData;
+using Sharp.RenbeTix.SHPenData;
 
 namespace Sharp.RenbeTix.ElnoVo
 {

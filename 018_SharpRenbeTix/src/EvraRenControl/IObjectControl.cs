@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Sharp.RenbeTix.EvraRenData;
+using Sharp.RenbeTix.SHPenData;
 
-namespace Sharp.RenbeTix.EvraRenControl
+namespace Sharp.RenbeTix.SHPenControl
 {
 	/// <summary>
 	/// Combines property access, manipulation, undo and drawing for one page object; children are
@@ -13,7 +13,7 @@ namespace Sharp.RenbeTix.EvraRenControl
 	{
 		// GetPropertyFunctions
 		ObjectId GetObjectId();
-		EvraRenData.Types.ObjectTypes GetObjectType();
+		SHPenData.Types.ObjectTypes GetObjectType();
 		Int32 GetObjectCount();
 		ObjectValue GetObjectValue(Boolean isReference=true);
 		Dictionary<ObjectId, IObjectControl> GetChildren();

@@ -1,6 +1,6 @@
-using Sharp.RenbeTix.EvraRenDataAccess;
+using Sharp.RenbeTix.SHPenDataAccess;
 
-namespace Sharp.RenbeTix.EvraRenControl
+namespace Sharp.RenbeTix.SHPenControl
 {
 	internal interface IPageOperator
 	{

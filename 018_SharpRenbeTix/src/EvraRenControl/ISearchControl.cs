@@ -1,6 +1,6 @@
-using Sharp.RenbeTix.EvraRenDataAccess.Types;
+using Sharp.RenbeTix.SHPenDataAccess.Types;
 
-namespace Sharp.RenbeTix.EvraRenControl
+namespace Sharp.RenbeTix.SHPenControl
 {
 	internal interface ISearchControl
 	{

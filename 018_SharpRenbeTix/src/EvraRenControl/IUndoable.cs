@@ -1,6 +1,6 @@
-using Sharp.RenbeTix.EvraRenData;
+using Sharp.RenbeTix.SHPenData;
 
-namespace Sharp.RenbeTix.EvraRenControl
+namespace Sharp.RenbeTix.SHPenControl
 {
 	/// <summary>
 	/// Undo and Redo both receive the recorded UndoData, so one record must carry enough state to

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 
-using Sharp.RenbeTix.EvraRenUtility;
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Base for page backgrounds; serializable so DataDefinition.Clone can deep-copy it through

@@ -2,10 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-using Sharp.RenbeTix.EvraRenUtility;
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Background with no fill color; it may still carry an image.

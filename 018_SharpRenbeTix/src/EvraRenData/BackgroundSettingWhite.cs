@@ -3,10 +3,10 @@ using System.Drawing;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-using Sharp.RenbeTix.EvraRenData.Types;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Background with a fill color and an optional image.

@@ -1,9 +1,9 @@
 using System;
 using System.Windows;
 
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Common placement data for page objects; Order gives stacking and CreateDate is stored as ticks.

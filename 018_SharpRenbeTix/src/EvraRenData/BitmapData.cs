@@ -2,10 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
-using Sharp.RenbeTix.EvraRenData.Types;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Image holder whose subclasses supply the pixels; one static lock serializes bitmap access across

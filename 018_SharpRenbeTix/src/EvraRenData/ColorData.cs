@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Media;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Stores the color as four bytes so it can go through binary serialization, which WPF Color does

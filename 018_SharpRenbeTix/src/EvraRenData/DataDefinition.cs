@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Base of the data model; every derived type and its fields must be serializable for Clone to
@@ -89,9 +89,9 @@ public class DataDefinition : ICloneable
         }
         catch( Exception ex )
         {
-            // The failure is handed to EvraRenException.Get and the test reports false instead of
+            // The failure is handed to SHPenException.Get and the test reports false instead of
             // throwing.
-            EvraRenException.Get( ex );
+            SHPenException.Get( ex );
             result = false;
         }
 

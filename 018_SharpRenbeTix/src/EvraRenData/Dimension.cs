@@ -1,6 +1,6 @@
 using System;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Immutable pair of X and Y values.

@@ -2,9 +2,9 @@ using System;
 using System.Windows;
 using System.Collections.Generic;
 
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenData.Types;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Shape object on a page; Strokes may be null, as the serialization test passes null.

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Collections.ObjectModel;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Group object that holds its members by ObjectId instead of holding the objects themselves.

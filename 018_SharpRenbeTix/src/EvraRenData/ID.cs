@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// GUID-based identity; equality compares the GUID values, not the reference.

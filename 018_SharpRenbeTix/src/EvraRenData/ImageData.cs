@@ -1,10 +1,10 @@
 using System;
 using System.Windows;
 
-using Sharp.RenbeTix.EvraRenData.Types;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Image object on a page, with an optional cropped copy saved beside the original.

@@ -2,10 +2,10 @@ using System;
 using System.Windows;
 using System.Collections.Generic;
 
-using Sharp.RenbeTix.EvraRenUtility;
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Straight line object; StyleStart and StyleEnd set the end-point shapes and StyleMiddle the dash

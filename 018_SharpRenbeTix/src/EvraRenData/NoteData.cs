@@ -1,11 +1,11 @@
 using System;
 using System.Windows;
 
-using Sharp.RenbeTix.EvraRenData.Types;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
 
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Note metadata; dates are stored as ticks.

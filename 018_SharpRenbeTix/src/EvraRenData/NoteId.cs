@@ -1,8 +1,8 @@
 using System;
 
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Identity of a note.

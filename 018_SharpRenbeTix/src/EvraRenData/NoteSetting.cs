@@ -1,6 +1,6 @@
 using System;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Empty settings holder kept as a serializable type.

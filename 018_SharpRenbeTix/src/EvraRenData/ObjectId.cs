@@ -1,9 +1,9 @@
 using System;
 
-using Sharp.RenbeTix.EvraRenData.Types;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Identity of a page object, tied to its page and object type.

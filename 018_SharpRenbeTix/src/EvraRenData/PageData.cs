@@ -1,10 +1,10 @@
 using System;
 using System.Windows;
 
-using Sharp.RenbeTix.EvraRenUtility;
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenUtility;
+using Sharp.RenbeTix.SHPenData.Types;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Page metadata; Scalefactor defaults to 1 and ParentPageID to empty when the short constructor is

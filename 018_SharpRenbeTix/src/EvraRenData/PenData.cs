@@ -4,10 +4,10 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Ink;
 
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenData.Types;
 using System.Windows.Media;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 
 /// <summary>

@@ -7,9 +7,9 @@ using System.Runtime.Serialization;
 using System.Security.Permissions;
 
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenUtility;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// StrokeCollection is not binary-serializable, so the strokes are stored as an ink-format stream
@@ -37,7 +37,7 @@ public class StrokeData : StrokeCollection , ISerializable
     protected StrokeData( SerializationInfo info, StreamingContext context )
     {
         if( info == null ) 
-            throw new EvraRenException( EvraRenException.Errors.Parameter );
+            throw new SHPenException( SHPenException.Errors.Parameter );
 
         // Reads the stream back into a temporary collection, then adds its strokes to this
         // instance.
@@ -58,7 +58,7 @@ public class StrokeData : StrokeCollection , ISerializable
     public virtual void GetObjectData( SerializationInfo info, StreamingContext context )
     {
         if( info == null )
-            throw new EvraRenException( EvraRenException.Errors.Parameter );
+            throw new SHPenException( SHPenException.Errors.Parameter );
 
         var stream = new MemoryStream();
         this.Save( stream );

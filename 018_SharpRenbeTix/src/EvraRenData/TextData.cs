@@ -1,9 +1,9 @@
 using System;
 using System.Windows;
 
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenData.Types;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// Text box object with font settings, background color and alignment.

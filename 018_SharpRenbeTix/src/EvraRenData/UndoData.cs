@@ -1,8 +1,8 @@
 using System;
 
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenData.Types;
 
-namespace Sharp.RenbeTix.EvraRenData
+namespace Sharp.RenbeTix.SHPenData
 {
 /// <summary>
 /// One undoable step: the old and new values of an operation on a target, owned by the given ID.

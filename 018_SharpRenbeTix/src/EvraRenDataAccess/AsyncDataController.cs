@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Sharp.RenbeTix.EvraRenData;
+using Sharp.RenbeTix.SHPenData;
 
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
     /// <summary>
     /// 非同期でSQLを実行するクラス

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using Sharp.RenbeTix.EvraRenData;
-using Sharp.RenbeTix.EvraRenDataAccess.Types;
+using Sharp.RenbeTix.SHPenData;
+using Sharp.RenbeTix.SHPenDataAccess.Types;
 using Sharp.RenbeTix.ElnoVo;
 
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
     internal abstract class BaseDao : IDisposable
     {
@@ -119,7 +119,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
             // The keys of insertItem are same as the names of table columns.
             if (insertItem == null)
             {
-                throw new EvraRenException(EvraRenException.Errors.Parameter);
+                throw new SHPenException(SHPenException.Errors.Parameter);
             }
             // Keys are both column names and parameter names: {title, page} gives "insert into t
             // (title, page) values (@title, @page)".
@@ -147,7 +147,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
             // The keys of insertItem or whereItem are same as the names of table columns.
             if (updateItem == null)
             {
-                throw new EvraRenException(EvraRenException.Errors.Parameter);
+                throw new SHPenException(SHPenException.Errors.Parameter);
             }
             
             // A null updateItem is refused above. An empty one gives "set " with no columns.
@@ -195,7 +195,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
             // A count always needs at least one condition.
             if (whereParam == null || whereParam.Count == 0)
             {
-                throw new EvraRenException(EvraRenException.Errors.Parameter);
+                throw new SHPenException(SHPenException.Errors.Parameter);
             }
             string whereCause = "where " + string.Join(" and ", whereParam.Keys.Select(p => p + "=@w_" + p));
 
@@ -242,7 +242,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
         {
             if (string.IsNullOrEmpty(searchField) || string.IsNullOrEmpty(searchWord))
             {
-                throw new EvraRenException(EvraRenException.Errors.Parameter);
+                throw new SHPenException(SHPenException.Errors.Parameter);
             }
             string column = string.Join(", ", parameter);
 

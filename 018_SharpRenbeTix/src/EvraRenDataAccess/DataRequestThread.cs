@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
     /// <summary>
     /// Three lazily created named workers, each polling its own action queue.
@@ -105,7 +105,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
                 Action action = null;
 
                 // The queue is drained fully before sleeping. An action that throws is handed to
-                // EvraRenException.Get and the next action still runs.
+                // SHPenException.Get and the next action still runs.
                 while (0 < this.Queue.Count)
                 {
                     try
@@ -118,7 +118,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
                     }
                     catch (Exception ex)
                     {
-                        EvraRenException.Get(ex);
+                        SHPenException.Get(ex);
                     }
                 }
 

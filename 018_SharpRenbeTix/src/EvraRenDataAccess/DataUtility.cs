@@ -1,7 +1,8 @@
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.EvraRenData;
-using Sharp.RenbeTix.EvraRenDataAccess;
-using Sharp.RenbeTix.EvraRenUtility;
+using Sharp.RenbeTix.SHPenData;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenDataAccess;
+using Sharp.RenbeTix.SHPenUtility;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,10 +10,10 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
     /// <summary>
-    /// EvraRenDataAccess DLL内で使用するユーティリティクラスです。
+    /// SHPenDataAccess DLL内で使用するユーティリティクラスです。
     /// データベースの作成/更新、ファイルの操作を行うメソッドがあります。
     /// </summary>
     internal class DataUtility
@@ -152,7 +153,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
             // A database newer than the program is refused before anything is written to it.
             if (current < previous)
             {
-                throw new EvraRenException(EvraRenException.Errors.DBVersionUnknown);
+                throw new SHPenException(SHPenException.Errors.DBVersionUnknown);
             }
             // The version is stamped before the migration below, so if the migration throws, the
             // file already reports the current version and the migration is not run again.
@@ -396,7 +397,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
                 if (cnt <= 0)
                 {
                     // ファイルを削除できなかった
-                    throw new EvraRenException(ElnoVo.EvraRenException.Errors.FileLock);
+                    throw new SHPenException(ElnoVo.SHPenException.Errors.FileLock);
                 }
             }
         }
@@ -450,7 +451,7 @@ namespace Sharp.RenbeTix.EvraRenDataAccess
                     if (cnt <= 0)
                     {
                         // フォルダを削除できなかった
-                        throw new EvraRenException(ElnoVo.EvraRenException.Errors.FileLock);
+                        throw new SHPenException(ElnoVo.SHPenException.Errors.FileLock);
                     }
                 }
             }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
 	/// <summary>
 	/// Adjust receives the pending queue and returns the queue to use, so a message may merge with

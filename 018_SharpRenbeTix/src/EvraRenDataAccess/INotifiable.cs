@@ -1,4 +1,4 @@
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
 	internal interface INotifiable
 	{

@@ -1,8 +1,8 @@
-using Sharp.RenbeTix.EvraRenData;
-using Sharp.RenbeTix.EvraRenDataAccess.Types;
+using Sharp.RenbeTix.SHPenData;
+using Sharp.RenbeTix.SHPenDataAccess.Types;
 using System.Collections.Generic;
 
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
     internal class RequestQuery // QueryとParameter値をまとめただけのクラス・・・可読性を上げたいだけ。
     {

@@ -1,12 +1,12 @@
-using Sharp.RenbeTix.EvraRenData;
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenData;
+using Sharp.RenbeTix.SHPenData.Types;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Xml.Linq;
 
-namespace Sharp.RenbeTix.EvraRenDataAccess
+namespace Sharp.RenbeTix.SHPenDataAccess
 {
     /// <summary>
     /// XDocumentの値を取り出す処理

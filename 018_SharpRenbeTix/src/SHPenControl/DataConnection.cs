@@ -5,7 +5,6 @@ using Sharp.RenbeTix.SHPenObject;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenUtility;
 using System.Printing;
-using Sharp.RenbeTix.SHPenFileAccess;
 using Sharp.RenbeTix.ElnoVo;
 
 namespace Sharp.RenbeTix.SHPenControl

@@ -7,9 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenEvent;
 using Sharp.RenbeTix.SHPenUtility;
-using Sharp.RenbeTix.SHPenCommon.Types;
 
 namespace Sharp.RenbeTix.SHPenControl
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenEvent;
 using System.Windows.Media;
 
 namespace Sharp.RenbeTix.SHPenControl

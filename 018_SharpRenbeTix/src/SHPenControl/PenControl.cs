@@ -11,9 +11,7 @@ using Sharp.RenbeTix.SHPenObject;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
 using Sharp.RenbeTix.SHPenDataAccess;
-using BrownRecognitionAPI;
 using System.Windows.Media.Imaging;
-using Sharp.RenbeTix.SHPenFileAccess;
 using Sharp.RenbeTix.ElnoVo;
 
 namespace Sharp.RenbeTix.SHPenControl

@@ -9,7 +9,6 @@ using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenObject;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenDataAccess;
-using Sharp.RenbeTix.SHPenFileAccess;
 using Sharp.RenbeTix.ElnoVo;
 
 namespace Sharp.RenbeTix.SHPenControl

@@ -8,7 +8,6 @@ using System.Text;
 
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.Interactivity.Brown;
 
 namespace Sharp.RenbeTix.SHPenDataAccess
 {

@@ -4,7 +4,6 @@ using System.Data;
 
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.Interactivity.Brown;
 using ProtoBuf;
 
 namespace Sharp.RenbeTix.SHPenDataAccess

@@ -284,7 +284,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                 {
                     // The image is loaded only when a file name is stored and the fit type is not
                     // None. Otherwise the page has no image, even if the file exists.
-                    if (this.PageDefaultBgFitType != (int)FitTypes.None)
+                    if (this.PageDefaultBgFitType != (int)FitTypes.NONE)
                     {
                         var filePath = System.IO.Path.Combine(notePath, this.PageDefaultBgFileName);
                         try

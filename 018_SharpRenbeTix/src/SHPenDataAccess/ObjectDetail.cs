@@ -7,7 +7,6 @@ using System.Windows.Ink;
 using Sharp.RenbeTix.SHPenData;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Sharp.RenbeTix.Log;
 using Sharp.RenbeTix.ElnoVo;
 
 namespace Sharp.RenbeTix.SHPenDataAccess

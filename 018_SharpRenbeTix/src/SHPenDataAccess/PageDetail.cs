@@ -253,7 +253,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
 
             // An image file name is stored only when a fit type is set. IsErrorParam has already
             // made sure an image is present in that case.
-            if (data.Background.BgFitType != FitTypes.None)
+            if (data.Background.BgFitType != FitTypes.NONE)
             {
                 this.BackgroundImage = data.Background.GetImageFileName(this.PageId, false);
             }
@@ -365,7 +365,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                 return true;
             }
 
-            if (data.Background.BgFitType != FitTypes.None && data.Background.BgImage == null)
+            if (data.Background.BgFitType != FitTypes.NONE && data.Background.BgImage == null)
             {
                 return true;
             }
@@ -422,7 +422,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
             {
                 background.BgFitType = (FitTypes)this.BackgroundFitType;
 
-                if (background.BgFitType != FitTypes.None)
+                if (background.BgFitType != FitTypes.NONE)
                 {
                     // When isReference is true, only a reference to the file is created instead of
                     // a loaded bitmap. See LoadImage.

@@ -6,7 +6,6 @@ using System.Data;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.SHPenData.Types;
-using BrownRecognitionCommon;
 
 namespace Sharp.RenbeTix.SHPenDataAccess
 {

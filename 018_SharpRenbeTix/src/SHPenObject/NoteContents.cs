@@ -3,7 +3,6 @@ using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
 using Sharp.RenbeTix.SHPenDataAccess;
 using Sharp.RenbeTix.SHPenUtility;
-using Sharp.RenbeTix.SHStrokeRecognitionDll;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

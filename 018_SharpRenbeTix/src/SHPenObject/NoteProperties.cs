@@ -166,7 +166,7 @@ namespace Sharp.RenbeTix.SHPenObject
 
                 // The background image is written only when a fit type is set and an image is
                 // given. Otherwise no file is created.
-                if (pageData.Background.BgFitType != FitTypes.NoFit
+                if (pageData.Background.BgFitType != FitTypes.NONE
                     && pageData.Background.BgImage != null)
                 {
                     //ファイルの存在する場所から

@@ -180,14 +180,14 @@ namespace Sharp.RenbeTix.SHPenObject
 				}
 			}
 
-			// Note-level deletion also removes InkMemo entries; page- and object-level deletion
+			// Note-level deletion also removes NoteTitle entries; page- and object-level deletion
 			// touch only TextInput and InkAnalysis.
 			if (string.IsNullOrWhiteSpace(pageId))
 			{
 				// 検索関連テーブルのノート単位の削除
 				using (TextSearchDao dao = new TextSearchDao(SearchDataPath))
 				{
-					dao.Delete((int)SearchTypes.InkMemo, noteId);
+					dao.Delete((int)SearchTypes.NoteTitle, noteId);
 					dao.Delete((int)SearchTypes.TextInput, noteId);
 					dao.Delete((int)SearchTypes.InkAnalysis, noteId);
 				}

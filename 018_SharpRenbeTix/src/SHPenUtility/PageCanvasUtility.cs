@@ -40,7 +40,7 @@ namespace Sharp.RenbeTix.SHPenUtility
         /// <param name="maxPageSize">ページサイズの最大値.</param>
         public static BitmapData ResizeBGImage(BitmapData orgBmp, Size minPageSize, Size maxPageSize)
         {
-            SHPenException exception = null;
+            Exception exception = null;
             try
             {
                 var resizeBmp = orgBmp;

@@ -15,7 +15,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
 	}
 
 	/// <summary>
-	/// Zero based, unlike EvraRenData.Types.PenTypes which starts at one and has no Eraser.
+	/// Zero based, unlike SHPenData.Types.PenTypes which starts at one and has no Eraser.
 	/// </summary>
 	public enum PenType
 	{

@@ -1,5 +1,5 @@
 using Sharp.RenbeTix.PenPressureLib;
-using Sharp.RenbeTix.MisaZo;
+using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenData.Types;
 using System;

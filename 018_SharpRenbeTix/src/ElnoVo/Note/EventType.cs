@@ -1,7 +1,7 @@
 using System.Windows;
 
-using Sharp.RenbeTix.EvraRenData.Types;
-using Sharp.RenbeTix.EvraRenData;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenData;
 
 
 namespace Sharp.RenbeTix.ElnoVo.Note

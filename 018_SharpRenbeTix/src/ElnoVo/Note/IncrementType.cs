@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
-using Sharp.RenbeTix.SHPenDrawingLib;
 
 namespace Sharp.RenbeTix.ElnoVo.Note
 {

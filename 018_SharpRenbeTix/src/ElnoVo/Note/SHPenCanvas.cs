@@ -13,7 +13,6 @@ using System.Xml.Linq;
 using System.IO;
 using System.Windows.Threading;
 using Sharp.RenbeTix.SHPenData;
-using Sharp.RenbeTix.SHPenStatics;
 using System.Threading;
 using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;
@@ -3759,7 +3758,7 @@ namespace Sharp.RenbeTix.ElnoVo.Note
                 if (IsDummyMode) return;
                 if (background == null) throw new SHPenException(SHPenException.Errors.Parameter);
                 if (background.GetColor() == null) throw new SHPenException(SHPenException.Errors.Parameter);
-                if (background.BgFitType != Types.FitTypes.FitToCenter && background.BgImage == null) throw new SHPenException(SHPenException.Errors.Parameter);
+                if (background.BgFitType != Types.FitTypes.NONE && background.BgImage == null) throw new SHPenException(SHPenException.Errors.Parameter);
                 if (MonitorManager.IsLimitedMemory(background)) throw new SHPenException(SHPenException.Errors.OutOfMemory);
                 UpdateEraser();
                 //ページの設定情報を設定

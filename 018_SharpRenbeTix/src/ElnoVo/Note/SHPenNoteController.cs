@@ -10,7 +10,6 @@ using Sharp.RenbeTix.SHPenDataAccess;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenUtility;
 using System.Threading;
-using Sharp.RenbeTix.SHPenUtility.Debug;
 using System.Xml;
 
 namespace Sharp.RenbeTix.ElnoVo.Note

@@ -1,6 +1,6 @@
 using System.Xml;
 
-namespace Sharp.RenbeTix.EvraRenControl.BelderaWorkspace
+namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
 {
 	//
 	// 概要:

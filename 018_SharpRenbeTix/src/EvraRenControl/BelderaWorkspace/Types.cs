@@ -1,4 +1,4 @@
-namespace Sharp.RenbeTix.EvraRenControl.BelderaWorkspace
+namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
 {
 	/// <summary>
 	/// Says whether an element must, may or must not be empty.

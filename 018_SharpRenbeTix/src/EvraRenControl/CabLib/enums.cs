@@ -1,6 +1,6 @@
 using System;
 
-namespace Sharp.RenbeTix.EvraRenControl.CabLib
+namespace Sharp.RenbeTix.SHPenControl.CabLib
 {
 	/// <summary>
 	/// Algorithm bits sit in the low nibble and parameters in higher bits, e.g. Lzx with a window
@@ -122,20 +122,20 @@ namespace Sharp.RenbeTix.EvraRenControl.CabLib
 	}
 
 	/// <summary>
-	///		Enumerates the file types Sharp.RenbeTix.EvraRenControl.CabLib passes the file status notification callback.
+	///		Enumerates the file types Sharp.RenbeTix.SHPenControl.CabLib passes the file status notification callback.
 	/// </summary>
 	public enum FciStatus {
 		/// <summary>
-		/// Sharp.RenbeTix.EvraRenControl.CabLib is about to place a file in the cabinet.
+		/// Sharp.RenbeTix.SHPenControl.CabLib is about to place a file in the cabinet.
 		/// </summary>
 		File,
 		/// <summary>
-		/// Sharp.RenbeTix.EvraRenControl.CabLib is about to begin a new reservoir block (or part of one) in 
+		/// Sharp.RenbeTix.SHPenControl.CabLib is about to begin a new reservoir block (or part of one) in 
 		/// the cabinet.
 		/// </summary>
 		Folder,
 		/// <summary>
-		/// Sharp.RenbeTix.EvraRenControl.CabLib is about to write cabinet data to the output stream.
+		/// Sharp.RenbeTix.SHPenControl.CabLib is about to write cabinet data to the output stream.
 		/// </summary>
 		Cabinet
 	}

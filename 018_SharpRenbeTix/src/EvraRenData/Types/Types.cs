@@ -1,4 +1,4 @@
-namespace Sharp.RenbeTix.EvraRenData.Types
+namespace Sharp.RenbeTix.SHPenData.Types
 {
 	/// <summary>
 	/// Most enums in this file start at one, so a zero value means unset.

@@ -1,4 +1,4 @@
-namespace Sharp.RenbeTix.EvraRenDataAccess.Types
+namespace Sharp.RenbeTix.SHPenDataAccess.Types
 {
 	/// <summary>
 	/// Dispose is zero and the default value.

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Media;
 using System.Windows.Media;
 
-namespace Sharp.RenbeTix.EvraRenExternal.Print
+namespace Sharp.RenbeTix.SHPenExternal.Print
 {
 	public enum ColorTypes
 	{

@@ -1,5 +1,6 @@
 using System;	
 using Sharp.RenbeTix.SHPenControl.BelderaWorkspace;
+using DrawItem = Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem;
 using Sharp.RenbeTix.SHPenUtility;
 using System.Windows.Ink;
 

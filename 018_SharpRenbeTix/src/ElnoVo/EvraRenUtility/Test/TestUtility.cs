@@ -4,13 +4,13 @@ using System.Linq;
 using Sharp.RenbeTix.ElnoVo;
 using System.Windows.Ink;
 using System.Windows;
-using Sharp.RenbeTix.EvraRenData;
+using Sharp.RenbeTix.SHPenData;
 using System.Windows.Shapes;
-using Sharp.RenbeTix.EvraRenControl;
+using Sharp.RenbeTix.SHPenControl;
 using Sharp.RenbeTix.ElnoVo.Note;
 using System.Windows.Media;
 
-namespace ElnoVo.EvraRenUtility.Test
+namespace ElnoVo.SHPenUtility.Test
 {
 	public class TestUtility
 	{
@@ -64,7 +64,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		{
 
 			// Ids come back in ascending order, so callers may index them positionally.
-			return NoteManager.GetInstance().GetNote(pageId.ParentId).GetPage(pageId).GetObjectIds(Sharp.RenbeTix.EvraRenData.Types.SortTypes.Ascending);
+			return NoteManager.GetInstance().GetNote(pageId.ParentId).GetPage(pageId).GetObjectIds(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
 		}
 
 		public static bool IsPageCanvas(PageId id)
@@ -85,7 +85,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		/// <summary>
 		/// 取得剪貼簿中的Object的類型
 		/// </summary>
-		public static Sharp.RenbeTix.EvraRenData.Types.ClipboardDataTypes GetClipboardDataType()
+		public static Sharp.RenbeTix.SHPenData.Types.ClipboardDataTypes GetClipboardDataType()
 		{
 			return ClipboardController.GetInstance().GetClipboardDataType();
 		}
@@ -169,7 +169,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		/// <summary>
 		/// 檢查Pen Detail與剪貼簿中的資料是否相符
 		/// </summary>
-		private static bool CheckClipboardPenData(Sharp.RenbeTix.EvraRenData.PenData penData, TestObjectDetail detail)
+		private static bool CheckClipboardPenData(Sharp.RenbeTix.SHPenData.PenData penData, TestObjectDetail detail)
 		{
 			// Every field is checked even after a mismatch, so the result is false if any single
 			// property differs. A null penData or detail is also false.
@@ -336,7 +336,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		/// <summary>
 		/// 檢查Text Detail與剪貼簿中的資料是否相符
 		/// </summary>
-		private static bool CheckClipboardTextData(Sharp.RenbeTix.EvraRenData.TextData textData, TestObjectDetail detail)
+		private static bool CheckClipboardTextData(Sharp.RenbeTix.SHPenData.TextData textData, TestObjectDetail detail)
 		{
 			bool bResult = true;
 
@@ -415,7 +415,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		/// <summary>
 		/// 檢查Line Detail與剪貼簿中的資料是否相符
 		/// </summary>
-		private static bool CheckClipboardLineData(Sharp.RenbeTix.EvraRenData.LineData lineData, TestObjectDetail detail)
+		private static bool CheckClipboardLineData(Sharp.RenbeTix.SHPenData.LineData lineData, TestObjectDetail detail)
 		{
 			bool bResult = true;
 
@@ -433,7 +433,7 @@ namespace ElnoVo.EvraRenUtility.Test
 
 				// LineDash is stored as a number in the detail and is cast to MiddleTypes, so the
 				// two must share the same numeric values for each dash style.
-				if (lineData.StyleMiddle != (Sharp.RenbeTix.EvraRenData.Types.MiddleTypes)detail.LineDash)
+				if (lineData.StyleMiddle != (Sharp.RenbeTix.SHPenData.Types.MiddleTypes)detail.LineDash)
 				{
 					bResult = false;
 				}
@@ -473,7 +473,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		/// <summary>
 		/// 檢查Figure Detail與剪貼簿中的資料是否相符
 		/// </summary>
-		private static bool CheckClipboardFigureData(Sharp.RenbeTix.EvraRenData.FigureData figData, TestObjectDetail detail)
+		private static bool CheckClipboardFigureData(Sharp.RenbeTix.SHPenData.FigureData figData, TestObjectDetail detail)
 		{
 			bool bResult = true;
 
@@ -494,7 +494,7 @@ namespace ElnoVo.EvraRenUtility.Test
 					bResult = false;
 				}
 
-				if (figData.StyleMiddle != (Sharp.RenbeTix.EvraRenData.Types.MiddleTypes)detail.LineDash)
+				if (figData.StyleMiddle != (Sharp.RenbeTix.SHPenData.Types.MiddleTypes)detail.LineDash)
 				{
 					bResult = false;
 				}
@@ -534,7 +534,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		/// <summary>
 		/// 檢查Image Detail與剪貼簿中的資料是否相符
 		/// </summary>
-		private static bool CheckClipboardImageData(Sharp.RenbeTix.EvraRenData.ImageData imageData, TestObjectDetail detail)
+		private static bool CheckClipboardImageData(Sharp.RenbeTix.SHPenData.ImageData imageData, TestObjectDetail detail)
 		{
 			// Only the presence of both arguments is checked for images; no image property is
 			// compared.
@@ -549,7 +549,7 @@ namespace ElnoVo.EvraRenUtility.Test
 		/// <summary>
 		/// 檢查Group Detail與剪貼簿中的資料是否相符
 		/// </summary>
-		private static bool CheckClipboardGroupData(Sharp.RenbeTix.EvraRenData.GroupData groupData, TestObjectDetail detail)
+		private static bool CheckClipboardGroupData(Sharp.RenbeTix.SHPenData.GroupData groupData, TestObjectDetail detail)
 		{
 			// Only the presence of both arguments is checked for groups; no group property is
 			// compared.
@@ -625,7 +625,7 @@ namespace ElnoVo.EvraRenUtility.Test
 			{
 				switch (data.Background.BackgroundType)
 				{
-					case Sharp.RenbeTix.EvraRenData.Types.BackgroundTypes.White:
+					case Sharp.RenbeTix.SHPenData.Types.BackgroundTypes.White:
 						var bgData = data.Background as BackgroundSettingWhite;
 						// If a White background is not a BackgroundSettingWhite, its colour and
 						// fit type are not compared and the result stays true.
@@ -644,7 +644,7 @@ namespace ElnoVo.EvraRenUtility.Test
 						break;
 					// Transparent and any other background types pass once the shared fields above
 					// have matched.
-					case Sharp.RenbeTix.EvraRenData.Types.BackgroundTypes.Transparent:
+					case Sharp.RenbeTix.SHPenData.Types.BackgroundTypes.Transparent:
 						break;
 					default:
 						break;
@@ -713,7 +713,7 @@ namespace ElnoVo.EvraRenUtility.Test
 				// that disagrees with the object's class counts as different.
 				switch (before.Background.BackgroundType)
 				{
-					case Sharp.RenbeTix.EvraRenData.Types.BackgroundTypes.White:
+					case Sharp.RenbeTix.SHPenData.Types.BackgroundTypes.White:
 						if (
 								before.Background is BackgroundSettingWhite && 
 								after.Background is BackgroundSettingWhite)
@@ -729,7 +729,7 @@ namespace ElnoVo.EvraRenUtility.Test
 							}
 						}
 						break;
-					case Sharp.RenbeTix.EvraRenData.Types.BackgroundTypes.Transparent:
+					case Sharp.RenbeTix.SHPenData.Types.BackgroundTypes.Transparent:
 						if (
 								before.Background is BackgroundSettingTransparent &&
 								after.Background is BackgroundSettingTransparent
@@ -804,7 +804,7 @@ namespace ElnoVo.EvraRenUtility.Test
 			{
 				switch (before.BoardType)
 				{
-					case Sharp.RenbeTix.EvraRenData.Types.BackgroundTypes.White:
+					case Sharp.RenbeTix.SHPenData.Types.BackgroundTypes.White:
 						if (
 								before.BackgroundColor == after.BackgroundColor &&
 								before.BackgroundFitType == after.BackgroundFitType
@@ -813,7 +813,7 @@ namespace ElnoVo.EvraRenUtility.Test
 							isSame = true;
 						}
 						break;
-					case Sharp.RenbeTix.EvraRenData.Types.BackgroundTypes.Transparent:
+					case Sharp.RenbeTix.SHPenData.Types.BackgroundTypes.Transparent:
 						isSame = true;
 						break;
 					default:
@@ -889,7 +889,7 @@ namespace ElnoVo.EvraRenUtility.Test
 			var result = new TestBasicInfoData();
 			// Values are copied field by field into the test type. A field added to BasicInfoData
 			// must also be copied here, or tests will see its default value.
-			BasicInfoData data = EvraRenController.GetInstance().GetBasicInfoData();
+			BasicInfoData data = SHPenController.GetInstance().GetBasicInfoData();
 
 			result.AppDBDirectoryPath = data.AppDBDirectoryPath;
 			result.WorkingDirectoryPath = data.WorkingDirectoryPath;

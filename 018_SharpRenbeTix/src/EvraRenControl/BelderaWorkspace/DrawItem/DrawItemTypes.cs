@@ -1,4 +1,4 @@
-namespace Sharp.RenbeTix.EvraRenControl.BelderaWorkspace.DrawItem
+namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
 {
 	internal enum DrawTextAlign
 	{

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using Sharp.JALMETRA.SoftDSS;
 
-namespace Sharp.RenbeTix.EvraRenControl.FileAccess.SoftDss
+namespace Sharp.RenbeTix.SHPenControl.FileAccess.SoftDss
 {
     internal class SoftDssControl : IDisposable
     {

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.EvraRenData;
+using Sharp.RenbeTix.SHPenData;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
 using System.Xml;
 
-namespace Sharp.RenbeTix.EvraRenControl.FileAccess.SpmConverter
+namespace Sharp.RenbeTix.SHPenControl.FileAccess.SpmConverter
 {
 	/// <summary>
 	/// SPM形式の読み込みと書き込み行います。
@@ -34,7 +34,7 @@ namespace Sharp.RenbeTix.EvraRenControl.FileAccess.SpmConverter
 			// Null pageIds and a null background image are not rejected here; they are passed on
 			// to ConvertSpm as they are.
 			if (data == null || workingBaseDirectory == null || workingDirectory == null) {
-				throw new EvraRenException(EvraRenException.Errors.Parameter);
+				throw new SHPenException(SHPenException.Errors.Parameter);
 			}
 
 			// Stored in static fields so other code can read the working paths without having them
@@ -55,7 +55,7 @@ namespace Sharp.RenbeTix.EvraRenControl.FileAccess.SpmConverter
 				doc.ConvertSpm(note, pageIds, canPdfAnalyze, transparentBoardBackgroundImage);
 
 			} else {
-				throw new EvraRenException(EvraRenException.Errors.Parameter);
+				throw new SHPenException(SHPenException.Errors.Parameter);
 			}
 
 			return doc;
@@ -69,7 +69,7 @@ namespace Sharp.RenbeTix.EvraRenControl.FileAccess.SpmConverter
 		public void Export(Data.SpmDoc spm, String filePath)
 		{
 			if (spm == null || filePath == null) {
-				throw new EvraRenException(EvraRenException.Errors.Parameter);
+				throw new SHPenException(SHPenException.Errors.Parameter);
 			}
 
 			XmlWriterSettings settings = new XmlWriterSettings();

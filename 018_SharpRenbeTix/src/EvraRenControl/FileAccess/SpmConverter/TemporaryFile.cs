@@ -1,6 +1,6 @@
 using System;
 
-namespace Sharp.RenbeTix.EvraRenControl.FileAccess.SpmConverter
+namespace Sharp.RenbeTix.SHPenControl.FileAccess.SpmConverter
 {
 	/// <summary>
 	/// 一時ファイル管理クラス。

@@ -11,7 +11,6 @@ using System.Drawing.Text;
 using System.Windows.Shapes;
 using System.IO;
 using System.Globalization;
-using BR;
 
 namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
 {

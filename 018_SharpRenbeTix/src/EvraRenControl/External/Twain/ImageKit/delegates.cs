@@ -1,6 +1,6 @@
 using System;
 
-namespace Sharp.RenbeTix.EvraRenControl.External.Twain.ImageKit
+namespace Sharp.RenbeTix.SHPenControl.External.Twain.ImageKit
 {
 	/// <summary>
 	/// The bool returned goes back to the native scanner library.

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Sharp.RenbeTix.EvraRenControl.External.Twain.ImageKit
+namespace Sharp.RenbeTix.SHPenControl.External.Twain.ImageKit
 {
 	/// <summary>
 	/// No StructLayout is given, so fields are laid out sequentially; field order must match the
