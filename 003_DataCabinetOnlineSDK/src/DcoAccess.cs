@@ -362,11 +362,11 @@ namespace DataCabinetOnlineSDK
         /// <summary>
         /// サーバーリソースURI
         /// </summary>
-        private string serverUri = DEF_URI;
+        private string serverUri = serverAddress(DEF_URI);
         /// <summary>
         /// サーバー情報取得用のURI
         /// </summary>
-        private string serverInfoUri = DEF_SRVINFO_URI;
+        private string serverInfoUri = serverAddress(DEF_SRVINFO_URI);
         private Uri baseUrl;
         private int progressPercentage;
         private long totalBytesToReceive;
@@ -494,7 +494,11 @@ namespace DataCabinetOnlineSDK
             /// <summary>
             /// 大サイズ
             /// </summary>
-            L
+            L,
+            /// <summary>
+            /// 一覧表示用のサムネイル(中サイズ)
+            /// </summary>
+            THUMBNAIL = M
         }
 
         /// <summary>
@@ -509,7 +513,11 @@ namespace DataCabinetOnlineSDK
             /// <summary>
             /// リリース用ポイント
             /// </summary>
-            Release
+            Release,
+            /// <summary>
+            /// ベンダーキーとデバイスIDを指定した接続(リリース用ポイント)
+            /// </summary>
+            TOF20 = Release
         }
         /// <summary>
         /// フォルダ構造体
@@ -2322,7 +2330,25 @@ namespace DataCabinetOnlineSDK
                     serverInfoUri = DEF_SRVINFO_URI_DEBUG;
                     break;
             }
+            serverUri = serverAddress(serverUri);
+            serverInfoUri = serverAddress(serverInfoUri);
             setUri(serverUri);
+        }
+
+        /// <summary>
+        /// 環境変数 DCO_SERVER (例 "http://127.0.0.1:8080/") が設定されていれば、
+        /// 既定アドレスのスキーム・ホスト・ポートをその値に置き換える。未設定なら既定アドレスのまま。
+        /// </summary>
+        /// <param name="uri">既定アドレス</param>
+        /// <returns>接続先アドレス</returns>
+        private static string serverAddress(string uri)
+        {
+            string server = Environment.GetEnvironmentVariable("DCO_SERVER");
+            if (string.IsNullOrEmpty(server))
+            {
+                return uri;
+            }
+            return new Uri(new Uri(server), new Uri(uri).AbsolutePath).ToString();
         }
         #endregion private API
     }

@@ -70,7 +70,12 @@ namespace DataCabinetOnlineSDK
             RE_THUMBNAIL_CREATE = 42202,     // サムネイルの作成に失敗した
             RE_FID_NOTFOUND = 43201,         // 指定されたfidが見つからない
             RE_MODE_NOTFOUND = 47001,        // テナント情報が見つからない
-            RE_GROUP_NOTFOUND = 47002        // 総務管理者IDかグループ管理者ID
+            RE_GROUP_NOTFOUND = 47002,       // 総務管理者IDかグループ管理者ID
+
+            // 呼び出し側(DcoStorage)が使う名前
+            Success = SUCCESS,                           // 正常終了
+            FailureDCLoginError = RE_SESSION,            // セッションがない(再ログインが必要)
+            FailureAuthenticationError = RE_LOGINAUTH    // 認証に失敗した
         }
         #endregion 列挙型
 

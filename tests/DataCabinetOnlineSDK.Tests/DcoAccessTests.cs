@@ -1,0 +1,121 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+using static DataCabinetOnlineSDK.DcoResponse;
+
+namespace DataCabinetOnlineSDK.Tests
+{
+    public class DcoAccessTests : IClassFixture<DcoServerFixture>
+    {
+        private readonly DcoServerFixture server;
+
+        public DcoAccessTests(DcoServerFixture server)
+        {
+            this.server = server;
+        }
+
+        private DcoAccess LoggedIn()
+        {
+            var access = new DcoAccess(new DcoUser(DcoServerFixture.Tenant, DcoServerFixture.User, DcoServerFixture.Password, "1234", "YOUR_VENDOR_KEY"));
+            access.setAccessUri(DcoAccess.ServerAccessPoint.Debug);
+            Assert.Equal(ResCode.SUCCESS, access.Login());
+            return access;
+        }
+
+        private string NewFolder(DcoAccess access)
+        {
+            string name = Path.GetRandomFileName().Replace(".", "");
+            Assert.Equal(ResCode.SUCCESS, access.MakeFolder("/", name));
+            return "/" + name;
+        }
+
+        [Fact]
+        public void LoginUserThenLogoutEndsTheSession()
+        {
+            var access = LoggedIn();
+            Assert.Equal(ResCode.SUCCESS, access.LoginUser());
+            Assert.Equal(DcoServerFixture.User, access.User.UserName);
+            Assert.Equal(ResCode.SUCCESS, access.Logout());
+            Assert.Equal(ResCode.RE_SESSION, access.GetFolderInfo("/"));
+        }
+
+        [Fact]
+        public void WrongPasswordComesBackAsAuthenticationError()
+        {
+            var access = new DcoAccess(DcoServerFixture.Tenant, DcoServerFixture.User, "wrong");
+            var res = access.Login();
+            Assert.Equal(ResCode.FailureAuthenticationError, res);
+            Assert.Equal("認証に失敗しました。", DcoResponse.ToMessage(res));
+        }
+
+        [Fact]
+        public void FolderInfoListsTheFolderFirstThenItsChildrenInOrder()
+        {
+            var access = LoggedIn();
+            string folder = NewFolder(access);
+            File.WriteAllBytes(Path.Combine(server.Cabinet, folder.TrimStart('/'), "b.txt"), new byte[10]);
+            File.WriteAllBytes(Path.Combine(server.Cabinet, folder.TrimStart('/'), "a.txt"), new byte[20]);
+            Assert.Equal(ResCode.SUCCESS, access.MakeFolder(folder, "c"));
+
+            Assert.Equal(ResCode.SUCCESS, access.GetFolderInfo(folder, DcoAccess.Order.ND));
+            var list = access.FolderList;
+            Assert.Equal(folder.TrimStart('/'), list[0].name);
+            Assert.True(list[0].isFolder);
+            Assert.Equal(new[] { "c", "b.txt", "a.txt" }, list.Skip(1).Select(f => f.name));
+            Assert.True(list[1].isFolder);
+            Assert.Equal(10UL, list[2].size);
+        }
+
+        [Fact]
+        public void MakeFolderTwiceIsAnOverlap()
+        {
+            var access = LoggedIn();
+            string folder = NewFolder(access);
+            Assert.True(Directory.Exists(Path.Combine(server.Cabinet, folder.TrimStart('/'))));
+            Assert.Equal(ResCode.RE_OBJECT_OVERLAP, access.MakeFolder("/", folder.TrimStart('/')));
+        }
+
+        [Fact]
+        public void UploadThenDownloadGivesTheSameBytes()
+        {
+            var access = LoggedIn();
+            string folder = NewFolder(access);
+            var bytes = Enumerable.Range(0, 70000).Select(i => (byte)(i * 7 % 251)).ToArray();
+            string local = Path.GetTempFileName(), back = Path.GetTempFileName();
+            File.WriteAllBytes(local, bytes);
+
+            Assert.Equal(ResCode.SUCCESS, access.Upload(folder, local, "page 1.bin", "True"));
+            Assert.Equal(ResCode.SUCCESS, access.FileDownload(folder + "/page 1.bin", back));
+            Assert.Equal(bytes, File.ReadAllBytes(back));
+        }
+
+        [Fact]
+        public void RenameMoveAndDeleteChangeTheCabinet()
+        {
+            var access = LoggedIn();
+            string folder = NewFolder(access), target = NewFolder(access);
+            string local = Path.GetTempFileName();
+            File.WriteAllText(local, "note");
+            Assert.Equal(ResCode.SUCCESS, access.Upload(folder, local, "old.txt", "True"));
+
+            Assert.Equal(ResCode.SUCCESS, access.Rename(folder + "/old.txt", "new.txt"));
+            Assert.Equal(ResCode.SUCCESS, access.Move(folder + "/new.txt", target));
+            Assert.Equal("note", File.ReadAllText(Path.Combine(server.Cabinet, target.TrimStart('/'), "new.txt")));
+            Assert.Equal(ResCode.RE_OBJECT, access.Rename(folder + "/old.txt", "x.txt"));
+
+            Assert.Equal(ResCode.SUCCESS, access.Delete(target));
+            Assert.False(Directory.Exists(Path.Combine(server.Cabinet, target.TrimStart('/'))));
+        }
+
+        [Fact]
+        public void CapacityReportsContractAndUse()
+        {
+            var access = LoggedIn();
+            access.Tenant = new DcoTenant();
+            Assert.Equal(ResCode.SUCCESS, access.Capacity());
+            Assert.Equal(1000000UL, access.Tenant.Capacity);
+            ulong used = (ulong)Directory.GetFiles(server.Cabinet, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+            Assert.Equal(used, access.Tenant.Used);
+        }
+    }
+}
