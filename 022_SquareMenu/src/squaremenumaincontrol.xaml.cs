@@ -2522,6 +2522,12 @@ namespace SquareMenu
             ZoomedOut = 1,
             SubmenuZoomedIn = 2,
             SubmenuZoomedOut = 3,
+            // The states below are the program's own; the menu itself sets only the four above.
+            OpenedByZoomTap,
+            DragStart,
+            Inking,
+            FocusState,
+            NoteState,
         }
     }
 }
