@@ -77,7 +77,7 @@ namespace PenSoft
         public AllFunctionControl(bool _isTransparent)
         {
             InitializeComponent();
-            SubmenuSquareMenuMode = SquareMenuMode.AllFunction;
+            SubmenuSquareMenuMode = SquareMenuMode.AllFunctionMode;
             this.ShowSubmenuOnFirstClick = true;
             this.DisplayTitle = Properties.Resources.ResourceManager.GetString("AllFunction");
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "13_All.png", UriKind.RelativeOrAbsolute));
@@ -232,7 +232,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Eraser.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.PenEraser),
-                FuncMode = SquareMenuMode.Eraser
+                FuncMode = SquareMenuMode.EraseMode
             });
             // Shares FuncMode Eraser with the eraser; PenId Recycle is what tells them apart.
             AllFunctionList.Add(new AllFunctionItem() {
@@ -241,7 +241,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("Recycle"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Trash.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.PenEraser),
-                FuncMode = SquareMenuMode.Eraser
+                FuncMode = SquareMenuMode.EraseMode
             });
 
             AllFunctionList.Add(new AllFunctionItem()
@@ -250,7 +250,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\PasteUC.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.InsertObject),
-                FuncMode = SquareMenuMode.Paste
+                FuncMode = SquareMenuMode.PasteMode
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -258,7 +258,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("../SubmenuControls/Resources/Icons/Shape CUD.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.InsertObject),
-                FuncMode = SquareMenuMode.select
+                FuncMode = SquareMenuMode.PointSelect
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -266,7 +266,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Text.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.InsertObject),
-                FuncMode = SquareMenuMode.Text
+                FuncMode = SquareMenuMode.TextMode
             });
 
             // Entries with HasSubElement head a set of related entries that follow it in the same
@@ -277,7 +277,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("InsertImage"),
                 ImageIcon = new BitmapImage(new Uri("../SubmenuControls/Resources/Icons/InsertimageCUD.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.InsertObject),
-                FuncMode = SquareMenuMode.Insert
+                FuncMode = SquareMenuMode.InsertImage
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -286,7 +286,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("InsertImgfile"),
                 ImageIcon = new BitmapImage(new Uri("../SubmenuControls/Resources/Icons/Insertimage-from-file CUD.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.InsertObject),
-                FuncMode = SquareMenuMode.Insert
+                FuncMode = SquareMenuMode.InsertImage
             });
             // Screen capture is left out on Michigan2STB devices and in Tokoroten mode.
             if (!Globals.IsMichigan2STB() && App.AppMode.Tokoroten != ((App)Application.Current).ApplicationMode)
@@ -298,7 +298,7 @@ namespace PenSoft
                     SubElementTitle = Properties.Resources.ResourceManager.GetString("ScreenCapture"),
                     ImageIcon = new BitmapImage(new Uri("../SubmenuControls/Resources/Icons/Insertimage-Screencapture CUD.png", UriKind.RelativeOrAbsolute)),
                     Category = GetCategoryTitle(AllFunctionCategoryTitles.InsertObject),
-                    FuncMode = SquareMenuMode.Insert
+                    FuncMode = SquareMenuMode.InsertImage
                 });
             }
 
@@ -316,7 +316,7 @@ namespace PenSoft
                     RegistryPath = insertImageClass.RegistryPath,
                     ImageIcon = GetRegistryIcon(insertImageClass.ImagePath),
                     Category = GetCategoryTitle(AllFunctionCategoryTitles.InsertObject),
-                    FuncMode = SquareMenuMode.Insert
+                    FuncMode = SquareMenuMode.InsertImage
                 });
             }
 
@@ -351,7 +351,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("Select"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Select.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Select),
-                FuncMode = SquareMenuMode.Select
+                FuncMode = SquareMenuMode.PointSelect
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -359,7 +359,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("RectangleSelection"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Marquee.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Select),
-                FuncMode = SquareMenuMode.MarqueSelect
+                FuncMode = SquareMenuMode.RectSelect
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -383,7 +383,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Undo.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Select),
-                FuncMode = SquareMenuMode.Undo
+                FuncMode = SquareMenuMode.UndoMode
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -391,7 +391,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Redo.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Select),
-                FuncMode = SquareMenuMode.Redo
+                FuncMode = SquareMenuMode.RedoMode
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -469,7 +469,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("Save"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Save.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Save),
-                FuncMode = SquareMenuMode.Save
+                FuncMode = SquareMenuMode.SaveMode
             });
             // When saving in those formats is disabled by the custom settings, the SaveNew and
             // Overwrite entries are omitted.
@@ -482,7 +482,7 @@ namespace PenSoft
                     SubElementTitle = Properties.Resources.ResourceManager.GetString("SaveNew"),
                     ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Save New.png", UriKind.RelativeOrAbsolute)),
                     Category = GetCategoryTitle(AllFunctionCategoryTitles.Save),
-                    FuncMode = SquareMenuMode.Save
+                    FuncMode = SquareMenuMode.SaveMode
                 });
                 AllFunctionList.Add(new AllFunctionItem()
                 {
@@ -491,7 +491,7 @@ namespace PenSoft
                     SubElementTitle = Properties.Resources.ResourceManager.GetString("Overwrite"),
                     ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Save Overwrite.png", UriKind.RelativeOrAbsolute)),
                     Category = GetCategoryTitle(AllFunctionCategoryTitles.Save),
-                    FuncMode = SquareMenuMode.Save
+                    FuncMode = SquareMenuMode.SaveMode
                 });
             }
             AllFunctionList.Add(new AllFunctionItem()
@@ -501,7 +501,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("SavePDF"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Save PDF.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Save),
-                FuncMode = SquareMenuMode.Save
+                FuncMode = SquareMenuMode.SaveMode
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -510,7 +510,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("SaveImage"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Save Image.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Save),
-                FuncMode = SquareMenuMode.Save
+                FuncMode = SquareMenuMode.SaveMode
             });
 
             // Custom save entries read through SaveSubmenuControl, each keeping its RegistryPath.
@@ -526,7 +526,7 @@ namespace PenSoft
                     RegistryPath = saveTypeButton.RegistryPath,
                     ImageIcon = GetRegistryIcon(saveTypeButton.ImagePath),
                     Category = GetCategoryTitle(AllFunctionCategoryTitles.Save),
-                    FuncMode = SquareMenuMode.Save
+                    FuncMode = SquareMenuMode.SaveMode
                 });
             }
 
@@ -535,7 +535,7 @@ namespace PenSoft
                 HasSubElement = true, SubElementTitle = Properties.Resources.ResourceManager.GetString("Print"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Print.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Print),
-                FuncMode = SquareMenuMode.Print
+                FuncMode = SquareMenuMode.PrintMode
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -544,7 +544,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("PrintcurSheet"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\44_Print current.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Print),
-                FuncMode = SquareMenuMode.Print
+                FuncMode = SquareMenuMode.PrintMode
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -553,7 +553,7 @@ namespace PenSoft
                 SubElementTitle = Properties.Resources.ResourceManager.GetString("Printallsheets"),
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\45_Print all.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Print),
-                FuncMode = SquareMenuMode.Print
+                FuncMode = SquareMenuMode.PrintMode
             });
             
             // Reuses PenId ScreenCapture, so FuncMode ImportAllImages is what separates this entry
@@ -573,7 +573,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Send Mail.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Others),
-                FuncMode = SquareMenuMode.Email
+                FuncMode = SquareMenuMode.SendEmailMode
             });
             AllFunctionList.Add(new AllFunctionItem()
             {
@@ -654,7 +654,7 @@ namespace PenSoft
                         Element = "NoElement",
                         ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\29_Screen shade.png", UriKind.RelativeOrAbsolute)),
                         Category = GetCategoryTitle(AllFunctionCategoryTitles.Others),
-                        FuncMode = SquareMenuMode.ScreenShade
+                        FuncMode = SquareMenuMode.ScreenShadeMode
                     });
                     AllFunctionList.Add(new AllFunctionItem()
                     {
@@ -662,7 +662,7 @@ namespace PenSoft
                         Element = "NoElement",
                         ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\Spotlight.png", UriKind.RelativeOrAbsolute)),
                         Category = GetCategoryTitle(AllFunctionCategoryTitles.Others),
-                        FuncMode = SquareMenuMode.Spotlight
+                        FuncMode = SquareMenuMode.SpotLightMode
                     });
                 }
             }
@@ -733,7 +733,7 @@ namespace PenSoft
                             ImageIcon = objCustomExtAppControl.IconImage,
                             Category = GetCategoryTitle(AllFunctionCategoryTitles.Others),
                             RegistryPath = path,
-                            FuncMode = SquareMenuMode.CustomExtApp
+                            FuncMode = SquareMenuMode.CustomExtAppMode
                         });
                     }
                 }
@@ -746,7 +746,7 @@ namespace PenSoft
                 Element = "NoElement",
                 ImageIcon = new BitmapImage(new Uri("Resources\\Icons\\AppExit.png", UriKind.RelativeOrAbsolute)),
                 Category = GetCategoryTitle(AllFunctionCategoryTitles.Others),
-                FuncMode = SquareMenuMode.AppExit
+                FuncMode = SquareMenuMode.ExitMode
             });
 
             // Grouping is set on the default view after ItemsSource, since the view belongs to the
@@ -867,7 +867,7 @@ namespace PenSoft
                 {
                     // No data context means the settings button (or an unrecognised element) was
                     // hit, so the highlighter mode is reported together with the position.
-                    prop.Mode = SquareMenuMode.highlighter;
+                    prop.Mode = SquareMenuMode.Highlighter;
                     prop.PositionY = positiony;
                 }
 

@@ -60,7 +60,7 @@ namespace PenSoft
             // Set the properties of SquareMenu submenu interface.
             DisplayTitle = PenSoft.Properties.Resources.ResourceManager.GetString("AreaZoom");
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "Enlarge.png", UriKind.RelativeOrAbsolute));
-            SubmenuSquareMenuMode = SquareMenuMode.AreaZoom;
+            SubmenuSquareMenuMode = SquareMenuMode.AreaZoomMode;
 
             // There is no submenu UI, so the first click goes straight to LoadSubmenu, which
             // raises the event.

@@ -106,9 +106,7 @@ namespace PenSoft
             // The icon is chosen once, here. A licence change after construction only shows if
             // IconImage is set again.
             this.IconImage = GetBookMarkImage();
-            // Unlike the recycle control (ShowCircle) and the e-mail control (ShowTap), this one
-            // uses ShowSquareMenu.
-            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.ShowSquareMenu;
+            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.BookMarkMode;
             ShowSubmenuOnFirstClick = true;
             HasSubmenuUI = false;
             SubmenuCursor = Cursors.Arrow;

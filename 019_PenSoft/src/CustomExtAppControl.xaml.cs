@@ -98,7 +98,7 @@ namespace PenSoft
             DisplayTitle = Globals.GetHKLMRegistryValue(customRegistryPath, "Title");
             IconImage = CustomExtAppControl.GetImagePath(customId);
 
-            SubmenuSquareMenuMode = SquareMenuMode.CustomExtApp;
+            SubmenuSquareMenuMode = SquareMenuMode.CustomExtAppMode;
 
             ShowSubmenuOnFirstClick = true;
             HasSubmenuUI = false;

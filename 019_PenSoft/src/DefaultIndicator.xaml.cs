@@ -125,7 +125,7 @@ namespace PenSoft
             // The lookup point is the indicator's top-left corner shifted up and left by half its
             // actual size. This runs before the null check on parentWindow below, so a null parent
             // throws here first.
-            Squaremenu t = parentWindow.RetrieveSquareMenu(e.StylusDevice.Id, new Point(Canvas.GetLeft(this) - ActualWidth/2, Canvas.GetTop(this) - ActualHeight/2), DeviceType.StylusPen, MainWindow.EventType.StylusDown);
+            Squaremenu t = parentWindow.RetrieveSquareMenu(e.StylusDevice.Id, new Point(Canvas.GetLeft(this) - ActualWidth/2, Canvas.GetTop(this) - ActualHeight/2), DeviceType.Stylus, MainWindow.EventType.StylusDown);
 
             if (parentWindow != null && (parentWindow.IsBigPad2PenOn == true
                 || ((App)Application.Current).isDigitizerMode == true || parentWindow.IsBigPad1PenOn == true))
@@ -157,7 +157,7 @@ namespace PenSoft
         private void Indicatorgrid_PreviewStylusMove(object sender, System.Windows.Input.StylusEventArgs e)
         {
             // The same corner-offset point as stylus down is passed, with the move event type.
-            Squaremenu t = parentWindow.RetrieveSquareMenu(e.StylusDevice.Id, new Point(Canvas.GetLeft(this) - ActualWidth/2, Canvas.GetTop(this) - ActualHeight/2), DeviceType.StylusPen, MainWindow.EventType.StylusMove);
+            Squaremenu t = parentWindow.RetrieveSquareMenu(e.StylusDevice.Id, new Point(Canvas.GetLeft(this) - ActualWidth/2, Canvas.GetTop(this) - ActualHeight/2), DeviceType.Stylus, MainWindow.EventType.StylusMove);
             //To add crossbar image on center of square menu when indicator is moved
             parentWindow.SetOperationalMode(SquareMenuMode.IsMoveOnIndicator, t.squareMenuControl.DeviceId);
         }
@@ -172,7 +172,7 @@ namespace PenSoft
         private void Indicatorgrid_PreviewStylusUp(object sender, System.Windows.Input.StylusEventArgs e)
         {
             // The lookup is called only for its effect on the menu; its result is ignored.
-            parentWindow.RetrieveSquareMenu(e.StylusDevice.Id, new Point(Canvas.GetLeft(this) - ActualWidth / 2, Canvas.GetTop(this) - ActualHeight / 2), DeviceType.StylusPen, MainWindow.EventType.StylusUp);
+            parentWindow.RetrieveSquareMenu(e.StylusDevice.Id, new Point(Canvas.GetLeft(this) - ActualWidth / 2, Canvas.GetTop(this) - ActualHeight / 2), DeviceType.Stylus, MainWindow.EventType.StylusUp);
         }
         #endregion EventHandler For StylusUp
 

@@ -947,7 +947,7 @@ namespace PenSoft
             {
                 SquareMenuMode menu = totalControlList.Where(Temp => Temp.Key == menuItem).Select(Temp => Temp.Value).First().SubmenuSquareMenuMode;
 
-                if (menu == SquareMenuMode.SelectTool)
+                if (menu == SquareMenuMode.PointSelect)
                 {
                     selectFlg = true;
 
@@ -965,7 +965,7 @@ namespace PenSoft
 
                 }
 
-                if (menu == SquareMenuMode.Eraser ||
+                if (menu == SquareMenuMode.EraseMode ||
                     menu == SquareMenuMode.LarryControl ||
                     menu == SquareMenuMode.PenControl)
                 {
@@ -992,10 +992,10 @@ namespace PenSoft
         {
             bool flg = false;
 
-            if (menu == SquareMenuMode.SelectTool ||
+            if (menu == SquareMenuMode.PointSelect ||
                 menu == SquareMenuMode.ColorBarControl ||
                 menu == SquareMenuMode.Pointer ||
-                menu == SquareMenuMode.Eraser ||
+                menu == SquareMenuMode.EraseMode ||
                 menu == SquareMenuMode.LarryControl ||
                 menu == SquareMenuMode.PenControl)
             {

@@ -269,7 +269,7 @@ namespace PenSoft
                 }
 
                 // Switch-mode controls get their own label opacity, taken from SwitchButton.
-                if (SquareMenuMode.Switch == sqMenuButtonItem.Value.SubmenuSquareMenuMode)
+                if (SquareMenuMode.SwitchButton == sqMenuButtonItem.Value.SubmenuSquareMenuMode)
                 {
                     ((StackPanel)sqMenTemp.Content).Children.OfType<TextBlock>().First().Opacity = SwitchButton.GetOpacity();
                 }
@@ -1084,7 +1084,7 @@ namespace PenSoft
                         tempSquaremenuAssignment[targetTag] = squaremenuControl;
                         foreach (var squaremenuData in tempSquaremenuAssignment.Values)
                         {
-                            if (squaremenuData.SubmenuSquareMenuMode == SquareMenuMode.Switch)
+                            if (squaremenuData.SubmenuSquareMenuMode == SquareMenuMode.SwitchButton)
                             {
                                 isSwitchMode = true;
                             }
@@ -1094,7 +1094,7 @@ namespace PenSoft
                                 isMoveObjectMode = true;
                             }
 
-                            if (squaremenuData.SubmenuSquareMenuMode == SquareMenuMode.Screenshot)
+                            if (squaremenuData.SubmenuSquareMenuMode == SquareMenuMode.CaptureMode)
                             {
                                 isScreenshotMode = true;
                             }

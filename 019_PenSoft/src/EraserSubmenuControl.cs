@@ -62,7 +62,7 @@ namespace PenSoft
             // Overrides the size of 20 set by InitEraserProperty with the size passed in.
             this.eraserArgs.EraserSize = eraserSize;
 
-            SubmenuSquareMenuMode = SquareMenuMode.ERASER;
+            SubmenuSquareMenuMode = SquareMenuMode.EraseMode;
             ShowSubmenuOnFirstClick = false;
             this.Visibility = System.Windows.Visibility.Collapsed;
             HasSubmenuUI = true;

@@ -109,7 +109,7 @@ namespace PenSoft
             // the root usrCntrlExit.
             InitializeComponent();
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + @"Exit.png", UriKind.RelativeOrAbsolute));    // give icon path to user interface;
-            SubmenuSquareMenuMode = SquareMenuMode.SubMenu_Exit;     // set SubMenu mode
+            SubmenuSquareMenuMode = SquareMenuMode.ExitMode;     // set SubMenu mode
             ShowSubmenuOnFirstClick = true;     // Give first click control to submenu control
             // False because this submenu shows no panel of its own, so no full-screen transparent
             // layer is needed to catch outside taps.

@@ -60,7 +60,7 @@ namespace PenSoft
             InitializeComponent();
             DisplayTitle = PenSoft.Properties.Resources.ResourceManager.GetString("ExtApplication");
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "47_External app.png", UriKind.RelativeOrAbsolute));    // give icon path to user   interface;
-            SubmenuSquareMenuMode = SquareMenuMode.SubMenu_ExtApp;     // set SubMenu mode
+            SubmenuSquareMenuMode = SquareMenuMode.ExternalApplicationLaunch;     // set SubMenu mode
             ShowSubmenuOnFirstClick = true; // Give first click control to submenu control
             // Starts hidden; the square menu reads this visibility to decide whether the panel is
             // shown.

@@ -48,7 +48,7 @@ namespace PenSoft
             IsVisibleChanged += ExternalApplicationControl_IsVisibleChanged;
             this.DisplayTitle = PenSoft.Properties.Resources.ExtAppReg;
             this.IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "47_External app.png", UriKind.RelativeOrAbsolute));
-            this.SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.ExtenernalApplication;
+            this.SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.ExternalApplication;
             this.ShowSubmenuOnFirstClick = true;
             Visibility = Visibility.Collapsed;
             HasSubmenuUI = true;

@@ -138,7 +138,7 @@ namespace PenSoft
             DisplayTitle = Resources.Open;
 
             IconImage = new BitmapImage(new System.Uri(@Globals.IconImageBasePath + ("Folder.png"), System.UriKind.RelativeOrAbsolute));
-            SubmenuSquareMenuMode = SquareMenuMode.NoTextLargeFont;
+            SubmenuSquareMenuMode = SquareMenuMode.FolderMode;
             ShowSubmenuOnFirstClick = true;
             HasSubmenuUI = true;
             SubmenuCursor = Cursors.Arrow;

@@ -87,7 +87,7 @@ namespace PenSoft
             InitializeComponent();
             InitGroupProperty();
             DisplayTitle = PenSoft.Properties.Resources.ResourceManager.GetString("Group");
-            SubmenuSquareMenuMode = SquareMenuMode.GroupMenu;
+            SubmenuSquareMenuMode = SquareMenuMode.GroupMode;
             ShowSubmenuOnFirstClick = true;
             this.Visibility = System.Windows.Visibility.Collapsed;
             this.HasSubmenuUI = true;
@@ -112,7 +112,7 @@ namespace PenSoft
             DisplayTitle = Globals.GetHKLMRegistryValue(GroupRegistryPath, "Title");
             IconImage = GetImage(groupId);
 
-            SubmenuSquareMenuMode = SquareMenuMode.GroupMenu;
+            SubmenuSquareMenuMode = SquareMenuMode.GroupMode;
             ShowSubmenuOnFirstClick = true;
             this.Visibility = System.Windows.Visibility.Collapsed;
             this.HasSubmenuUI = true;

@@ -101,7 +101,7 @@ namespace PenSoft
             DisplayTitle = PenSoft.Properties.Resources.ResourceManager.GetString("ImportImages");
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "Import image.png", UriKind.RelativeOrAbsolute));
 
-            this.SubmenuSquareMenuMode = SquareMenuMode.ImportImageMenu;
+            this.SubmenuSquareMenuMode = SquareMenuMode.ImportImages;
             this.ShowSubmenuOnFirstClick = true;
             this.HasSubmenuUI = false;
             this.SubmenuCursor = System.Windows.Input.Cursors.Arrow;

@@ -767,7 +767,7 @@ namespace PenSoft
             {
                 if (p.Value != null)
                 {
-                    if (p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.AllFunctionControl)
+                    if (p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.AllFunctionMode)
                     {
                         control = p.Value as AllFunctionControl;
                     }

@@ -131,7 +131,7 @@ namespace PenSoft
 
                 // The menu stays registered and attached but is hidden in these two cases. Its
                 // handlers are still wired below.
-                if ((IsBigPad2PenOn && MainTab.currentSettings.PensoftAppSettings.getMenuStyle(true) == SquareMenu.SquareMenuType.Dynamic) || (Globals.IsMichigan2STB() && (Window.GetWindow(this) as MainWindow).IsTransparent == true))
+                if ((IsBigPad2PenOn && MainTab.currentSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.FloatingMenu) || (Globals.IsMichigan2STB() && (Window.GetWindow(this) as MainWindow).IsTransparent == true))
                     squaremenu.squareMenuControl.Visibility = Visibility.Hidden;
 
                 squaremenu.squareMenuControl.ChangePosition = MainTab.currentSettings.PensoftAppSettings.ChangePosition;
@@ -270,11 +270,11 @@ namespace PenSoft
 
                 // An open menu shows the note manager. A collapsed menu (indicator only) hides it
                 // and shows the page navigation instead. Other states change nothing.
-                case SquareMenuMainControl.SquaremenuState.VISIBLE:
+                case SquareMenuMainControl.SquaremenuState.ZoomedIn:
                     PSNoteManager.ShowNoteManager();
                     RemovedObjectsFromCanvas(false);
                     break;
-                case SquareMenuMainControl.SquaremenuState.LONGPRESS_INDICATOR_VISIBLE:
+                case SquareMenuMainControl.SquaremenuState.ZoomedOut:
                     PSNoteManager.HideNoteManager();
                     ShowNavigationControl();
                     break;
@@ -287,13 +287,13 @@ namespace PenSoft
         /// </summary>
         public SquareMenuMainControl.SquaremenuState CheckSquaremenuState()
         {
-            SquareMenuMainControl.SquaremenuState squaremenuState = SquareMenuMainControl.SquaremenuState.LONGPRESS_INDICATOR_VISIBLE;
+            SquareMenuMainControl.SquaremenuState squaremenuState = SquareMenuMainControl.SquaremenuState.ZoomedOut;
 
             foreach (var item in ((App)Application.Current).squareMenuList)
             {
-                if (item.Value.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.VISIBLE)
+                if (item.Value.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.ZoomedIn)
                 {
-                    squaremenuState = SquareMenuMainControl.SquaremenuState.VISIBLE;
+                    squaremenuState = SquareMenuMainControl.SquaremenuState.ZoomedIn;
                 }
             }
             return squaremenuState;
@@ -344,7 +344,7 @@ namespace PenSoft
                     Globals.SetAutomationValues(menuButton, sqMenuButtonItem.Value.submenuTitle);
                 }
             }
-            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) != SquareMenu.SquareMenuType.Dynamic)
+            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) != MenuStyle.FloatingMenu)
             {
                 if (settings == null)
                 {

@@ -45,7 +45,7 @@ namespace PenSoft
                     {
                         submenuIcon = bitmapImage,
                         submenuTitle = PenSubmenuControl.GetTitle(Squaremenu.SubSquareMenu.Pen1.ToString()),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Pen
+                        squareMenuMode = SquareMenu.SquareMenuMode.PenMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Pen2:
@@ -60,7 +60,7 @@ namespace PenSoft
                     {
                         submenuIcon = bitmapImage,
                         submenuTitle = PenSubmenuControl.GetTitle(Squaremenu.SubSquareMenu.Pen2.ToString()),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Pen
+                        squareMenuMode = SquareMenu.SquareMenuMode.PenMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Pen3:
@@ -74,7 +74,7 @@ namespace PenSoft
                     {
                         submenuIcon = bitmapImage,
                         submenuTitle = PenSubmenuControl.GetTitle(Squaremenu.SubSquareMenu.Pen3.ToString()),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Pen
+                        squareMenuMode = SquareMenu.SquareMenuMode.PenMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Eraser:
@@ -88,7 +88,7 @@ namespace PenSoft
                     {
                         submenuIcon = bitmapImage,
                         submenuTitle = EraserSubmenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Erase
+                        squareMenuMode = SquareMenu.SquareMenuMode.EraseMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Select:
@@ -106,7 +106,7 @@ namespace PenSoft
                     {
                         submenuIcon = UndoControl.GetImagePath(),
                         submenuTitle = UndoControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Undo
+                        squareMenuMode = SquareMenu.SquareMenuMode.UndoMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.View:
@@ -114,7 +114,7 @@ namespace PenSoft
                     {
                         submenuIcon = ViewModeControl.GetImagePath(),
                         submenuTitle = ViewModeControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.View
+                        squareMenuMode = SquareMenu.SquareMenuMode.ViewMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Redo:
@@ -122,7 +122,7 @@ namespace PenSoft
                     {
                         submenuIcon = RedoControl.GetImagePath(),
                         submenuTitle = RedoControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Redo
+                        squareMenuMode = SquareMenu.SquareMenuMode.RedoMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Shape:
@@ -130,7 +130,7 @@ namespace PenSoft
                     {
                         submenuIcon = ShapeSubmenuControl.GetImagePath(),
                         submenuTitle = ShapeSubmenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Shape
+                        squareMenuMode = SquareMenu.SquareMenuMode.ShapeMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Paste:
@@ -138,7 +138,7 @@ namespace PenSoft
                     {
                         submenuIcon = PasteControl.GetImagePath(),
                         submenuTitle = PasteControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Paste
+                        squareMenuMode = SquareMenu.SquareMenuMode.PasteMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Folder:
@@ -146,7 +146,7 @@ namespace PenSoft
                     {
                         submenuIcon = FolderSubmenuControl.GetImagePath(),
                         submenuTitle = FolderSubmenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Folder
+                        squareMenuMode = SquareMenu.SquareMenuMode.FolderMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Save:
@@ -154,7 +154,7 @@ namespace PenSoft
                     {
                         submenuIcon = SaveSubmenuControl.GetImagePath(),
                         submenuTitle = SaveSubmenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Save
+                        squareMenuMode = SquareMenu.SquareMenuMode.SaveMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.AllFunction:
@@ -170,7 +170,7 @@ namespace PenSoft
                     {
                         submenuIcon = PrintSubmenuControl.GetImagePath(),
                         submenuTitle = PrintSubmenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Print
+                        squareMenuMode = SquareMenu.SquareMenuMode.PrintMode
                     };
                     break;
                 // No info object is built for this entry, so the method returns null for it and
@@ -182,7 +182,7 @@ namespace PenSoft
                     {
                         submenuIcon = FontSubmenuControl.GetImagePath(),
                         submenuTitle = FontSubmenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Text
+                        squareMenuMode = SquareMenu.SquareMenuMode.TextMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.StickyNote:
@@ -190,7 +190,7 @@ namespace PenSoft
                     {
                         submenuIcon = StickyNoteSubMenuControl.GetImagePath(),
                         submenuTitle = StickyNoteSubMenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.StickyNote
+                        squareMenuMode = SquareMenu.SquareMenuMode.StickyNoteMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.BookMark:
@@ -198,7 +198,7 @@ namespace PenSoft
                     {
                         submenuIcon = BookMarkControl.GetImagePath(),
                         submenuTitle = BookMarkControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.BookMark
+                        squareMenuMode = SquareMenu.SquareMenuMode.BookMarkMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.InsertImage:
@@ -230,7 +230,7 @@ namespace PenSoft
                     {
                         submenuIcon = ExtAppLaunchControl.GetImagePath(),
                         submenuTitle = ExtAppLaunchControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.LaunchExternalApp
+                        squareMenuMode = SquareMenu.SquareMenuMode.ExternalApplicationLaunch
                     };
                     break;
                 case Squaremenu.SubSquareMenu.ExternalApplication:
@@ -238,7 +238,7 @@ namespace PenSoft
                     {
                         submenuIcon = ExternalApplicationControl.GetImagePath(),
                         submenuTitle = ExternalApplicationControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.LaunchExternalApp
+                        squareMenuMode = SquareMenu.SquareMenuMode.ExternalApplicationLaunch
                     };
                     break;
                 case Squaremenu.SubSquareMenu.ScreenShade:
@@ -246,7 +246,7 @@ namespace PenSoft
                     {
                         submenuIcon = ScreenShadeControl.GetImagePath(),
                         submenuTitle = ScreenShadeControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.ScreenShade
+                        squareMenuMode = SquareMenu.SquareMenuMode.ScreenShadeMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Magnifier:
@@ -262,7 +262,7 @@ namespace PenSoft
                     {
                         submenuIcon = SendemailControl.GetImagePath(),
                         submenuTitle = SendemailControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.SendEmail
+                        squareMenuMode = SquareMenu.SquareMenuMode.SendEmailMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.SpotLight:
@@ -270,7 +270,7 @@ namespace PenSoft
                     {
                         submenuIcon = SpotlightControl.GetImagePath(),
                         submenuTitle = SpotlightControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.SpotLight
+                        squareMenuMode = SquareMenu.SquareMenuMode.SpotLightMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.AreaZoom:
@@ -278,7 +278,7 @@ namespace PenSoft
                     {
                         submenuIcon = AreazoomControl.GetImagePath(),
                         submenuTitle = AreazoomControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.AreaZoom
+                        squareMenuMode = SquareMenu.SquareMenuMode.AreaZoomMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.ImportImages:
@@ -308,7 +308,7 @@ namespace PenSoft
                     {
                         submenuIcon = GroupSubmenuControl.GetImage(submenuType.ToString()),
                         submenuTitle = GroupSubmenuControl.GetTitle(submenuType.ToString()),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Group
+                        squareMenuMode = SquareMenu.SquareMenuMode.GroupMode
                     };
                     break;
                 // The five custom entries share one branch. The enum name string, such as
@@ -330,7 +330,7 @@ namespace PenSoft
                     {
                         submenuIcon = RecyclemenuControl.GetImagePath(),
                         submenuTitle = RecyclemenuControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Erase
+                        squareMenuMode = SquareMenu.SquareMenuMode.EraseMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Capture:
@@ -338,7 +338,7 @@ namespace PenSoft
                     {
                         submenuIcon = SreenCaptureControl.GetImagePath(),
                         submenuTitle = SreenCaptureControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Capture
+                        squareMenuMode = SquareMenu.SquareMenuMode.CaptureMode
                     };
                     break;
                 case Squaremenu.SubSquareMenu.Exit:
@@ -346,7 +346,7 @@ namespace PenSoft
                     {
                         submenuIcon = ExitControl.GetImagePath(),
                         submenuTitle = ExitControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.Exit
+                        squareMenuMode = SquareMenu.SquareMenuMode.ExitMode
                     };
                     break;
                 // Any value not listed above is shown as Pen1. It always uses the shared Pen1
@@ -356,7 +356,7 @@ namespace PenSoft
                         {
                             submenuIcon = PenSubmenuControl.GetImagePath(applicationSettings.Pen1),
                             submenuTitle = PenSubmenuControl.GetTitle(Squaremenu.SubSquareMenu.Pen1.ToString()),
-                            squareMenuMode = SquareMenu.SquareMenuMode.Pen
+                            squareMenuMode = SquareMenu.SquareMenuMode.PenMode
                         };
                     break;
             }

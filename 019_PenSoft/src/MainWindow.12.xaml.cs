@@ -195,7 +195,7 @@ namespace PenSoft
                 return;
             }
             SquareMenuMainControl squareMenuControl = squaremenu.squareMenuControl;
-            squareMenuControl.Mode = squareMenuControl.Mode = SquareMenuMode.Eraser;
+            squareMenuControl.Mode = squareMenuControl.Mode = SquareMenuMode.EraseMode;
             OutputControl outputControl = inputdynamicRenderer.GetOutputControl(eraserSubMenu.GetID());
             // A size of -1 means "clear sheet", not a real size. The stored size is put back into
             // the event, scaled down by the screen scaling unless the submenu already has that

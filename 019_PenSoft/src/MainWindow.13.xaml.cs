@@ -33,7 +33,6 @@ using System.Xml.Linq;
 using TouchPanelDemo;
 using WPKControl;
 using DeviceData = Sharp.RenbeTix.SHPenData.Types.DeviceData;
-using IndicatorType = SquareMenu.IndicatorType;
 using InteropTypes = WbAPI2.Callback.InteropTypes;
 using MessageBox = System.Windows.MessageBox;
 using Path = System.IO.Path;
@@ -159,16 +158,16 @@ namespace PenSoft
             {
                 case SelectMode.PointSelect:
                     // The submenu and the square menu always receive the same selection mode.
-                    selectionSubmenuControl.SubmenuSquareMenuMode = m_squareMenuMainControl.Mode = SquareMenuMode.PointSelection;
-                    App.UsageLog.TrackSquareMenuUsage("Touch Selection", SquareMenuMode.PointSelection, squareMenu);
+                    selectionSubmenuControl.SubmenuSquareMenuMode = m_squareMenuMainControl.Mode = SquareMenuMode.PointSelect;
+                    App.UsageLog.TrackSquareMenuUsage("Touch Selection", SquareMenuMode.PointSelect, squareMenu);
                     break;
                 case SelectMode.RectSelect:
-                    selectionSubmenuControl.SubmenuSquareMenuMode = m_squareMenuMainControl.Mode = SquareMenuMode.RectSelection;
-                    App.UsageLog.TrackSquareMenuUsage("Rectangle Selection", SquareMenuMode.RectSelection, squareMenu);
+                    selectionSubmenuControl.SubmenuSquareMenuMode = m_squareMenuMainControl.Mode = SquareMenuMode.RectSelect;
+                    App.UsageLog.TrackSquareMenuUsage("Rectangle Selection", SquareMenuMode.RectSelect, squareMenu);
                     break;
                 case SelectMode.LassoSelect:
-                    selectionSubmenuControl.SubmenuSquareMenuMode = m_squareMenuMainControl.Mode = SquareMenuMode.LassoSelection;
-                    App.UsageLog.TrackSquareMenuUsage("Lasso Selection", SquareMenuMode.LassoSelection, squareMenu);
+                    selectionSubmenuControl.SubmenuSquareMenuMode = m_squareMenuMainControl.Mode = SquareMenuMode.LassoSelect;
+                    App.UsageLog.TrackSquareMenuUsage("Lasso Selection", SquareMenuMode.LassoSelect, squareMenu);
                     break;
             }
 
@@ -608,7 +607,7 @@ namespace PenSoft
                 {
                     if (!IsSelectWithFinger())
                     {
-                        squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelection, -1);
+                        squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect, -1);
                         SetCursor(null, squareMenu);
                     }
                     // The insertion point has already moved 32 past the last image. Subtracting

@@ -498,7 +498,7 @@ namespace PenSoft
                 /// When Pen submenu is selected from "All Functions", as like normal selection,
                 /// pen color changes need to be maintained
 
-                if (SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Pen && squareMenu.squareMenuControl != null)
+                if (SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.PenMode && squareMenu.squareMenuControl != null)
                 {
                     squareMenu.squareMenuControl.SelectedPenSubmenuControl = SelectedSubmenuControl;
 
@@ -508,11 +508,11 @@ namespace PenSoft
                 // the submenu's. All other modes become the current mode and are copied to the
                 // local menu on two-pen square layouts.
                 if (SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.EraseObjects
-                    || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Text
-                    || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.StickyNote
+                    || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.TextMode
+                    || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.StickyNoteMode
                     || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.PDFOptionItem01
                     || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.DynamicStringForm
-                    || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.MoveObjects
+                    || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.MoveObject
                     || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.ZoomSubmenuMode
                     || SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.ViewMode
                     || SquareMenu.SquareMenuMode.Stamp == SelectedSubmenuControl.SubmenuSquareMenuMode
@@ -529,7 +529,7 @@ namespace PenSoft
                         localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(SelectedSubmenuControl.SubmenuSquareMenuMode);
                     }
                 }
-                if (SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Pen)
+                if (SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.PenMode)
                 {
 
                     // The submenu's pen attributes are copied to both the menu properties and the
@@ -553,7 +553,7 @@ namespace PenSoft
                     this.UpdateForBigPad2SpecialModes(squareMenu);
 
                 }
-                else if (SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Eraser)
+                else if (SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.EraseMode)
                 {
                     this.UpdateForBigPad2SpecialModes(squareMenu);
                 }
@@ -564,7 +564,7 @@ namespace PenSoft
                    && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PDFSave
                    && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PDFPageSetup)
                 {
-                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Paste)
+                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PasteMode)
                         RemovedObjectsFromCanvas(false);
                 }
                 // The bookmark submenu opens the bookmark view, hides All Function and puts the
@@ -579,7 +579,7 @@ namespace PenSoft
                     {
                         SetClassicMenuMode(localSquareMenu.previousMode);
                     }
-                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.Pen);
+                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.PenMode);
                     SetCursor(System.Windows.Input.Cursors.Pen, squareMenu);
                     this.UpdateStickyNote();
                 }

@@ -117,7 +117,7 @@ namespace PenSoft
 
                     switch (allFuncPropEvtArgs.Mode)
                     {
-                        case SquareMenuMode.PenDrawingMode:
+                        case SquareMenuMode.PenMode:
                             switch (allFuncPropEvtArgs.SelectedAllFunctionSubmenuItem)
                             {
                                 // Each pen item builds the matching pen submenu at the tapped
@@ -138,7 +138,7 @@ namespace PenSoft
                             SetOperationalMode(allFuncPropEvtArgs.Mode, (sender as AllFunctionControl).GetID());
                             break;
 
-                        case SquareMenuMode.EraserMode:
+                        case SquareMenuMode.EraseMode:
                             switch (allFuncPropEvtArgs.SelectedAllFunctionSubmenuItem)
                             {
                                 // The recycle item clears the current sheet and does not open the
@@ -252,7 +252,7 @@ namespace PenSoft
                                                                                         if (p.Value != null)
                                                                                             p.Value.UnloadSubmenu();
                                                                                     });
-                            localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.SelectMode);
+                            localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect);
                             if (isMenuClassic)
                             {
                                 // Every classic item tied to Select is made current, and the last
@@ -357,7 +357,7 @@ namespace PenSoft
                                 SetModeToDrawingCanvas(localSquareMenu);
                             }
                             break;
-                        case SquareMenuMode.BookmarkMode:
+                        case SquareMenuMode.BookMarkMode:
                             subMenuControlList[Squaremenu.SubSquareMenu.BookMark] =
                             CreateSubmenuControl(localSquareMenu, Squaremenu.SubSquareMenu.BookMark);
                             SquareMenuControl_OnallfunctionsubmenuClick(sender,
@@ -604,7 +604,7 @@ namespace PenSoft
                             }
                             break;
 
-                        case SquareMenuMode.SelectMode:
+                        case SquareMenuMode.PointSelect:
                             CreateSubmenuControl(localSquareMenu, Squaremenu.SubSquareMenu.Select);
                             switch (allFuncPropEvtArgs.SelectedAllFunctionSubmenuItem)
                             {
@@ -615,7 +615,7 @@ namespace PenSoft
                                                                                                     p.Value.
                                                                                                         UnloadSubmenu();
                                                                                             });
-                                    SetSelectMode(localSquareMenu, subMenuControlList, SquareMenuMode.SelectMode);
+                                    SetSelectMode(localSquareMenu, subMenuControlList, SquareMenuMode.PointSelect);
                                     localSquareMenu.squareMenuControl.ZoomOut();
                                     break;
 
@@ -634,7 +634,7 @@ namespace PenSoft
                             }
                             break;
 
-                        case SquareMenuMode.FreeSelectMode:
+                        case SquareMenuMode.LassoSelect:
                             // Free select and pointer close all submenus first and then reuse the
                             // Select control for their own mode.
                             localSquareMenu.subMenuControlList.ToList().ForEach(p =>
@@ -643,7 +643,7 @@ namespace PenSoft
                                                                                             p.Value.UnloadSubmenu();
                                                                                     });
                             CreateSubmenuControl(localSquareMenu, Squaremenu.SubSquareMenu.Select);
-                            SetSelectMode(localSquareMenu, subMenuControlList, SquareMenuMode.FreeSelectMode);
+                            SetSelectMode(localSquareMenu, subMenuControlList, SquareMenuMode.LassoSelect);
                             localSquareMenu.squareMenuControl.ZoomOut();
                             if (IsBigPad2PenOn)
                             {
@@ -651,14 +651,14 @@ namespace PenSoft
                             }
                             break;
 
-                        case SquareMenuMode.PointerMode:
+                        case SquareMenuMode.Pointer:
                             localSquareMenu.subMenuControlList.ToList().ForEach(p =>
                                                                                     {
                                                                                         if (p.Value != null)
                                                                                             p.Value.UnloadSubmenu();
                                                                                     });
                             CreateSubmenuControl(localSquareMenu, Squaremenu.SubSquareMenu.Select);
-                            SetSelectMode(localSquareMenu, subMenuControlList, SquareMenuMode.PointerMode);
+                            SetSelectMode(localSquareMenu, subMenuControlList, SquareMenuMode.Pointer);
                             localSquareMenu.squareMenuControl.ZoomOut();
                             if (IsBigPad2PenOn)
                             {
@@ -683,7 +683,7 @@ namespace PenSoft
                             }
                             break;
 
-                        case SquareMenuMode.WebSearchMode:
+                        case SquareMenuMode.WebSearch:
                             CreateSubmenuControl(localSquareMenu, Squaremenu.SubSquareMenu.WebSearch);
                             SquareMenuControl_OnallfunctionsubmenuClick(sender,
                                                                         subMenuControlList,
@@ -705,7 +705,7 @@ namespace PenSoft
                             ShowZoomInMagnifer(localSquareMenu);
                             break;
 
-                        case SquareMenuMode.CaptureScreenMode:
+                        case SquareMenuMode.CaptureMode:
                             PerformAreaZoom(localSquareMenu, subMenuControlList);
                             break;
                         case SquareMenuMode.ExternalApplicationLaunch:
@@ -846,7 +846,7 @@ namespace PenSoft
                                                                         allFuncPropEvtArgs.PositionY);
                             break;
 
-                        case SquareMenuMode.SendMailMode:
+                        case SquareMenuMode.SendEmailMode:
                             PerformSendEmailWthProgress(localSquareMenu);
                             break;
                         case SquareMenuMode.NoteMode:
@@ -959,13 +959,13 @@ namespace PenSoft
                         // properties.
                         if (
                                 ((PSClassicMenuControl.currentSelected.classicmenuMode
-                                     == SquareMenuMode.SelectMode)
+                                     == SquareMenuMode.PointSelect)
                                      ||
                                 PSClassicMenuControl.currentSelected.classicmenuMode
-                                     == SquareMenuMode.FreeSelectMode)
+                                     == SquareMenuMode.LassoSelect)
                                      ||
                                 PSClassicMenuControl.currentSelected.classicmenuMode
-                                     == SquareMenuMode.PointerMode
+                                     == SquareMenuMode.Pointer
                         )
                         {
                             SetAllSquaremenuMode(localSquareMenu.squareMenuControl.Mode, null, true);

@@ -549,10 +549,10 @@ namespace PenSoft
                 int mefault = 0;
                 // The value is 11 only in digitizer mode with TouchPenMode 0. Otherwise it is 0.
                 mefault = ((App)Application.Current).isDigitizerMode && (int)((App)Application.Current).postApplySettings.TouchPenMode == 0 ? 11 : mefault;
-                SetOperationalMode(SquareMenu.SquareMenuMode.MagnifierMode, mefault);
+                SetOperationalMode(SquareMenu.SquareMenuMode.Magnifier, mefault);
 
                 MagnifierPanel.Visibility = Visibility.Collapsed;
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.MagnifierMode, -1, false, ((SquareMenu.ISMSubmenuControl)mControl).IconImage);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.Magnifier, -1, false, ((SquareMenu.ISMSubmenuControl)mControl).IconImage);
                 SetSquareMenuIndicatorSettings(squareMenu);
 
                 // With the second pen on and a non-classic menu style, every square menu shows the

@@ -387,7 +387,7 @@ namespace PenSoft
                             squareMenu.Value.squareMenuControl.SelectedPenSubmenuControl =
                                 CreatePenControl(squareMenuControl.DeviceId, 1) as PenSubmenuControl;
                             //To avoid the Square menu pen attributes value gets reset to default after settings changes.
-                            squareMenu.Value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.NoMode,
+                            squareMenu.Value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.None,
                                 -1, false, null);
                             squareMenu.Value.squaremenuProperties.PenAttributes.PenColor =
                             (squareMenu.Value.squareMenuControl.SelectedPenSubmenuControl as PenSubmenuControl).CurrentPenAttributes.PenColor;
@@ -438,7 +438,7 @@ namespace PenSoft
                         ((MainWindow)penPageWindow).localSquareMenu.squareMenuControl.SelectedPenSubmenuControl =
                             CreatePenControl(squareMenuControl.DeviceId, 1) as PenSubmenuControl;
                         //To avoid the Square menu pen attributes value gets reset to default after settings changes.
-                        ((MainWindow)penPageWindow).localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.NoMode,
+                        ((MainWindow)penPageWindow).localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.None,
                             -1, false, null);
                         ((MainWindow)penPageWindow).localSquareMenu.squaremenuProperties.PenAttributes.PenColor =
                             (((MainWindow)penPageWindow).localSquareMenu.squareMenuControl.SelectedPenSubmenuControl as PenSubmenuControl).CurrentPenAttributes.PenColor;
@@ -477,7 +477,7 @@ namespace PenSoft
                         ((MainWindow)transparentPageWindow).localSquareMenu.squareMenuControl.SelectedPenSubmenuControl =
                             CreatePenControl(squareMenuControl.DeviceId, 1) as PenSubmenuControl;
                         //To avoid the Square menu pen attributes value gets reset to default after settings changes.
-                        ((MainWindow)transparentPageWindow).localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.NoMode,
+                        ((MainWindow)transparentPageWindow).localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.None,
                             -1, false, null);
                         ((MainWindow)transparentPageWindow).localSquareMenu.squaremenuProperties.PenAttributes.PenColor =
                             (((MainWindow)transparentPageWindow).localSquareMenu.squareMenuControl.SelectedPenSubmenuControl as PenSubmenuControl).CurrentPenAttributes.PenColor;

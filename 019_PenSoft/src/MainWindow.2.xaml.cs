@@ -65,7 +65,7 @@ namespace PenSoft
 
                 (squareMenu.subMenuControlList.ToList()).ForEach(p =>
                 {
-                    if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.SquareMenu) && (p.Key == Squaremenu.SubSquareMenu.Pen1))
+                    if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.PenMode) && (p.Key == Squaremenu.SubSquareMenu.Pen1))
                     {
                         penSubmenu = p.Value as PenSubmenuControl;
                     }
@@ -141,7 +141,7 @@ namespace PenSoft
                 squareMenu.squaremenuProperties.PenAttributes.IgnorePressure = penSubmenu.CurrentPenAttributes.IgnorePressure;
                 squareMenu.squareMenuControl.SelectedPenSubmenuControl = penSubmenu;
 
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.SquareMenu);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PenMode);
                 SetSquareMenuIndicatorSettings(squareMenu);
                 EngaugeStylus();
                 penSubmenu.SetSquaremenuIcon(Brushes.Black);
@@ -156,7 +156,7 @@ namespace PenSoft
                 // put back to pen mode, not only this one.
                 if (settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == MenuStyle.ClassicMenu && IsBigPad2PenOn)
                 {
-                    SetAllSquaremenuMode(SquareMenuMode.SquareMenu, squareMenu.squaremenuProperties);
+                    SetAllSquaremenuMode(SquareMenuMode.PenMode, squareMenu.squaremenuProperties);
                 }
                 // If the classic menu list shows an item other than the first pen, the selection
                 // moves to the all-function entry so the list matches the pen that was just
@@ -191,7 +191,7 @@ namespace PenSoft
 
                 (squareMenu.subMenuControlList.ToList()).ForEach(p =>
                 {
-                    if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.SquareMenu) && (p.Key == Squaremenu.SubSquareMenu.Pen1))
+                    if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.PenMode) && (p.Key == Squaremenu.SubSquareMenu.Pen1))
                     {
                         penSubmenu = p.Value as PenSubmenuControl;
                     }
@@ -303,7 +303,7 @@ namespace PenSoft
                 squareMenu.squaremenuProperties.PenAttributes.IgnorePressure = penSubmenu.CurrentPenAttributes.IgnorePressure;
                 squareMenu.squareMenuControl.SelectedPenSubmenuControl = penSubmenu;
 
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.SquareMenu);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PenMode);
                 SetSquareMenuIndicatorSettings(squareMenu);
                 
                 EngaugeStylus();
@@ -317,7 +317,7 @@ namespace PenSoft
 
                 if (settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == MenuStyle.ClassicMenu && IsBigPad2PenOn)
                 {
-                    SetAllSquaremenuMode(SquareMenuMode.SquareMenu, squareMenu.squaremenuProperties);
+                    SetAllSquaremenuMode(SquareMenuMode.PenMode, squareMenu.squaremenuProperties);
                 }
                 if (PSClassicMenuControl.selectedListView.SelectedItem != null && PSClassicMenuControl.selectedListView.SelectedItem is ClassicMenuClass && (PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicsubmenu != Squaremenu.SubSquareMenu.Pen1)
                 {
@@ -404,7 +404,7 @@ namespace PenSoft
                     case Squaremenu.SubSquareMenu.Pen1:
                         foreach (var p in squareMenu.subMenuControlList)
                         {
-                            if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.SquareMenu) && (p.Key == Squaremenu.SubSquareMenu.Pen1))
+                            if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.PenMode) && (p.Key == Squaremenu.SubSquareMenu.Pen1))
                             {
                                 penSubmenu = p.Value as PenSubmenuControl;
                                 break;
@@ -420,7 +420,7 @@ namespace PenSoft
 
                         foreach (var p in squareMenu.subMenuControlList)
                         {
-                            if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.SquareMenu) && (p.Key == Squaremenu.SubSquareMenu.Pen2))
+                            if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.PenMode) && (p.Key == Squaremenu.SubSquareMenu.Pen2))
                             {
                                 penSubmenu = p.Value as PenSubmenuControl;
                                 break;
@@ -435,7 +435,7 @@ namespace PenSoft
 
                         foreach (var p in squareMenu.subMenuControlList)
                         {
-                            if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.SquareMenu) && (p.Key == Squaremenu.SubSquareMenu.Pen3))
+                            if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.PenMode) && (p.Key == Squaremenu.SubSquareMenu.Pen3))
                             {
                                 penSubmenu = p.Value as PenSubmenuControl;
                                 break;
@@ -463,7 +463,7 @@ namespace PenSoft
                                 PSClassicMenuControl.SelectItemFromExternalApplication(allfunctionSubmenu);
                                 PSClassicMenuControl.UpdateClassicMenuButtonProperties(allfunctionSubmenu);
                                 AllFunctionControlEventArgs allfuctionargs = new AllFunctionControlEventArgs();
-                                allfuctionargs.Mode = SquareMenuMode.SquareMenu;
+                                allfuctionargs.Mode = SquareMenuMode.PenMode;
 
                                 // Each pen maps to the all-function item passed to the classic
                                 // menu, so its selection highlight follows the chosen pen.
@@ -568,7 +568,7 @@ namespace PenSoft
                 {
                     // In pen mode the toggle starts from the selected pen, falling back to Pen1
                     // when the selection is a dummy. In any other mode it starts from the eraser.
-                    if (squareMenu.squareMenuControl.Mode == SquareMenuMode.SquareMenu)
+                    if (squareMenu.squareMenuControl.Mode == SquareMenuMode.PenMode)
                     {
                         if (squareMenu.squareMenuControl.SelectedPenSubmenuControl is DummySubmenuControl)
                         {
@@ -611,7 +611,7 @@ namespace PenSoft
                 {
                     (squareMenu.subMenuControlList.ToList()).ForEach(p =>
                     {
-                        if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.Eraser))
+                        if ((p.Value != null) && (p.Value.SubmenuSquareMenuMode == SquareMenuMode.EraseMode))
                         {
                             menuItemDefault = p.Value as EraserSubmenuControl;
                         }

@@ -622,12 +622,12 @@ namespace PenSoft
 
             switch (squareMenu.squareMenuControl.Mode)
             {
-                case SquareMenuMode.Pen:
+                case SquareMenuMode.PenMode:
                     this.SetCursor(Cursors.Pen, null);
                     break;
 
                 case SquareMenuMode.SwipeEraser:
-                case SquareMenuMode.Eraser:
+                case SquareMenuMode.EraseMode:
 
                     // When no submenu is passed, the eraser submenu is obtained so its own cursor
                     // can be shown for both eraser modes.
@@ -642,7 +642,7 @@ namespace PenSoft
                 // Area eraser, shape, shape edit and textbox all select or place by region, so
                 // they share the cross cursor.
                 case SquareMenuMode.AreaEraser:
-                case SquareMenuMode.Shape:
+                case SquareMenuMode.ShapeMode:
                 case SquareMenuMode.ShapeEdit:
                 case SquareMenuMode.Textbox:
                     this.SetCursor(Cursors.Cross, null);

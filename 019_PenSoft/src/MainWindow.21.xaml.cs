@@ -56,7 +56,7 @@ namespace PenSoft
                         window.drawingCanvas.Cursor = squareMenu.squareMenuControl.GetSelectedSubmenuCursor(squareMenu.squareMenuControl.selectedButton);
                         // In Default mode the pen cursor replaces the submenu cursor that was set
                         // just above.
-                        if (squareMenu.squareMenuControl.Mode == SquareMenuMode.Default)
+                        if (squareMenu.squareMenuControl.Mode == SquareMenuMode.DefaultMode)
                         {
                             window.drawingCanvas.Cursor = Cursors.Pen;
                         }
@@ -64,7 +64,7 @@ namespace PenSoft
                     foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).transparentBoardList.Values)
                     {
                         window.drawingCanvas.Cursor = squareMenu.squareMenuControl.GetSelectedSubmenuCursor(squareMenu.squareMenuControl.selectedButton);
-                        if (squareMenu.squareMenuControl.Mode == SquareMenuMode.Default)
+                        if (squareMenu.squareMenuControl.Mode == SquareMenuMode.DefaultMode)
                         {
                             window.drawingCanvas.Cursor = Cursors.Pen;
                         }
@@ -719,7 +719,7 @@ namespace PenSoft
             AddNewPage();
             Squaremenu square = RetrieveSquareMenu(((PenSoft.App)(System.Windows.Application.Current)).MOUSE_ID);
             if (square != null)
-                if (((square.squareMenuControl.Mode == SquareMenuMode.Magnifier) || (square.squareMenuControl.Mode == SquareMenuMode.Spotlight)))
+                if (((square.squareMenuControl.Mode == SquareMenuMode.Magnifier) || (square.squareMenuControl.Mode == SquareMenuMode.SpotLightMode)))
                     SetMagnifierBackground();
             CheckForBackGroundImage();
         }
@@ -943,7 +943,7 @@ namespace PenSoft
             if (square != null)
             {
                 NavigateToNextPage();
-                if (((square.squareMenuControl.Mode == SquareMenuMode.Magnifier) || (square.squareMenuControl.Mode == SquareMenuMode.Spotlight)))
+                if (((square.squareMenuControl.Mode == SquareMenuMode.Magnifier) || (square.squareMenuControl.Mode == SquareMenuMode.SpotLightMode)))
                     SetMagnifierBackground();
             }
             CheckForBackGroundImage();

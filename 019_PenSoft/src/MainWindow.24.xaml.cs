@@ -511,7 +511,7 @@ namespace PenSoft
                      && squareMenuMainControl.Mode != SquareMenuMode.HWRMode
                      && squareMenuMainControl.Mode != SquareMenuMode.SHOTMode
                      && this.drawingCanvas.selectedObjectList.Count == 0
-                     && squareMenuMainControl.Mode != SquareMenuMode.Shape
+                     && squareMenuMainControl.Mode != SquareMenuMode.ShapeMode
                     )
                 {
                     System.Windows.Forms.Screen screen = Globals.GetMonitor(this);

@@ -377,7 +377,7 @@ namespace PenSoft
 				{
 					if((squareMenu.squareMenuControl.Mode != SquareMenuMode.ObjectSelection) ||
 						(squareMenu.squareMenuControl.Mode != SquareMenuMode.ObjectScaling) ||
-						(squareMenu.squareMenuControl.Mode != SquareMenuMode.PointSelection))
+						(squareMenu.squareMenuControl.Mode != SquareMenuMode.PointSelect))
 					{
 						if (!(((System.Windows.Input.MouseEventArgs)e).Source is SelectionControl))
 						return true;
@@ -457,7 +457,7 @@ namespace PenSoft
 					}
 					// A digitizer pen moving outside the selection modes triggers
 					// RemovedObjectsFromCanvas(true).
-					if (drawingCanvas.IsDigitizerPen == true && (SquareMenuMode.ObjectSelection != squareMenu.squareMenuControl.Mode && SquareMenuMode.ObjectScaling != squareMenu.squareMenuControl.Mode && SquareMenuMode.PointSelection != squareMenu.squareMenuControl.Mode))
+					if (drawingCanvas.IsDigitizerPen == true && (SquareMenuMode.ObjectSelection != squareMenu.squareMenuControl.Mode && SquareMenuMode.ObjectScaling != squareMenu.squareMenuControl.Mode && SquareMenuMode.PointSelect != squareMenu.squareMenuControl.Mode))
 					{
 						RemovedObjectsFromCanvas(true);
 					}
@@ -485,7 +485,7 @@ namespace PenSoft
 					break;
 
 				case SquareMenuMode.ObjectScaling:
-				case SquareMenuMode.AreaZoom:
+				case SquareMenuMode.AreaZoomMode:
 					if(e.MouseDevice.LeftButton == MouseButtonState.Pressed && CheckEventSource(e, eventType))
 					{
 						if (((App)Application.Current).ActiveWindow.IsCustomFileDialogOpened == false)
@@ -495,7 +495,7 @@ namespace PenSoft
                     }
 					break;
 
-				case SquareMenuMode.PointSelection:
+				case SquareMenuMode.PointSelect:
 					if (e.MouseDevice.LeftButton == MouseButtonState.Pressed && CheckEventSource(e, eventType))
 					{
 						if (((App)Application.Current).ActiveWindow.IsCustomFileDialogOpened == false)
@@ -672,7 +672,7 @@ namespace PenSoft
 			squareMenuControl.StopLongPressTimer(pointerPosition, true);
 
 			// A long press in Pen mode recreates the mouse output control.
-			if (squareMenuControl.IsLongPress && squareMenuControl.Mode == SquareMenuMode.Pen)
+			if (squareMenuControl.IsLongPress && squareMenuControl.Mode == SquareMenuMode.PenMode)
 			{
 				MouseOutputControl.Recreate();
 			}
@@ -685,7 +685,7 @@ namespace PenSoft
 
 			switch (squareMenuControl.Mode)
 			{
-				case SquareMenuMode.Pen:
+				case SquareMenuMode.PenMode:
 					if(OC != null)
 					OC.PenType = squareMenu.squaremenuProperties.PenAttributes.PenType;
 					contextMenuMode = ContextMenuMode.PropertiesPen;
@@ -702,7 +702,7 @@ namespace PenSoft
 					}
 					break;
 
-				case SquareMenuMode.AreaZoom:
+				case SquareMenuMode.AreaZoomMode:
 					if (this.UICanvas.IsSelectionRectanglesPresent())
 					{
 						Rect rect = HandleRectSelection(EventType.MouseUp, e.GetPosition(this), false, squareMenu);
@@ -755,7 +755,7 @@ namespace PenSoft
 					}
 					break;
 
-				case SquareMenuMode.PointSelection:
+				case SquareMenuMode.PointSelect:
 					{
 						if (CheckEventSource(e, EventType.MouseUp))
 						{
@@ -805,12 +805,12 @@ namespace PenSoft
 					multitouchCanvas.HandlePanning(EventType.MouseUp, e.GetPosition(SubGrid), ((App)Application.Current).MOUSE_ID);
 					break;
 
-                case SquareMenuMode.Text:
+                case SquareMenuMode.TextMode:
 					HandleText(EventType.MouseUp, e.Source, pointerPosition, squareMenu);
 					contextMenuMode = ContextMenuMode.PropertiesText;
 					break;
 
-				case SquareMenuMode.StickyNote:
+				case SquareMenuMode.StickyNoteMode:
 					
 					// Sticky notes are created only with a valid license.
 					if (((App)Application.Current).licenseContoller.GetIsLicenseValid() == false)

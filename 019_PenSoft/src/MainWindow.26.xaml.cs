@@ -77,7 +77,7 @@ namespace PenSoft {
                 return;
             // Area erasing ends here because the pointer left the canvas; the eraser path is
             // turned into one rectangle-tipped stroke and erased before its points are dropped.
-            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.ERASE_AREA) {
+            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.AreaEraser) {
                 MouseOutputControl.st.Clear();
                 var currentOpCtrl = MouseOutputControlForEraser;
                 // When EraserStarted is 0 no erase pass is in progress, so any points collected
@@ -131,7 +131,7 @@ namespace PenSoft {
                         squareMenu.strokeStartedMouse = false;
                     }
                     break;
-                case SquareMenu.SquareMenuMode.ERASE_STROKE:
+                case SquareMenu.SquareMenuMode.EraseMode:
                     // After a long press in stroke-erase mode both long-press flags are cleared,
                     // so the next press starts from a clean state, and the eraser owner is reset
                     // to -1 (no owner).
@@ -145,7 +145,7 @@ namespace PenSoft {
                     }
                     RemoveMouseEraserRectangle();
                     break;
-                case SquareMenu.SquareMenuMode.SELECT_WITH_RECTANGLE:
+                case SquareMenu.SquareMenuMode.RectSelect:
                     if (UICanvas.IsSelectionRectanglesPresent()) {
                         Rect rect = HandleRectSelection(EventType.StylusUp, e.GetPosition(drawingCanvas), false, squareMenu);
                        
@@ -169,14 +169,14 @@ namespace PenSoft {
                         }
                     }
                     break;
-                case SquareMenu.SquareMenuMode.SELECT_WITH_POINT:
+                case SquareMenu.SquareMenuMode.PointSelect:
                     // Switching to text editing happens only when a selection rectangle exists; on
                     // success the leave handling stops here and ShowNavigationControl is not
                     // called.
                     if (this.UICanvas.GetSelectionRectangle(squareMenu) != null ? ChangeSelectionToEditTextBox(e.Source, previousPoint, textPointDown, squareMenu, EventType.MouseUp, e.OriginalSource) : false)
                         return;
                     break;
-                case SquareMenu.SquareMenuMode.SELECT_LASSO:
+                case SquareMenu.SquareMenuMode.LassoSelect:
                     // A count is never negative, so this check always passes and the text-edit
                     // switch is always tried.
                     if (0 <= squareMenu.selectPoints.Count)
@@ -186,21 +186,21 @@ namespace PenSoft {
                     // is neither a mouse-up nor a stylus-up.
                     HandleLassoSelect(EventType.None, previousPoint, squareMenu, e.Source);
                     break;
-                case SquareMenu.SquareMenuMode.DRAW_LINE:
+                case SquareMenu.SquareMenuMode.Line:
                     if (squareMenu.isDrawingShape) {
                         HandleLine(EventType.MouseUp, previousPoint, squareMenu);
                         // After a line is finished the menu moves to LineShape and the context
                         // menu shows line properties for the new object.
-                        squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.LineShape, -1, false);
+                        squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.Line, -1, false);
                         contextMenuMode = ContextMenuMode.PropertiesLine;
                     }
                     break;
-                case SquareMenu.SquareMenuMode.DRAW_SHAPE:
+                case SquareMenu.SquareMenuMode.ShapeMode:
                     if (squareMenu.isDrawingShape) {
                         HandleShape(EventType.MouseUp, previousPoint, squareMenu, e);
                     }
                     break;
-                case SquareMenu.SquareMenuMode.PAN:
+                case SquareMenu.SquareMenuMode.Pan:
                     multitouchCanvas.HandlePanning(EventType.MouseUp, e.GetPosition(this.SubGrid), ((App)System.Windows.Application.Current).MOUSE_ID);
 
                     break;
@@ -335,7 +335,7 @@ namespace PenSoft {
             if (IsSelectWithFinger()) {
                 if (MenuStyle.SquareMenu == App.DefaultSettings.PensoftAppSettings.MenuStyle && ((App)System.Windows.Application.Current).squareMenuList != null) {
                     if (!((App)System.Windows.Application.Current).squareMenuList.ToList().Any(sq => (sq.Value.squareMenuControl.previousSelectedSubmenu is FontSubmenuControl))) {
-                        if (!((App)System.Windows.Application.Current).squareMenuList.ToList().Any(sqmenu => (sqmenu.Value.squareMenuControl.previousSelectedSubmenu is AllFunctionControl)) && SquareMenu.SquareMenuMode.TEXTMODE != squareMenu.squareMenuControl.Mode) {
+                        if (!((App)System.Windows.Application.Current).squareMenuList.ToList().Any(sqmenu => (sqmenu.Value.squareMenuControl.previousSelectedSubmenu is AllFunctionControl)) && SquareMenu.SquareMenuMode.TextMode != squareMenu.squareMenuControl.Mode) {
                             RemoveTextObject(true);
                         }
                     }
@@ -344,7 +344,7 @@ namespace PenSoft {
                 }
             }
             if (App.DefaultSettings.PensoftAppSettings.IsLongPressEnabled) {
-                if ((MenuStyle.SquareMenu == App.DefaultSettings.PensoftAppSettings.getMenuStyle(true)) && SquareMenu.SquareMenuMode.PAN != currentMenu.Mode) {
+                if ((MenuStyle.SquareMenu == App.DefaultSettings.PensoftAppSettings.getMenuStyle(true)) && SquareMenu.SquareMenuMode.Pan != currentMenu.Mode) {
                     var tmInterval = new LongPressTimerInterval(App.DefaultSettings.PensoftAppSettings.LongPressTimerInterval);
                     // The press point is turned into the menu parent's coordinates because the
                     // long-press timer places its feedback there; pan mode skips it so a held drag
@@ -364,11 +364,11 @@ namespace PenSoft {
                 return;
             }
             switch (currentMenu.Mode) {
-                case SquareMenu.SquareMenuMode.DRAW_LINE:
+                case SquareMenu.SquareMenuMode.Line:
                     HandleLine(eventType, position, squareMenu);
                     contextMenuMode = ContextMenuMode.PropertiesLine;
                     break;
-                case SquareMenu.SquareMenuMode.DRAW_SHAPE:
+                case SquareMenu.SquareMenuMode.ShapeMode:
                     // With a pen pressed on a selection control, the selection is removed and the
                     // press is used up instead of starting a shape.
                     if (RemoveSelectionForPen(e))
@@ -376,8 +376,8 @@ namespace PenSoft {
                     HandleShape(eventType, position, squareMenu, e);
                     contextMenuMode = ContextMenuMode.PropertiesShape;
                     break;
-                case SquareMenu.SquareMenuMode.SELECT_WITH_POINT:
-                case SquareMenu.SquareMenuMode.SELECT_WITH_RECTANGLE:
+                case SquareMenu.SquareMenuMode.PointSelect:
+                case SquareMenu.SquareMenuMode.RectSelect:
                     if (MainWindow.EventType.StylusDown == eventType) {
                         // The first stylus to press owns the selection; presses from other
                         // styluses are ignored until selectionFirstStylusId is set back below
@@ -393,7 +393,7 @@ namespace PenSoft {
                         break;
                     HandleRectSelection(eventType, position, true, squareMenu);
                     break;
-                case SquareMenu.SquareMenuMode.SELECT_LASSO:
+                case SquareMenu.SquareMenuMode.LassoSelect:
                     if (MainWindow.EventType.StylusDown == eventType) {
                         if (selectionFirstStylusId < 0)
                             selectionFirstStylusId = (e as StylusEventArgs).StylusDevice.Id;
@@ -404,7 +404,7 @@ namespace PenSoft {
                         break;
                     HandleLassoSelect(eventType, position, squareMenu, source);
                     break;
-                case SquareMenu.SquareMenuMode.PAN:
+                case SquareMenu.SquareMenuMode.Pan:
                     drawingCanvas.SetIsAreaEraserEnabled(false);
                     if (!isTransparent) {
                         // A double tap or double click in pan mode toggles page zoom and does not
@@ -419,7 +419,7 @@ namespace PenSoft {
                     if (e as StylusDownEventArgs != null && IsActiveStylus(e as StylusDownEventArgs))
                         multitouchCanvas.HandlePanning(eventType, (e as StylusDownEventArgs).GetPosition(this.SubGrid), (e as StylusDownEventArgs).StylusDevice.Id);
                     break;
-                case SquareMenu.SquareMenuMode.MAGNIFIER:
+                case SquareMenu.SquareMenuMode.Magnifier:
                     SetMagnifierVisibility(true);
                     SetCursorByMode(squareMenu, null);
                     var tempId = ((App)System.Windows.Application.Current).MOUSE_ID;

@@ -341,13 +341,13 @@ namespace PenSoft
                 SetSquareMenuIcons(localSquareMenu);
                 SetSquareMenuDummyButtons(localSquareMenu);
 
-                bool IsOtherSquaremenuisEraser = (from p in ((App)Application.Current).squareMenuList where (p.Value != null && p.Value.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Eraser) select p).Any();
+                bool IsOtherSquaremenuisEraser = (from p in ((App)Application.Current).squareMenuList where (p.Value != null && p.Value.squareMenuControl.Mode == SquareMenu.SquareMenuMode.EraseMode) select p).Any();
 
                 // With BigPad2, if another square menu is already in eraser mode, this menu also
                 // starts as an eraser.
-                if (IsBigPad2PenOn && IsOtherSquaremenuisEraser && localSquareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Eraser && Globals.IsSquaremenu())
+                if (IsBigPad2PenOn && IsOtherSquaremenuisEraser && localSquareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.EraseMode && Globals.IsSquaremenu())
                 {
-                    primarySquareMenuMode = SquareMenu.SquareMenuMode.Eraser;
+                    primarySquareMenuMode = SquareMenu.SquareMenuMode.EraseMode;
                 }
 
                 localSquareMenu.squareMenuControl.Mode = localSquareMenu.squareMenuControl.PrimaryMode = primarySquareMenuMode;

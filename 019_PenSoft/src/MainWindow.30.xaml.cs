@@ -225,7 +225,7 @@ namespace PenSoft
                             }
                             // A menu added while the other menus are in Touch mode is switched to
                             // Touch as well, so it matches them.
-                            if (primarySquareMenuMode == SquareMenuMode.Touch)
+                            if (primarySquareMenuMode == SquareMenuMode.multiTouch)
                             {
                                 SetAllSquaremenuMode(primarySquareMenuMode, null, true);
                             }

@@ -112,8 +112,8 @@ namespace PenSoft
               {
                  // A context menu opened from a selection is closed while one of the selection
                  // modes is active.
-                 if (localSquareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_RECT ||
-                     localSquareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_FREEFORM ||
+                 if (localSquareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.RectSelect ||
+                     localSquareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.LassoSelect ||
                      localSquareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_IMAGERECT)
                  {
                     if (e.Source is SelectionControl && (contextMenu.Visibility == Visibility.Visible))
@@ -121,12 +121,12 @@ namespace PenSoft
                  }
               }
 
-              squaremenu = RetrieveSquareMenu(e.StylusDevice.Id, position, SquareMenu.DeviceType.StylusTouch, EventType.StylusDown, outputControl,
+              squaremenu = RetrieveSquareMenu(e.StylusDevice.Id, position, SquareMenu.DeviceType.Stylus, EventType.StylusDown, outputControl,
                   e.StylusDevice);
               // Only the rectangle and freeform select modes are kept. Any other mode,
               // SELECT_IMAGERECT included, reverts to previousMode.
-              squaremenu.squareMenuControl.Mode = squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_RECT ||
-                                squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_FREEFORM
+              squaremenu.squareMenuControl.Mode = squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.RectSelect ||
+                                squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.LassoSelect
                                    ? squaremenu.squareMenuControl.Mode
                                    : squaremenu.squareMenuControl.previousMode;
               return;
@@ -134,7 +134,7 @@ namespace PenSoft
 
            // Looks up the square menu for this stylus, or creates one if none was saved for it
            // before.
-           squaremenu = RetrieveSquareMenu(e.StylusDevice.Id, position, SquareMenu.DeviceType.StylusTouch, EventType.StylusDown, outputControl,
+           squaremenu = RetrieveSquareMenu(e.StylusDevice.Id, position, SquareMenu.DeviceType.Stylus, EventType.StylusDown, outputControl,
                e.StylusDevice);
 
             // Retrieve squareMenu if its previously saved ,if not create a new one
@@ -166,7 +166,7 @@ namespace PenSoft
             // The non-ModeB path looks up the output control by stylus ID and passes no output
             // control or device to RetrieveSquareMenu.
             outputControl = inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
-           squaremenu = RetrieveSquareMenu(e.StylusDevice.Id, position, SquareMenu.DeviceType.StylusTouch, EventType.StylusDown, null, null);
+           squaremenu = RetrieveSquareMenu(e.StylusDevice.Id, position, SquareMenu.DeviceType.Stylus, EventType.StylusDown, null, null);
         }
 
         // Without a square menu there is nothing to draw with, so the touch is dropped.
@@ -268,7 +268,7 @@ namespace PenSoft
                 {
                     // A digitizer pen that arrives while the canvas is still in finger mode
                     // switches the canvas back to drawing.
-                    if (squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.DRAWING &&
+                    if (squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode &&
                         drawingCanvas.GetOperationalMode(deviceId) == OperationalMode.FINGER_MODE)
                     {
                         SetModeToDrawingCanvas(squaremenu, deviceId);
@@ -280,8 +280,8 @@ namespace PenSoft
                     // secondPreviousSelected.
                     if (settingsForCurrentWindow.PensoftAppSettings.MenuStyle == MenuStyle.SquareMenu)
                     {
-                        if ((squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_FREEFORM ||
-                             squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_RECT ||
+                        if ((squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.LassoSelect ||
+                             squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.RectSelect ||
                              squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_IMAGERECT) &&
                             !(squaremenu.squareMenuControl.previousSelectedSubmenu is SelectionSubmenuControl) &&
                             !(squaremenu.squareMenuControl.previousSelectedSubmenu is AllFunctionControl))
@@ -295,8 +295,8 @@ namespace PenSoft
                     }
                     else
                     {
-                        if ((squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_FREEFORM ||
-                             squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_RECT ||
+                        if ((squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.LassoSelect ||
+                             squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.RectSelect ||
                              squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_IMAGERECT) &&
                             !(PSClassicMenuControl.secondPreviousSelected.ClassicSubmenuCtrl is SelectionSubmenuControl) &&
                             !(PSClassicMenuControl.secondPreviousSelected.ClassicSubmenuCtrl is AllFunctionControl))
@@ -314,7 +314,7 @@ namespace PenSoft
             {
                 // A BigPad1 pen that is already drawing keeps its drawing mode untouched.
                 if (deviceId > 0 && InputRenderer.IsBigPad1PenDrawing != 0 &&
-                    squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.DRAWING)
+                    squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode)
                 {
                     return;
                 }
@@ -332,7 +332,7 @@ namespace PenSoft
             else if (!((App)Application.Current).isDigitizerMode && !IsBigPad1PenOn)
             {
                // The !IsBigPad1PenOn checks here always hold, given the branch condition above.
-               if (!IsBigPad1PenOn && deviceId > 0 && squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.DRAWING)
+               if (!IsBigPad1PenOn && deviceId > 0 && squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode)
                {
                   return;
                }
@@ -406,10 +406,10 @@ namespace PenSoft
         switch (drawingCanvas.GetOperationalMode(squaremenu.squareMenuControl.DeviceId))
         {
             case OperationalMode.PEN_MODE:
-                SetClassicMenuMode(SquareMenu.SquareMenuMode.DRAWING);
+                SetClassicMenuMode(SquareMenu.SquareMenuMode.PenMode);
                 break;
             case OperationalMode.ERASER_MODE:
-                SetClassicMenuMode(SquareMenu.SquareMenuMode.ERASER);
+                SetClassicMenuMode(SquareMenu.SquareMenuMode.EraseMode);
                 break;
             default:
                 SetClassicMenuMode(squaremenu.squareMenuControl.Mode);
@@ -439,8 +439,8 @@ namespace PenSoft
             // all-function submenu goes back to previousMode.
             if (settingsForCurrentWindow.PensoftAppSettings.MenuStyle == MenuStyle.SquareMenu)
             {
-                if ((squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_FREEFORM ||
-                     squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_RECT ||
+                if ((squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.LassoSelect ||
+                     squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.RectSelect ||
                      squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_IMAGERECT) &&
                     !(squareMenu.squareMenuControl.previousSelectedSubmenu is SelectionSubmenuControl) &&
                     !(squareMenu.squareMenuControl.previousSelectedSubmenu is AllFunctionControl))
@@ -454,16 +454,16 @@ namespace PenSoft
                 // other classic mode leaves the current mode in place.
                 switch (PSClassicMenuControl.currentSelected.classicmenuMode)
                 {
-                    case SquareMenu.SquareMenuMode.DRAWING:
-                        squareMenu.squareMenuControl.Mode = SquareMenu.SquareMenuMode.DRAWING;
+                    case SquareMenu.SquareMenuMode.PenMode:
+                        squareMenu.squareMenuControl.Mode = SquareMenu.SquareMenuMode.PenMode;
                         break;
-                    case SquareMenu.SquareMenuMode.ERASER:
-                        squareMenu.squareMenuControl.Mode = SquareMenu.SquareMenuMode.ERASER;
+                    case SquareMenu.SquareMenuMode.EraseMode:
+                        squareMenu.squareMenuControl.Mode = SquareMenu.SquareMenuMode.EraseMode;
                         break;
                 }
 
-                if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_FREEFORM ||
-                    squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_RECT ||
+                if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.LassoSelect ||
+                    squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.RectSelect ||
                     squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.SELECT_IMAGERECT)
                 {
                     if (!(PSClassicMenuControl.secondPreviousSelected.ClassicSubmenuCtrl is SelectionSubmenuControl) && !(PSClassicMenuControl.secondPreviousSelected.ClassicSubmenuCtrl is AllFunctionControl))
@@ -482,10 +482,10 @@ namespace PenSoft
         {
             SquareMenu.ISMSubmenuControl selectionControl = null;
             // Only these modes are switched to a selection mode. Any other mode is left as it is.
-            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.DRAWING || // (small)pen mode can also come from big pad 1 controlled drawing mode
-                SquareMenu.SquareMenuMode.ERASER == squareMenu.squareMenuControl.Mode ||
-                SquareMenu.SquareMenuMode.SELECT_RECT == squareMenu.squareMenuControl.Mode ||
-                SquareMenu.SquareMenuMode.SELECT_FREEFORM == squareMenu.squareMenuControl.Mode ||
+            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode || // (small)pen mode can also come from big pad 1 controlled drawing mode
+                SquareMenu.SquareMenuMode.EraseMode == squareMenu.squareMenuControl.Mode ||
+                SquareMenu.SquareMenuMode.RectSelect == squareMenu.squareMenuControl.Mode ||
+                SquareMenu.SquareMenuMode.LassoSelect == squareMenu.squareMenuControl.Mode ||
                 SquareMenu.SquareMenuMode.INK_COLOR == squareMenu.squareMenuControl.Mode ||
                 SquareMenu.SquareMenuMode.TEXTOBJECT_PROPERTY == squareMenu.squareMenuControl.Mode ||
                 SquareMenu.SquareMenuMode.OBJECTTABMODE == squareMenu.squareMenuControl.Mode)
@@ -501,10 +501,10 @@ namespace PenSoft
                 {
                     // A select mode that is already active is kept. Otherwise the App default
                     // picks rectangle or freeform.
-                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SELECT_FREEFORM &&
-                        squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SELECT_RECT)
+                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect &&
+                        squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.RectSelect)
                     {
-                        squareMenu.squareMenuControl.Mode = ((App)Application.Current).DefaultSelectedSelectionType == SelectMode.RectSelect ? SquareMenu.SquareMenuMode.SELECT_RECT : SquareMenu.SquareMenuMode.SELECT_FREEFORM;
+                        squareMenu.squareMenuControl.Mode = ((App)Application.Current).DefaultSelectedSelectionType == SelectMode.RectSelect ? SquareMenu.SquareMenuMode.RectSelect : SquareMenu.SquareMenuMode.LassoSelect;
                     }
                 }
             }
@@ -518,10 +518,10 @@ namespace PenSoft
         private void SetModeForTouchSelection(int penid, Squaremenu squareMenu)
         {
             SquareMenu.ISMSubmenuControl selectionControl = null;
-            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.DRAWING || // (small)pen mode can also come from big pad 1 controlled drawing mode
-                  SquareMenu.SquareMenuMode.ERASER == squareMenu.squareMenuControl.Mode ||
-                  SquareMenu.SquareMenuMode.SELECT_RECT == squareMenu.squareMenuControl.Mode ||
-                  SquareMenu.SquareMenuMode.SELECT_FREEFORM == squareMenu.squareMenuControl.Mode ||
+            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode || // (small)pen mode can also come from big pad 1 controlled drawing mode
+                  SquareMenu.SquareMenuMode.EraseMode == squareMenu.squareMenuControl.Mode ||
+                  SquareMenu.SquareMenuMode.RectSelect == squareMenu.squareMenuControl.Mode ||
+                  SquareMenu.SquareMenuMode.LassoSelect == squareMenu.squareMenuControl.Mode ||
                   SquareMenu.SquareMenuMode.INK_COLOR == squareMenu.squareMenuControl.Mode ||
                   SquareMenu.SquareMenuMode.TEXTOBJECT_PROPERTY == squareMenu.squareMenuControl.Mode ||
                   SquareMenu.SquareMenuMode.OBJECTTABMODE == squareMenu.squareMenuControl.Mode)
@@ -556,8 +556,8 @@ namespace PenSoft
                 {
                     squareMenu.squareMenuControl.Mode =
                          ((App)Application.Current).DefaultSelectedSelectionType == SelectMode.RectSelect
-                            ? SquareMenu.SquareMenuMode.SELECT_RECT
-                            : SquareMenu.SquareMenuMode.SELECT_FREEFORM;
+                            ? SquareMenu.SquareMenuMode.RectSelect
+                            : SquareMenu.SquareMenuMode.LassoSelect;
                 }
             }
 
@@ -626,7 +626,7 @@ namespace PenSoft
         {
             // Only DRAWING mode reacts to the eraser end. In every other mode neither branch runs,
             // so an earlier eraser state is not reset here.
-            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.DRAWING)
+            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode)
                 if (e.Inverted)
             {
                 // Setting this flag lets SetBackToPenModeOnceInvertedButtonIsReleased restore pen
@@ -635,8 +635,8 @@ namespace PenSoft
 
                 // Timer should immediately stop and save stroke. Cannot fade for Active Pen.
                 PenTimer.StopTimerAndSetTemporaryStrokesToCanvas(outCtrl, objectCanvas.drawingCanvas);
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.ERASER);
-                App.UsageLog.TrackSquareMenuUsage("Eraser", SquareMenu.SquareMenuMode.ERASER, squareMenu);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.EraseMode);
+                App.UsageLog.TrackSquareMenuUsage("Eraser", SquareMenu.SquareMenuMode.EraseMode, squareMenu);
                 AreaEraserFlag = 1;
                 // The area eraser is square, with both sides set from the menu's eraser size. For
                 // example, an EraserSize of 20.6 rounds to 21 by 21.
@@ -704,7 +704,7 @@ namespace PenSoft
                 if (((App)Application.Current).isDigitizerMode)
                     squareMenu.squareMenuControl.SetSquareMenuCurrentMode(squareMenu.squareMenuControl.previousMode);
                 else
-                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.DRAWING);
+                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.PenMode);
                 SetCursorByMode(squareMenu);
                 AreaEraserFlag = 0;
                 // Zero size and flag 0 turn the area eraser off.

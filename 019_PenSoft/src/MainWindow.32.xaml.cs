@@ -115,7 +115,7 @@ namespace PenSoft
                             }
                         }
                         outputControl = inputdynamicRenderer.GetOutputControlFromAPI(id);
-                        squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, Position, SquareMenu.DeviceType.StylusPen, EventType.None, outputControl, e.StylusDevice);
+                        squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, Position, SquareMenu.DeviceType.Stylus, EventType.None, outputControl, e.StylusDevice);
                         // On large pad 2 with the square menu and without finger selection, the
                         // shared local menu overrides the per-device menu. All pens then act on
                         // one tool state.
@@ -125,19 +125,19 @@ namespace PenSoft
                     else
                     {
                         outputControl = inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
-                        squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, e.GetPosition(objectCanvas), SquareMenu.DeviceType.StylusPen, EventType.None, null, null);
+                        squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, e.GetPosition(objectCanvas), SquareMenu.DeviceType.Stylus, EventType.None, null, null);
                     }
                 }
                 else
                 {
                     outputControl = inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
-                    squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, e.GetPosition(objectCanvas), SquareMenu.DeviceType.StylusPen, EventType.None, null, null);
+                    squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, e.GetPosition(objectCanvas), SquareMenu.DeviceType.Stylus, EventType.None, null, null);
                 }
             }
             else
             {
                 outputControl = inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
-                squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, e.GetPosition(objectCanvas), SquareMenu.DeviceType.StylusPen, EventType.None, null, null);
+                squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, e.GetPosition(objectCanvas), SquareMenu.DeviceType.Stylus, EventType.None, null, null);
             }
 
             // Without a menu there is no current tool, so nothing below can run.
@@ -277,8 +277,8 @@ namespace PenSoft
                     else if (drawingCanvas.IsDigitizerPen == true)
                     {
                         //To HandleSelection on SquaremenuControl for Digitizer Mode
-                        if ((squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape) && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Selection)
-                            && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionFreehand))
+                        if ((squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape) && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect)
+                            && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect))
                         {
                             // In digitizer mode a pen that is not in a selection mode drops any
                             // objects left over from a finger selection.
@@ -500,7 +500,7 @@ namespace PenSoft
         {
             if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == UseActivePen.DonotUseActivePen)
             {
-                if (SquareMenu.SquareMenuMode.Magnify == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.selectarea == squareMenu.squareMenuControl.Mode)
+                if (SquareMenu.SquareMenuMode.Magnifier == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.selectarea == squareMenu.squareMenuControl.Mode)
                 {
                     if (((App)App.Current).isDigitizerMode && false == drawingCanvas.IsDigitizerPen)
                     {
@@ -561,14 +561,14 @@ namespace PenSoft
                 ActivePenBModeSquareMenuZoomOutFlag = false;                            //PS-744
 
                 inputdynamicRenderer.outrendererDictforUI.TryGetValue(e.StylusDevice.Id, out outputControl);
-                squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, Position, SquareMenu.DeviceType.StylusPen, EventType.None, null, null);
+                squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, Position, SquareMenu.DeviceType.Stylus, EventType.None, null, null);
                 if (IsBigPad2PenOn && MenuStyle.SquareMenu == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true) && !IsSelectWithFinger())
                     squareMenu = localSquareMenu;
             }
             else
             {
                 outputControl = inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
-                squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, Position, SquareMenu.DeviceType.StylusPen, EventType.None, null, null);
+                squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, Position, SquareMenu.DeviceType.Stylus, EventType.None, null, null);
                 ZoomOutSubMenu();
             }
             // The lift is ignored when there is no menu. It is also ignored when a digitizer pen
@@ -595,11 +595,11 @@ namespace PenSoft
             {
                 if (IsSelectWithFinger())
                 {
-                    if (SquareMenu.SquareMenuMode.NoOperation == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.Eraser == squareMenu.squareMenuControl.Mode)
+                    if (SquareMenu.SquareMenuMode.NoOperation == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.EraseMode == squareMenu.squareMenuControl.Mode)
                     {
                         //To HandleSelection on SquaremenuControl for Digitizer Mode
-                        if ((squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape) && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Selection)
-                            && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionFreehand))
+                        if ((squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape) && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect)
+                            && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect))
                         {
                             RemovedObjectsFromCanvas(true);
                         }
@@ -636,7 +636,7 @@ namespace PenSoft
                 case SquaremenuMode.multiTouch:
                     ResetMultiTouchCounterVars();
                     break;
-                case SquareMenu.SquareMenuMode.Selection:
+                case SquareMenu.SquareMenuMode.PointSelect:
                     /*If Textbox is selected, the Square click popup an TextEditor on the click point*/
                     if (ChangeSelectionToEditTextBox(e.Source, Position, textPointDown, squareMenu, EventType.StylusUp, e.OriginalSource))
                         return;
@@ -735,7 +735,7 @@ namespace PenSoft
                         }
                     }
                     break;
-                case SquareMenu.SquareMenuMode.SelectionFreehand:
+                case SquareMenu.SquareMenuMode.LassoSelect:
                     /*If Textbox is selected, the Square click popup an TextEditor on the click point*/
                     if (ChangeSelectionToEditTextBox(e.Source, Position, textPointDown, squareMenu, EventType.StylusUp, e.OriginalSource))
                         return;
@@ -832,7 +832,7 @@ namespace PenSoft
             {
                 if (IsSelectWithFinger())
                 {
-                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Selection && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionFreehand)
+                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect)
                         squareMenu.squareMenuControl.Mode = squareMenu.squareMenuControl.previousMode;
                 }
             }
@@ -840,7 +840,7 @@ namespace PenSoft
             // selection was chosen from the selection submenu.
             if (IsBigPad1PenOn && IsSelectWithFinger() && 0 == id)
             {
-                if (SquareMenu.SquareMenuMode.SelectionShape == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.Selection == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.SelectionFreehand == squareMenu.squareMenuControl.Mode)
+                if (SquareMenu.SquareMenuMode.SelectionShape == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.PointSelect == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.LassoSelect == squareMenu.squareMenuControl.Mode)
                 {
                     if (!(squareMenu.squareMenuControl.previousSelectedSubmenu is SelectionSubmenuControl))
                     {
@@ -897,8 +897,8 @@ namespace PenSoft
                     // On large pad 2 with objects selected, a lift on a selection control in a
                     // selection mode re-runs point selection on the shared local menu.
                     if (SquareMenu.SquareMenuMode.SelectionShape == localSquareMenu.squareMenuControl.Mode ||
-                        SquareMenu.SquareMenuMode.Selection == localSquareMenu.squareMenuControl.Mode ||
-                        SquareMenu.SquareMenuMode.SelectionFreehand == localSquareMenu.squareMenuControl.Mode)
+                        SquareMenu.SquareMenuMode.PointSelect == localSquareMenu.squareMenuControl.Mode ||
+                        SquareMenu.SquareMenuMode.LassoSelect == localSquareMenu.squareMenuControl.Mode)
                     {
                         switch (eventType)
                         {

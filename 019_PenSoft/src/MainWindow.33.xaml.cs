@@ -233,7 +233,7 @@ namespace PenSoft
 
             switch (squareMenuControlRef.Mode)
             {
-                case SquareMenu.SquareMenuMode.Draw:
+                case SquareMenu.SquareMenuMode.PenMode:
                     {
                         // The pen left outside the drawing canvas bounds. Open strokes are
                         // committed now, because no up event will arrive on the canvas.
@@ -299,7 +299,7 @@ namespace PenSoft
                     }
                     break;
 
-                case SquareMenu.SquareMenuMode.Eraser:
+                case SquareMenu.SquareMenuMode.EraseMode:
                     {
                         // Ending an eraser long press clears both long-press flags and rebuilds
                         // the control. EraserUsedBy goes back to -1 so no pen holds the eraser.
@@ -313,7 +313,7 @@ namespace PenSoft
                         break;
                     }
 
-                case SquareMenu.SquareMenuMode.RectangleSelect:
+                case SquareMenu.SquareMenuMode.RectSelect:
                     {
                         if (this.UICanvas.IsSelectionRectanglesPresent())
                         {
@@ -366,7 +366,7 @@ namespace PenSoft
                     }
                     break;
 
-                case SquareMenu.SquareMenuMode.Shape:
+                case SquareMenu.SquareMenuMode.ShapeMode:
                     {
                         if (squareMenu.isDrawingShape)
                         {
@@ -374,7 +374,7 @@ namespace PenSoft
                             // properties.
                             HandleShape(EventType.StylusUp, prevPosition, squareMenu, e);
 
-                            squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Text);
+                            squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.TextMode);
 
                             contextMenuMode = ContextMenuMode.PropertiesLine;
                         }
@@ -409,13 +409,13 @@ namespace PenSoft
                         break;
                     }
 
-                case SquareMenu.SquareMenuMode.Text:
+                case SquareMenu.SquareMenuMode.TextMode:
                     break;
 
                 case SquareMenu.SquareMenuMode.Navi:
                     break;
 
-                case SquareMenu.SquareMenuMode.ShapeSelect:
+                case SquareMenu.SquareMenuMode.SelectionShape:
                     break;
 
                 case SquareMenu.SquareMenuMode.None:
@@ -469,12 +469,12 @@ namespace PenSoft
             {
                 // These modes are shared by every pen, so all pen timers stop and every menu takes
                 // on the mode.
-                if (squareMenu.squareMenuControl.Mode == SquareMenuMode.Text
+                if (squareMenu.squareMenuControl.Mode == SquareMenuMode.TextMode
                     || squareMenu.squareMenuControl.Mode == SquareMenuMode.TextSelect
                     || squareMenu.squareMenuControl.Mode == SquareMenuMode.SelectSquareMenu
                     || squareMenu.squareMenuControl.Mode == SquareMenuMode.MultitouchConfigurationMode
                     || squareMenu.squareMenuControl.Mode == SquareMenuMode.ShapeOptions
-                    || squareMenu.squareMenuControl.Mode == SquareMenuMode.RectangleSelect)
+                    || squareMenu.squareMenuControl.Mode == SquareMenuMode.RectSelect)
                 {
                     StopAllPenTimers();
                     if (localSquareMenu != null && localSquareMenu.squareMenuControl != null)
@@ -519,8 +519,8 @@ namespace PenSoft
 
                         if (SquareMenuMode.MultitouchConfigurationMode == squareMenu.squareMenuControl.Mode
                             || SquareMenuMode.ShapeOptions == squareMenu.squareMenuControl.Mode
-                            || SquareMenuMode.RectangleSelect == squareMenu.squareMenuControl.Mode
-                            || SquareMenuMode.Text == squareMenu.squareMenuControl.Mode
+                            || SquareMenuMode.RectSelect == squareMenu.squareMenuControl.Mode
+                            || SquareMenuMode.TextMode == squareMenu.squareMenuControl.Mode
                             || SquareMenuMode.TextSelect == squareMenu.squareMenuControl.Mode
                             || SquareMenuMode.SelectSquareMenu == squareMenu.squareMenuControl.Mode)
                         {
@@ -540,12 +540,12 @@ namespace PenSoft
                         SetModeToDrawingCanvas(squareMenuItem);
                     }
                 }
-                else if (squareMenu.squareMenuControl.previousMode == SquareMenuMode.Text
+                else if (squareMenu.squareMenuControl.previousMode == SquareMenuMode.TextMode
                     || squareMenu.squareMenuControl.previousMode == SquareMenuMode.TextSelect
                     || squareMenu.squareMenuControl.previousMode == SquareMenuMode.SelectSquareMenu
                     || squareMenu.squareMenuControl.previousMode == SquareMenuMode.MultitouchConfigurationMode
                     || squareMenu.squareMenuControl.previousMode == SquareMenuMode.ShapeOptions
-                    || squareMenu.squareMenuControl.previousMode == SquareMenuMode.RectangleSelect)
+                    || squareMenu.squareMenuControl.previousMode == SquareMenuMode.RectSelect)
                 {
                     if (localSquareMenu != null && localSquareMenu.squareMenuControl != null)
                     {
@@ -557,7 +557,7 @@ namespace PenSoft
                         {
                             localSquareMenu.squareMenuControl.ZoomOut();
                             // Draw also updates every menu window directly.
-                            if (squareMenu.squareMenuControl.Mode == SquareMenuMode.Draw)
+                            if (squareMenu.squareMenuControl.Mode == SquareMenuMode.PenMode)
                             {
                                 localSquareMenu.squareMenuControl.SetSquareMenuModeForAllSquareMenuInActivePenB(squareMenu.squareMenuControl.Mode, iconImage);
                                 foreach (var item in (Application.Current as App).squareMenuWindowList)
@@ -611,7 +611,7 @@ namespace PenSoft
         {
             ISMSubmenuControl subMenuControl = null;
 
-            if (squareMenu.squareMenuControl.Mode == SquareMenuMode.Text
+            if (squareMenu.squareMenuControl.Mode == SquareMenuMode.TextMode
                 || squareMenu.squareMenuControl.Mode == SquareMenuMode.TextSelect
                 || squareMenu.squareMenuControl.Mode == SquareMenuMode.SelectSquareMenu)
             {
@@ -642,7 +642,7 @@ namespace PenSoft
         {
             return modeToCheck == SquareMenuMode.Stamp ||
                  modeToCheck == SquareMenuMode.Selfie ||
-                 modeToCheck == SquareMenuMode.Import ||
+                 modeToCheck == SquareMenuMode.ImportImages ||
                  modeToCheck == SquareMenuMode.Video ||
                  modeToCheck == SquareMenuMode.Pencil ||
                  modeToCheck == SquareMenuMode.Visualizer;
@@ -660,7 +660,7 @@ namespace PenSoft
                     && squareMenu.squareMenuControl.Mode != SquareMenuMode.NaviForAutoHideEnableMenu
                     && squareMenu.squareMenuControl.Mode != SquareMenuMode.NaviForSettingsActionBtn)
                 {
-                    if (squareMenu.squareMenuControl.Mode == SquareMenuMode.Draw)
+                    if (squareMenu.squareMenuControl.Mode == SquareMenuMode.PenMode)
                     {
                         PenSubmenuControl selectedPenSubmenu = item.Value.squareMenuControl.SelectedPenSubmenuControl as PenSubmenuControl;
                         Squaremenu.SubSquareMenu submenutype = Squaremenu.SubSquareMenu.Pen1;
@@ -711,7 +711,7 @@ namespace PenSoft
                 case SquareMenuMode.Pencil:
                 case SquareMenuMode.ShapeMenu:
                 case SquareMenuMode.MultiDraw:
-                case SquareMenuMode.Import:
+                case SquareMenuMode.ImportImages:
                 case SquareMenuMode.Visualizer:
                 case SquareMenuMode.SelectSquareMenuExpanded:
                 case SquareMenuMode.TouchSettings:
@@ -736,10 +736,10 @@ namespace PenSoft
             OperationalMode newMode = OperationalMode.DoNotChange;
             switch (sqrMenuMode)
             {
-                case SquareMenuMode.Draw:
+                case SquareMenuMode.PenMode:
                     newMode = OperationalMode.PenEdit;
                     break;
-                case SquareMenuMode.Eraser:
+                case SquareMenuMode.EraseMode:
                     newMode = OperationalMode.Eraser;
                     break;
             }
@@ -779,7 +779,7 @@ namespace PenSoft
                         squareMenu.squareMenuControl.SetSquareMenuCurrentMode(squareMenuMode, -1, isApplyForcefully);
                         if (squaremenuProperties != null)
                         {
-                            if (squareMenuMode == SquareMenu.SquareMenuMode.Draw)
+                            if (squareMenuMode == SquareMenu.SquareMenuMode.PenMode)
                             {
                                 OutputControl outputControl = inputdynamicRenderer.GetOutputControl(squareMenu.squareMenuControl.DeviceId);
                                 if (outputControl != null)
@@ -806,8 +806,8 @@ namespace PenSoft
                     }
                     if (SquareMenuMode.MultitouchConfigurationMode == squareMenuMode
                         || SquareMenuMode.ShapeOptions == squareMenuMode
-                        || SquareMenuMode.RectangleSelect == squareMenuMode
-                        || SquareMenuMode.Text == squareMenuMode
+                        || SquareMenuMode.RectSelect == squareMenuMode
+                        || SquareMenuMode.TextMode == squareMenuMode
                         || SquareMenuMode.TextSelect == squareMenuMode
                         || SquareMenuMode.SelectSquareMenu == squareMenuMode)
                     {

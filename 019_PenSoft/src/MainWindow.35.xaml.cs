@@ -308,7 +308,7 @@ namespace PenSoft
                     {
                         // A menu in Pens mode gets its pen color and black icon reapplied to the
                         // selected pen submenu and its center icon.
-                        if (tempSquaremenu.squareMenuControl.Mode == SquareMenuMode.Pens && MenuStyle.SquareMenu == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true))
+                        if (tempSquaremenu.squareMenuControl.Mode == SquareMenuMode.PenMode && MenuStyle.SquareMenu == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true))
                         {
                             PenSubmenuControl squareMenuSubMenu = tempSquaremenu.squareMenuControl.SelectedPenSubmenuControl as PenSubmenuControl;
                             if (squareMenuSubMenu != null)

@@ -329,7 +329,7 @@ namespace PenSoft
                 }
             }
             #endregion
-            if (primarySquareMenuMode == SquareMenuMode.SelectObjects || primarySquareMenuMode == SquareMenuMode.Annotation
+            if (primarySquareMenuMode == SquareMenuMode.ObjectSelection || primarySquareMenuMode == SquareMenuMode.Annotation
                 || (primarySquareMenuMode == SquareMenuMode.ConvolController && localSquareMenu != null))
             {
                 // localSquareMenu is dereferenced here even for the SelectObjects and Annotation
@@ -432,7 +432,7 @@ namespace PenSoft
             {
                 if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.SquareMenu)
                 {
-                    if (!(App.DefaultSettings.PensoftAppSettings.IsPinned) && (CheckSquaremenuState() != SquareMenuMainControl.SquaremenuState.DEFAULT))
+                    if (!(App.DefaultSettings.PensoftAppSettings.IsPinned) && (CheckSquaremenuState() != SquareMenuMainControl.SquaremenuState.ZoomedOut))
                     {
                         PSNoteManager.HideNoteManager();
                     }
@@ -709,7 +709,7 @@ namespace PenSoft
                         squaremenucontrol.Value.squareMenuControl.previousSelectedSubmenu = penSubmenuControl;
                         // Every pad menu is put into Select mode with the BigPad2_01 id, whichever
                         // pad it belongs to.
-                        squaremenucontrol.Value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Select, (int)StylusDeviceId.BigPad2_01, false, null);
+                        squaremenucontrol.Value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect, (int)StylusDeviceId.BigPad2_01, false, null);
                         squaremenucontrol.Value.squareMenuControl.Visibility = Visibility.Visible;
                         SetSquareMenuIndicatorSettings(squaremenucontrol.Value);
                     }

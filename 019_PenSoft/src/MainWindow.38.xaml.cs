@@ -216,7 +216,7 @@ namespace PenSoft
                         squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.OperationCompletePopup &&
                         squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Closed &&
                         squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Move &&
-                        squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Sticky)
+                        squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.StickyNoteMode)
                     {
                         sqmenu.squareMenuControl.ZoomOut();
                         sqmenu.subMenuControlList.ToList().ForEach(p =>

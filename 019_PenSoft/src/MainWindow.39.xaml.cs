@@ -429,7 +429,7 @@ using System.Windows.Interop;
             }
             // A connected BIGPAD1 maps every menu to id 1, overriding the digitizer id 11.
             id = (App.IsBigPad1Connected) ? 1 : id;
-            if (sqrMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Draw)
+            if (sqrMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode)
             {
                 SetOperationalMode(sqrMenu.squareMenuControl.Mode, id);
                 drawingCanvas.SetPenColor(sqrMenu.squaremenuProperties.PenAttributes.PenColor, id);
@@ -439,7 +439,7 @@ using System.Windows.Interop;
                 drawingCanvas.SetIsSmoothing(sqrMenu.squaremenuProperties.PenAttributes.IsPenSmoothing, id);
                 drawingCanvas.SetIgnorePressure(sqrMenu.squaremenuProperties.PenAttributes.IgnorePressure, id);
             }
-            else if (SquareMenu.SquareMenuMode.Erase == sqrMenu.squareMenuControl.Mode)
+            else if (SquareMenu.SquareMenuMode.EraseMode == sqrMenu.squareMenuControl.Mode)
             {
                 SetOperationalMode(sqrMenu.squareMenuControl.Mode, id);
                 drawingCanvas.SetEraserSize(sqrMenu.squaremenuProperties.EraserSize, id);
@@ -490,7 +490,7 @@ using System.Windows.Interop;
             {
                 id = 11;
             }
-            if (sqrmenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Draw)
+            if (sqrmenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode)
             {
                 otherWindow.SetOperationalMode(sqrmenu.squareMenuControl.Mode, id);
                 otherWindow.drawingCanvas.SetPenColor(sqrmenu.squaremenuProperties.PenAttributes.PenColor, id);
@@ -500,7 +500,7 @@ using System.Windows.Interop;
                 otherWindow.drawingCanvas.SetIsSmoothing(sqrmenu.squaremenuProperties.PenAttributes.IsPenSmoothing, id);
                 otherWindow.drawingCanvas.SetIgnorePressure(sqrmenu.squaremenuProperties.PenAttributes.IgnorePressure, id);
             }
-            else if (SquareMenu.SquareMenuMode.Erase == sqrmenu.squareMenuControl.Mode)
+            else if (SquareMenu.SquareMenuMode.EraseMode == sqrmenu.squareMenuControl.Mode)
             {
                 otherWindow.SetOperationalMode(sqrmenu.squareMenuControl.Mode, id);
                 otherWindow.drawingCanvas.SetEraserSize(sqrmenu.squaremenuProperties.EraserSize, id);

@@ -548,7 +548,7 @@ namespace PenSoft
                 // The index depends on how many pen buttons the square menu holds. For example,
                 // Pen3 with two pen buttons gives 1. A count of 0 or more than 3 leaves the index
                 // at 0.
-                int totalPenButtonsAdded = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList.Where((itemTemp) => itemTemp.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Pen).Count();
+                int totalPenButtonsAdded = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList.Where((itemTemp) => itemTemp.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.PenMode).Count();
                 switch (penToSelect)
                 {
                     case Squaremenu.SubSquareMenu.Pen1:
@@ -757,7 +757,7 @@ namespace PenSoft
                 case SquareMenuMode.Zoom:
                 case SquareMenuMode.LassoSelect:
                 case SquareMenuMode.RectSelect:
-                case SquareMenuMode.Magnify:
+                case SquareMenuMode.Magnifier:
                     return true;
             }
             return false;

@@ -661,7 +661,7 @@ namespace PenSoft
                                 {
                                     hitObjects = objectCanvas.GetOperationObject(objIds);
                                 }
-                                SquareMenu.SquareMenuMode nmode = (App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.RectSelect ? SquareMenu.SquareMenuMode.RectSelect : SquareMenu.SquareMenuMode.FreeSelect);
+                                SquareMenu.SquareMenuMode nmode = (App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.RectSelect ? SquareMenu.SquareMenuMode.RectSelect : SquareMenu.SquareMenuMode.LassoSelect);
 
                                 primarySquareMenuMode = nmode;
                                 if (IsBigPad2PenOn) { SetAllSquaremenuMode(nmode, null, true); }
@@ -732,7 +732,7 @@ namespace PenSoft
                         hitObjects = objectCanvas.GetOperationObject(null);
                     }
                     Squaremenu maxSquareMenu = null;
-                    SquareMenu.SquareMenuMode nmode = (App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.RectSelect ? SquareMenu.SquareMenuMode.RectSelect : SquareMenu.SquareMenuMode.FreeSelect);
+                    SquareMenu.SquareMenuMode nmode = (App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.RectSelect ? SquareMenu.SquareMenuMode.RectSelect : SquareMenu.SquareMenuMode.LassoSelect);
                     if (!isFormCommandLine)
                     {
                         maxSquareMenu = RetrieveSquareMenu(((App)App.Current).MOUSE_ID, DevicePoint);

@@ -161,7 +161,7 @@ namespace PenSoft
                 squareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[(int)SubmenuType.Pen];
             }
 
-            squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Pen, -1, false);
+            squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PenMode, -1, false);
 
             if (MenuStyle.SquareMenu == App.DefaultSettings.PensoftAppSettings.getMenuStyle())
             {
@@ -169,7 +169,7 @@ namespace PenSoft
             }
             else
             {
-                this.SetClassicMenuMode(SquareMenuMode.Pen);
+                this.SetClassicMenuMode(SquareMenuMode.PenMode);
                 this.localSquareMenu.subMenuControlList[Squaremenu.SubSquareMenu.StickyNote].ShowSubmenuOnFirstClick = false;
             }
 
@@ -296,7 +296,7 @@ namespace PenSoft
 
                 switch ((SquareMenuMode)squaremenu.squareMenuControl.Mode)
                 {
-                    case SquareMenuMode.Pen:
+                    case SquareMenuMode.PenMode:
                         stickyNoteView.SDKCanvasCtrl.SetOperationalMode(MisaZo.OperationalMode.Writing, deviceId);
                         stickyNoteView.DeviceId = deviceId;
                         stickyNoteView.PenColor = squaremenu.squaremenuProperties.PenAttributes.PenColor;
@@ -320,7 +320,7 @@ namespace PenSoft
                             stickyNoteView.SetCursorType(squaremenu.squareMenuControl.DeviceId, Cursors.None);
                         }
                         break;
-                    case SquareMenuMode.Eraser:
+                    case SquareMenuMode.EraseMode:
                         stickyNoteView.DeviceId = deviceId;
                         stickyNoteView.SDKCanvasCtrl.SetOperationalMode(operMode, deviceId);
                         stickyNoteView.EraserSize = squaremenu.squaremenuProperties.EraserSize;

@@ -79,7 +79,7 @@ namespace PenSoft
                 RemoveTextObject(true);
                 RemovedObjectsFromCanvas(true);
                 var squareMenu = RetrieveSquareMenu((classicmenueventargs.SelectedSubmenuControl as SubMenuBase).Id);
-                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.Print)
+                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PrintMode)
                 {
                     SheetPropertyUpdatefromMenu(classicmenueventargs.SelectedSubmenuControl);
                 }
@@ -96,7 +96,7 @@ namespace PenSoft
                 {
                     // Select, Envelop, Search, Zoom and iPad-app modes get no size-wait handler.
                     // They either open directly below or never open here.
-                    if (PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.Select
+                    if (PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.PointSelect
                         && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.EnvelopMode
                         && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.Search
                         && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.Zoom
@@ -105,11 +105,11 @@ namespace PenSoft
                         if (!(PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.White_ColorPopup && Globals.IsMichigan2STB()))
                         {
                             if (PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.WhiteBoard
-                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.Eraser
-                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.Text
-                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.Spotlight
-                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.Shape
-                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.FileFolder
+                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.EraseMode
+                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.TextMode
+                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.SpotLightMode
+                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.ShapeMode
+                                    && PSClassicMenuControl.currentSelected.classicmenuMode != SquareMenuMode.FolderMode
                                     && submenuControl.ActualWidth <= 0)
                             {
                                 //Please do not modify this code, it affects the placement of the default category menu
@@ -147,16 +147,16 @@ namespace PenSoft
                     }
                     // These modes open their submenu at once, whatever the previous pick was.
                     if (PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.DigitalBoard
-                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Select
+                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.PointSelect
                      || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Highlighter
                      || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Marker
                      || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Brush
-                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Eraser
-                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Text
+                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.EraseMode
+                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.TextMode
                      || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Environment
-                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Spotlight
-                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Shape
-                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.FileFolder)
+                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.SpotLightMode
+                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.ShapeMode
+                     || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.FolderMode)
                     {
                         classicmenueventargs.SelectedSubmenuControl.LoadSubmenu(ClassicSubMenuLocation, 85, 85);
                         // For the exit control, if the window lost activation while the submenu
@@ -219,7 +219,7 @@ namespace PenSoft
                                 || PSClassicMenuControl.previousSelected.classicmenuMode == SquareMenuMode.Brush)
                             {
                                 if (PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.HandMode
-                                    || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.FileFolderOpen)
+                                    || PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.FolderMode)
                                 {
                                     classicmenueventargs.SelectedSubmenuControl.ShowSubmenuOnFirstClick = false;
                                 }
@@ -263,10 +263,10 @@ namespace PenSoft
                 SetCursor(classicmenueventargs.SelectedSubmenuControl.SubmenuCursor, null);
 
                 //Issue#428 to maintain thumb key pressed state properly
-                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.ScreenCapture ||
+                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.CaptureMode ||
                     classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.SystemTools ||
                     classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.TrashBox ||
-                    classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.AllFunction)
+                    classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.AllFunctionMode)
                 {
                     // For these one-shot actions, the pen/tool mode stays on the earlier pick so
                     // the thumb key keeps its pressed state. Picking the same item twice falls
@@ -289,7 +289,7 @@ namespace PenSoft
                 }
 
                 // Post classic menu change event
-                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.Select)
+                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PointSelect)
                 {
                     // If more than one list item maps to Select, the last match wins. It also
                     // becomes the second-previous pick, so later fallbacks return to Select.
@@ -302,7 +302,7 @@ namespace PenSoft
                     SetAllSquaremenuMode(PSClassicMenuControl.currentSelected.classicmenuMode, squareMenu.squaremenuProperties, false);
                 }
 
-                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.Pen)
+                if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PenMode)
                 {
                     // Each pen attribute is copied one field at a time into the square-menu
                     // properties. The stylus tip is set from the pen type.
@@ -501,7 +501,7 @@ namespace PenSoft
                                     {
                                         item.Value.fontPropertyEventArgs = localSquareMenu.fontPropertyEventArgs;
                                     }
-                                    else if (PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.Pen)
+                                    else if (PSClassicMenuControl.currentSelected.classicmenuMode == SquareMenuMode.PenMode)
                                     {
                                         // For pen mode, CreateSubmenuControl is called a second
                                         // time, and its result becomes the selected pen submenu.
@@ -527,7 +527,7 @@ namespace PenSoft
                                     {
                                         PSClassicMenuControl.currentSelected.classicmenuMode = localSquareMenu.squareMenuControl.Mode;
                                     }
-                                    if ((PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicmenuMode == SquareMenuMode.AllFunction)
+                                    if ((PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicmenuMode == SquareMenuMode.AllFunctionMode)
                                     {
                                         PSClassicMenuControl.currentSelected.classicmenuMode = SelectedAllfunctionmode;
                                     }
@@ -558,7 +558,7 @@ namespace PenSoft
             }
             Point classicMenuLocation = PSClassicMenuControl.ClassicmenuThumb.TranslatePoint(new Point(0, 0), this);
 
-            if (PSClassicMenuControl.IsHorizontal() && args.SelectedSubmenuControl.SubmenuSquareMenuMode != SquareMenuMode.AllFunction)
+            if (PSClassicMenuControl.IsHorizontal() && args.SelectedSubmenuControl.SubmenuSquareMenuMode != SquareMenuMode.AllFunctionMode)
             {
                 ClassicSubMenuLocation.X = classicMenuLocation.X;
 

@@ -468,7 +468,7 @@ namespace PenSoft
                                 // The mode switch to Eraser for all menus happens only on the
                                 // multi-menu path. On the single-menu path, mode is left to the
                                 // handler.
-                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Eraser);
+                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.EraseMode);
                             }
                             else if (squareMenu != null)
                             {
@@ -497,7 +497,7 @@ namespace PenSoft
                                         HandleExternalAppCmdSelectEraser(60, item.Value);
                                     }
                                 }
-                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Eraser);
+                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.EraseMode);
                             }
                             else if (squareMenu != null)
                             {
@@ -526,7 +526,7 @@ namespace PenSoft
                                         HandleExternalAppCmdSelectEraser(80, item.Value);
                                     }
                                 }
-                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Eraser);
+                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.EraseMode);
                             }
                             else if (squareMenu != null)
                             {
@@ -555,7 +555,7 @@ namespace PenSoft
                                         HandleExternalAppCmdSelectEraser(20, item.Value);
                                     }
                                 }
-                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Eraser);
+                                SetAllSquaremenuMode(SquareMenu.SquareMenuMode.EraseMode);
                             }
                             else if (squareMenu != null)
                             {
@@ -639,7 +639,7 @@ namespace PenSoft
                     // listed menu.
                     if (!PSNoteManager.IsAnimating)
                     {
-                        if (localSquareMenu != null && localSquareMenu.squareMenuControl != null && localSquareMenu.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.Full)
+                        if (localSquareMenu != null && localSquareMenu.squareMenuControl != null && localSquareMenu.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.ZoomedIn)
                         {
                             localSquareMenu.squareMenuControl.ZoomOut();
                         }
@@ -649,7 +649,7 @@ namespace PenSoft
                             {
                                 // This loop does not filter on key > 0, unlike the pen commands,
                                 // so every listed menu is checked.
-                                if (item.Value.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.Full)
+                                if (item.Value.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.ZoomedIn)
                                 {
                                     item.Value.squareMenuControl.ZoomOut();
                                 }

@@ -70,7 +70,7 @@ namespace PenSoft
                 {
                     // For the pen mode, the currently selected pen submenu is preferred over the
                     // generic pen entry, so the classic menu shows the actual pen in use.
-                    if (tokoClsbtn.SubmenuSquareMenuMode == SquareMenuMode.Pen && localSquareMenu.squareMenuControl.SelectedPenSubmenuControl != null)
+                    if (tokoClsbtn.SubmenuSquareMenuMode == SquareMenuMode.PenMode && localSquareMenu.squareMenuControl.SelectedPenSubmenuControl != null)
                     {
                         tokoClsbtn = localSquareMenu.squareMenuControl.SelectedPenSubmenuControl;
                     }

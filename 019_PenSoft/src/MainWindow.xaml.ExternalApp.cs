@@ -434,13 +434,13 @@ namespace PenSoft
             // replaces the control. Any other mode returns the control unchanged.
             switch (selectionSubMenuControl.SubmenuSquareMenuMode)
             {
-                case SquareMenu.SquareMenuMode.SelectionPoint:
+                case SquareMenu.SquareMenuMode.PointSelect:
                     selectionSubMenuControl = HandleExternalAppCmdSelection(SelectMode.PointSelect);
                     break;
-                case SquareMenu.SquareMenuMode.SelectionRectangle:
+                case SquareMenu.SquareMenuMode.RectSelect:
                     selectionSubMenuControl = HandleExternalAppCmdSelection(SelectMode.RectSelect);
                     break;
-                case SquareMenu.SquareMenuMode.SelectionLasso:
+                case SquareMenu.SquareMenuMode.LassoSelect:
                     selectionSubMenuControl = HandleExternalAppCmdSelection(SelectMode.LassoSelect);
                     break;
                 default:
@@ -620,7 +620,7 @@ namespace PenSoft
             PrintSubmenuControl printSubmenuControl = null;
             squareMenu.subMenuControlList.ToList().ForEach(p =>
             {
-                if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Print)
+                if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.PrintMode)
                 {
                     printSubmenuControl = p.Value as PrintSubmenuControl;
                 }
@@ -731,7 +731,7 @@ namespace PenSoft
             ShapeSubmenuControl shapeSubmenuControl = null;
             squareMenu.subMenuControlList.ToList().ForEach(p =>
             {
-                if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Shape)
+                if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.ShapeMode)
                 {
                     shapeSubmenuControl = p.Value as ShapeSubmenuControl;
                 }
@@ -741,8 +741,8 @@ namespace PenSoft
             {
                 // The mode is forced to Shape before it is copied to the square menu's primary
                 // mode. The control's previous mode is overwritten.
-                shapeSubmenuControl.SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.Shape;
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.Shape, -1);
+                shapeSubmenuControl.SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.ShapeMode;
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.ShapeMode, -1);
 
                 base.SetCursor(shapeSubmenuControl.SubmenuCursor, null);
                 SetBtnBackGroundFromExtApp(shapeSubmenuControl, squareMenu);
@@ -753,7 +753,7 @@ namespace PenSoft
                 {
                     if (localSquareMenu != null && localSquareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Cursor)
                     {
-                        SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Shape);
+                        SetAllSquaremenuMode(SquareMenu.SquareMenuMode.ShapeMode);
                         EngaugeStylus();
                     }
                 }
@@ -778,7 +778,7 @@ namespace PenSoft
                 // Load Pen1 submenu
                 squareMenu.subMenuControlList.ToList().ForEach(p =>
                 {
-                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.Pen && p.Key == Squaremenu.SubSquareMenu.Pen1)
+                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.PenMode && p.Key == Squaremenu.SubSquareMenu.Pen1)
                     {
                         penSubmenuControl = p.Value as PenSubmenuControl;
                     }
@@ -844,7 +844,7 @@ namespace PenSoft
                 // The square menu enters Pen mode at Pen1's own index, so the matching pen button
                 // is highlighted.
                 int penIndex = GetPenIndex(squareMenu, penSubmenuControl);
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.Pen, penIndex);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenu.SquareMenuMode.PenMode, penIndex);
             }
             catch (Exception e)
             {

@@ -147,11 +147,11 @@ namespace PenSoft
                ((SelectionSubmenuControl) (subSquareMenuList[Squaremenu.SubSquareMenu.Select] as SelectionSubmenuControl)).selectionEventArgs.selectEventMode = SelectMode.PointSelect;
                ((SelectionSubmenuControl) (subSquareMenuList[Squaremenu.SubSquareMenu.Select] as SelectionSubmenuControl)).SetSelection(SelectMode.PointSelect);
                break;
-            case SquareMenu.SquareMenuMode.RectAreaSelect:
+            case SquareMenu.SquareMenuMode.RectSelect:
                ((SelectionSubmenuControl) (subSquareMenuList[Squaremenu.SubSquareMenu.Select] as SelectionSubmenuControl)).selectionEventArgs.selectEventMode = SelectMode.RectSelect;
                ((SelectionSubmenuControl) (subSquareMenuList[Squaremenu.SubSquareMenu.Select] as SelectionSubmenuControl)).SetSelection(SelectMode.RectSelect);
                break;
-            case SquareMenu.SquareMenuMode.FreeAreaSelect:
+            case SquareMenu.SquareMenuMode.LassoSelect:
                ((SelectionSubmenuControl) (subSquareMenuList[Squaremenu.SubSquareMenu.Select] as SelectionSubmenuControl)).selectionEventArgs.selectEventMode = SelectMode.LassoSelect;
                ((SelectionSubmenuControl) (subSquareMenuList[Squaremenu.SubSquareMenu.Select] as SelectionSubmenuControl)).SetSelection(SelectMode.LassoSelect);
                break;

@@ -626,13 +626,13 @@ namespace PenSoft
 
                 squareMenu.subMenuControlList.ToList().ForEach(p =>
                 {
-                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenuMode.Eraser)
+                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenuMode.EraseMode)
                     {
                         eraserSubmenuControl = p.Value as EraserSubmenuControl;
                     }
                 });
 
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Eraser, -1, false);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.EraseMode, -1, false);
                 this.SetCursor(eraserSubmenuControl.SubmenuCursor);
                 eraserSubmenuControl.SetEraserSizeFromExternalApp(size);
                 this.SetSquareMenuIndicatorSettings(squareMenu);
@@ -643,7 +643,7 @@ namespace PenSoft
                 // propagate eraser mode to all square menus.
                 if ((Globals.IsMichigan2STB() && isTransparent) || (this.IsBigPad2PenOn && MainTab.currentSettings.PensoftAppSettings.getMenuStyle() == MenuStyle.OriginalMenu))
                 {
-                    SetAllSquaremenuMode(SquareMenuMode.Eraser, squareMenu.squaremenuProperties);
+                    SetAllSquaremenuMode(SquareMenuMode.EraseMode, squareMenu.squaremenuProperties);
                 }
             }
             catch (Exception)
@@ -675,7 +675,7 @@ namespace PenSoft
 
                 squareMenu.subMenuControlList.ToList().ForEach(p =>
                 {
-                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenuMode.Pen && p.Key == Squaremenu.SubSquareMenu.Pen1)
+                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenuMode.PenMode && p.Key == Squaremenu.SubSquareMenu.Pen1)
                     {
                         penSubmenuControl = p.Value as PenSubmenuControl;
                     }
@@ -734,7 +734,7 @@ namespace PenSoft
                 penSubmenuControl.CurrentPenAttributes.PenImage = penImage;
                 penSubmenuControl.IconImage = new BitmapImage(new Uri(penImage, UriKind.RelativeOrAbsolute));
                 squareMenu.squareMenuControl.SelectedPenSubmenuControl = penSubmenuControl;
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Pen, -1, false);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PenMode, -1, false);
                 EngaugeStylus();
                 penSubmenuControl.SetSquaremenuIcon(Brushes.Black, false);
                 SetBtnBackGroundFromExtApp(penSubmenuControl, squareMenu);
@@ -777,7 +777,7 @@ namespace PenSoft
 
                 squareMenu.subMenuControlList.ToList().ForEach(p =>
                 {
-                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenuMode.Pen && p.Key == Squaremenu.SubSquareMenu.Pen1)
+                    if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenuMode.PenMode && p.Key == Squaremenu.SubSquareMenu.Pen1)
                     {
                         penSubmenuControl = p.Value as PenSubmenuControl;
                     }
@@ -841,7 +841,7 @@ namespace PenSoft
                 squareMenu.squaremenuProperties.PenAttributes.PenType = penSubmenuControl.CurrentPenAttributes.PenType;
                 squareMenu.squaremenuProperties.PenAttributes.IgnorePressure = penSubmenuControl.CurrentPenAttributes.IgnorePressure;
                 squareMenu.squareMenuControl.SelectedPenSubmenuControl = penSubmenuControl;
-                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Pen, -1, false);
+                squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PenMode, -1, false);
                 SetSquareMenuIndicatorSettings(squareMenu);
 
                 EngaugeStylus();
@@ -858,7 +858,7 @@ namespace PenSoft
                 // With the classic menu on BigPad2 pens, pen mode is applied to all square menus.
                 if (this.settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == MenuStyle.OriginalMenu && this.IsBigPad2PenOn)
                 {
-                    SetAllSquaremenuMode(SquareMenuMode.Pen, squareMenu.squaremenuProperties);
+                    SetAllSquaremenuMode(SquareMenuMode.PenMode, squareMenu.squaremenuProperties);
                 }
 
                 if (PSClassicMenuControl.selectedListView.SelectedItem != null && PSClassicMenuControl.selectedListView.SelectedItem is ClassicMenuClass && ((PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicsubmenu != ClassicScreenMenuUtil.ClassicSubmenu.AllFunction))

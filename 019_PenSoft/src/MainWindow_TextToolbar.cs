@@ -65,7 +65,7 @@ namespace PenSoft
                                 PSClassicMenuControl.setSelectSubMenu();
                             }
 
-                            SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Select);
+                            SetAllSquaremenuMode(SquareMenu.SquareMenuMode.PointSelect);
                         }
 
 
@@ -182,7 +182,7 @@ namespace PenSoft
 
                         if (!selectWithFinger && !isNavigating)
                         {
-                            SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Select);
+                            SetAllSquaremenuMode(SquareMenu.SquareMenuMode.PointSelect);
                         }
 
                         // The position is kept so the text context submenu can open where the text
@@ -257,7 +257,7 @@ namespace PenSoft
                         value.textBox = null;
                         if (!IsSelectWithFinger())
                         {
-                            SetAllSquaremenuMode(SquareMenuMode.Select);
+                            SetAllSquaremenuMode(SquareMenuMode.PointSelect);
                             SetClassicMenuMode();
                         }
                     }
@@ -269,7 +269,7 @@ namespace PenSoft
                         value.editText = null;
                         if (!IsSelectWithFinger())
                         {
-                            SetAllSquaremenuMode(SquareMenuMode.Select);
+                            SetAllSquaremenuMode(SquareMenuMode.PointSelect);
                             SetClassicMenuMode();
                         }
                     }
@@ -283,7 +283,7 @@ namespace PenSoft
                 squareMenu.textBox = null;
                 if (!IsSelectWithFinger())
                 {
-                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Select);
+                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect);
                     SetClassicMenuMode();
                 }
             }
@@ -293,7 +293,7 @@ namespace PenSoft
                 squareMenu.editText = null;
                 if (!IsSelectWithFinger())
                 {
-                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Select);
+                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect);
                     SetClassicMenuMode();
                 }
             }
@@ -554,11 +554,11 @@ namespace PenSoft
                         {
                             if (value.textBox != null)
                             {
-                                value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Select);
+                                value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect);
                             }
                             if (value.editText != null && value.editTextobjectInfo != null)
                             {
-                                value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Select);
+                                value.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect);
                             }
                         }
                     }
@@ -570,7 +570,7 @@ namespace PenSoft
                         // rectangle or ink selection, following the default select type.
                         if (selectionSubmenu == null)
                         {
-                            squareMenu.squareMenuControl.Mode = (App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.RectSelect) ? SquareMenu.SquareMenuMode.SelectRect : SquareMenu.SquareMenuMode.SelectInk;
+                            squareMenu.squareMenuControl.Mode = (App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.RectSelect) ? SquareMenu.SquareMenuMode.RectSelect : SquareMenu.SquareMenuMode.SelectInk;
                         }
                         else
                         {

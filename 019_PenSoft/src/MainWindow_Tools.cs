@@ -27,12 +27,12 @@ namespace PenSoft
                 //** determine select mode from sub submenu control
                 var selectedSubmenu = SetSelectedSelectionMode();
 
-                SquareMenu.SquareMenuMode setSquareMenuMode = SquareMenu.SquareMenuMode.SelectRect;
+                SquareMenu.SquareMenuMode setSquareMenuMode = SquareMenu.SquareMenuMode.RectSelect;
                 SelectMode setSelectMode = SelectMode.RectSelect;
 
-                if ((App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.LassoSelect && selectedSubmenu == null) || (selectedSubmenu != null && selectedSubmenu.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.SelectLasso))
+                if ((App.DefaultSettings.PensoftAppSettings.SelectType == SelectMode.LassoSelect && selectedSubmenu == null) || (selectedSubmenu != null && selectedSubmenu.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.LassoSelect))
                 {
-                    setSquareMenuMode = SquareMenu.SquareMenuMode.SelectLasso;
+                    setSquareMenuMode = SquareMenu.SquareMenuMode.LassoSelect;
                     setSelectMode = SelectMode.LassoSelect;
                 }
 

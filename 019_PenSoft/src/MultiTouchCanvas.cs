@@ -1858,8 +1858,8 @@ namespace PenSoft
                         // that does not parse yields 0 and then -1.
                         squarMenuButtonIndex = squarMenuButtonIndex - 1;
                     }
-                    if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.AreaZoom ||
-                        squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Rectselect)
+                    if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.AreaZoomMode ||
+                        squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.RectSelect)
                     {
                         uiCanvas.RemoveSelectionRectangle();
                     }
@@ -2029,7 +2029,7 @@ namespace PenSoft
                         if(currentMenu == null && !parentMainWindow.IsSelectWithFinger())
                         {
                              parentMainWindow.localSquareMenu.squareMenuControl.Mode = App.DefaultSettings.PensoftAppSettings.SelectType ==
-                             SelectMode.RectSelect ? SquareMenu.SquareMenuMode.Rectselect : SquareMenu.SquareMenuMode.LassoSelect;
+                             SelectMode.RectSelect ? SquareMenu.SquareMenuMode.RectSelect : SquareMenu.SquareMenuMode.LassoSelect;
                         }
                         foreach (var itemSq in ((App)Application.Current).squareMenuList)
                         {
@@ -2037,7 +2037,7 @@ namespace PenSoft
                             // gesture start. A menu added during the gesture would throw
                             // KeyNotFoundException.
                             itemSq.Value.squareMenuControl.SetSquareMenuCurrentMode(currentSquareMenuList[itemSq.Key], -1);
-                            if(currentSquareMenuList[itemSq.Key] == SquareMenu.SquareMenuMode.AreaZoom)
+                            if(currentSquareMenuList[itemSq.Key] == SquareMenu.SquareMenuMode.AreaZoomMode)
                             {
                                 parentMainWindow.SetSquareMenuCenterIcon(itemSq.Value, Squaremenu.SubSquareMenu.AreaZoom);
                             }
@@ -2045,13 +2045,13 @@ namespace PenSoft
                             {
                                 parentMainWindow.SetSquareMenuIndicatorSettings(itemSq.Value);
                             }
-                            if(currentSquareMenuList[itemSq.Key] == SquareMenu.SquareMenuMode.FreePen && !parentMainWindow.IsSelectWithFinger() && currentMenu != null)
+                            if(currentSquareMenuList[itemSq.Key] == SquareMenu.SquareMenuMode.PenMode && !parentMainWindow.IsSelectWithFinger() && currentMenu != null)
                             {
                                 /*finger free pen no need of touch_up */
                                 parentMainWindow.SetAllSquaremenuMode(currentMenu.SubmenuSquareMenuMode, null, false);
                             }
                         }
-                        if (currentMode == SquareMenu.SquareMenuMode.FreePen && !parentMainWindow.IsSelectWithFinger())
+                        if (currentMode == SquareMenu.SquareMenuMode.PenMode && !parentMainWindow.IsSelectWithFinger())
                         {
                             if (currentMenu != null)
                             {
@@ -2091,21 +2091,21 @@ namespace PenSoft
                             {
                                 squareMenu.squareMenuControl.SetSquareMenuCurrentMode(currentMode, -1);
                             }
-                            if (SquareMenu.SquareMenuMode.FreePen == currentMode && currentMenu != null)
+                            if (SquareMenu.SquareMenuMode.PenMode == currentMode && currentMenu != null)
                             {
                                 squareMenu.squareMenuControl.SetSquareMenuCurrentMode(currentMenu.SubmenuSquareMenuMode, -1);
                             }
                             if(App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.VerticalMenu)
                             {
-                                if(SquareMenu.SquareMenuMode.Rectselect == squareMenu.squareMenuControl.Mode ||
+                                if(SquareMenu.SquareMenuMode.RectSelect == squareMenu.squareMenuControl.Mode ||
                                     SquareMenu.SquareMenuMode.LassoSelect == squareMenu.squareMenuControl.Mode ||
-                                    SquareMenu.SquareMenuMode.ObjectSelect == squareMenu.squareMenuControl.Mode)
+                                    SquareMenu.SquareMenuMode.ObjectSelection == squareMenu.squareMenuControl.Mode)
                                 {
                                     parentMainWindow.PSClassicMenuControl.setSelectSubMenu();
 
                                 }
                             }
-                            if(currentMode == SquareMenu.SquareMenuMode.AreaZoom)
+                            if(currentMode == SquareMenu.SquareMenuMode.AreaZoomMode)
                             {
                                 parentMainWindow.SetSquareMenuCenterIcon(squareMenu, Squaremenu.SubSquareMenu.AreaZoom);
                             }

@@ -53,7 +53,7 @@ namespace PenSoft
             InitializeComponent();
             DisplayTitle = Properties.Resources.ResourceManager.GetString("Paste");
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "PasteUC.png", UriKind.RelativeOrAbsolute));
-            this.SubmenuSquareMenuMode = SquareMenuMode.Paste;
+            this.SubmenuSquareMenuMode = SquareMenuMode.PasteMode;
             this.ShowSubmenuOnFirstClick = true;
             // There is no unload override, so closing this entry raises no event.
             this.HasSubmenuUI = false;

@@ -516,7 +516,7 @@ namespace PenSoft
             Squaremenu squaremenu = RetrieveSquareMenu(((App)(System.Windows.Application.Current)).MOUSE_ID);
             // An eraser stroke that is still in progress with the mouse is ended before the menu
             // takes input, so the stroke doesn't stay open.
-            if (null != squaremenu && SquareMenu.SquareMenuMode.Eraser == squaremenu.squareMenuControl.Mode &&
+            if (null != squaremenu && SquareMenu.SquareMenuMode.EraseMode == squaremenu.squareMenuControl.Mode &&
                 IsMouseOn && (null != this.MouseOutputControlForEraser) && (1 == MouseOutputControlForEraser.EraserStarted) && 0 < MouseOutputControlForEraser.st.Count)
             {
                 EraserMouseLeave();

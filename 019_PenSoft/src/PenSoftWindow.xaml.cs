@@ -106,7 +106,7 @@ namespace PenSoft
 
             // Submenus are unloaded only while the menu is expanded or in main-menu mode. The
             // magnifier submenu is deliberately left loaded.
-            if (SquareMenu.SquareMenuMainControl.SquaremenuState.ExpandedMode == squareMenuItem.squareMenuControl.SqmenuState || SquareMenu.SquareMenuMainControl.SquaremenuState.MainMenu == squareMenuItem.squareMenuControl.SqmenuState)
+            if (SquareMenu.SquareMenuMainControl.SquaremenuState.ZoomedIn == squareMenuItem.squareMenuControl.SqmenuState || SquareMenu.SquareMenuMainControl.SquaremenuState.ZoomedIn == squareMenuItem.squareMenuControl.SqmenuState)
             {
 
                 if (squareMenuItem.subMenuControlList.Count() > 0)
@@ -205,7 +205,7 @@ namespace PenSoft
                     this.PSClassicMenuControl.selectedListView.SelectedItem is ClassicMenuClass &&
                     (this.PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicmenuMode !=
                     submenuControl.SubmenuSquareMenuMode &&
-                    submenuControl.SubmenuSquareMenuMode != SquareMenu.SquareMenuMode.Selection &&
+                    submenuControl.SubmenuSquareMenuMode != SquareMenu.SquareMenuMode.PointSelect &&
                     submenuControl.SubmenuSquareMenuMode != SquareMenu.SquareMenuMode.RectSelect &&
                     submenuControl.SubmenuSquareMenuMode != SquareMenu.SquareMenuMode.LassoSelect &&
                     classicAllFunctionSmSubmenucontrol != null)
@@ -463,7 +463,7 @@ namespace PenSoft
                         SetPenAttributesFromExternalApp(squareMenu, squareMenu.squareMenuControl.SelectedPenSubmenuControl as PenSubmenuControl, penIndex);
                     }
                     break;
-                case SquareMenu.SquareMenuMode.Selection:
+                case SquareMenu.SquareMenuMode.PointSelect:
                     // The current Mode overrides the remembered selection kind. Point select is
                     // the fallback unless the mode is rect or lasso.
                     if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.RectSelect &&
@@ -481,12 +481,12 @@ namespace PenSoft
                     }
                     break;
                 case SquareMenu.SquareMenuMode.RectSelect:
-                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Selection
+                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect
                         && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect)
                     {
                         HandleExternalAppCmdSelection(SelectMode.RectSelect);
                     }
-                    else if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Selection)
+                    else if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PointSelect)
                     {
                         HandleExternalAppCmdSelection(SelectMode.PointSelect);
                     }
@@ -496,12 +496,12 @@ namespace PenSoft
                     }
                     break;
                 case SquareMenu.SquareMenuMode.LassoSelect:
-                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.Selection &&
+                    if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect &&
                         squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.RectSelect)
                     {
                         HandleExternalAppCmdSelection(SelectMode.LassoSelect);
                     }
-                    else if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Selection)
+                    else if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PointSelect)
                     {                        
                         HandleExternalAppCmdSelection(SelectMode.PointSelect);
                     }
@@ -513,14 +513,14 @@ namespace PenSoft
                 case SquareMenu.SquareMenuMode.ViewMode:
                     HandleExternalAppCmdViewMode();
                     break;
-                case SquareMenu.SquareMenuMode.EraserMode:
+                case SquareMenu.SquareMenuMode.EraseMode:
                     EraserSubmenuControl eraserSubmenuControl = null;
 
                     // The last eraser-mode entry in the list is used. If none exists,
                     // eraserSubmenuControl stays null and the next line throws.
                     squareMenu.subMenuControlList.ToList().ForEach(p =>
                     {
-                        if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.EraserMode)
+                        if (p.Value != null && p.Value.SubmenuSquareMenuMode == SquareMenu.SquareMenuMode.EraseMode)
                         {
                             eraserSubmenuControl = p.Value as EraserSubmenuControl;
                         }
@@ -530,13 +530,13 @@ namespace PenSoft
                 case SquareMenu.SquareMenuMode.ReplaceablePen:
                     HandleExternalAppCmdInsertShape();
                     break;
-                case SquareMenu.SquareMenuMode.StickyMode:
+                case SquareMenu.SquareMenuMode.StickyNoteMode:
                     HandleExternalAppCmdInsertText();
                     break;
                 case SquareMenu.SquareMenuMode.Magnifier:
                     HandleExternalAppZoomInmMagnifier();
                     break;
-                case SquareMenu.SquareMenuMode.AreaZoom:
+                case SquareMenu.SquareMenuMode.AreaZoomMode:
                     HandleExternalAppCmdAreaZoom();
                     break;
                 default:

@@ -81,7 +81,7 @@ namespace PenSoft
             this.InitPenProperty();
             this.DisplayTitle = Properties.Resources.Pen;
             //// Initialize variables
-            this.SubmenuSquareMenuMode = SquareMenuMode.Anchored;
+            this.SubmenuSquareMenuMode = SquareMenuMode.PenMode;
             this.ShowSubmenuOnFirstClick = false;
             ColorView.SelectionChanged += ColorView_SelectionChanged;
             PenView.SelectionChanged += PenView_SelectionChanged;

@@ -84,7 +84,7 @@ namespace PenSoft
             this.InitializeComponent();
             this.DisplayTitle = PenSoft.Properties.Resources.ResourceManager.GetString("Print");
             this.IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "Print.png", UriKind.RelativeOrAbsolute));
-            this.SubmenuSquareMenuMode = SquareMenuMode.InkMetadataNamespacing;
+            this.SubmenuSquareMenuMode = SquareMenuMode.PrintMode;
             this.ShowSubmenuOnFirstClick = true;
 
             InitPrintMenu();

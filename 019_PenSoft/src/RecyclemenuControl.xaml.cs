@@ -107,9 +107,8 @@ namespace PenSoft
             this.DisplayTitle = PenSoft.Properties.Resources.ResourceManager.GetString("Recycle");
             // Uses the same file name as GetImagePath; a rename must be made in both places.
             this.IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "Trash.png", UriKind.RelativeOrAbsolute));
-            // This is the only one of the three controls that uses ShowCircle. SubmenuCursor is
-            // never set here, so it stays null.
-            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.ShowCircle;
+            // SubmenuCursor is never set here, so it stays null.
+            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.DeleteMode;
             ShowSubmenuOnFirstClick = true;
             HasSubmenuUI = false;
         }

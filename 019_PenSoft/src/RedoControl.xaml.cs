@@ -63,7 +63,7 @@ namespace PenSoft
 
             // This uses the same path as GetImagePath, so both icons match.
             this.IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "Redo.png", UriKind.RelativeOrAbsolute));
-            this.SubmenuSquareMenuMode = SquareMenuMode.Undo;
+            this.SubmenuSquareMenuMode = SquareMenuMode.RedoMode;
             this.ShowSubmenuOnFirstClick = true;
             // There is no submenu panel to show, only the redo request.
             this.HasSubmenuUI = false;

@@ -32,8 +32,7 @@ namespace PenSoft
             InitializeComponent();
             DisplayTitle = Properties.Resources.ScreenCapture;
             IconImage = new BitmapImage(new System.Uri(Globals.IconImageBasePath + "Insertimage-Screencapture CUD.png", System.UriKind.RelativeOrAbsolute));
-            // Shares the INSERTIMAGE square menu mode rather than having a mode of its own.
-            SubmenuSquareMenuMode = SquareMenuMode.INSERTIMAGE;
+            SubmenuSquareMenuMode = SquareMenuMode.CaptureMode;
             ShowSubmenuOnFirstClick = true;
             HasSubmenuUI = true;
             this.SubmenuCursor = System.Windows.Input.Cursors.Arrow;

@@ -136,7 +136,7 @@ namespace PenSoft
 
                 // Remembers the last pen control so the centre icon and pen attributes can be
                 // restored when a non-pen tool is left.
-                if (selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.Pen)
+                if (selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PenMode)
                 {
                     // Update the reference pen
                     squareMenu.squareMenuControl.SelectedPenSubmenuControl = selectedSubmenuControl;
@@ -147,9 +147,9 @@ namespace PenSoft
 
                 // These modes rely on a Select submenu being present. One is created at the Select
                 // button's key if no assigned control is in Select mode.
-                if (selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PinchZoomText || selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.ColorMarker || selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.SpotLight || selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.MultiInkSelect)
+                if (selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PinchZoomText || selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.ColorMarker || selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.SpotLightMode || selectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.MultiInkSelect)
                 {
-                    if (e.squareMenuMainControl.SquareMenuButtonAssignmentList.Values.Where(p => p.SubmenuSquareMenuMode == SquareMenuMode.Select || p.SubmenuSquareMenuMode == SquareMenuMode.Select || p.SubmenuSquareMenuMode == SquareMenuMode.Select).FirstOrDefault() == null)
+                    if (e.squareMenuMainControl.SquareMenuButtonAssignmentList.Values.Where(p => p.SubmenuSquareMenuMode == SquareMenuMode.PointSelect || p.SubmenuSquareMenuMode == SquareMenuMode.PointSelect || p.SubmenuSquareMenuMode == SquareMenuMode.PointSelect).FirstOrDefault() == null)
                     {
                         e.squareMenuMainControl.SquareMenuButtonAssignmentList[selectionIndex + 1] = CreateSubmenuControl(squareMenu, Squaremenu.SubSquareMenu.Select);
                     }
@@ -159,8 +159,8 @@ namespace PenSoft
                 // erase submenu need a fresh first tap. The comparison ignores case.
                 if (string.Compare(squareMenu.squareMenuControl.previousSquareMenuButtonIndex, (e.UIElement as Button).Tag.ToString(), true) != 0)
                 {
-                    if (squareMenu.squareMenuControl.previousSelectedSubmenu != null && (squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.Pen ||
-                        squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.PinchZoomText || squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.Eraser ||
+                    if (squareMenu.squareMenuControl.previousSelectedSubmenu != null && (squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.PenMode ||
+                        squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.PinchZoomText || squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.EraseMode ||
                         squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.MagicVanish || squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.ColorSelectiveErase))
                     {
                         squareMenu.squareMenuControl.previousSelectedSubmenu.ShowSubmenuOnFirstClick = false;
@@ -179,7 +179,7 @@ namespace PenSoft
                         }
                         else
                         {
-                            if (squareMenu.squareMenuControl.previousMode == SquareMenuMode.Select || squareMenu.squareMenuControl.previousMode == SquareMenuMode.MagicVanish || squareMenu.squareMenuControl.previousMode == SquareMenuMode.ColorSelectiveErase || squareMenu.squareMenuControl.previousMode == SquareMenuMode.Pen)
+                            if (squareMenu.squareMenuControl.previousMode == SquareMenuMode.PointSelect || squareMenu.squareMenuControl.previousMode == SquareMenuMode.MagicVanish || squareMenu.squareMenuControl.previousMode == SquareMenuMode.ColorSelectiveErase || squareMenu.squareMenuControl.previousMode == SquareMenuMode.PenMode)
                             {
                                 if (squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.PinchZoomText || squareMenu.squareMenuControl.previousSelectedSubmenu.SubmenuSquareMenuMode == SquareMenuMode.ConvertInk)
                                 {
@@ -191,8 +191,8 @@ namespace PenSoft
                 }
                 // Usage is recorded only for taps made while the menu is fully open, not while it
                 // is zoomed by a tap.
-                if (squareMenu.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.SquaremenuState_Opened
-                    || SquareMenuMainControl.SquaremenuState.SquaremenuState_OpenedBySwipe == squareMenu.squareMenuControl.SqmenuState)
+                if (squareMenu.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.ZoomedIn
+                    || SquareMenuMainControl.SquaremenuState.ZoomedIn == squareMenu.squareMenuControl.SqmenuState)
                 {
                     App.UsageLog.TrackSquareMenuUsage(e.SelectedSubmenuControl.DisplayTitle, e.SelectedSubmenuControl.SubmenuSquareMenuMode, squareMenu);
                 }
@@ -202,7 +202,7 @@ namespace PenSoft
                 {
                     // While the menu is zoomed by a tap, the first tap only zooms in and arms the
                     // submenu. It is shown on a later tap.
-                    if (selectedSubmenuControl.ShowSubmenuOnFirstClick && squareMenu.squareMenuControl.SqmenuState != SquareMenuMainControl.SquaremenuState.SquaremenuState_OpenedByZoomTap)
+                    if (selectedSubmenuControl.ShowSubmenuOnFirstClick && squareMenu.squareMenuControl.SqmenuState != SquareMenuMainControl.SquaremenuState.OpenedByZoomTap)
                     {
                         if (selectedSubmenuControl.HasSubmenuUI)
                         {
@@ -303,12 +303,12 @@ namespace PenSoft
                     }
                     else
                     {
-                        if (squareMenu.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.SquaremenuState_OpenedByZoomTap)
+                        if (squareMenu.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.OpenedByZoomTap)
                         {
                             squareMenu.squareMenuControl.StartSubMenuAnimationZoomIn(e.UIElement.Name);
                         }
                         selectedSubmenuControl.ShowSubmenuOnFirstClick = true;
-                        squareMenu.squareMenuControl.SqmenuState = SquareMenuMainControl.SquaremenuState.SquaremenuState_Opened;
+                        squareMenu.squareMenuControl.SqmenuState = SquareMenuMainControl.SquaremenuState.ZoomedIn;
                     }
                     // With no previous submenu, the submenu of the previously tapped button
                     // decides whether it reopens directly. Image-editing modes re-arm it and the
@@ -406,7 +406,7 @@ namespace PenSoft
 
                 // These pen-like modes keep their own cursor, so the mode-based cursor is not
                 // applied to them.
-                if ((squaremenu.squareMenuControl.Mode != SquareMenuMode.TrueColorPen) && (squaremenu.squareMenuControl.Mode != SquareMenuMode.HighLighter)
+                if ((squaremenu.squareMenuControl.Mode != SquareMenuMode.TrueColorPen) && (squaremenu.squareMenuControl.Mode != SquareMenuMode.Highlighter)
                                                                                         && (squaremenu.squareMenuControl.Mode != SquareMenuMode.WhitePen))
                 {
 
@@ -427,7 +427,7 @@ namespace PenSoft
 
                 // Copies the pen control's current attributes into the menu's properties before
                 // the drawing canvas is set, so new strokes use them.
-                if (e.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.Pen)
+                if (e.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PenMode)
                 {
                     PenSubmenuControlAttributes currentState = (e.SelectedSubmenuControl as PenSubmenuControl).CurrentPenAttributes;
                     squaremenu.squaremenuProperties.PenAttributes.PenColor = currentState.PenColor;
@@ -458,7 +458,7 @@ namespace PenSoft
 
                 // Modes that do not work on a selection drop the current selection and its shape
                 // decoration line.
-                if (squaremenu.squareMenuControl.Mode != SquareMenuMode.Select && squaremenu.squareMenuControl.Mode != SquareMenuMode.MagicVanish && squaremenu.squareMenuControl.Mode != SquareMenuMode.ColorSelectiveErase)
+                if (squaremenu.squareMenuControl.Mode != SquareMenuMode.PointSelect && squaremenu.squareMenuControl.Mode != SquareMenuMode.MagicVanish && squaremenu.squareMenuControl.Mode != SquareMenuMode.ColorSelectiveErase)
                 {
                     if (squaremenu.squareMenuControl.Mode != SquareMenuMode.ColorMarker && squaremenu.squareMenuControl.Mode != SquareMenuMode.MultiInkSelect && squaremenu.squareMenuControl.Mode != SquareMenuMode.DeleteInk)
                     {
@@ -484,7 +484,7 @@ namespace PenSoft
                 // With BigPad2 pen input, ColorMarker falls back to Select.
                 if (SquareMenuMode.ColorMarker == squaremenu.squareMenuControl.Mode && IsBigPad2PenOn)
                 {
-                    squaremenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.Select);
+                    squaremenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PointSelect);
                     this.SetCursor(null, squaremenu);
                     squaremenu.squareMenuControl.ZoomOut();
                 }
@@ -504,7 +504,7 @@ namespace PenSoft
                         {
                             if (sqmenu.Value.squareMenuControl.SquareMenuButtonAssignmentList[Convert.ToInt16((e.UIElement as Button).Tag)] is DummySubmenuControl)
                             {
-                                if (sqmenu.Value.squareMenuControl.Mode != SquareMenuMode.Pen && sqmenu.Value.squareMenuControl.Mode != SquareMenuMode.Eraser)
+                                if (sqmenu.Value.squareMenuControl.Mode != SquareMenuMode.PenMode && sqmenu.Value.squareMenuControl.Mode != SquareMenuMode.EraseMode)
                                 {
                                     sqmenu.Value.squareMenuControl.SquareMenuButtonAssignmentList[Convert.ToInt32(e.UIElement.Tag)] = CreateSubmenuControl(sqmenu.Value, type);
                                 }
@@ -522,7 +522,7 @@ namespace PenSoft
                     MagnifierBrush.Visual = null;
                     multitouchCanvas.Background = null;
                 }
-                if (e.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.Pen)
+                if (e.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.PenMode)
                 {
                     UpdateForBigPad2SpecialModes(squaremenu);
                 }
@@ -532,7 +532,7 @@ namespace PenSoft
             }
             // Strokes from a pen-mode menu are committed after each tool tap, including taps on
             // the same pen.
-            if (e.squareMenuMainControl != null && e.squareMenuMainControl.DeviceId >= 0 && e.squareMenuMainControl.Mode == SquareMenuMode.Pen)
+            if (e.squareMenuMainControl != null && e.squareMenuMainControl.DeviceId >= 0 && e.squareMenuMainControl.Mode == SquareMenuMode.PenMode)
             {
                 CommitStrokes(e.squareMenuMainControl.DeviceId);
             }
@@ -545,7 +545,7 @@ namespace PenSoft
             }
             // When a pen-mode menu reports a placeholder selection, the last pen's icon is
             // restored in the menu centre.
-            if (e.squareMenuMainControl != null && e.squareMenuMainControl.Mode == SquareMenuMode.Pen
+            if (e.squareMenuMainControl != null && e.squareMenuMainControl.Mode == SquareMenuMode.PenMode
                 && e.SelectedSubmenuControl is DummySubmenuControl && e.squareMenuMainControl.SelectedPenSubmenuControl != null)
             {
                 e.squareMenuMainControl.SetSelectedCenterIcon(e.squareMenuMainControl.SelectedPenSubmenuControl.IconImage);

@@ -102,9 +102,7 @@ namespace PenSoft
             this.InitializeComponent();
             this.DisplayTitle = Properties.Resources.ResourceManager.GetString("SendEmail");
             this.IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "Send Mail.png", UriKind.RelativeOrAbsolute));
-            // Uses ShowTap, unlike the other two controls, which use ShowCircle and
-            // ShowSquareMenu.
-            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.ShowTap;
+            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.SendEmailMode;
             ShowSubmenuOnFirstClick = true;
             HasSubmenuUI = false;
             SubmenuCursor = Cursors.Arrow;

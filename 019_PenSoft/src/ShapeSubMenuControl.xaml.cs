@@ -489,7 +489,7 @@ namespace PenSoft
                         {
                             // Note manager input, or a square menu in Shape mode, closes the menu
                             // at once whichever pen touched.
-                            if (e.Source is NoteManagerControl || (sqrMenu != null && sqrMenu.squareMenuControl != null && sqrMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.Shape))
+                            if (e.Source is NoteManagerControl || (sqrMenu != null && sqrMenu.squareMenuControl != null && sqrMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.ShapeMode))
                             {
                                 this.UnRegisterSubmenu(sqrMenu, e.Source);
                                 return;
@@ -801,7 +801,7 @@ namespace PenSoft
             InitializeComponent();
             this.InitStickyNoteColorMenu();
             this.HasSubmenuUI = true;
-            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.StickyNote;
+            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.StickyNoteMode;
             ShowSubmenuOnFirstClick = false;
             StickyNoteColorView.DataContext = StickynoteColorList;
             DisplayTitle = PenSoft.Properties.Resources.ResourceManager.GetString("StickyNote");

@@ -33,7 +33,7 @@ namespace PenSoft
             InitializeComponent();
             DisplayTitle = Properties.Resources.Spotlight;
             IconImage = new BitmapImage(new System.Uri(Globals.IconImageBasePath + "Spotlight.png", System.UriKind.RelativeOrAbsolute));
-            SubmenuSquareMenuMode = SquareMenuMode.SPOTLIGHT;
+            SubmenuSquareMenuMode = SquareMenuMode.SpotLightMode;
             ShowSubmenuOnFirstClick = true;
             HasSubmenuUI = false;
             SubmenuCursor = System.Windows.Input.Cursors.Arrow;

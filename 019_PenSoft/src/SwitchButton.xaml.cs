@@ -24,7 +24,7 @@ namespace PenSoft
             IconImage = GetImage();
             ShowSubmenuOnFirstClick = true;
             this.HasSubmenuUI = false;
-            this.SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.PencilMode;
+            this.SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.SwitchButton;
             this.DisplayTitle = SwitchButton.GetTitle();
             this.SubmenuCursor = Cursors.Arrow;
         }

@@ -8,7 +8,6 @@ using System.Windows.Shapes;
 using System.Windows.Input;
 using System.Windows.Ink;
 using SquareMenu;
-using SquareMenu.Global;
 
 namespace PenSoft
 {

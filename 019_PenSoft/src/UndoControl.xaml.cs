@@ -48,7 +48,7 @@ namespace PenSoft
         {
             InitializeComponent();
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "Undo.png", UriKind.RelativeOrAbsolute));
-            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.EraserMode;
+            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.UndoMode;
             ShowSubmenuOnFirstClick = true;
             this.HasSubmenuUI = false;
             this.SubmenuCursor = Cursors.Arrow;

@@ -39,7 +39,7 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// No panel is shown, so HasSubmenuUI is false. The hand cursor and Select mode are what
+        /// No panel is shown, so HasSubmenuUI is false. The hand cursor and View mode are what
         /// the square menu uses while this item is active.
         /// </summary>
         public ViewModeControl()
@@ -47,7 +47,7 @@ namespace PenSoft
             InitializeComponent();
             DisplayTitle = Properties.Resources.View;
             IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "ViewMode.png", UriKind.RelativeOrAbsolute));
-            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.Select;
+            SubmenuSquareMenuMode = SquareMenu.SquareMenuMode.ViewMode;
             ShowSubmenuOnFirstClick = true;
             this.HasSubmenuUI = false;
             this.SubmenuCursor = Cursors.Hand;
