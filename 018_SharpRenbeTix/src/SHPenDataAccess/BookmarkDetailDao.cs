@@ -67,6 +67,14 @@ namespace Sharp.RenbeTix.SHPenDataAccess
             AsyncDataController.PostMessage(new ModifyMessage(noteId, DatabasePath, querys));
         }
 
+        /// <summary>
+        /// 指定された列だけを更新する（通知先なし）
+        /// </summary>
+        public void Update(BookmarkDetail data, params BookmarkDetail.Selector[] selectors)
+        {
+            Update(data, selectors, null);
+        }
+
         public Collection<BookmarkDetail> Select()
         {
             // Table がない場合にバージョンアップ処理で作っていなければ作る
@@ -117,6 +125,29 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                 // 非同期で処理
                 AsyncDataController.PostMessage(new ModifyMessage(noteId, DatabasePath, q));
             }
+        }
+
+        /// <summary>
+        /// ブックマーク情報を削除する（通知先なし）
+        /// </summary>
+        /// <param name="pageId">指定した場合はそのページのブックマークだけが対象</param>
+        /// <param name="bookmarkIndex">削除対象のインデックス（−1の場合は条件にしない）</param>
+        /// <param name="pageIndex">ブックマークテーブルにページ番号の列はないため条件にしない</param>
+        public void Delete(string pageId, int bookmarkIndex, int? pageIndex)
+        {
+            var updateObj = new Dictionary<string, object>() { };
+            if (-1 != bookmarkIndex)
+            {
+                updateObj.Add(BookmarkDetail.Selector.bookmark_index.ToString(), bookmarkIndex);
+            }
+            if (pageId != null)
+            {
+                updateObj.Add(BookmarkDetail.Selector.page_id.ToString(), pageId);
+            }
+            Collection<RequestQuery> q = new Collection<RequestQuery>();
+            q.Add(GetDeleteQuery(TABLE_NAME, updateObj, null));
+            // 非同期で処理
+            AsyncDataController.PostMessage(new ModifyMessage(noteId, DatabasePath, q));
         }
 
         #endregion CRUD

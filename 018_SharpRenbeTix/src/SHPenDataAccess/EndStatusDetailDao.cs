@@ -54,7 +54,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
             AsyncDataController.PostMessage(new ModifyMessage(noteId, DatabasePath, querys));
         }
 
-        public void Update(EndStatusDetail data, EndStatusDetail.Selector[] selectors)
+        public void Update(EndStatusDetail data, params EndStatusDetail.Selector[] selectors)
         {
             ClearCacheData();
 

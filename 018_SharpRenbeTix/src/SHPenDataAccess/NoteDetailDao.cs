@@ -69,7 +69,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
         /// </summary>
         /// <param name="data">ノートデータ</param>
         /// <param name="selectors">更新対象データを絞込み</param>
-        public void Update(NoteDetail data, NoteDetail.Selector[] selectors)
+        public void Update(NoteDetail data, params NoteDetail.Selector[] selectors)
         {
             var querys = new Collection<RequestQuery>();
             querys.Add(GetUpdateRequest(data, selectors));
@@ -79,7 +79,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
         /// <summary>
         /// Builds an update keyed on note_id alone. Only the columns chosen by selectors are set.
         /// </summary>
-        public static RequestQuery GetUpdateRequest(NoteDetail data, NoteDetail.Selector[] selectors)
+        public static RequestQuery GetUpdateRequest(NoteDetail data, params NoteDetail.Selector[] selectors)
         {
             var values = data.ToDb(selectors);
             var where = new Dictionary<string, object>();

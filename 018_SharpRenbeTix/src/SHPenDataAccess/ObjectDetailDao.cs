@@ -95,7 +95,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
         /// </summary>
         /// <param name="data">オブジェクトデータ</param>
         /// <param name="selectors">更新対象データを絞込み</param>
-        public void Update(ObjectDetail data, ObjectDetail.Selector[] selectors)
+        public void Update(ObjectDetail data, params ObjectDetail.Selector[] selectors)
         {
             // Asynchronous update: it returns before the row changes. Use UpdateSync when the next
             // step reads the row.
@@ -297,7 +297,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
         /// <param name="pageId">ページID（null：全件削除。それ以外は、指定ページのみ削除）</param>
         /// <param name="objectId">オブジェクトID（null：指定ページの全件削除。それ以外は、指定ページの指定オブジェクトを削除）</param>
         /// <param name="querys">クエリの追加先（null：即時に削除要求を送る）</param>
-        public void Delete(INotifiable deleteNotify, string pageId = null, string objectId = null, Collection<RequestQuery> querys = null)
+        public void Delete(INotifiable deleteNotify = null, string pageId = null, string objectId = null, Collection<RequestQuery> querys = null)
         {
             var where = new Dictionary<string, object>();
             // A blank pageId ignores objectId and deletes every object in this note's table. A

@@ -201,7 +201,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
         /// sticky-note table is included only if it exists. The self-posted path deletes from
         /// page_table alone.
         /// </summary>
-        public void Delete(INotifiable deleteNotify, string pageId = null, Collection<RequestQuery> querys = null)
+        public void Delete(INotifiable deleteNotify = null, string pageId = null, Collection<RequestQuery> querys = null)
         {
             Dictionary<String, object> Where = new Dictionary<String, Object>();
             if (!String.IsNullOrWhiteSpace(pageId))

@@ -13,6 +13,7 @@ using Sharp.RenbeTix.SHPenControl;
 using System.IO;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using Point = System.Windows.Point;
 
 
 namespace Sharp.RenbeTix.SHPenObject

@@ -307,7 +307,7 @@ namespace Sharp.RenbeTix.SHPenObject
         /// The object row is updated only in the columns named by selectors, and the change is then
         /// signalled with true.
         /// </summary>
-        protected void UpdateObject(ObjectDetail data, ObjectDetail.Selector[] selectors)
+        protected void UpdateObject(ObjectDetail data, params ObjectDetail.Selector[] selectors)
         {
             DataRequestThread.GetInstance().SendMessage(delegate()
             {

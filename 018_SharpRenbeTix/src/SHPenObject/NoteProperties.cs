@@ -631,7 +631,7 @@ namespace Sharp.RenbeTix.SHPenObject
             using (ObjectDetailDao dao = new ObjectDetailDao(noteId, this.NoteDataPath))
             {
                 // Only Text and ExtractedText objects are added to the search index.
-                objectList = new Collection<ObjectDetail>(dao.SelectType((int)Types.ObjectTypes.Text).Concat(dao.SelectType((int)Types.ObjectTypes.ExtractedText)).ToList());
+                objectList = new Collection<ObjectDetail>(dao.SelectType((int)SHPenData.Types.ObjectTypes.Text).Concat(dao.SelectType((int)SHPenData.Types.ObjectTypes.ExtractedText)).ToList());
             }
             //全オブジェクトの情報を渡す
             InsertSearch(noteId, objectList);

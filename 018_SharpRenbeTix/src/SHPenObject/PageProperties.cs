@@ -8,6 +8,7 @@ using Sharp.RenbeTix.SHPenDataAccess;
 using System.Windows;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenUtility;
+using Point = System.Windows.Point;
 
 namespace Sharp.RenbeTix.SHPenObject
 {

@@ -113,7 +113,11 @@ namespace Sharp.RenbeTix.SHPenData.Types
 		Text,
 		Image,
 		Figure,
-		Group
+		Group,
+		/// <summary>
+		/// Text taken from handwriting; searched together with Text.
+		/// </summary>
+		ExtractedText
 	}
 
 	/// <summary>
