@@ -10,7 +10,6 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Serialization.Formatters;
 using System.Security.Principal;
-using Types = TeldeNor.Common.Types;
 
 
 namespace TeldeNor
@@ -144,10 +143,10 @@ namespace TeldeNor
                 case Types.StartType.ShutdownTools:
                     // The capture tool is found by its window rather than over the IPC channel.
                     // Zero means no window was found.
-                    int CaptureToolHwnd = TeldeNor.PensoftWindow.SendMessage.FindWindow(Types.AppTypes.CaptureTool);
+                    int CaptureToolHwnd = SendMessage.FindWindow(Types.AppTypes.CaptureTool);
                     if (CaptureToolHwnd != 0)
                     {
-                        TeldeNor.PensoftWindow.SendMessage.Send(CaptureToolHwnd, TeldeNor.PensoftWindow.SendMessage.SEND_MESSAGE);
+                        SendMessage.Send(CaptureToolHwnd, SendMessage.SEND_MESSAGE);
                     }
                     break;
 

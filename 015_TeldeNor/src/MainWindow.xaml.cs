@@ -3,9 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Common.EasyAsync;
-using SharpCapture;
-using Common;
 
 namespace TeldeNor
 {
@@ -38,9 +35,9 @@ namespace TeldeNor
         {
             InitializeComponent();
 
-            String curPath = Common.Settings.GetSelfPath();
-            String settingPath = Common.Settings.GetSettingsFilePath();
-            String tempPath = Common.Settings.GetCreateTempPath();
+            String curPath = Settings.GetSelfPath();
+            String settingPath = Settings.GetSettingsFilePath();
+            String tempPath = Settings.GetCreateTempPath();
 
             if(!Directory.Exists(tempPath))
             {
