@@ -73,7 +73,7 @@ namespace Libraries.ModelServices.Impl
                 {
                     var text = new TextPart("plain") { Text = body };
                     // The file is opened here and read when the message is written out.
-                    MimePart attachment = new MimePart("pdf", "application/pdf")
+                    MimePart attachment = new MimePart("application", "pdf")
                     {
                         Content = new MimeContent(File.OpenRead(attachmentPath), ContentEncoding.Default),
                         ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),

@@ -503,9 +503,9 @@ namespace Libraries.ModelServices.Impl
                 mailSettingsdetails = new MailSettingsService(settingsFileName).GetMailSettings();
                 if (mailSettingsdetails != null)
                 {
-                    // For the LDAP protocol, the result of the client setup is not checked before
+                    // For SMTP, the result of the client setup is not checked before
                     // sending.
-                    if (mailSettingsdetails.MailProtocol == eMAILSERVER.LDAP)
+                    if (mailSettingsdetails.MailProtocol == eMAILSERVER.SMTP)
                     {
                         mailKitService.SetupSMTPClient(mailSettingsdetails);
 
@@ -515,7 +515,7 @@ namespace Libraries.ModelServices.Impl
 
                         returnStatus = true;
                     }
-                    else if (eMAILSERVER.GMAIL == mailSettingsdetails.MailProtocol)
+                    else if (eMAILSERVER.GOOGLE == mailSettingsdetails.MailProtocol)
                     {
                         RETURN_VALUE result = mailKitService.SetupSMTPClient(mailSettingsdetails);
                         if (result == RETURN_VALUE.SUCCESS)
