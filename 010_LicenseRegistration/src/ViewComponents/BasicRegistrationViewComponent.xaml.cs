@@ -2,7 +2,6 @@ namespace LicenseRegistration.ViewComponents {
     using System.Windows.Controls;
     using System.Windows;
     using Framework;
-    using Interfaces;
 
     public partial class BasicRegistrationViewComponent : UserControl {
         /// <summary>

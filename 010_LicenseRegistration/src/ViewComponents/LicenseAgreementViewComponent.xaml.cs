@@ -1,6 +1,5 @@
 namespace LicenseRegistration.ViewComponents {
     using System.Windows.Controls;
-    using Interfaces;
     using Framework;
 
     public partial class LicenseAgreementViewComponent : UserControl {
@@ -9,6 +8,16 @@ namespace LicenseRegistration.ViewComponents {
         /// </summary>
         public LicenseAgreementViewComponent() : base() {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The licence text is read into the box once the view model is in place.
+        /// </summary>
+        private void usrCtrlEndUserAgreement_Loaded(object sender, System.Windows.RoutedEventArgs e) {
+            var viewModel = DataContext as ViewModels.BaseRegistrationViewModel;
+            if (viewModel != null) {
+                viewModel.LoadLicenseInfo.Execute(txtenduserLicense);
+            }
         }
     }
 }

@@ -7,7 +7,6 @@ namespace LicenseRegistration.ViewComponents {
     using Framework;
     using System.Resources;
     using Properties;
-    using Interfaces;
 
     public partial class OkCancelViewComponent : UserControl {
         /// <summary>

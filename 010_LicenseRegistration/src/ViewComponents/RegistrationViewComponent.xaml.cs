@@ -24,6 +24,17 @@ namespace LicenseRegistration.ViewComponents {
             Utilities.LoadOnscreenKeyBoard();
         }
 
+        /// <summary>
+        /// The typed ID goes to the view model, which then re-checks whether OK may be pressed.
+        /// </summary>
+        private void txtEntitlementID_TextChanged(object sender, TextChangedEventArgs e) {
+            var viewModel = DataContext as ViewModels.BaseRegistrationViewModel;
+            if (viewModel != null) {
+                viewModel.EntitlementId = txtEntitlementID.Text;
+                viewModel.EntitlementIdChanged.Execute(null);
+            }
+        }
+
         private void usrCtrlRegistration_Loaded(object sender, RoutedEventArgs e) {
             // Focus fails on a non-focusable element, so this is set first.
             this.txtEntitlementID.Focusable = true;

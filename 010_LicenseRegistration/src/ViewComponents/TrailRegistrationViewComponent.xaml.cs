@@ -1,7 +1,6 @@
 namespace LicenseRegistration.ViewComponents {
     using System.Windows.Controls;
     using System.Windows;
-    using Interfaces;
     using Framework;
 
     public partial class TrailRegistrationViewComponent : UserControl {

@@ -165,7 +165,8 @@ namespace LicenseRegistration.ViewModels
             // The file is looked up under the current working directory, not the executable's
             // folder, in a per-culture subfolder of eula.
             var
-                    fileName = string.Format("{0}\\{1}\\{2}", "eula", Utilities.LicenseRTFCultureString, "license.rtf"),
+                    fileName = string.Format("{0}\\{1}\\{2}", "eula", Utilities.LicenseRTFCultureString, "license.rtf");
+            var
                     fullname = System.IO.Path.Combine(Environment.CurrentDirectory, fileName);
             if (System.IO.File.Exists(fullname))
             {
