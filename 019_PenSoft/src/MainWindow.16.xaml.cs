@@ -16,7 +16,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using CompactErrorReporting;
-using DCOSetting_NET;
 using LibDCOSetting;
 using LibPrinterList;
 using LibProgressWindow;

@@ -46,7 +46,6 @@ using Matrix = System.Windows.Media.Matrix;
 using MessageBox = System.Windows.MessageBox;
 using Pen = System.Windows.Media.Pen;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
-using Search = LibDCOSetting.Search;
 using StylusCursors = System.Windows.Input.Cursors;
 namespace PenSoft
 { /// <summary>

@@ -34,8 +34,6 @@ using Sharp.RenbeTix.ElnoVo.Container;
 using SquareMenu;
 using Sharp.RenbeTix.ElnoVo.PenContainer;
 using System.Windows.Interop;
-using Sharp.Pensoft.LibDCOSetting;
-using DCO = Sharp.Pensoft.LibDCOSetting;
 using System.Reflection.Emit;
 using CustomdialogBox;
 using Sharp.RenbeTix.ElnoVo.Tools;
