@@ -80,8 +80,7 @@ namespace ConfigureTouchPanels
         {
             // This reads the bound items, whose flags the checkbox handler keeps in step with the
             // UI.
-            int tokorotenCount = screens.ToList().Where(p => p.IsTouchScreen).Count();
-            if (tokorotenCount < Constants.MinNoOfBoardsInTokoroten || tokorotenCount > Constants.MaxNoOfBoardsInTokoroten)
+            if (!TouchPanelUtilityClass.IsTouchPanelCountValid(screens))
             {
                 TouchPanelUtilityClass.ShowPensoftMessage(Properties.Resources.ErrorMessage, MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;

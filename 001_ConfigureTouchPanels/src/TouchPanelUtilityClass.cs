@@ -181,6 +181,15 @@ namespace ConfigureTouchPanels
         }
 
         /// <summary>
+        /// The rule the OK button applies before saving: from two to three ticked panels.
+        /// </summary>
+        internal static bool IsTouchPanelCountValid(ObservableCollection<TokorotenScreen> screens)
+        {
+            int tokorotenCount = screens.ToList().Where(p => p.IsTouchScreen).Count();
+            return !(tokorotenCount < Constants.MinNoOfBoardsInTokoroten || tokorotenCount > Constants.MaxNoOfBoardsInTokoroten);
+        }
+
+        /// <summary>
         /// Get Pensoft AppData directory by query registry.
         /// If the registry does not name the AppData type, the local application data directory is used.
         /// </summary>
