@@ -24,7 +24,6 @@ using ConfigureTouchPanels;
 using CustomizeSettingsTool;
 using SHPenSoftware;
 using PenPressureLib;
-using ConfigureTouchPanels.Models;
 using System.Windows.Interactivity;
 using Sharp.RenbeTix.SHPenAttachment;
 using LibProgressWindow;

@@ -32,7 +32,6 @@ namespace PenSoft
     using ThoughtWorks.QRCode.Codec.Util;
     using static PenSoft.MainWindow;
     using PenSoft.UtilityWindows.Models;
-    using static PenSoft.ConfigureTouchPanels.MyTouchSettings;
     using static PenSoft.App;
     using Microsoft.Win32;
     using SquareMenu;

@@ -26,9 +26,6 @@ namespace PenSoft
     using Microsoft.Win32;
     using LibDCOSetting;
     using LibProgressWindow;
-    using ConfigureTouchPanels.Common;
-    using ConfigureTouchPanels.TouchPanels;
-    using ConfigureTouchPanels.TouchPanels.ModelSetting;
     using Settings;
     using System.Management;
     using System.Security.Principal;
