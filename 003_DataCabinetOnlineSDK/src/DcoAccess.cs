@@ -2023,8 +2023,8 @@ namespace DataCabinetOnlineSDK
                         // The parsed service XML stays available through MainteDoc after this
                         // call.
                         MainteDoc = doc;
+                        res = DcoResponse.ResCode.SUCCESS;
                     }
-                    res = DcoResponse.ResCode.SUCCESS;
                 }
                     //wwwからのExceptionまとめ送る
                 catch (WebException)

@@ -3,6 +3,8 @@
 # Serves the REST endpoints under /sa/a/cabinet/rest/ and /service_info/service.xml on 127.0.0.1,
 # over a folder on disk: each tenant's cabinet is the folder ROOT/<tenantID>.
 # Usage: dco_server.py --root DIR --account TENANT:LOGIN:PASSWORD [--account ...] [--port N] [--capacity BYTES]
+# A ROOT/service.xml is served as the service document; while it marks the office service
+# "maintenance" or "emergency", the REST endpoints answer 503.
 # Prints "PORT <n>" once it listens. Point the client at it with DCO_SERVER=http://127.0.0.1:<n>/.
 # Replies are XML with <retCode> (0 = success, else the server codes of DcoResponse.ResCode);
 # the session is the cookie DCOSESSION (or the sessionID parameter).
@@ -17,6 +19,7 @@ import time
 import urllib.parse
 import uuid
 import zlib
+from xml.etree import ElementTree
 from xml.sax.saxutils import escape
 
 REST = "/sa/a/cabinet/rest/"
@@ -139,6 +142,9 @@ class Handler(http.server.BaseHTTPRequestHandler):
         if not url.path.startswith(REST):
             self.send_error(404)
             return
+        if self.in_maintenance():
+            self.send_error(503)
+            return
         name = url.path[len(REST):]
         posts = {"login", "logout", "Makefolder", "rename", "delete", "move", "UploadFile"}
         gets = {"loginUser", "metadata", "DownloadFile", "Downloadthumbnail", "capacity"}
@@ -162,6 +168,14 @@ class Handler(http.server.BaseHTTPRequestHandler):
             with open(path, "rb") as f:
                 return self.reply(f.read())
         self.reply(b'<?xml version="1.0" encoding="UTF-8"?><services><service type="office" status="normal"/></services>')
+
+    def in_maintenance(self):
+        """True while ROOT/service.xml marks the office service "maintenance" or "emergency"."""
+        path = os.path.join(self.cabinet.root, "service.xml")
+        if not os.path.exists(path):
+            return False
+        services = ElementTree.parse(path).getroot().findall("service")
+        return any(e.get("type") == "office" and e.get("status") in ("maintenance", "emergency") for e in services)
 
     def login(self, p):
         tenant, login, password = p.get("tenantID"), p.get("loginName"), p.get("password")

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -116,6 +117,34 @@ namespace DataCabinetOnlineSDK.Tests
             Assert.Equal(1000000UL, access.Tenant.Capacity);
             ulong used = (ulong)Directory.GetFiles(server.Cabinet, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
             Assert.Equal(used, access.Tenant.Used);
+        }
+
+        [Fact]
+        public void MaintenanceWindowComesBackWithTheServiceDocument()
+        {
+            string serviceXml = Path.Combine(server.Root, "service.xml");
+            File.WriteAllText(serviceXml, "<services><service type=\"office\" status=\"maintenance\"><time>"
+                + "<from>2026-12-20T01:00:00+09:00</from><to>2026-12-20T05:30:00+09:00</to></time></service></services>");
+            try
+            {
+                var access = new DcoAccess(DcoServerFixture.Tenant, DcoServerFixture.User, DcoServerFixture.Password);
+                Assert.Equal(ResCode.E_SEVER_MAINTENANCE, access.Login());
+                Assert.Equal(new DateTime(2026, 12, 20, 1, 0, 0), DcoResponse.MainteInfo.maintenanceTimeFrom);
+                Assert.Equal(new DateTime(2026, 12, 20, 5, 30, 0), DcoResponse.MainteInfo.maintenanceTimeTo);
+            }
+            finally
+            {
+                File.Delete(serviceXml);
+            }
+        }
+
+        [Fact]
+        public void MissingServiceDocumentIsNotSuccess()
+        {
+            var access = LoggedIn();
+            string missing = Environment.GetEnvironmentVariable("DCO_SERVER") + "service_info/none.xml";
+            Assert.Equal(ResCode.E_SEVER_MAINTENANCE, access.GetMaintenanceInfo(missing));
+            Assert.Null(access.MainteDoc);
         }
     }
 }
