@@ -6,7 +6,7 @@ using System.Windows.Interop;
 
 namespace TeldeNor
 {
-    internal class ArgumentMessage : MarshalByRefObject
+    public class ArgumentMessage : MarshalByRefObject
     {
         public System.Windows.Threading.Dispatcher dispacher;
         public HandleArgument handler;
@@ -23,7 +23,7 @@ namespace TeldeNor
             return null;
         }
     }
-    internal delegate void HandleArgument(string[] args);
+    public delegate void HandleArgument(string[] args);
     /// <summary>
     /// MainWindow.xaml の相互作用ロジック
     /// </summary>

@@ -2,6 +2,8 @@ using System;
 using System.Threading;
 using System.Windows;
 using TalreTo.EnumTypes;
+using ArgumentMessage = TeldeNor.ArgumentMessage;
+using HandleArgument = TeldeNor.HandleArgument;
 
 namespace TalreTo
 {

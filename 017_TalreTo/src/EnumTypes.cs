@@ -1,7 +1,11 @@
-namespace TalreTo
+namespace TalreTo.EnumTypes
 {
-    class EnumTypes
+    public enum StartType
     {
+        Normal,
+        Shutdown
+    }
+
         public enum WatchFormat
         {
             all,
@@ -26,5 +30,4 @@ namespace TalreTo
             PenSoft,
             PenMobile
         }
-    }
 }

@@ -22,6 +22,7 @@ using System.Xml;
 using Microsoft.Win32;
 using System.Net.Sockets;
 using System.Timers;
+using SendMessage = ZalriRa.SendMessage;
 
 namespace TalreTo
 {
@@ -334,62 +335,7 @@ namespace TalreTo
         /// </summary>
         private void writeXML(string filePath, XmlWriterSettings settings, List<MakeFileList.ImportNote> notes)
         {
-            try
-            {
-                using (FileStream outFile = File.Create(filePath))
-                {
-                    using (XmlWriter writer = XmlWriter.Create(outFile, settings))
-                    {
-                        // Write the Xml declaration.
-                        writer.WriteStartDocument();
-
-                        // Write Root Element
-                        writer.WriteStartElement("Images");
-                        writer.WriteAttributeString("paste", this.setup.PasteType);
-                        writer.WriteAttributeString("align", this.setup.AlignType);
-
-                        if (notes != null)
-                        {
-                            foreach (var note in notes)
-                            {
-                                // Write Document Element
-                                writer.WriteStartElement("Note");
-
-                                foreach (var file in note.ImageFiles)
-                                {
-                                    // Write Node Element
-                                    writer.WriteStartElement("Image");
-                                    writer.WriteAttributeString("path", file.FullName);
-                                    writer.WriteEndElement();
-                                }
-                                foreach (var file in note.DeleteFiles)
-                                {
-                                    // Write Node Element
-                                    writer.WriteStartElement("delete");
-                                    writer.WriteAttributeString("path", file.FullName);
-                                    writer.WriteEndElement();
-                                }
-
-                                // Write close Document Element.
-                                writer.WriteEndElement();
-                            }
-                        }
-
-                        // Write close root Element.
-                        writer.WriteEndElement();
-
-                        // Write the XML to file and close the writer.
-                        writer.Flush();
-                    }
-                    outFile.Close();
-                }
-            }
-            catch (Exception e)
-            {
-                // Errors end the method quietly, so callers cannot tell whether the list was
-                // written.
-                return;
-            }
+            MakeFileList.WriteXML(filePath, settings, notes, this.setup.PasteType, this.setup.AlignType);
         }
 
         private void createWorkingDirectorys()
