@@ -23,6 +23,12 @@ namespace DataCabinetOnlineSDK.Tests
             return access;
         }
 
+        // A file on this side, beside (not inside) the tenant's cabinet; removed with the server's folder.
+        private string LocalFile()
+        {
+            return Path.Combine(server.Root, Path.GetRandomFileName());
+        }
+
         private string NewFolder(DcoAccess access)
         {
             string name = Path.GetRandomFileName().Replace(".", "");
@@ -82,7 +88,7 @@ namespace DataCabinetOnlineSDK.Tests
             var access = LoggedIn();
             string folder = NewFolder(access);
             var bytes = Enumerable.Range(0, 70000).Select(i => (byte)(i * 7 % 251)).ToArray();
-            string local = Path.GetTempFileName(), back = Path.GetTempFileName();
+            string local = LocalFile(), back = LocalFile();
             File.WriteAllBytes(local, bytes);
 
             Assert.Equal(ResCode.SUCCESS, access.Upload(folder, local, "page 1.bin", "True"));
@@ -95,7 +101,7 @@ namespace DataCabinetOnlineSDK.Tests
         {
             var access = LoggedIn();
             string folder = NewFolder(access), target = NewFolder(access);
-            string local = Path.GetTempFileName();
+            string local = LocalFile();
             File.WriteAllText(local, "note");
             Assert.Equal(ResCode.SUCCESS, access.Upload(folder, local, "old.txt", "True"));
 
