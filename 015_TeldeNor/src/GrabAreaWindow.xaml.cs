@@ -34,6 +34,15 @@ namespace TeldeNor
             startType = type;
             windowId = windowID;
             captureDialog = dialog;
+
+            // A wideboard capture covers one board: -width/-height give its size, -displayX/Y
+            // its position (set by MainWindow.ShowGrabAreaWindowForWideBoard).
+            App app = Application.Current as App;
+            if (type == Types.StartType.Wideboard && app != null && app.ScreenWidth > 0 && app.ScreenHeight > 0)
+            {
+                Width = app.ScreenWidth;
+                Height = app.ScreenHeight;
+            }
         }
 
         /// <summary>
@@ -42,32 +51,37 @@ namespace TeldeNor
         /// </summary>
         public void setDesktopImageCommand()
         {
-            System.Drawing.Rectangle bounds;
-            if (startType == Types.StartType.Auto || PresentationSource.FromVisual(this) == null)
-            {
-                bounds = Utility.GetScreenRectForAuto();
-            }
-            else
-            {
-                bounds = Utility.GetScreenRect(Left, Top, this);
-            }
-
-            // GetScreenRect* give the position in WPF units and the size in device pixels; the
-            // copy from the screen needs device pixels throughout.
             float dpiX, dpiY;
             using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
             {
                 dpiX = g.DpiX;
                 dpiY = g.DpiY;
             }
-            int x = (int)(bounds.X * dpiX / 96);
-            int y = (int)(bounds.Y * dpiY / 96);
+
+            // The copy from the screen needs device pixels. A wideboard area is this window's own
+            // (WPF units throughout); GetScreenRect* give the position in WPF units and the size
+            // in device pixels.
+            System.Drawing.Rectangle bounds;
+            if (startType == Types.StartType.Wideboard && !double.IsNaN(Width))
+            {
+                bounds = new System.Drawing.Rectangle((int)(Left * dpiX / 96), (int)(Top * dpiY / 96),
+                    (int)(Width * dpiX / 96), (int)(Height * dpiY / 96));
+            }
+            else
+            {
+                if (startType == Types.StartType.Auto || PresentationSource.FromVisual(this) == null)
+                    bounds = Utility.GetScreenRectForAuto();
+                else
+                    bounds = Utility.GetScreenRect(Left, Top, this);
+                bounds.X = (int)(bounds.X * dpiX / 96);
+                bounds.Y = (int)(bounds.Y * dpiY / 96);
+            }
 
             using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(bounds.Width, bounds.Height))
             {
                 using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
                 {
-                    g.CopyFromScreen(x, y, 0, 0, bmp.Size);
+                    g.CopyFromScreen(bounds.X, bounds.Y, 0, 0, bmp.Size);
                 }
                 IntPtr hBitmap = bmp.GetHbitmap();
                 try
@@ -119,9 +133,15 @@ namespace TeldeNor
             }
         }
 
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        // The window has its handle and position but is not on screen yet, so the still image
+        // does not show the window itself.
+        private void Window_SourceInitialized(object sender, EventArgs e)
         {
             setDesktopImageCommand();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
 
             navigateDialog = new NavigateDialog(this);
             navigateDialog.Title = Properties.Resources.strNavigateDialogName;
