@@ -26,7 +26,6 @@ using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.ElnoVo.Note;
 using PenPressureLib;
 using Sharp.RenbeTix.SHPenData.Enums;
-using SHPen.CustomizeSettingsTool;
 using Sharp.RenbeTix.ElnoVo.DataConverter.Snc.Archive;
 using System.Windows.Interactivity;
 using Sharp.RenbeTix.ElnoVo.Communication.RemoteControl;
