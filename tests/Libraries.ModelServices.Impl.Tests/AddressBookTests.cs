@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Libraries.Models;
+using Libraries.ModelServices.Impl;
+using Libraries.UI.Framework;
+using Xunit;
+
+namespace Libraries.ModelServices.Impl.Tests
+{
+    public class AddressBookTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "addrbook-" + Guid.NewGuid().ToString("N"));
+
+        public AddressBookTests()
+        {
+            Directory.CreateDirectory(dir);
+            Utilities.LocalApplicationDataFolderPath = dir;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void FileHelperEditThenGetMemberListGivesTheLines()
+        {
+            string path = Path.Combine(dir, "addr.bin");
+            var helper = new FileHelper();
+            helper.Edit(path, new[] { new MailMember("Ann", "Lee", "ann@example.org", "team") });
+
+            Assert.Equal(RETURN_VALUE.SUCCESS, helper.Open(path));
+            List<string> lines;
+            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                lines = helper.GetMemberList(fs);
+
+            Assert.Equal(new[] { "Ann,Lee,ann@example.org,team" }, lines);
+            Assert.DoesNotContain("ann@example.org", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void OpenOfMissingFileIsFileNotFound()
+        {
+            Assert.Equal(RETURN_VALUE.FILE_NOT_FOUND, new FileHelper().Open(Path.Combine(dir, "none.bin")));
+        }
+
+        [Fact]
+        public void DatBookMovesIntoBinAndReadsBack()
+        {
+            string dat = Path.Combine(dir, "Addr.dat");
+            File.WriteAllLines(dat, new[] { "Bob, Smith, bob@example.org, boss", "broken line", "Cy,Young,cy@example.org," });
+
+            var members = new MailMemberService(dat).GetMailMembers().ToList();
+
+            Assert.Equal(new[] { "bob@example.org", "cy@example.org" }, members.Select(m => m.EmailAddress));
+            Assert.False(File.Exists(dat));
+            Assert.True(File.Exists(Path.Combine(dir, "Addr.bin")));
+
+            var service = new MailMemberService(dat);
+            var again = service.GetMailMembers().ToList();
+            Assert.Equal(new[] { "Bob,Smith,bob@example.org,boss", "Cy,Young,cy@example.org," }, again.Select(m => m.ToString()));
+
+            again.RemoveAt(0);
+            service.SetMailMembers(again, true);
+            Assert.Equal(new[] { "cy@example.org" }, new MailMemberService(dat).GetMailMembers().Select(m => m.EmailAddress));
+        }
+
+        [Fact]
+        public void DamagedBinIsDeleted()
+        {
+            string bin = Path.Combine(dir, "Addr.bin");
+            File.WriteAllBytes(bin, new byte[40]);
+
+            var members = new MailMemberService(Path.Combine(dir, "Addr.dat")).GetMailMembers();
+
+            Assert.Empty(members);
+            Assert.False(File.Exists(bin));
+        }
+
+        [Fact]
+        public void LdapSignInDataRoundTripKeepsPasswordOnlyWhenRemembered()
+        {
+            var service = new MailMemberService(Path.Combine(dir, "Addr.dat"));
+            service.SetLdapAuthenticationData(new[] { new AuthenticationModel("corp.example", "389", "jdoe", "secret", false) });
+
+            var read = new MailMemberService(Path.Combine(dir, "Addr.dat")).GetLdapAuthenticationData();
+
+            Assert.Equal("corp.example", read.Domain);
+            Assert.Equal("jdoe", read.UserName);
+            Assert.Equal(string.Empty, read.Password);
+            Assert.False(read.RememberPassword);
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Libraries.Models;
+using Libraries.ModelServices.Impl;
+using Libraries.UI.Framework;
+using MimeKit;
+using Xunit;
+
+namespace Libraries.ModelServices.Impl.Tests
+{
+    public class MailTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "mail-" + Guid.NewGuid().ToString("N"));
+
+        public MailTests()
+        {
+            Directory.CreateDirectory(dir);
+            Utilities.LocalApplicationDataFolderPath = dir;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static MailSettings SmtpSettings(int port)
+        {
+            return new MailSettings
+            {
+                MailProtocol = Utilities.eMAILSERVER.SMTP,
+                SmtpServerName = "127.0.0.1",
+                SmtpPortNumber = port.ToString(),
+                EmailAddress = "board@example.org",
+                TimeOut = "10"
+            };
+        }
+
+        [Fact]
+        public void MailSettingsRoundTrip()
+        {
+            string dat = Path.Combine(dir, "smtp.dat");
+            var settings = SmtpSettings(2525);
+            settings.SecureConnection = true;
+            settings.UserID = "board";
+            settings.Password = "p@ss word";
+            new MailSettingsService(dat).SetMailSettings(settings);
+
+            Assert.True(File.Exists(Path.Combine(dir, "smtp.bin")));
+            var read = new MailSettingsService(dat).GetMailSettings();
+
+            Assert.Equal(Utilities.eMAILSERVER.SMTP, read.MailProtocol);
+            Assert.Equal("127.0.0.1", read.ServerName);
+            Assert.Equal("2525", read.PortNumber);
+            Assert.True(read.SecureConnection);
+            Assert.Equal("board@example.org", read.EmailAddress);
+            Assert.Equal("board", read.UserID);
+            Assert.Equal("p@ss word", read.Password);
+            Assert.Equal("10", read.TimeOut);
+        }
+
+        [Fact]
+        public void NoSettingsFileGivesNullAndSendMailFalse()
+        {
+            string dat = Path.Combine(dir, "smtp.dat");
+            Assert.Null(new MailSettingsService(dat).GetMailSettings());
+            Assert.Equal(false, new MailMemberService(Path.Combine(dir, "Addr.dat"), dat, null).SendMail(new MailMember[0]));
+        }
+
+        [Fact]
+        public void SendMailDeliversThePdfToTheSmtpServer()
+        {
+            int port = FreePort();
+            string maildir = Path.Combine(dir, "maildir");
+            var server = Process.Start(new ProcessStartInfo("/usr/bin/python3",
+                $"-m aiosmtpd -n -l 127.0.0.1:{port} -c aiosmtpd.handlers.Mailbox \"{maildir}\"")
+            { UseShellExecute = false });
+            try
+            {
+                WaitForPort(port);
+                string dat = Path.Combine(dir, "smtp.dat");
+                new MailSettingsService(dat).SetMailSettings(SmtpSettings(port));
+                string pdf = Path.Combine(dir, "board.pdf");
+                byte[] pdfBytes = System.Text.Encoding.ASCII.GetBytes("%PDF-1.4\n%test page\n%%EOF\n");
+                File.WriteAllBytes(pdf, pdfBytes);
+
+                object result = new MailMemberService(Path.Combine(dir, "Addr.dat"), dat, pdf)
+                    .SendMail(new[] { new MailMember("Ann", "Lee", "ann@example.org", "") });
+
+                Assert.Equal(true, result);
+                string file = Directory.GetFiles(Path.Combine(maildir, "new")).Single();
+                var message = MimeMessage.Load(file);
+                Assert.Equal("ann@example.org", message.To.Mailboxes.Single().Address);
+                Assert.Equal("board@example.org", message.From.Mailboxes.Single().Address);
+                var attachment = (MimePart)message.Attachments.Single();
+                Assert.Equal("application/pdf", attachment.ContentType.MimeType);
+                Assert.Equal("board.pdf", attachment.FileName);
+                using (var content = new MemoryStream())
+                {
+                    attachment.Content.DecodeTo(content);
+                    Assert.Equal(pdfBytes, content.ToArray());
+                }
+            }
+            finally
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
+        }
+
+        [Fact]
+        public void UnreachableServerIsConnectionTimeout()
+        {
+            Assert.Equal(RETURN_VALUE.CONNECTION_TIMEOUT, new MailKitService().SetupSMTPClient(SmtpSettings(FreePort())));
+        }
+
+        private static void WaitForPort(int port)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (var client = new TcpClient())
+                    {
+                        client.Connect(IPAddress.Loopback, port);
+                        return;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            throw new TimeoutException("SMTP server did not start");
+        }
+    }
+}
