@@ -22,6 +22,7 @@ namespace TeldeNor
         private Point startPoint;
         private bool isSelecting = false;
         private bool isClosed = false;
+        private bool isNavigateDialogClosing = false;
 
         public GrabAreaWindow(Types.StartType type, CaptureDialog dialog)
             : this(type, 0, dialog)
@@ -116,21 +117,12 @@ namespace TeldeNor
         }
 
         /// <summary>
-        /// Closes this window unless it is closed already. With the NavigateDialog still open, the
-        /// dialog is closed, and it closes this window in turn.
+        /// Closes this window unless it is closed already.
         /// </summary>
         public void TryClose()
         {
-            if (isClosed)
-                return;
-            if (navigateDialog != null && navigateDialog.IsVisible)
-            {
-                navigateDialog.Close();
-            }
-            else
-            {
+            if (!isClosed)
                 Close();
-            }
         }
 
         // The window has its handle and position but is not on screen yet, so the still image
@@ -145,9 +137,22 @@ namespace TeldeNor
 
             navigateDialog = new NavigateDialog(this);
             navigateDialog.Title = Properties.Resources.strNavigateDialogName;
-            navigateDialog.Owner = this;
             navigateDialog.Topmost = true;
+            navigateDialog.Closing += (s, args) => isNavigateDialogClosing = true;
             navigateDialog.Show();
+        }
+
+        /// <summary>
+        /// While the NavigateDialog is open, a close goes through it: the dialog closes this
+        /// window from its Closed handler.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (navigateDialog != null && !isNavigateDialogClosing)
+            {
+                e.Cancel = true;
+                Dispatcher.BeginInvoke(new Action(() => navigateDialog.Close()));
+            }
         }
 
         private void Window_Closed(object sender, EventArgs e)
