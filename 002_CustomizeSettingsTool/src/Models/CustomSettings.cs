@@ -1,4 +1,5 @@
 using CustomizeSettingsTool.Framework;
+using Libraries.UI.Framework;
 using System;
 using System.Xml.Serialization;
 

@@ -1,4 +1,5 @@
 using CustomizeSettingsTool.Framework;
+using Libraries.UI.Framework;
 using CustomizeSettingsTool.Models;
 using CustomizeSettingsTool.ViewModelService;
 using System.Windows;
