@@ -134,7 +134,6 @@ namespace TeldeNor
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-
             navigateDialog = new NavigateDialog(this);
             navigateDialog.Title = Properties.Resources.strNavigateDialogName;
             navigateDialog.Topmost = true;
