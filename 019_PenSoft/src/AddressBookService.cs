@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.DirectoryServices;
 using System.Security.Permissions;
-using LibPenCommon;
 
 namespace PenSoft
 {

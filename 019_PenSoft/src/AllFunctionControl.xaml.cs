@@ -15,7 +15,6 @@ using System.Windows.Media.Imaging;
 using SquareMenu;
 using Microsoft.Win32;
 using System.IO;
-using LicenseRegistration.LicenseContoller;
 
 namespace PenSoft
 {

@@ -11,7 +11,6 @@ using System.Diagnostics;
 using Sharp.RenbeTix;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.ElnoVo.PenStrokes;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.PenPressureLib;
 using System.Windows.Threading;
@@ -22,15 +21,12 @@ using System.ComponentModel;
 using PenSoft.Properties;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.DirectoryServices;
 using System.Text.RegularExpressions;
 using System.Drawing.Printing;
-using PenSoft.UsageLog;
 using Sharp.RenbeTix.SHPenData.Types;
 using System.Security.Policy;
 using LicenseRegistration;
-using DisplaySelector;
 using Screen = System.Windows.Forms.Screen;
 
 namespace PenSoft

@@ -2,9 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 
-using Sharp.RenbeTix.SHPenStdImg;
 using Sharp.RenbeTix.SHPenData;
-using Sharp.RenbeTix.SHPenUtil;
 using Sharp.RenbeTix.ElnoVo.Note;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;

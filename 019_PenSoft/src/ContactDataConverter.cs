@@ -1,4 +1,3 @@
-using LibPenCommon;
 using System.Collections;
 using System;
 using System.Globalization;

@@ -1,4 +1,3 @@
-using LibPenCommon;
 using System.Collections;
 
 namespace PenSoft

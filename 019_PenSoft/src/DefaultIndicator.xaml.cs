@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 using PenSoft;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.ElnoVo.SHCustomSetting;
 using SquareMenu;
 
 namespace PenSoft

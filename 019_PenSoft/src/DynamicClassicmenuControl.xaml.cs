@@ -1,7 +1,5 @@
-using Pensoft;
 using PenSoft;
 using SquareMenu;
-using Squaremenu;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -12,10 +12,8 @@ namespace PenSoft
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using System.Xml.Serialization;
-    using Pensoft;
     using Properties;
     using SquareMenu;
-    using Squaremenu;
     using MessageBox = System.Windows.MessageBox;
 
     /// <summary>

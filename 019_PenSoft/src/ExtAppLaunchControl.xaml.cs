@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Globalization;
 using System.Drawing;
 using PenSoft;
-using PenSoft.Resources.Dictionaries;
 
 namespace PenSoft
 {

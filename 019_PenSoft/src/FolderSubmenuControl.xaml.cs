@@ -14,9 +14,7 @@ using System.Windows.Threading;
 using LicenseRegistration;
 using Microsoft.Win32;
 using PenSoft.Properties;
-using SPLF.Model;
 using SquareMenu;
-using PenSoftCore;
 
 namespace PenSoft
 {

@@ -1,4 +1,3 @@
-using PenSoft.SubmenuSettings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,4 @@
 using Sharp.RenbeTix.PenPressureLib;
-using Sharp.RenbeTix.ElnoVo.SHPenDebug;
 using System;
 using System.Collections.ObjectModel;
 using Sharp.RenbeTix.ElnoVo.MisaZo;

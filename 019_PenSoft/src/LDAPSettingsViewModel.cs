@@ -3,7 +3,6 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using LibPenCommon;
 
 namespace PenSoft
 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-using LibSHPenInterface;
 using SquareMenu;
 using System.Windows.Media.Effects;
 

@@ -1,4 +1,3 @@
-using Configure;
 using LicenseRegistration.Framework;
 using System;
 using System.IO;

@@ -1,23 +1,7 @@
-using Eraser;
 using Microsoft.Win32;
-using MultiTouchPenIME;
-using SHPenUtils;
-using SHWinComm;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.ElnoVo.InkWork;
-using Sharp.RenbeTix.ElnoVo.Input;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.ElnoVo.Note.Base;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
-using GallaVan.CustomMessageBox;
-using GallaVan.CustomSaveDialog;
-using SHLaserPointer;
-using SHLineIntegration;
-using SHModelessDialogBox;
-using SHPenColorChooser;
-using SHPenHolder;
-using SHScreenshot;
-using SHWebBrowser;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,58 +12,31 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using PointerDevice = MultiTouchCanvas.PointerDevice;
-using UIOperations = MultiTouchCanvas.UIOperations;
-using SHNSLib;
-using SHNSLib.InkCollectorHelper;
 using System.Windows.Interactivity;
 using System.Drawing.Imaging;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Windows.Annotations;
 using System.IO.Packaging;
-using MultiTouchCanvas;
 using LicenseRegistration;
-using ImageProcessing;
-using SHColorPicker;
-using LicenseRegistration.Interface;
-using PenPressureLib;
 using SquareMenu;
-using SHPenColorChooser.MessageCenter;
 using System.Xaml;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using System.Security.Cryptography;
 using System.Management;
-using LicenseRegistration.Classes;
-using SHMediaManager;
 using System.Xml.XPath;
-using SHMediaManager.Media;
-using SHMediaManager.Base;
 using ConfigureTouchPanels;
 using System.Dynamic;
 using System.Windows.Media.Effects;
-using SHPenCloud;
-using SHUDPSockets;
 using System.Configuration;
-using ElnoVo.Model;
-using ElnoVo.Database;
 using System.Net.NetworkInformation;
-using SHPenPDFSnapshot;
-using SHCommData;
-using SHPenCloud.Constants;
-using DisplaySelector;
 using System.Security.Policy;
-using ThoughtWorks.QRCode.Codec;
 using System.Windows.Media.Animation;
-using SHUtil;
-using SH.WinComm.MPenLib;
 using System.Collections;
 
 namespace PenSoft
 {
-    public partial class MainWindow : PensoftWindow, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : PensoftWindow
     {
         protected void DisableStylusFeedback()
         {

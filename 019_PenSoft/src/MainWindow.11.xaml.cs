@@ -3,7 +3,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using ShapeDrawing;
 using System.Configuration;
 using System.Xml.Serialization;
 
@@ -11,9 +10,7 @@ namespace PenSoft
 {
     public partial class MainWindow : PensoftWindow
     {
-        public bool IsBigPad2PenOn { set; get; }
 
-        internal SettingsManager settingsForCurrentWindow;
         /// <summary>
         /// Builds the icon, title and mode for one square-menu entry. A deviceId of n (1 or more)
         /// reads the per-device pen settings at index n - 1, while 0 or a negative id reads the

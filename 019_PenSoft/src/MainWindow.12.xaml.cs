@@ -1,19 +1,8 @@
-using Microsoft.WindowsAPICodePack.Dialogs;
-using PenSoft.Contracts.House;
-using PenSoft.UserControl.BackgroundPreview;
-using PenSoft.UserControl.ExpandableSlider;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.ElnoVo.Common;
-using Sharp.RenbeTix.ElnoVo.Data;
-using Sharp.RenbeTix.ElnoVo.Iink;
-using Sharp.RenbeTix.ElnoVo.Interfaces;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.SHPenData;
 using SquareMenu;
-using SquareMenu.MenuControl;
-using SquareMenu.MenuItem;
-using SquareMenu.ModelView;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -36,12 +25,10 @@ using System.Windows.Threading;
 using System.Xaml;
 using System.Xml.XPath;
 using Microsoft.Win32;
-using PenSoft.UserControl.PPT;
-using PenSoft.Utility;
 
 namespace PenSoft
 {
-    public partial class MainWindow : PensoftWindow, IComponentConnector
+    public partial class MainWindow : PensoftWindow
     {
         private void PenSubmenuControl_OnPenPropertyAttributeChanged(object sender, BaseSMSubmenuPropertyChangedEventArgs e)
         {

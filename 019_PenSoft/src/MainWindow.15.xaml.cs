@@ -16,13 +16,10 @@ using System.Threading;
 
 using Sharp.CustomDialog;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.ElnoVo.Network;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.SHPenData;
-using Sharp.RenbeTix.SHPenData.Expand;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.MultiMedia;
 using Microsoft.Win32;
 using SquareMenu;
 namespace PenSoft
@@ -425,7 +422,6 @@ namespace PenSoft
         }
 
 
-        public delegate BitmapImage delegateGetBoardBackgroundScreenShot(int additionalwait);
         
         internal BitmapImage delegateHhandlerGetBoardBackgroundScreenShot(int additionalwait)
         {

@@ -1,38 +1,15 @@
 using ConfigureTouchPanels;
 using CustomizeSettingsTool;
 using LibDCOSetting;
-using LibPrinterList;
 using LibProgressWindow;
-using LibSHSplashWindow;
 using LicenseRegistration;
-using LicenseRegistration.TechManager;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
-using PenPressureLib;
-using PenSoft.AreaEraser;
-using PenSoft.Dashboard.Phase2;
-using PenSoft.Hotkey;
-using PenSoft.Printer;
 using PenSoft.Properties;
-using PenSoft.SHPenUpdateLite;
 using PenSoft.StickyNote;
-using PenSoft.Utilities;
-using PenSoft.VideoCapture;
-using PenSoft.WebSearch;
-using Sharp.RenbeTix.CommonTypes;
-using Sharp.RenbeTix.ExportExcel;
-using Sharp.RenbeTix.Interfaces;
-using Sharp.RenbeTix.PageBackground;
-using Sharp.RenbeTix.PenAttribute;
-using Sharp.RenbeTix.PenSettings;
 using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenData.Types.Dictionary;
-using Sharp.RenbeTix.SHPenFileFormat;
-using Sharp.RenbeTix.SHPenLiteSDK_NET;
 using GallaVan;
 using SquareMenu;
-using SquareMenu.Objects;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -57,7 +34,7 @@ using System.Windows.Media.Animation;
 
 namespace PenSoft
 {
-    public partial class MainWindow : PensoftWindow, IComponentConnector
+    public partial class MainWindow : PensoftWindow
     {
         /// <summary>
         /// Handles a selection made in the all-functions menu of one square menu. It mirrors the

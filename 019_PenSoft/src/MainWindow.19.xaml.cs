@@ -7,24 +7,17 @@ using System.Windows.Automation;
 using System.Windows.Input;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenData;
-using Sharp.RenbeTix.SHPenData.Paper;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenData.Notifications;
-using Sharp.RenbeTix.SHPenLib;
 using System.IO.Ports;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using System.Windows.Threading;
 using System.Windows.Media;
-using PenSoft.UsageLog;
 using Sharp.RenbeTix.PenPressureLib;
-using PenSoft.Controls;
 using SquareMenu;
-using Sharp.RenbeTix.SHPenLib.Drag;
 using PenSoft;
 using System.Security.Cryptography;
 using System.Drawing.Printing;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Management;
 
 

@@ -8,23 +8,13 @@ using Sharp.RenbeTix.SHPenData.Types;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Sharp.RenbeTix.GallaVan;
-using Sharp.RenbeTix.SDK.GlobalConstants;
 using Sharp.RenbeTix.ElnoVo;
 using Microsoft.Win32;
-using Sharp.RenbeTix.SHPenPrint;
 using System.Windows.Media;
-using Sharp.RenbeTix.SHPenPrimitives;
 using System.Collections.ObjectModel;
 using System.Windows.Ink;
 using System.Windows.Shapes;
-using Sharp.RenbeTix.ZalleDor.Properties;
-using Katil3x3;
-using ZalleDor;
-using Sharp.RenbeTix.ElnoVo.Layout;
 using ContextMenu = System.Windows.Controls.ContextMenu;
-using Sharp.RenbeTix.SDK;
 
 namespace PenSoft
 {

@@ -16,33 +16,14 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Sharp.InkCodecJp;
-using Sharp.InkCodecJp.InkDataManager;
 using Sharp.RenbeTix;
-using Sharp.RenbeTix.DigitalPen.NativeMethods;
-using Sharp.RenbeTix.PenManager;
-using Sharp.RenbeTix.MisaZo;
-using Sharp.RenbeTix.ElnoVo.Connection;
-using Sharp.RenbeTix.ElnoVo.ExternalApplication;
+using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.ElnoVo.Utils;
-using Sharp.RenbeTix.ElnoVo.Utils.Media;
-using Sharp.RenbeTix.ElnoVo.Utils.Types;
-using Sharp.RenbeTix.ElnoVo.Utils.Win;
-using Sharp.RenbeTix.ElnoVo.UtilsProject;
 using Sharp.RenbeTix.SHPenControl;
-using Sharp.RenbeTix.SHPenControl.LineSegments;
-using Sharp.RenbeTix.SHPenData.Interface;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenData.Types.UI;
 using SquareMenu;
 using Sharp.RenbeTix.ElnoVo;
 using System.Windows.Threading;
-using Sharp.RenbeTix.SHPenControl.Customize;
-using Squaremenu = Sharp.RenbeTix.ElnoVo.Note.Squaremenu;
-using Sharp.RenbeTix.SHPenControl.SquareMenuControl;
-using Sharp.RenbeTix.DigitalPen;
 
 namespace PenSoft
 {

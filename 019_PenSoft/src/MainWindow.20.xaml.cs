@@ -1,5 +1,5 @@
 using System;
-using CustomDialog;
+using Sharp.CustomDialog;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,57 +14,31 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using IQQRCode.Client;
-using Petzold.Media2D;
-using PenPressureLib;
-using Sharp.RenbeTix.ElnoVo.Utilities;
-using SHCustomSetting;
-using SQInputLib;
 using System.Reflection;
-using Sharp.RenbeTix.ElnoVo.InkRenderingLib;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Cursors = System.Windows.Input.Cursors;
 using File = System.IO.File;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
-using IQRadioHorizontalSettings;
-using IQClock;
-using IQTimer;
-using UtilityLib;
 using SquareMenu;
-using ClassicMenu;
-using System.Windows.Ink.TextInterpreter;
 using System.Windows.Markup;
-using SHCustomLib;
-using Sharp.PenSoftSettings.CustomizeSettingsTool;
+using CustomizeSettingsTool;
 using ConfigureTouchPanels;
 using Microsoft.Win32;
 using System.Windows.Interop;
 using System.Windows.Interactivity;
-using PenSoft.UsageLogging;
 using LibDCOSetting;
-using SpeechManager;
 using System.Runtime.CompilerServices;
 using System.Security.Principal;
-using Excel = Microsoft.Office.Interop.Excel;
 using LibProgressWindow;
-using Sharp.Win32.Pptx;
-using LibSHSplashWindow;
-using DisplaySelector.ViewModel;
 using System.Windows.Media.Animation;
-using LibPrinterList;
-using Sharp.RenbeTix.PenSoft.ConvertType;
-using Sharp.RenbeTix.PenSoft.GetPath;
-using static LibSHSplashWindow.SHSplashWindow;
-using static Sharp.RenbeTix.PenSoft.FileExt;
 
 namespace PenSoft
 {
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : PensoftWindow, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : PensoftWindow
     {
         /// <summary>
         /// Handles the settings dialog closing. Cancel only restores the UI. Save pushes the new

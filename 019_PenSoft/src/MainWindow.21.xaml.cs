@@ -11,18 +11,14 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
-using Sharp.RenbeTix.SHPenData.Note;
 using System.Collections.ObjectModel;
-using Sharp.RenbeTix.SHPenData.SHPenInterface;
 using Sharp.RenbeTix.SHPenData.Types;
 using System.Linq;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using PenPressureLib;
 using Microsoft.Win32;
 using System.ComponentModel;
 using System.Windows.Ink;
-using Sharp.RenbeTix.SHPenData.SHPenUtil;
 using PenSoft.Properties;
 using System.Collections.Concurrent;
 using SCB = System.ComponentModel.BackgroundWorker;
@@ -43,71 +39,6 @@ namespace PenSoft
     /// </summary>
     public partial class MainWindow : PensoftWindow
     {
-        private void SetCursor(Cursor selectedCursor = null, Squaremenu squareMenu = null)
-        {
-            if (squareMenu != null)
-            {
-                // The cursor is set on every whiteboard and transparent board, not only on this
-                // window. When MouseCursor is off, the cursor is hidden everywhere.
-                if (App.DefaultSettings.PensoftAppSettings.MouseCursor)
-                {
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).whiteBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = squareMenu.squareMenuControl.GetSelectedSubmenuCursor(squareMenu.squareMenuControl.selectedButton);
-                        // In Default mode the pen cursor replaces the submenu cursor that was set
-                        // just above.
-                        if (squareMenu.squareMenuControl.Mode == SquareMenuMode.DefaultMode)
-                        {
-                            window.drawingCanvas.Cursor = Cursors.Pen;
-                        }
-                    }
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).transparentBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = squareMenu.squareMenuControl.GetSelectedSubmenuCursor(squareMenu.squareMenuControl.selectedButton);
-                        if (squareMenu.squareMenuControl.Mode == SquareMenuMode.DefaultMode)
-                        {
-                            window.drawingCanvas.Cursor = Cursors.Pen;
-                        }
-                    }
-                }
-                else
-                {
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).whiteBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = Cursors.None;
-                    }
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).transparentBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = Cursors.None;
-                    }
-                }
-            }
-            else
-            {
-                if (App.DefaultSettings.PensoftAppSettings.MouseCursor)
-                {
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).whiteBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = selectedCursor;
-                    }
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).transparentBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = selectedCursor;
-                    }
-                }
-                else
-                {
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).whiteBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = Cursors.None;
-                    }
-                    foreach (MainWindow window in ((PenSoft.App)(System.Windows.Application.Current)).transparentBoardList.Values)
-                    {
-                        window.drawingCanvas.Cursor = Cursors.None;
-                    }
-                }
-            }
-        }
         // WPF TextBox.LostFocus event occurs on Forms MessageBox close
         public void CloseBoardListPopUp()
         {

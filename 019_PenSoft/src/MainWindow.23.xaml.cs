@@ -16,60 +16,29 @@ using System.Xml.Serialization;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using SquareMenu;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
-using LCSettingModule;
-using LCSettingModule.XMLController;
 using LibDCOSetting;
 using LicenseRegistration;
-using LicenseRegistration.XMLController;
 using Sharp.CustomDialog;
-using Sharp.ScreenTool;
-using Sharp.RenbeTix.SHConstants;
-using Sharp.PenCore;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.ElnoVo.Anoto;
-using Sharp.RenbeTix.ElnoVo.Font;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.ElnoVo.Object;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHSpecialText;
-using LibSHSpecialText;
 using CustomizeSettingsTool;
 using System.Windows.Controls.Primitives;
 using System.Management;
-using ThoughtWorks.QRCode.Codec.Util;
-using ThoughtWorks.QRCode.Codec.Reader;
 using System.Windows.Ink;
 using System.Net.NetworkInformation;
-using Controller;
-using PenSoft.AutoUpdate;
-using PenSoft.ColorTool;
 using PenSoft.StickyNotes;
-using PenSoft.CustomControls.ThumnbailsControl;
-using PenSoft.XMLUtilities;
-using DisplaySelector;
-using ZalleDor.SHPenMessage;
-using PenSoft.PensoftLogoControl;
-using PenSoft.UsageTracking.Models;
-using PenSoft.UsageTracking.XmlUtility;
 using System.Windows.Media.Imaging;
-using WindowsController;
 using Image = System.Windows.Controls.Image;
-using Sharp.RenbeTix.SHFlightData;
-using TempFileRecoveryController = Sharp.RenbeTix.SHTempFileRecoveryController.TempFileRecoveryController;
-using CharParser;
-using Sharp.RenbeTix.SHPenData.Response;
 using System.Security.Cryptography.X509Certificates;
-using Sharp.RenbeTix.SHBackgroundTypes;
 
 namespace PenSoft
 {
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : PensoftWindow, IComponentConnector
+    public partial class MainWindow : PensoftWindow
     {
         protected Collection<PageId> pages;
 
@@ -79,44 +48,21 @@ namespace PenSoft
         public MyDialogResult savedCustomFileDialogResult;
 
 
-        public StickyNoteController stickyNoteController;
 
         BookMarkController bookMarkController;
 
         bool isTransparent = false;
 
-        public bool IsBigPad2PenOn
-        {
-            get;
-            set;
-        }
 
-        public bool IsTransparent
-        {
-            get;
-            set;
-        }
 
         public SHPenNoteController noteController;
-        public SDKCanvas objectCanvas { get; set; }
-        internal NoteManagerControl PSNoteManager;
-        protected Size pageThumbnailSize;
-        public PageId currentPageId { get; set; }
-        public string openedfilePath;
-        public FileTypes saveFileType;
 
         #region Delegates
-        /// <summary>
-        /// Assigned to the method defined to paste the pages.
-        /// </summary>
-        private ValidationBeforePasteDelegate ValidationBeforePaste;
         #endregion
 
         #region Private Variables
 
-        private Collection<PageId> selectedThumbnailIds = new Collection<PageId>();
 
-        private ObservableDictionary<string, BackgroundImageSettings> lstOfTempFiles = new ObservableDictionary<string, BackgroundImageSettings>();
 
         #endregion
         #region Methods

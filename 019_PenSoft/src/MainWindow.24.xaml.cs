@@ -10,8 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Collections.ObjectModel;
-using TranslationByMarkupExtension;
-using Sharp.RenbeTix.ElnoVo.IO;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Ink;
 using Sharp.RenbeTix.ElnoVo;
@@ -22,25 +20,14 @@ using System.Windows.Threading;
 using SquareMenu;
 using ConfigureTouchPanels;
 using CustomizeSettingsTool;
-using SHPenSoftware;
-using PenPressureLib;
 using System.Windows.Interactivity;
-using Sharp.RenbeTix.SHPenAttachment;
 using LibProgressWindow;
-using LibSHSplashWindow;
 
-using Microsoft.WindowsAPICodePack.Taskbar;
-using Microsoft.WindowsAPICodePack.Shell;
 using LibDCOSetting;
 using System.Xml.Linq;
-using CoachMarks;
-using LibPrinterList;
-using LibSHOptionDialog;
 using LicenseRegistration;
 using static Sharp.RenbeTix.ElnoVo.MisaZo.InputRenderer;
 using System.Windows.Automation;
-using DisplaySelector;
-using Sharp.RenbeTix.ElnoVo.Note.NoteIconLibrary;
 
 namespace PenSoft
 {

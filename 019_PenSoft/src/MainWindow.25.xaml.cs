@@ -20,38 +20,26 @@ using System.Printing;
 using System.Security.Cryptography;
 
 using Microsoft.Win32;
-using WPFColorPickerLib;
-using WPFCommonLib.Extensions;
 
 /// <summary>
 /// Internal
 /// </summary>
-using Sharp.Windows.Capture;
-using MagnifierControl;
-using AreaControl;
-using HandWritingTextBox;
 
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.ElnoVo.SHPenClient;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.ElnoVo.Note;
 
-using ColorManagement.Util;
 using ObjectSelectionControl;
 
 using System.Windows.Input.StylusPlugIns;
 
-using PenSoft.TraceLog;
-using PenSoft.Common;
 using PenSoft.StickyNotes;
-using PenSoft.IO;
 using PenSoft.UtilityWindows;
 using SquareMenu;
 
 using PenSoft.Properties;
 
-using UICanvasControl;
 using Sharp.RenbeTix.ElnoVo;
 using System.Diagnostics.Eventing.Reader;
 using System.Windows.Automation;
@@ -59,9 +47,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.XPath;
 using System.Xml.Serialization;
 using System.Windows.Controls.Primitives;
-using LibPinchPanelControl;
-using StickynotePanelControl;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 
 namespace PenSoft
 {

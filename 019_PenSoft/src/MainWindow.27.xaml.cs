@@ -13,20 +13,13 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
-using IMAGE = Sharp.RenbeTix.ElnoVo.Note.IMAGE;
-using Microsoft.WindowsAPICodePack.Controls;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Windows.Threading;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenData.Types;
 using Sharp.RenbeTix.SHPenData;
-using ViewSelectedImageScreen;
-using PenSoftKeyBoardControl;
 using CustomizeSettingsTool;
 using System.Windows.Shell;
-using UIControls.SwitchingContentControl;
 using System.Windows.Controls.Primitives;
-using BusyLoadingProgressBar;
 using System.Windows.Interop;
 using System.Windows.Media.TextFormatting;
 using Microsoft.Win32;
@@ -247,10 +240,10 @@ namespace PenSoft
         /// Selects the classic menu entry that matches squareMenuMode. In Properties mode it
         /// matches by the selected pen submenu's title instead.
         /// </summary>
-        public void SetClassicMenuMode(PenSoft.SquareMenu.SquareMenuMode squareMenuMode)
+        public void SetClassicMenuMode(SquareMenu.SquareMenuMode squareMenuMode)
         {
             Squaremenu squablockselectionmodemenu = RetrieveSquareMenu(PSClassicMenuControl.currentSelected.ClassicSubmenuCtrl.Id);
-            foreach (ClassicMenuClass classicSubmenuControl in PSClassicMenuControl.ClassicMenuItemsList.Where(p => ((squareMenuMode == PenSoft.SquareMenu.SquareMenuMode.Properties) ? p.Text == squablockselectionmodemenu.squareMenuControl.SelectedPenSubmenuControl.DisplayTitle : p.classicmenuMode == squareMenuMode)).ToList())
+            foreach (ClassicMenuClass classicSubmenuControl in PSClassicMenuControl.ClassicMenuItemsList.Where(p => ((squareMenuMode == SquareMenu.SquareMenuMode.Properties) ? p.Text == squablockselectionmodemenu.squareMenuControl.SelectedPenSubmenuControl.DisplayTitle : p.classicmenuMode == squareMenuMode)).ToList())
             {
                 if (PSClassicMenuControl.IsLargeMode())
                 {

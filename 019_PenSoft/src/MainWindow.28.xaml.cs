@@ -16,7 +16,6 @@ using Ellipse = System.Windows.Shapes.Ellipse;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.ElnoVo.Inputs;
 using ObjectSelectionControl;
 using Point = System.Windows.Point;
 using System.Windows.Interop;

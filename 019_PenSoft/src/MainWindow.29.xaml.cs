@@ -5,14 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using PenSoft.UC;
 using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.ElnoVo.MisaZo.SHSettings;
 using Sharp.RenbeTix.SHPenData;
-using GallaVanControls;
-using LicenseService;
-using Sharp.RenbeTix.Driver.BigPad.Controls;
 
 namespace PenSoft
 {

@@ -15,27 +15,18 @@ using Microsoft.Win32;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.SHPenData.OnPenData;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.SHPenData.Action.Operation;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using System.Windows.Controls.Primitives;
 
 using System.Security;
-using Sharp.RenbeTix.ElnoVo.Action.ActionObject;
-using Sharp.RenbeTix.SHPenData.Action.ActionObject.Data;
-using Sharp.RenbeTix.SHPenData.Action;
-using Sharp.RenbeTix.SHPenData.Action.ActionObject.Property;
 using System.Windows.Media.Animation;
-using PenSoft.Popup;
 
-using Sharp.RenbeTix.SHPenData.Action.ActionObject;
 
 using SquareMenu;
 
-using LibSHSplashWindow;
 using GallaVan;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Media.Effects;

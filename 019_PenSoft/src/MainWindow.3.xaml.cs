@@ -1,18 +1,8 @@
-using Microsoft.WindowsAPICodePack.Shell;
 using Sharp.CustomDialog;
-using Sharp.CustomDialog.DialogResult;
-using Sharp.RenbeTix.SHC;
-using Sharp.RenbeTix.SHC.Replay;
-using Sharp.RenbeTix.SHDeviceSetting;
-using Sharp.RenbeTix.SHLicenseRegistration;
 using Sharp.RenbeTix.ElnoVo;
-using Sharp.RenbeTix.ElnoVo.Helper;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenLib;
-using Sharp.RenbeTix.ZalleDor;
-using Sharp.RenbeTix.SHTokoroten;
 using SquareMenu;
 using System;
 using System.Collections.Generic;
@@ -37,10 +27,6 @@ using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Mode = SquareMenu.SquareMenuMode;
 using Microsoft.Win32;
 
-using static Sharp.RenbeTix.ZalleDor.Squaremenu;
-using static Sharp.RenbeTix.ZalleDor.SettingsXmlManager;
-using PenSoft.LibStylusVariantsRuntimeDiagnostic;
-using PenSoft.LibSHCONST;
 
 namespace PenSoft
 {
@@ -562,6 +548,18 @@ namespace PenSoft
             base.OnStateChanged(e);
 
             UpdateLayoutForStateChange();
+        }
+
+        protected virtual void UpdateLayoutForFilterMessage()
+        {
+        }
+
+        /// <summary>
+        /// Brings this board back from the task bar or tray.
+        /// </summary>
+        public virtual void RestoreBack()
+        {
+            Restore();
         }
 
         protected virtual void UpdateLayoutForStateChange()

@@ -34,7 +34,6 @@ namespace PenSoft
     {
         #region Public Members
 
-        public SDKCanvas objectCanvas { get; set; }
 
         #endregion Public Members
 

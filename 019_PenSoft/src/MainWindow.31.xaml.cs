@@ -10,33 +10,10 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using ConfigureTouchPanels;
-using CustomControl;
 using CustomizeSettingsTool;
-using DisplaySelector;
 using LibDCOSetting;
-using LibPrinterList;
 using LibProgressWindow;
-using LibSHSplashWindow;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using PenPressureLib;
-using PenSoft.Common;
-using PenSoft.Controls;
-using Sharp.RenbeTix.ElnoVo.CustomTestClass;
-using Sharp.RenbeTix.ElnoVo.DragandDroplib;
-using Sharp.RenbeTix.ElnoVo.ErrorLogger;
-using Sharp.RenbeTix.ElnoVo.PenSoftUsageLogger;
-using Sharp.RenbeTix.ElnoVo.PropertyItem;
-using Sharp.RenbeTix.ElnoVo.Settings;
-using Sharp.RenbeTix.ElnoVo.SHCommandPattern;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
-using Sharp.RenbeTix.ElnoVo.MisaZo.Plugins;
-using Sharp.RenbeTix.ElnoVo.ShEularMatrixRotation;
-using Sharp.RenbeTix.ElnoVo.SupportedFonts;
-using Sharp.RenbeTix.ElnoVo.TraceLog;
-using Sharp.RenbeTix.ElnoVo.Utilities;
-using Sharp.PensoftCore.ImageEditor.SHFilterControl;
-using Sharp.PensoftCore.ObjectSelectionControl;
-using Sharp.PensoftCore.SHGradientColor;
 using LicenseRegistration;
 using Color = System.Windows.Media.Color;
 using Cursors = System.Windows.Input.Cursors;
@@ -51,7 +28,7 @@ namespace PenSoft
 { /// <summary>
   /// Interaction logic for MainWindow.xaml
   /// </summary>
-  public partial class MainWindow : PensoftWindow, System.Windows.Markup.IComponentConnector
+  public partial class MainWindow : PensoftWindow
   {
      /// <summary>
      /// Routes a stylus-down on the drawing canvas to draw, erase or select. Steps run in a fixed

@@ -1,27 +1,6 @@
-using Microsoft.WindowsAPICodePack.Shell;
-using Sharp.Files.PenSoft.Standard.VCIFileMapperFeatures;
-using Sharp.OperationObjects.PenSoft.Standard.OperationObjectClassifier;
-using Sharp.RenbeTix.CustomizeMenus.TabControls;
-using Sharp.RenbeTix.CustomizeMenus.UtilityFunctions;
-using Sharp.RenbeTix.PenSoftware.Models.Common;
-using Sharp.RenbeTix.ProgressWindow;
-using Sharp.RenbeTix.ElnoVo.DataStructures.AppInfoSets;
-using Sharp.RenbeTix.ElnoVo.Network;
 using Sharp.RenbeTix.ElnoVo.Note;
-using Sharp.RenbeTix.ElnoVo.QRCode;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
-using Sharp.RenbeTix.ElnoVo.Winditor;
-using PenSoft.Properties;
 using PenSoft.UtilityWindows;
-using Sharp.RenbeTix.SquareMenuComponents.Squaremenu;
-using ElveLin.CustomizeMenus.SettingPages.CursorSettings;
-using ElveLin.CustomizeMenus.SettingPages.PenSettings;
-using ElveLin.CustomizeMenus.SettingPages.PenSettingsPages;
-using ElveLin.CustomizeMenus.SettingPages.SystemSettings;
-using ElveLin.CustomizeMenus.Settings;
-using ElveLin.ElnoVo.MisaZo;
-using ElveLin.StickyNotes.StickyNotesLock;
-using BraroRex;
 using GallaVan;
 using System;
 using System.Collections.Generic;
@@ -41,20 +20,13 @@ using ClipboardFormat = System.Windows.DataFormats;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using Convert = System.Convert;
 using DataFormats = System.Windows.Forms.DataFormats;
-using Globals = PenSoft.Core.Globals;
 using GotFocusEventArgs = System.Windows.RoutedEventArgs;
 using KeyEventArgs = System.Windows.Forms.KeyEventArgs;
 using Keys = System.Windows.Forms.Keys;
-using MagnifierObjects = Sharp.RenbeTix.ElnoVo.Note.MagnifierObjects;
 using MenuItem = System.Windows.Controls.MenuItem;
-using MessageBox = GallaVan.MessageBox;
 using MouseEventHandler = System.Windows.Input.MouseEventHandler;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using RuntimeTools = Sharp.RenbeTix.ElnoVo.MisaZo.RuntimeTools;
-using SelectImageObject = Sharp.RenbeTix.ElnoVo.Note.SelectImageObject;
-using SelectionMode = Sharp.RenbeTix.ElnoVo.Note.SelectionMode;
-using TagKey = Sharp.Files.PenSoft.Standard.VCIFileMapperFeatures.TagKey;
 
 namespace PenSoft
 {

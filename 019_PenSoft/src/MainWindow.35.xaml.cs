@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Windows.Ink;
 using Sharp.RenbeTix.ElnoVo;
-using MPT = PenSoft.MultiPaneTool;
 using Shapes = System.Windows.Shapes;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using System.Windows.Media.Effects;
@@ -19,7 +18,6 @@ using System.Xml.Linq;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using SquareMenu;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Windows.Interop;
 using ConfigureTouchPanels;
 

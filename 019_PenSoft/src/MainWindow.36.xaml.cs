@@ -7,7 +7,6 @@ namespace PenSoft
     using Sharp.RenbeTix.ElnoVo.MisaZo;
     using Sharp.RenbeTix.SHPenData;
     using Sharp.RenbeTix.SHPenData.Types;
-    using Sharp.RenbeTix.SHPenDataProvider;
     using System.Runtime.CompilerServices;
     using System;
     using System.Collections.Generic;
@@ -26,16 +25,10 @@ namespace PenSoft
     using System.Windows.Resources;
     using System.Xaml;
     using System.Printing;
-    using DisplaySelector;
-    using ThoughtWorks.QRCode.Codec;
-    using ThoughtWorks.QRCode.Codec.Data;
-    using ThoughtWorks.QRCode.Codec.Util;
     using static PenSoft.MainWindow;
-    using PenSoft.UtilityWindows.Models;
     using static PenSoft.App;
     using Microsoft.Win32;
     using SquareMenu;
-    using PenSoft.PensoftLicense;
 
     public partial class MainWindow : PensoftWindow
     {

@@ -1,36 +1,13 @@
 using GallaVan;
-using ConfigureTouchPanelsTool;
 using LibDCOSetting;
 using LicenseRegistration;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
-using SDKCanvasObjects;
-using SDKCanvasObjects.Resources;
-using Sharp.RenbeTix.ElnoVo.Clipboard;
-using Sharp.RenbeTix.ElnoVo.ExternalWhiteboard;
-using Sharp.RenbeTix.ElnoVo.LibPenObject;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
-using Sharp.RenbeTix.ElnoVo.SHPenCursor;
-using Sharp.RenbeTix.ElnoVo.SHPenSoftProperties;
 using Sharp.RenbeTix.SHPenData;
-using Sharp.RenbeTix.SHPenData.Pen;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenOCR;
-using Sharp.RenbeTix.SquareMenuLIB;
-using Sharp.RenbeTix.SquareMenuLIB.MLS.Constants;
-using Sharp.RenbeTix.SquareMenuLIB.SquareMenuControl.CursorControls;
-using Sharp.RenbeTix.SquareMenuLIB.SquareMenuControl.SubmenuControls;
-using Sharp.RenbeTix.SquareMenuLib.SquareMenuControl.SaveHandlingControls;
-using PenPressureLib;
-using PenSoft.DynamicAllFunctionSettingsTileMenu;
-using PenSoft.DynamicCustomizatioinTileMenu;
-using PenSoft.SKYMenu.SKYMenuControls;
-using PenSoft.SKYMenu.SKYUtility;
 using PenSoft.StickyNotes;
-using PenSoft.Tokoroten;
-using PenSoftSDK.Models;
+using CustomizeSettingsTool.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -60,7 +37,7 @@ using PointF = System.Drawing.PointF;
 
 namespace PenSoft
 {
-    public partial class MainWindow : PensoftWindow, IComponentConnector
+    public partial class MainWindow : PensoftWindow
     {
         /// <summary>
         /// Copies the chosen pen submenu's attributes into the main drawing attributes, the square

@@ -8,61 +8,17 @@ namespace PenSoft {
     using System.Linq;
     using System.Windows;
     using System.Windows.Shapes;
-    using PenSoft.StickyNotes.Controller;
     using PenSoft.StickyNotes.View;
     using System.IO;
-    using ElnoVo.Note.Serialization;
-    using ElnoVo.MisaZo;
-    using Squaremenu.Submenus;
     using System.Windows.Interactivity;
-    using Microsoft.WindowsAPICodePack.Dialogs;
     using System.Windows.Documents;
     using System.Windows.Threading;
-    using Sharp.RenbeTix.GallaVan;
     using ConfigureTouchPanels;
     using System.Printing;
-    using Sharp.RenbeTix.SDKCore;
-    using PenSoft.FileOperations;
-    using PenSoft.FileOperations.OpenTemplate.View;
-    using PenSoft.FilePickerV2;
-    using PenSoft.FilePickerV2.Creators;
-    using PenSoft.ImagesToPDF;
-    using PenSoft.ImagesToPDF.View;
-    using PenSoft.Interfaces;
-    using PenSoft.ModelUtils;
-    using PenSoft.ModelUtils.Database;
-    using PenSoft.ModelUtils.ImageUtils;
-    using PenSoft.PenPressureLib;
-    using PenSoft.PenPressureLib.Settings;
-    using PenSoft.Xml;
-    using ElnoVo.Internal;
-    using ElnoVo.Note;
-    using ElnoVo.MisaZo.Serializable;
-    using SHTabletDisplayLib;
-    using Windows.Service;
     using Sharp.RenbeTix.PenPressureLib;
-    using Sharp.RenbeTix.PenPressureLib.Settings;
-    using Sharp.RenbeTix.SDKCore.Layers;
-    using Sharp.RenbeTix.GallaVan.Providers;
-    using Sharp.RenbeTix.SHLicenseManager;
     using Sharp.RenbeTix.ElnoVo;
-    using Sharp.RenbeTix.ElnoVo.Internal;
-    using Sharp.RenbeTix.ElnoVo.Modules;
     using Sharp.RenbeTix.ElnoVo.Note;
-    using Sharp.RenbeTix.ElnoVo.Note.SHCanvasRenderer;
     using Sharp.RenbeTix.ElnoVo.MisaZo;
-    using Sharp.RenbeTix.ElnoVo.MisaZo.ToolTips;
-    using Sharp.RenbeTix.ElnoVo.Updater;
-    using Sharp.RenbeTix.ElnoVo.Utils.ExtensionMethods;
-    using Sharp.RenbeTix.Utilities;
-    using ElnoVo.Utils.Export;
-    using Squaremenu.Submenus.New_Submenu;
-    using Squaremenu.Submenus.New_Submenu.PSLanguageLibrary;
-    using Squaremenu.Utils;
-    using wpfPageCountControl;
-    using PenSoft.ModelUtils.Model;
-using PenSoft.LicenseManager;
-using Sharp.RenbeTix.GallaVan.Dialogs;
 using System.Windows.Interop;
 
     /// <summary>
@@ -597,6 +553,10 @@ using System.Windows.Interop;
         internal MultiTouchCanvas multitouchCanvas;
 
         internal SDKCanvas drawingCanvas;
+
+        internal DefaultIndicator defaultIndicator;
+
+        public Squaremenu localSquareMenu;
 
         internal SHMagnifierCanvas MagnifierPanel;
 

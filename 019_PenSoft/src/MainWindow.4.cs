@@ -7,9 +7,6 @@ using ObjectSelectionControl;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SDK.CustomControls;
-using Sharp.RenbeTix.SDK.GlobalConstants;
-using Sharp.RenbeTix.SHPenUtility.GlobalConstants;
 using Sharp.RenbeTix.ElnoVo;
 using System.Windows.Controls;
 using Sharp.RenbeTix.SHPenUtility;
@@ -17,7 +14,6 @@ using PenSoft.UtilityWindows;
 using System.Windows.Shapes;
 using PenSoft;
 using System.Windows.Input;
-using Sharp.RenbeTix.SDK;
 
 namespace PenSoft
 {

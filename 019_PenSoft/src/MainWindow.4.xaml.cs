@@ -16,14 +16,8 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using ElnoVo;
 using ConfigureTouchPanels;
-using DisplaySelector;
-using PenSoftware;
 using LibDCOSetting;
 using LibProgressWindow;
-using LibSHSplashWindow;
-using PenPressureLib;
-using LibPrinterList;
-using PenSoft.SqUtils;
 
 namespace PenSoft
 {
@@ -58,7 +52,6 @@ namespace PenSoft
             return _subMenuControlSticky;
         }
 
-        public delegate void TokorotenEventHandler();
 
         public event TokorotenEventHandler OnTokorotenEventsChanged;
         public ISMSubmenuControl CreateBookMarkSubmenuControl()

@@ -10,7 +10,7 @@ using Point = System.Windows.Point;
 
 namespace PenSoft
 {
-    public partial class MainWindow : PensoftWindow, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : PensoftWindow
     {
         /// <summary>
         /// Parameterless delegates like this one let the matching work be queued as a single

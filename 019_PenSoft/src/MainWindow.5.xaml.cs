@@ -13,36 +13,15 @@ using System.Windows.Ink;
 using System.Windows.Controls.Primitives;
 
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
-using Sharp.RenbeTix.ElnoVo.Communication.Hid.Touch;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenDraw;
 using SquareMenu;
-using Sharp.RenbeTix.SHPenControls;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using Sharp.RenbeTix.ElnoVo.Note;
-using PenPressureLib;
-using Sharp.RenbeTix.SHPenData.Enums;
-using Sharp.RenbeTix.ElnoVo.DataConverter.Snc.Archive;
 using System.Windows.Interactivity;
-using Sharp.RenbeTix.ElnoVo.Communication.RemoteControl;
-using Sharp.RenbeTix.ElnoVo.MisaZo.SHPenTouch;
-using PenSoft.Controls;
-using Sharp.RenbeTix.ElnoVo.Logger;
 using System.Xml.Linq;
-using Sharp.RenbeTix.ElnoVo.SHPenHelpViewer;
-using Sharp.RenbeTix.SHPenData.Attribute;
-using Litera;
-using Anteckna;
-using Litera.DataConverter.PWS;
-using Litera.DataConverter.PWS.Extension;
 using System.Security.AccessControl;
-using Sharp.RenbeTix.ElnoVo.DataConverter.Tmg.File;
-using Sharp.RenbeTix.ElnoVo.DataConverter.Irf;
-using Sharp.RenbeTix.ElnoVo.DataConverter.Sharp;
 
 namespace PenSoft
 {

@@ -1,39 +1,15 @@
 namespace PenSoft
 {
     #region extensions
-    using AG2;
-    using CommunityToolkit.Mvvm.Messaging;
-    using CustomizeSettingsTool.UI;
-    using CustomizeSettingsTool.UI.Model;
-    using CustomizeSettingsTool.UI.Utility;
-    using DisplaySelector;
     using LibDCOSetting;
-    using LibPrinterList;
     using LibProgressWindow;
     using LicenseRegistration;
     using Microsoft.Win32;
-    using PenPressure.Service;
-    using PenSoft.Application_Common;
-    using PenSoft.Languages;
-    using PenSoft.Shared_Components;
-    using PenSoft.Shared_Components.Note_Manager.Efficienct_Mode.Messages;
-    using PenSoft.Shared_Components.Note_Manager.Efficienct_Mode.Settings;
-    using PenSoft.Shared_Components.Slide_shift;
-    using PenSoft.Shared_Components.Tokoroten.Messages;
-    using PenSoft.Shared_Components.Tokoroten.Settings;
-    using PenSoft.Shared_Components.Tokoroten.Utility;
-    using PenSoft.Shared_Components.Utility;
-    using PenSoft.SharpPlayer;
-    using PenSoft.SquareMenuControl;
     using PenSoft.StickyNotes;
     using PenSoft.StickyNotes.View;
-    using PpsCustomMessageBox;
-    using SharpPlayer;
-    using SharpPlayer.AnimationTimer;
     using Sharp.RenbeTix.ElnoVo;
     using Sharp.RenbeTix.ElnoVo.Note;
     using Sharp.RenbeTix.SHPenData;
-    using StickyPosition.UI;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
@@ -230,6 +206,8 @@ namespace PenSoft
                 drawingCanvas.MouseOutputControlForEraser = value;
             }
         }
+
+        private bool _isBigPad2PenOn;
 
         public bool IsBigPad2PenOn
         {

@@ -13,31 +13,18 @@ using System.IO;
 
 using Sharp.RenbeTix.ElnoVo;
 
-using Sharp.RenbeTix.EvraRenData.Types;
-using Sharp.RenbeTix.EvraRenData;
-using Sharp.RenbeTix.EvraRenDataController.Background;
+using Sharp.RenbeTix.SHPenData.Types;
+using Sharp.RenbeTix.SHPenData;
 using System.Windows.Interop;
-using Sharp.RenbeTix.EvraRenData.ZInfo;
 using Microsoft.Win32;
-using Sharp.RenbeTix.EvraRenShapes;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
-using Sharp.RenbeTix.ElnoVo.Util;
 using Sharp.RenbeTix.ElnoVo.Note;
 using System.Reflection;
-using Squaremenu.Consts;
-using Sharp.RenbeTix.EvraRenSupport;
 using System.Xml.Xsl;
-using PenSoft.Controller;
-using Globals = PenSoft.Common.Globals;
-using PenPressure;
-using PenSoft.Utils;
-using PenSoft.Controller.OverlayBoardController;
 using System.Windows.Ink;
 using System.Windows.Media.TextFormatting;
 using Brushes = System.Windows.Media.Brushes;
-using DisplaysControl;
-using Microsoft.WindowsAPICodePack.Shell;
 using static PenSoft.DisplayCheck;
 
 namespace PenSoft

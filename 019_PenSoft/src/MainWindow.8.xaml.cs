@@ -1,6 +1,5 @@
 using CustomizeSettingsTool;
 using Microsoft.Win32;
-using PenSoft.ExternalAppCommunication;
 using PenSoft.Properties;
 using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.ElnoVo.Note;
@@ -20,9 +19,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using PenSoft.StickyNotes.View;
 using PenSoft.BookMark.View;
-using PenSoft.EraseAll.View;
 using PenSoft.StickyNotes;
-using PenSoft.Template;
 
 namespace PenSoft
 {

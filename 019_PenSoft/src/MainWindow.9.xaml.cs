@@ -1,17 +1,6 @@
-using AnimationToolkit;
-using Ink;
 using Microsoft;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Shell;
-using PenSoftHelperLibrary;
-using Sharp.RenbeTix.Classes;
-using Sharp.RenbeTix.SDK;
-using Sharp.RenbeTix.ElnoVo.PenSoftExceptionLog;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
-using Sharp.RenbeTix.Utility;
-using Sharp.RenbeTix.Windows;
-using Sharp.PenSoftware;
-using Sharp.PenSoftware.Utility;
 using GallaVan;
 using SquareMenu;
 using System;
@@ -26,8 +15,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
-using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 
 namespace PenSoft
 {

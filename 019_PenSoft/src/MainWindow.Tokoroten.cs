@@ -1,5 +1,4 @@
 using LibProgressWindow;
-using Sharp.RenbeTix.Log;
 using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenData;
@@ -14,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using SH.WinAPIHelper;
 
 namespace PenSoft
 {

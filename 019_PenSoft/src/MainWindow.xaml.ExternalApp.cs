@@ -6,15 +6,12 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.IO;
 using Sharp.RenbeTix.SHPenData;
-using Sharp.RenbeTix.SHPenData.Eventargs;
 using Sharp.RenbeTix.SHPenData.Types;
-using Sharp.RenbeTix.SHPenData.Utility;
 using System.Windows.Ink;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Sharp.RenbeTix.ElnoVo.Note;
 using SquareMenu;
-using SquareMenu.Model;
 
 namespace PenSoft
 {

@@ -15,7 +15,6 @@ using System.Xml.Linq;
 
 namespace PenSoft
 {
-   using Sharp.CustomDialog.ZenriZa.AccessPointData;
    using Sharp.RenbeTix.ElnoVo.Note;
    using Sharp.RenbeTix.SHPenData;
 
@@ -215,6 +214,8 @@ namespace PenSoft
       #endregion public function
 
       #region *********************** setter & getter ***********************
+
+      private PageId _currentPageId;
 
       /// <summary>
       /// Gets or sets the current page identifier.

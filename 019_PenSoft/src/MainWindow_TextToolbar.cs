@@ -8,28 +8,15 @@ using PenSoft;
 using SquareMenu;
 using Sharp.RenbeTix.ElnoVo.Note;
 using ObjectSelectionControl;
-using PenSoft.PenPressureAnalyzer;
-using Microsoft.Surface;
-using Microsoft.Surface.Presentation;
-using Microsoft.Surface.Presentation.Controls;
-using Microsoft.Surface.Presentation.Input;
-using Core;
 using ConfigureTouchPanels;
 using System.Collections.ObjectModel;
 using Sharp.RenbeTix.SHPenData;
-using SquareMenu.Controls;
-using PenPressureLib;
 using System.Windows.Input;
-using PenSoft.Common;
 using System.Windows.Threading;
-using PenSoft.Common.TouchPanelSettings;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using Integrator.ImageProcessingLib;
-using System.Windows.Input.Touch;
 using Image = System.Windows.Controls.Image;
 using System.Linq;
-using PenSoft.TextAlignment_Filament_UseCase;
 
 namespace PenSoft
 {

@@ -11,7 +11,6 @@ namespace PenSoft
 {
     public partial class MainWindow
     {
-        public Sharp.RenbeTix.SHPenData.PageId currentPageId { get; set; }
 
         private void SelectAllObjects()
         {

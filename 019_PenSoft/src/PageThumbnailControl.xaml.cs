@@ -1,6 +1,4 @@
-using Sharp.Display.DisplayLib;
 using Sharp.RenbeTix.SHPenData;
-using Sharp.RenbeTix.SHPenMath;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,12 +12,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Pensoft;
-using UsageLog;
 using System.Windows.Interactivity;
-using PenSoftwareXShell;
 using System.Windows.Automation;
-using Sharp.RenbeTix.SH1NetCoreLib;
 
 
 namespace PenSoft

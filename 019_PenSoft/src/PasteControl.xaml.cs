@@ -1,4 +1,3 @@
-using LibSHPenInterface;
 using SquareMenu;
 using System;
 using System.Text;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using PenPressureLib;
 using PenSoft.Properties;
 using GallaVan;
 using SquareMenu;

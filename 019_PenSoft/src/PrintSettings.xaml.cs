@@ -7,9 +7,7 @@ using System.Windows.Media;
 using System.Drawing.Printing;
 using System.Windows.Interop;
 using System.Windows.Resources;
-using LibPrinterList;
 using System.Printing;
-using artwork = PenSoft.Properties.Resources;
 
 namespace PenSoft
 {

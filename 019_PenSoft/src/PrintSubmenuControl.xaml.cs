@@ -1,4 +1,3 @@
-using Sharp.RenbeTix.SHCanvasNoteControls;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenExternal.Print;
 using SquareMenu;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Management;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace PenSoft
 {

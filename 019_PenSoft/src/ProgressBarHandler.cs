@@ -1,4 +1,3 @@
-using PenSoft.Properties;
 using Sharp.RenbeTix.SHPenData;
 using System;
 using System.Threading;

@@ -1,4 +1,3 @@
-using MultiTouchCanvas;
 using ObjectSelectionControl;
 using Sharp.RenbeTix.ElnoVo.Note;
 using System;

@@ -12,34 +12,19 @@ namespace PenSoft
     using System.Windows.Media;
     using System.Windows.Media.Media3D;
     using ConfigureTouchPanels;
-    using Microsoft.Windows.Shell;
-    using PresentationAssist.GraphControl;
-    using PenPressureLib;
-    using PlugInDevices;
     using ElnoVo;
-    using ElnoVo.Note;
     using Sharp.RenbeTix.ElnoVo.Note;
-    using SHPenData;
     using Sharp.RenbeTix.SHPenData;
     using SquareMenu;
     using System.Windows.Interop;
     using Microsoft.Win32;
     using LibDCOSetting;
     using LibProgressWindow;
-    using Settings;
     using System.Management;
     using System.Security.Principal;
     using System.DirectoryServices;
     using System.Xml.Linq;
-    using ZalleDor;
-    using LibDCOSetting.Util;
-    using GrammarEditor;
-    using PenSoft.Properties;
     using System.Windows.Media.Effects;
-    using SquareMenu.SqMenuTools;
-    using LibSHSplashWindow;
-    using LibPrinterList;
-    using DisplaySelector;
     using System.Runtime.CompilerServices;
 
     #endregion

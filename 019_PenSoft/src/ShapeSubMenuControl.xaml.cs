@@ -1,4 +1,3 @@
-using LibPrinterList;
 using SquareMenu;
 using System;
 using System.Collections.ObjectModel;

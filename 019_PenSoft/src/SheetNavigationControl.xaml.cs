@@ -1,4 +1,3 @@
-using Sharp.RenbeTix.SHPenSaveFormat;
 using Sharp.RenbeTix.SHPenData;
 using System;
 using System.Windows;

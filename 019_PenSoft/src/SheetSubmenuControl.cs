@@ -1,4 +1,4 @@
-using Sharp.RenbeTix.EvraRenData.Types;
+using Sharp.RenbeTix.SHPenData.Types;
 using System.Collections.Generic;
 using System.Windows.Media;
 namespace PenSoft

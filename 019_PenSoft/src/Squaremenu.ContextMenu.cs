@@ -11,21 +11,12 @@ using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.SHPenData;
 using PenSoft.Properties;
 
-using Sharp.RenbeTix.DataProducts;
-using Sharp.RenbeTix.PenData;
 using Sharp.RenbeTix.ElnoVo.Note;
 using System.Windows.Controls.Primitives;
 using System.Collections.ObjectModel;
 using Sharp.RenbeTix.SHPenData.Types;
-using PenFeatures;
 using LibDCOSetting;
-using UIEventListener;
-using SHDOCS.WinRTExtensions;
-using KeyBoardShortcut;
 using System.Windows.Interop;
-using Sharp.RenbeTix.SHPenData.Util;
-using PageControl;
-using PageTypeSelectionControl;
 
 #endregion using
 

@@ -1,7 +1,4 @@
-using Sharp.RenbeTix.SHPenSaveFormat;
 using Sharp.RenbeTix.SHPenData;
-using SM = Sharp.RenbeTix.SHPenStroke;
-using SHPNTY = Sharp.RenbeTix.SHPenNote;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows;

@@ -9,11 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using Sharp.RenbeTix.SHPenData.Interface;
-using Sharp.RenbeTix.SHPenData.TouchInput.Data;
 using Sharp.RenbeTix.SHPenData.Types;
-using PSF = Sharp.RenbeTix.SHPenFramework;
-using PSS = Sharp.RenbeTix.SHPenSharedCore;
 
 namespace PenSoft
 {

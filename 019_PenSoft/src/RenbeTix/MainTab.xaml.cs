@@ -6,7 +6,7 @@ using System.Windows.Input;
 using LicLogic = LicenseRegistration.LicenseContoller.EnumLicenseType;
 using Path = System.IO.Path;
 
-namespace RenbeTix
+namespace PenSoft
 {
     public partial class MainTab : UserControl
     {
@@ -24,32 +24,32 @@ namespace RenbeTix
             // EngaugeStylus below is guarded.
             MainWindow window = Window.GetWindow(this) as MainWindow;
 
-            if (System.Windows.MessageBoxResult.Yes == Globals.ShowRenbetixMessage(Properties.Resources.RestoreSettings, System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Question, window))
+            if (System.Windows.MessageBoxResult.Yes == Globals.ShowPensoftMessage(Properties.Resources.RestoreSettings, System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Question, window))
             {
                 // This runs with isRestore true, so currentSettings becomes a fresh
                 // SettingsManager. Every assignment below then edits that new instance.
                 SaveExternalApp();
 
-                currentSettings.RenbetixAppSettings.CloudSettings = new CloudSettings(App.DefaultSettings.RenbetixAppSettings.CloudSettings);
+                currentSettings.PensoftAppSettings.CloudSettings = new CloudSettings(App.DefaultSettings.PensoftAppSettings.CloudSettings);
 
                 // Compare against the live postApplySettings before it is replaced below and
                 // before ActivePenMode is reset. Later, both sides would already hold defaults and
                 // the change would go unnoticed. The 4K menu size only counts on a 4K display.
-                if (((App)System.Windows.Application.Current).postApplySettings.TouchPenMode != currentSettings.RenbetixAppSettings.ActivePenMode || (Globals.CheckIs4KResolution() && ((App)System.Windows.Application.Current).postApplySettings.Menusize4K != currentSettings.RenbetixAppSettings.MenuSize4K))
+                if (((App)System.Windows.Application.Current).postApplySettings.TouchPenMode != currentSettings.PensoftAppSettings.ActivePenMode || (Globals.CheckIs4KResolution() && ((App)System.Windows.Application.Current).postApplySettings.Menusize4K != currentSettings.PensoftAppSettings.MenuSize4K))
                 {
                     IsActiveModeChanged = true;
                 }
 
                 // Take the menu style from the new settings object so that MenuStyle agrees with
                 // its other values.
-                currentSettings.RenbetixAppSettings.MenuStyle = currentSettings.RenbetixAppSettings.getMenuStyle();
-                currentSettings.RenbetixAppSettings.ActivePenMode = App.DefaultSettings.RenbetixAppSettings.ActivePenMode;
+                currentSettings.PensoftAppSettings.MenuStyle = currentSettings.PensoftAppSettings.getMenuStyle();
+                currentSettings.PensoftAppSettings.ActivePenMode = App.DefaultSettings.PensoftAppSettings.ActivePenMode;
 
                 // Auto pen/eraser mode is forced off only when none of the three pads is
                 // connected. With a pad connected, the freshly created value is kept.
                 if (!App.IsAreaEraserTouchPanelConnected && !App.IsBigPad1Connected && !App.IsBigPad2Connected)
                 {
-                    currentSettings.RenbetixAppSettings.AutoPenEraserMode = false;
+                    currentSettings.PensoftAppSettings.AutoPenEraserMode = false;
                 }
 
                 ((App)System.Windows.Application.Current).postApplySettings = new PostApplySettings();
@@ -62,30 +62,30 @@ namespace RenbeTix
 
                 // Write one language value to the settings, the static selection and the new
                 // postApplySettings so the three cannot disagree.
-                currentSettings.RenbetixAppSettings.Language = MainTab.languageSelected = ((App)System.Windows.Application.Current).postApplySettings.LanguageSelected = MainTab.languageSelected;
+                currentSettings.PensoftAppSettings.Language = MainTab.languageSelected = ((App)System.Windows.Application.Current).postApplySettings.LanguageSelected = MainTab.languageSelected;
 
-                SelectLanguage(currentSettings.RenbetixAppSettings.Language);
+                SelectLanguage(currentSettings.PensoftAppSettings.Language);
 
                 // The CUD default has to be in place before ResetPropertiesBasedOnCUDSettings
                 // reads it.
-                currentSettings.RenbetixAppSettings.CUD = App.DefaultSettings.RenbetixAppSettings.CUD;
+                currentSettings.PensoftAppSettings.CUD = App.DefaultSettings.PensoftAppSettings.CUD;
                 window.ResetPropertiesBasedOnCUDSettings(currentSettings);
 
                 // The file sort order is copied from the defaults explicitly rather than taken
                 // from the new settings object.
-                currentSettings.RenbetixAppSettings.FileSortTypeOrder = App.DefaultSettings.RenbetixAppSettings.FileSortTypeOrder;
+                currentSettings.PensoftAppSettings.FileSortTypeOrder = App.DefaultSettings.PensoftAppSettings.FileSortTypeOrder;
 
                 //Need to save the Note File location to Localnoteroom before restore, otherwise restore will not setting the correct filestorage directory
-                currentSettings.RenbetixAppSettings.StorageType = Sharp.CustomDialog.DialogResult.StorageType.LocalNoteRoom;
+                currentSettings.PensoftAppSettings.StorageType = Sharp.CustomDialog.DialogResult.StorageType.LocalNoteRoom;
 
                 // The square menu position is only reset in WideBoard mode. In other modes the
                 // value from the new settings object is kept.
                 if (App.AppMode.WideBoard == ((App)System.Windows.Application.Current).ApplicationMode)
-                    currentSettings.RenbetixAppSettings.SquareMenuPosition = App.DefaultSettings.RenbetixAppSettings.SquareMenuPosition;
+                    currentSettings.PensoftAppSettings.SquareMenuPosition = App.DefaultSettings.PensoftAppSettings.SquareMenuPosition;
 
                 //Add Check Updater Settings
                 if (Globals.UpdaterAvailableCheck())
-                    currentSettings.RenbetixAppSettings.CheckUpdater = DownloaderState.On;
+                    currentSettings.PensoftAppSettings.CheckUpdater = DownloaderState.On;
 
                 // Reset the sheet background control before LoadSettings refreshes the rest of the
                 // panel from currentSettings.
@@ -114,7 +114,7 @@ namespace RenbeTix
 
             // This sits outside the confirmation block, so the PAN window status is reset even
             // when the user answers No.
-            currentSettings.RenbetixAppSettings.PANWindowStatus = App.DefaultSettings.RenbetixAppSettings.PANWindowStatus;            
+            currentSettings.PensoftAppSettings.PANWindowStatus = App.DefaultSettings.PensoftAppSettings.PANWindowStatus;            
 
             // Redraw in every case so the panel reflects whichever settings are now current.
             Globals.WindowInvalidate(Window.GetWindow(this));
@@ -137,23 +137,23 @@ namespace RenbeTix
             {
                 if (((App)System.Windows.Application.Current).externalApplicationList.ContainsKey((int)SaveToExternalApp.External1))
                 {
-                    externalApplication1Setting = new ExternalApplicationSettings(App.DefaultSettings.RenbetixAppSettings.ExternalApp1);
+                    externalApplication1Setting = new ExternalApplicationSettings(App.DefaultSettings.PensoftAppSettings.ExternalApp1);
                 }
                 if (((App)System.Windows.Application.Current).externalApplicationList.ContainsKey((int)SaveToExternalApp.External2))
                 {
-                    externalApplication2Setting = new ExternalApplicationSettings(App.DefaultSettings.RenbetixAppSettings.ExternalApp2);
+                    externalApplication2Setting = new ExternalApplicationSettings(App.DefaultSettings.PensoftAppSettings.ExternalApp2);
                 }
                 if (((App)System.Windows.Application.Current).externalApplicationList.ContainsKey((int)SaveToExternalApp.External3))
                 {
-                    externalApplication3Setting = new ExternalApplicationSettings(App.DefaultSettings.RenbetixAppSettings.ExternalApp3);
+                    externalApplication3Setting = new ExternalApplicationSettings(App.DefaultSettings.PensoftAppSettings.ExternalApp3);
                 }
                 if (((App)System.Windows.Application.Current).externalApplicationList.ContainsKey((int)SaveToExternalApp.External4))
                 {
-                    externalApplication4Setting = new ExternalApplicationSettings(App.DefaultSettings.RenbetixAppSettings.ExternalApp4);
+                    externalApplication4Setting = new ExternalApplicationSettings(App.DefaultSettings.PensoftAppSettings.ExternalApp4);
                 }
                 if (((App)System.Windows.Application.Current).externalApplicationList.ContainsKey((int)SaveToExternalApp.External5))
                 {
-                    externalApplication5Setting = new ExternalApplicationSettings(App.DefaultSettings.RenbetixAppSettings.ExternalApp5);
+                    externalApplication5Setting = new ExternalApplicationSettings(App.DefaultSettings.PensoftAppSettings.ExternalApp5);
                 }
             }
             // The settings object is replaced only after the defaults have been read, so the five
@@ -164,11 +164,11 @@ namespace RenbeTix
             }
             // Each value is copied into a new instance, so currentSettings shares no object with
             // App.DefaultSettings.
-            currentSettings.RenbetixAppSettings.ExternalApp1 = new ExternalApplicationSettings(externalApplication1Setting);
-            currentSettings.RenbetixAppSettings.ExternalApp2 = new ExternalApplicationSettings(externalApplication2Setting);
-            currentSettings.RenbetixAppSettings.ExternalApp3 = new ExternalApplicationSettings(externalApplication3Setting);
-            currentSettings.RenbetixAppSettings.ExternalApp4 = new ExternalApplicationSettings(externalApplication4Setting);
-            currentSettings.RenbetixAppSettings.ExternalApp5 = new ExternalApplicationSettings(externalApplication5Setting);
+            currentSettings.PensoftAppSettings.ExternalApp1 = new ExternalApplicationSettings(externalApplication1Setting);
+            currentSettings.PensoftAppSettings.ExternalApp2 = new ExternalApplicationSettings(externalApplication2Setting);
+            currentSettings.PensoftAppSettings.ExternalApp3 = new ExternalApplicationSettings(externalApplication3Setting);
+            currentSettings.PensoftAppSettings.ExternalApp4 = new ExternalApplicationSettings(externalApplication4Setting);
+            currentSettings.PensoftAppSettings.ExternalApp5 = new ExternalApplicationSettings(externalApplication5Setting);
         }
 
         private void btnExternalAppSettings_Click(object sender, RoutedEventArgs e)
@@ -213,7 +213,7 @@ namespace RenbeTix
             }
             else
             {
-                Globals.ShowRenbetixMessage(Properties.Resources.NumericValueOnly, System.Windows.MessageBoxButton.OK, MessageBoxImage.Error, ((App)System.Windows.Application.Current).ActiveWindow);
+                Globals.ShowPensoftMessage(Properties.Resources.NumericValueOnly, System.Windows.MessageBoxButton.OK, MessageBoxImage.Error, ((App)System.Windows.Application.Current).ActiveWindow);
                 txtScreencaptureDelay.Text = "100";
             }
         }
@@ -224,7 +224,7 @@ namespace RenbeTix
             // when focus leaves the box, not on every keystroke.
             if (screencapturedelay < 100 || screencapturedelay > 1000)
             {
-                Globals.ShowRenbetixMessage(Properties.Resources.ScreenCaptureDelayValue, System.Windows.MessageBoxButton.OK, MessageBoxImage.Error, ((App)System.Windows.Application.Current).ActiveWindow);
+                Globals.ShowPensoftMessage(Properties.Resources.ScreenCaptureDelayValue, System.Windows.MessageBoxButton.OK, MessageBoxImage.Error, ((App)System.Windows.Application.Current).ActiveWindow);
                 txtScreencaptureDelay.Text = "100";
             }
         }
@@ -423,7 +423,7 @@ namespace RenbeTix
             {
                 EachPenSettingsCheck.IsChecked = false;
                 SetEachPenSettingsEnabled(false);
-                Globals.ShowRenbetixMessage(Properties.Resources.EachPenErrorMsg, System.Windows.MessageBoxButton.OK, MessageBoxImage.Error, ((App)System.Windows.Application.Current).ActiveWindow);
+                Globals.ShowPensoftMessage(Properties.Resources.EachPenErrorMsg, System.Windows.MessageBoxButton.OK, MessageBoxImage.Error, ((App)System.Windows.Application.Current).ActiveWindow);
             }
         }
 
@@ -613,9 +613,9 @@ namespace RenbeTix
         /// </summary>
         private void UpdateEachPenSettingsCheck_CancelClick()
         {
-            if ((MenuStyle.SquareMenu == App.DefaultSettings.RenbetixAppSettings.getMenuStyle()) && currentSettings.RenbetixAppSettings.UseIndividualPenSettings && !((App)System.Windows.Application.Current).isDigitizerMode)
+            if ((MenuStyle.SquareMenu == App.DefaultSettings.PensoftAppSettings.getMenuStyle()) && currentSettings.PensoftAppSettings.UseIndividualPenSettings && !((App)System.Windows.Application.Current).isDigitizerMode)
             {
-                EachPenSettingsCheck.IsChecked = currentSettings.RenbetixAppSettings.UseIndividualPenSettings;
+                EachPenSettingsCheck.IsChecked = currentSettings.PensoftAppSettings.UseIndividualPenSettings;
             }
         }
 
@@ -623,7 +623,7 @@ namespace RenbeTix
         {
             // A configured default background image is shown again before the duplicate file is
             // cleaned up.
-            if (!string.IsNullOrEmpty(App.DefaultSettings.RenbetixAppSettings.SheetSettings.DefaultBackgroundImage))
+            if (!string.IsNullOrEmpty(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackgroundImage))
             {
                 SheetBackground.imgBackgroundImage.Visibility = Visibility.Visible;
             }
@@ -663,21 +663,13 @@ namespace RenbeTix
                 File.Copy(Path.Combine(Globals.GetAppDataFolder(), "DuplicateBackgroundImage.png"), fileName, true);
                 File.Delete(Path.Combine(Globals.GetAppDataFolder(), "DuplicateBackgroundImage.png"));
             }
-            if (string.IsNullOrEmpty(App.DefaultSettings.RenbetixAppSettings.SheetSettings.DefaultBackgroundImage))
+            if (string.IsNullOrEmpty(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackgroundImage))
             {
                 File.Delete(Path.Combine(Globals.GetAppDataFolder(), "DefaultBackgroundImage.png"));
             }
         }
 
-        private void Button_PreviewMouseDown(object sender, MouseButtonEventArgs e)
-        {
-            e.Handled = true;
-        }
 
-        private void Button_PreviewStylusDown(object sender, StylusDownEventArgs e)
-        {
-            e.Handled = true;
-        }
 
         private void btnLanguageChanged(object sender, MouseEventArgs e)
         {
@@ -705,9 +697,9 @@ namespace RenbeTix
         {
             (sender as RadioButton).IsChecked = true;
             IsActiveModeChanged = true;
-            currentSettings.RenbetixAppSettings.ConfirmBeforeRebootWithChangingTouchPen = true;
+            currentSettings.PensoftAppSettings.ConfirmBeforeRebootWithChangingTouchPen = true;
             ((App)System.Windows.Application.Current).postApplySettings.IsNeededSaveTouchPenMode = true;
-            currentSettings.RenbetixAppSettings.Language = ((App)System.Windows.Application.Current).postApplySettings.LanguageSelected = MainTab.languageSelected = ((FrameworkElement)sender).Tag.ToString();
+            currentSettings.PensoftAppSettings.Language = ((App)System.Windows.Application.Current).postApplySettings.LanguageSelected = MainTab.languageSelected = ((FrameworkElement)sender).Tag.ToString();
         }
 
         private void ShowHideNoteManagerText(object sender, MouseButtonEventArgs e)
@@ -731,11 +723,11 @@ namespace RenbeTix
             // Any Tag other than "Show" hides the text.
             if (((FrameworkElement)sender).Tag.ToString() == "Show")
             {
-                currentSettings.RenbetixAppSettings.NoteManagerText = true;
+                currentSettings.PensoftAppSettings.NoteManagerText = true;
             }
             else
             {
-                currentSettings.RenbetixAppSettings.NoteManagerText = false;
+                currentSettings.PensoftAppSettings.NoteManagerText = false;
             }
         }
 
@@ -753,13 +745,13 @@ namespace RenbeTix
             {
                 rdSelectWithFingerEnable.IsChecked = true;
                 rdSelectWithFingerDisable.IsChecked = false;
-                currentSettings.RenbetixAppSettings.SelectWithFinger = true;
+                currentSettings.PensoftAppSettings.SelectWithFinger = true;
             }
             else
             {
                 rdSelectWithFingerEnable.IsChecked = false;
                 rdSelectWithFingerDisable.IsChecked = true;
-                currentSettings.RenbetixAppSettings.SelectWithFinger = false;
+                currentSettings.PensoftAppSettings.SelectWithFinger = false;
             }
         }
 
@@ -796,14 +788,14 @@ namespace RenbeTix
                 {
                     rdScaledownhugeimageOFF.IsChecked = true;
 
-                    Globals.ShowRenbetixMessage(Properties.Resources.UnlimitImageSizeWarning, System.Windows.MessageBoxButton.OK, MessageBoxImage.Warning);
-                    currentSettings.RenbetixAppSettings.UnlimitImageSize = true;
+                    Globals.ShowPensoftMessage(Properties.Resources.UnlimitImageSizeWarning, System.Windows.MessageBoxButton.OK, MessageBoxImage.Warning);
+                    currentSettings.PensoftAppSettings.UnlimitImageSize = true;
                 }
             }
             else
             {
                 rdScaledownhugeimageON.IsChecked = true;
-                currentSettings.RenbetixAppSettings.UnlimitImageSize = false;
+                currentSettings.PensoftAppSettings.UnlimitImageSize = false;
             }
         }
 
@@ -834,13 +826,13 @@ namespace RenbeTix
             {
                 rdMulEnable.IsChecked = true;
                 rdMulDisable.IsChecked = false;
-                currentSettings.RenbetixAppSettings.SheetExpansionGestureButtonStatus = true;
+                currentSettings.PensoftAppSettings.SheetExpansionGestureButtonStatus = true;
             }
             else
             {
                 rdMulEnable.IsChecked = false;
                 rdMulDisable.IsChecked = true;
-                currentSettings.RenbetixAppSettings.SheetExpansionGestureButtonStatus = false;
+                currentSettings.PensoftAppSettings.SheetExpansionGestureButtonStatus = false;
             }
         }
 
@@ -856,16 +848,16 @@ namespace RenbeTix
             {
                 cudEnable.IsChecked = true;
                 cudDisable.IsChecked = false;
-                currentSettings.RenbetixAppSettings.CUD = true;
+                currentSettings.PensoftAppSettings.CUD = true;
             }
             else
             {
                 cudEnable.IsChecked = false;
                 cudDisable.IsChecked = true;
-                currentSettings.RenbetixAppSettings.CUD = false;
+                currentSettings.PensoftAppSettings.CUD = false;
             }
             MainWindow window;
-            if (Globals.ShowRenbetixMessage(Properties.Resources.SettingsNeedRestart + "\n" + Properties.Resources.ConfirmToRestart, System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning, ((App)System.Windows.Application.Current).ActiveWindow) == System.Windows.MessageBoxResult.Yes)
+            if (Globals.ShowPensoftMessage(Properties.Resources.SettingsNeedRestart + "\n" + Properties.Resources.ConfirmToRestart, System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning, ((App)System.Windows.Application.Current).ActiveWindow) == System.Windows.MessageBoxResult.Yes)
             {
                 SaveTouchPenModeSettingsBeforeRestart();
                 window = Window.GetWindow(this) as MainWindow;
@@ -889,13 +881,13 @@ namespace RenbeTix
                 {
                     cudEnable.IsChecked = false;
                     cudDisable.IsChecked = true;
-                    currentSettings.RenbetixAppSettings.CUD = false;
+                    currentSettings.PensoftAppSettings.CUD = false;
                 }
                 else
                 {
                     cudEnable.IsChecked = true;
                     cudDisable.IsChecked = false;
-                    currentSettings.RenbetixAppSettings.CUD = true;
+                    currentSettings.PensoftAppSettings.CUD = true;
                 }
             }
         }

@@ -1,4 +1,3 @@
-using RenbeTix.Extend;
 using SquareMenu;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -6,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 
-namespace RenbeTix
+namespace PenSoft
 {
     /// <summary>
     /// Class representing details of button shown in EditEventButton

@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace RenbeTix
+namespace PenSoft
 {
-    public delegate void SheetListContextMenuEventHandler(String SelectedItem);
-
     public partial class SheetListContextMenu : UserControl
     {
         public SheetListContextMenuEventHandler OnSheetMenuItemSelection;

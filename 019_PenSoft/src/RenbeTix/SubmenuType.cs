@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
-namespace RenbeTix
+namespace PenSoft
 {
     public class SubmenuType : INotifyPropertyChanged
     {

@@ -4,10 +4,10 @@ using System.Windows.Controls;
 using System.Timers;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;
-using RenbeTix.Properties;
+using PenSoft.Properties;
 
 
-namespace RenbeTix
+namespace PenSoft
 {
     /// <summary>
     /// Interaction logic for progressbarcontrol.xaml
@@ -72,7 +72,7 @@ namespace RenbeTix
             prgbarControl.Maximum = progressBarMaxValue;
             leftPosition = startingPosition;
             windowSize = new Size(windowSz.Width, windowSz.Height);
-            this.Title = RenbeTix.Properties.Resources.ApplicationTitle;
+            this.Title = PenSoft.Properties.Resources.ApplicationTitle;
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace RenbeTix
             prgbarControl.Maximum = progressBarMaxValue;
             leftPosition = startingPosition;
             windowSize = new Size(boardwindowSize.X, boardwindowSize.Y);
-            this.Title = RenbeTix.Properties.Resources.ApplicationTitle;
+            this.Title = PenSoft.Properties.Resources.ApplicationTitle;
         }
         #endregion
 

@@ -1,4 +1,3 @@
-using Sharp.CustomDialog.CustomFileDialog;
 using Sharp.CustomDialog.ZenriZa;
 using GallaVan;
 using System.Collections.ObjectModel;

@@ -1,6 +1,4 @@
-using Peter;
 using Sharp.RenbeTix.ElnoVo.Note;
-using ZalleDor.App;
 using System;
 using System.Drawing;
 using System.Windows;

@@ -1,5 +1,4 @@
 using PenSoft.BookMark.ViewComponent;
-using SDKEngineInterface;
 using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.ElnoVo.Note;
 using SquareMenu;

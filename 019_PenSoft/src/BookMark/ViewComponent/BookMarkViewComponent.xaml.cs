@@ -1,5 +1,3 @@
-using BookMark.Model;
-using PenSoft.BookMark.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 
