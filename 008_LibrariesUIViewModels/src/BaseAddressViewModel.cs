@@ -226,6 +226,134 @@ namespace Libraries.UI.ViewModels
         private LicenseRegistration.ILicenseController licenseContoller;
         #endregion
 
+        #region Constructor
+
+        /// <summary>
+        /// Sets up the services, the sign-in worker and the commands of the address book, sign-in,
+        /// directory and add-member views; baseViewModelService.Service is the MailMemberService.
+        /// </summary>
+        public BaseAddressViewModel(BaseLauncherModelService baseViewModelService)
+        {
+            baseVMS = baseViewModelService;
+            mailMemberService = (IMailMemberService)baseViewModelService.Service;
+            resourceMgr = new ResourceManager("Libraries.ViewComponents.Properties.Resources", System.Reflection.Assembly.Load("Libraries.ViewComponents"));
+            dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+            licenseContoller = LicenseRegistration.LicenseContoller.GetInstance();
+            selectedldapMailMembers = new ObservableCollection<MailMember>();
+            ldapmembers = new ObservableCollection<MailMember>();
+            authenticationDataModel = mailMemberService.GetLdapAuthenticationData();
+            ClearMailMembersAction = new Action<bool>(ClearMailMemberList);
+
+            backgrdCircularProgressWorker = new BackgroundWorker();
+            backgrdCircularProgressWorker.DoWork += BackgrdSendMailWorker_DoWork;
+            backgrdCircularProgressWorker.RunWorkerCompleted += BackgrdSendMailWorker_RunWorkerCompleted;
+
+            // The views pass themselves (a UserControl in its window) to the commands that close.
+            Action<object> closeView = parameter =>
+            {
+                Window window = parameter as Window ?? Window.GetWindow(parameter as DependencyObject);
+                window?.Close();
+            };
+
+            // LDAP or Gmail import; both are closed to Basic and expired trial licences.
+            ImportCommand = new DelegateCommand(parameter =>
+            {
+                if (!licenseContoller.GetIsLicenseValid())
+                {
+                    licenseContoller.UpdateLicense(Utilities.ActiveWindow, 0, Utilities.IsWideBoard);
+                    if (!licenseContoller.GetIsLicenseValid())
+                        return;
+                }
+                baseVMS.LaunchMailModule(parameter as string);
+            });
+
+            AuthenticationOkCommand = new DelegateCommand(parameter =>
+            {
+                ShowAuthenticationStatus = false;
+                Notify("ShowAuthenticationStatus");
+                if (!backgrdCircularProgressWorker.IsBusy)
+                    backgrdCircularProgressWorker.RunWorkerAsync(parameter);
+            });
+            AuthenticationCancelCommand = new DelegateCommand(closeView);
+            UpdatePasswordData = new DelegateCommand(parameter => authenticationDataModel.Password = (parameter as PasswordBox).Password);
+            RememberPasswordCommand = new DelegateCommand(parameter => authenticationDataModel.RememberPassword = (parameter as CheckBox).IsChecked == true);
+            SignOutCommand = new DelegateCommand(parameter =>
+            {
+                closeView(parameter);
+                baseVMS.SignOut();
+            });
+
+            // The directory view hands over its grid, whose row 2 is the progress row.
+            LoadedCommand = new DelegateCommand(parameter =>
+            {
+                grdContentCtrl = parameter as Grid;
+                searchMember = String.Empty;
+                ClearMailMemberList(true);
+            });
+            FindCommand = new DelegateCommand(parameter =>
+            {
+                if (istaskBusy)
+                    baseVMS.CancelFetchMailIDS(new List<object>() { ClearMailMembersAction });
+                else
+                    ClearMailMemberList(true);
+            });
+            SearchCommand = new DelegateCommand(parameter => SearchMember = parameter as string ?? SearchMember);
+            LdapMemberSelectionCommand = new DelegateCommand(parameter =>
+            {
+                LdapOkEnablestatus = ldapmembers.Any(member => member.IsSelected);
+                Notify("LdapOkEnablestatus");
+            });
+            LdapOkCommand = new DelegateCommand(parameter =>
+            {
+                if (istaskBusy)
+                    baseVMS.CancelFetchMailIDS(new List<object>() { new Action<bool>(StopSearchingMailMembers) });
+                foreach (MailMember member in ldapmembers.Where(member => member.IsSelected))
+                    selectedldapMailMembers.Add(new MailMember(member) { IsSelected = false });
+                ProcessSelectedMailMembers();
+                closeView(parameter);
+            });
+            LdapCancelCommand = new DelegateCommand(parameter =>
+            {
+                if (istaskBusy)
+                    baseVMS.CancelFetchMailIDS(new List<object>() { new Action<bool>(StopSearchingMailMembers) });
+                closeView(parameter);
+            });
+
+            // OK of the add-member view: add, modify, or (while saving new recipients) accept the edit.
+            OkCommand = new DelegateCommand(parameter =>
+            {
+                switch (mailMemberCommand)
+                {
+                    case MailMemberCommandType.Add:
+                        if (MailMembers.Any(member => member.EmailAddress == SelectedMailMember.EmailAddress))
+                        {
+                            RecordAlreadyExist(SelectedMailMember.EmailAddress);
+                            return;
+                        }
+                        MailMembers.Add(SelectedMailMember);
+                        mailMemberService.SetMailMembers(MailMembers, true);
+                        break;
+                    case MailMemberCommandType.Modify:
+                        int index = MailMembers.ToList().FindIndex(member => member.IsSelected);
+                        if (MailMembers.Where((member, i) => i != index).Any(member => member.EmailAddress == SelectedMailMember.EmailAddress))
+                        {
+                            RecordAlreadyExist(SelectedMailMember.EmailAddress);
+                            return;
+                        }
+                        MailMembers[index] = SelectedMailMember;
+                        mailMemberService.SetMailMembers(MailMembers, true);
+                        break;
+                    case MailMemberCommandType.None:
+                        mailMemberCommand = MailMemberCommandType.NewMailMemberModified;
+                        break;
+                }
+                closeView(parameter);
+            });
+            CancelAddMailmember = new DelegateCommand(closeView);
+        }
+
+        #endregion
+
         #region Worker Task
 
         /// <summary>

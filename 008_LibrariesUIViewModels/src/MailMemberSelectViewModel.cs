@@ -137,6 +137,74 @@ namespace Libraries.UI.ViewModels
         
         #endregion
 
+        #region Constructor
+
+        /// <summary>
+        /// The address book is offered for selection; addresses typed in the enter view or picked
+        /// from LDAP/Gmail are added to it as new records for this mail.
+        /// </summary>
+        public MailMemberSelectViewModel(BaseLauncherModelService baseLauncherModelService) : base(baseLauncherModelService)
+        {
+            this.baselms = baseLauncherModelService;
+            this.MailMembers = new ObservableCollection<MailMember>();
+            this.MailMembersCollection = new ObservableCollection<MailMember>(this.mailMemberService.GetMailMembers(null) ?? new List<MailMember>());
+            this.SendButtonOpacity = 0.4;
+            this.EnterButtonOpacity = 0.4;
+
+            this.backgrdSendMailWorker = new BackgroundWorker();
+            this.backgrdSendMailWorker.DoWork += this.BackgrdSendMailWorker_DoWork;
+            this.backgrdSendMailWorker.RunWorkerCompleted += this.BackgrdSendMailWorker_RunWorkerCompleted;
+
+            this.Send = new DelegateCommand(parameter =>
+            {
+                if (this.EnableStatus && !this.backgrdSendMailWorker.IsBusy)
+                {
+                    this.backgrdSendMailWorker.RunWorkerAsync(parameter);
+                }
+            });
+
+            this.Cancel = new DelegateCommand(parameter =>
+            {
+                Window window = parameter as Window ?? Window.GetWindow(parameter as DependencyObject);
+                window?.Close();
+            });
+
+            this.EnterCommand = new DelegateCommand(parameter =>
+            {
+                this.EnterEmailAddress = string.Empty;
+                (this.baselms as MailMemberViewLauncherModelService).LaunchEnterView();
+            });
+
+            // The enter view takes one address or several separated by ';'.
+            this.EnterOKCommand = new DelegateCommand(parameter =>
+            {
+                foreach (string address in (this.EnterEmailAddress ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string email = address.Trim();
+                    this.selectedldapMailMembers.Add(new MailMember(email.Split('@')[0], string.Empty, email, string.Empty));
+                }
+                this.ProcessSelectedMailMembers();
+                this.Cancel.Execute(parameter);
+            });
+
+            this.CancelEnterCommand = new DelegateCommand(parameter => this.Cancel.Execute(parameter));
+
+            this.MailMemberSelectionCommand = new DelegateCommand(parameter =>
+            {
+                this.EnableStatus = this.MailMembersCollection.Any(mailMember => mailMember.IsSelected);
+                this.SendButtonOpacity = this.EnableStatus ? 1.0 : 0.4;
+                this.Notify("SendButtonOpacity");
+            });
+
+            this.GetUserNameCommand = new DelegateCommand(parameter =>
+            {
+                this.UserName = this.baselms.GetUserName();
+                this.Notify("UserName");
+            });
+        }
+
+        #endregion
+
         #region methods
 
         /// <summary>
@@ -164,11 +232,11 @@ namespace Libraries.UI.ViewModels
             {                            
                 CustomMessageBox.Show(this.resourceMgr.GetString("SendEmailFailureMessage"), this.resourceMgr.GetString("ApplicationTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
             }            
-            else if (typeof(RETURN_VALUE) == dataCollection[1].GetType() && (RETURN_VALUE)dataCollection[1] == RETURN_VALUE.EMAIL_AUTHENTICATION_FAIL)
+            else if (typeof(RETURN_VALUE) == dataCollection[1].GetType() && (RETURN_VALUE)dataCollection[1] == RETURN_VALUE.GMAIL_OPERATION_CANCELLED)
             {                            
                 CustomMessageBox.Show(this.resourceMgr.GetString("AuthenticationTimeout"), this.resourceMgr.GetString("AuthenticationFailed"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            else if (typeof(RETURN_VALUE) == dataCollection[1].GetType() && (RETURN_VALUE)dataCollection[1] == RETURN_VALUE.EMAIL_INVALID_RECEPIENT)
+            else if (typeof(RETURN_VALUE) == dataCollection[1].GetType() && (RETURN_VALUE)dataCollection[1] == RETURN_VALUE.GMAIL_INITIALIZATION_FAIL)
             {                
                 CustomMessageBox.Show(this.resourceMgr.GetString("AuthenticationFailed"), this.resourceMgr.GetString("AuthenticationFailed"), MessageBoxButton.OK, MessageBoxImage.Error);
             }

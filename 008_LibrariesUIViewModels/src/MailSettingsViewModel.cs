@@ -88,7 +88,7 @@ namespace Libraries.UI.ViewModels
 
             // OAuth2VisibilityState is Collapsed in OAuth2 mode. It is bound to the fields that
             // apply only to plain SMTP.
-            this.OAuth2VisibilityState = this.MailSettingsData.MailProtocol==eMAILSERVER.OAuth2 ? Visibility.Collapsed : Visibility.Visible;
+            this.OAuth2VisibilityState = this.MailSettingsData.MailProtocol==eMAILSERVER.GOOGLE ? Visibility.Collapsed : Visibility.Visible;
             
             #region Command definitions
 
@@ -164,7 +164,7 @@ namespace Libraries.UI.ViewModels
                     // secure-connection values into the active fields, so edits made to the active
                     // fields before switching are overwritten. OAuth2 always turns authentication
                     // on, and SMTP always turns it off.
-                    this.MailSettingsData.MailProtocol = eMAILSERVER.OAuth2;
+                    this.MailSettingsData.MailProtocol = eMAILSERVER.GOOGLE;
                     this.MailSettingsData.ServerName = this.MailSettingsData.GmailServerName;
                     this.MailSettingsData.PortNumber = this.MailSettingsData.GmailPortNumber;
                     this.MailSettingsData.MailServerTimeOut = this.MailSettingsData.GmailTimeOut;
@@ -175,7 +175,7 @@ namespace Libraries.UI.ViewModels
                 {
                     this.OAuth2VisibilityState = Visibility.Visible;
 
-                    this.MailSettingsData.MailProtocol = eMAILSERVER.SMPT;
+                    this.MailSettingsData.MailProtocol = eMAILSERVER.SMTP;
                     this.MailSettingsData.ServerName = this.MailSettingsData.SmtpServerName;
                     this.MailSettingsData.MailServerTimeOut = this.MailSettingsData.TimeOut;
                     this.MailSettingsData.PortNumber = this.MailSettingsData.SmtpPortNumber;

@@ -38,6 +38,9 @@ namespace Libraries.ViewComponents
             // The reset comes before the check because it re-enables OK, and the error call after
             // it turns OK off again.
             SetDefaultSettingsToControl(pwdBx);
+            // The sign-in data of the view model (bound to Tag) takes the typed password.
+            if (pwdBx.Tag is Libraries.Models.AuthenticationModel authenticationModel)
+                authenticationModel.Password = pwdBx.Password;
 
             if (string.IsNullOrEmpty(pwdBx.Password))
             {
@@ -121,6 +124,8 @@ namespace Libraries.ViewComponents
 
         private void AuthenticationViewComponenet_Loaded(object sender, RoutedEventArgs e)
         {
+            if (pwdBx.Tag is Libraries.Models.AuthenticationModel authenticationModel && !string.IsNullOrEmpty(authenticationModel.Password))
+                pwdBx.Password = authenticationModel.Password;
             ValidateAuthentication();
         }
 
