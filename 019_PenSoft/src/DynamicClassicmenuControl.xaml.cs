@@ -1,4 +1,5 @@
 using PenSoft;
+using static PenSoft.Squaremenu;
 using SquareMenu;
 using System;
 using System.Collections.Generic;

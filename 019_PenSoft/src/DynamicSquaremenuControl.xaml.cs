@@ -13,6 +13,7 @@ namespace PenSoft
     using System.Windows.Media.Imaging;
     using System.Xml.Serialization;
     using Properties;
+    using static PenSoft.Squaremenu;
     using SquareMenu;
     using MessageBox = System.Windows.MessageBox;
 

@@ -1,3 +1,4 @@
+using static PenSoft.MultiTouchCanvas;
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.SHPenData;
 using Sharp.RenbeTix.SHPenData.Types;
