@@ -16,5 +16,7 @@ namespace SquareMenu
         public UIElement UIElement { get; set; }
 
         public int InstanceID { get; set; }
+
+        public SquareMenuMode CurrentMode { get; set; }
     }
 }
