@@ -510,7 +510,7 @@ namespace PenSoft
                 }
                 else
                 {
-                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SelectedSubmenuControl.SubmenuSquareMenuMode, SelectedIcon: SelectedSubmenuControl.IconImage);
+                    squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SelectedSubmenuControl.SubmenuSquareMenuMode, iconImage: SelectedSubmenuControl.IconImage);
 
                     if (localSquareMenu != null && IsBigPad2PenOn && MenuStyle.SquareMenu == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true))
                     {

@@ -194,7 +194,7 @@ namespace PenSoft
                             // of switching to select mode, and no transform handles are shown.
                             if (!isTouchDrag)
                             {
-                                SetAllSquaremenuMode(Mode.select, null, false);
+                                SetAllSquaremenuMode(Mode.PointSelect, null, false);
                                 TransformSelectedObject(null, squareMenu.squareMenuControl.DeviceId);
                             }
 
@@ -230,7 +230,7 @@ namespace PenSoft
             {
                 objectCanvas.GetScale();
 
-                squareMenu.squareMenuControl.Mode = Mode.text;
+                squareMenu.squareMenuControl.Mode = Mode.TextMode;
 
                 // All three text boxes are taken off UICanvas before a new one is placed, so only
                 // one editor is shown at a time.

@@ -1,6 +1,7 @@
 using Sharp.RenbeTix.ElnoVo.Note;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using PenSoft.UtilityWindows;
+using SquareMenu;
 using GallaVan;
 using System;
 using System.Collections.Generic;
