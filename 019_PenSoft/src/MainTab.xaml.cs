@@ -532,11 +532,11 @@ namespace PenSoft
                 {
                     // The parent handle is passed as hex. For example, a handle of 0x1A2B is sent
                     // as "1A2B".
-                    strCommand = primaryCommand + string.Format("-xpos {0} -parent {1} -scale {2} -apath \"{3}\" -left \"{4}\" -keyboard \"{5}\" -Timeout \"{6}\"", monitorIndex, handleParent.ToString("X"), menuSize, appDataPath, Margin.Left, handleKeyboardByParent, App.DefaultSettings.PensoftAppSettings.GoogleTimeOutValue);
+                    strCommand = primaryCommand + string.Format("-xpos {0} -parent {1} -scale {2} -apath \"{3}\" -left \"{4}\" -keyboard \"{5}\" -Timeout \"{6}\"", monitorIndex, handleParent.ToString("X"), menuSize, appDataPath, Margin.Left.ToString(System.Globalization.CultureInfo.InvariantCulture), handleKeyboardByParent, App.DefaultSettings.PensoftAppSettings.GoogleTimeOutValue);
                 }
                 else
                 {
-                    strCommand = primaryCommand + string.Format("-parent {0} -scale {1} -apath \"{2}\" -left \"{3}\" -keyboard \"{4}\" -Timeout \"{5}\"", handleParent.ToString("X"), menuSize, appDataPath, Margin.Left, handleKeyboardByParent, App.DefaultSettings.PensoftAppSettings.GoogleTimeOutValue);
+                    strCommand = primaryCommand + string.Format("-parent {0} -scale {1} -apath \"{2}\" -left \"{3}\" -keyboard \"{4}\" -Timeout \"{5}\"", handleParent.ToString("X"), menuSize, appDataPath, Margin.Left.ToString(System.Globalization.CultureInfo.InvariantCulture), handleKeyboardByParent, App.DefaultSettings.PensoftAppSettings.GoogleTimeOutValue);
                 }
                 
             }
