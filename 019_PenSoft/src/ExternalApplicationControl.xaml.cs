@@ -125,7 +125,7 @@ namespace PenSoft
         /// </summary>
         internal void InitExternalSettings()
         {
-            string defaulticonsultedpath = "pack://application:,,,/ZalleDor;component/submenucontrols/" + @"Resources/Icons/Add.png";
+            string defaulticonsultedpath = "pack://application:,,,/SHPenSoftware;component/submenucontrols/" + @"Resources/Icons/Add.png";
             
             // Both the settings slot and the list entry are filled only when the file is still on
             // disk.

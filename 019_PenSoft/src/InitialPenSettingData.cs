@@ -125,12 +125,12 @@ namespace PenSoft
             // Any other name keeps the passed image.
             if (tabname.Equals("2 mm"))
             {
-                sapphirePenImage = new BitmapImage(new Uri("/ZalleDor;component/UserControls/Resources/Icons/PenTip_2mm_Settings.png", 
+                sapphirePenImage = new BitmapImage(new Uri("/SHPenSoftware;component/UserControls/Resources/Icons/PenTip_2mm_Settings.png", 
                     UriKind.RelativeOrAbsolute)); 
             }
             else if (tabname.Equals("4 mm"))
             {
-                sapphirePenImage = new BitmapImage(new Uri("/ZalleDor;component/UserControls/Resources/Icons/PenTip_4mm_Settings.png", 
+                sapphirePenImage = new BitmapImage(new Uri("/SHPenSoftware;component/UserControls/Resources/Icons/PenTip_4mm_Settings.png", 
                     UriKind.RelativeOrAbsolute));
             }
             SapphirePenImage = sapphirePenImage;

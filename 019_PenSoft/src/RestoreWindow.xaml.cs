@@ -37,11 +37,11 @@ namespace PenSoft
             BitmapImage img = null;
             if (isTransparentBoard)
             {
-                img = new BitmapImage(new Uri("pack://application:,,,/ZalleDor;component/UserControls/Resources/Icons/RestoreOverlayboard.png", UriKind.RelativeOrAbsolute));
+                img = new BitmapImage(new Uri("pack://application:,,,/SHPenSoftware;component/UserControls/Resources/Icons/RestoreOverlayboard.png", UriKind.RelativeOrAbsolute));
             }
             else
             {
-                img = new BitmapImage(new Uri("pack://application:,,,/ZalleDor;component/UserControls/Resources/Icons/RestoreWhiteboard.png", UriKind.RelativeOrAbsolute));
+                img = new BitmapImage(new Uri("pack://application:,,,/SHPenSoftware;component/UserControls/Resources/Icons/RestoreWhiteboard.png", UriKind.RelativeOrAbsolute));
             }
             restoreImage.ImageSource = img;
             // Image size is multiplied by the DPI scaling factor so the button matches the bitmap

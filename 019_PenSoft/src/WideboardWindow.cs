@@ -1219,7 +1219,7 @@ namespace PenSoft
         /// </summary>
         public override string GetScreenCaptureArguments()
         {
-            var wideboardWindowHandle = Globals.GetWindowHandle("ZalleDor", "SHWndMessageReceiver");
+            var wideboardWindowHandle = Globals.GetWindowHandle("SHPenSoftware", "SHWndMessageReceiver");
             return string.Format("-WB -displayX {0} -displayY {1} -width {2} -height {3} -windowId {4}",
                 PSNoteManager.Margin.Left.ToString("F0"),
                 Window.GetWindow(this).Top.ToString("F0"),
