@@ -66,7 +66,7 @@ namespace Applications.MailMemberUI
         /// A value of -1 means no monitor was given. Any other value sets the wide-board layout.
         /// </summary>
         public int monitorIndex = -1; 
-        public int mainTabLeftValue;
+        public double mainTabLeftValue;
 
         public CommandlineArgHandler(string[] commandLineArgs)
         {
@@ -184,7 +184,8 @@ namespace Applications.MailMemberUI
                     break;
 
                 case CONTEXT.MAIN_TAB_LEFT_VALUE:
-                    this.mainTabLeftValue = int.Parse(command);
+                    // 019 passes its Margin.Left, a double, in invariant notation.
+                    this.mainTabLeftValue = double.Parse(command, System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case CONTEXT.SOFT_KEYBOARD:

@@ -1,0 +1,30 @@
+using System.Windows;
+using Libraries.UI.ViewModels;
+namespace Libraries.UI.Views
+{
+    /// <summary>
+    /// Window of the mail program that hosts the LDAP or Gmail contact search (BaseAddressViewModel).
+    /// </summary>
+    public partial class LDAPView : Window
+    {
+        /// <summary>
+        /// Declared width of the hosted content, used to place the window on a wide board.
+        /// </summary>
+        public double ViewActualWidth
+        {
+            get { return this.grdContent.Width; }
+        }
+
+        public double ViewActualHeight
+        {
+            get { return this.grdContent.Height; }
+        }
+
+        public LDAPView()
+        {
+            this.InitializeComponent();
+            // The view model takes the grid (its row 2 shows progress) and starts the first fetch.
+            this.Loaded += (s, e) => (this.DataContext as BaseAddressViewModel)?.LoadedCommand.Execute(this.grdContent);
+        }
+    }
+}
