@@ -40,7 +40,7 @@ namespace GallaVan.DaldaDor
         /// <summary>
         /// Response value of close event
         /// </summary>
-        public DialogResult CloseResult { set; get; } = System.Windows.Forms.DialogResult.Cancel;
+        public System.Windows.Forms.DialogResult CloseResult { set; get; } = System.Windows.Forms.DialogResult.Cancel;
         /// <summary>
         /// This property is to get and set SiteUrl name 
         /// </summary>

@@ -1,4 +1,3 @@
-using DataCabinetOnlineSDK.DataObjects;
 using Sharp.DaldaDor.Data;
 using System;
 using System.ComponentModel;
@@ -7,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Screen = System.Windows.Forms.Screen;
-using LocalRes = Sharp.CustomDialog.Resources.Strings;
 
 namespace Sharp.CustomDialog
 {

@@ -10,7 +10,7 @@ using Microsoft.VisualBasic;
 using Sharp.DaldaDor.Data;
 using static DataCabinetOnlineSDK.DcoAccess;
 using static DataCabinetOnlineSDK.DcoResponse;
-using static Sharp.CustomDialog.GallaVanUtility;
+using Sharp.CustomDialog.GallaVanUtility;
 
 using Property = GallaVan.Properties.Resources;
 
@@ -287,7 +287,7 @@ namespace Sharp.DaldaDor
                                     }
                                 }
 
-                                FileListEventArgs e = new FileListEventArgs(onlinefileBase, FileListEventArgs.Status.complete);
+                                FileListEventArgs e = new FileListEventArgs(onlinefileBase, FileListEventArgs.Status.FirstItem | FileListEventArgs.Status.Finished);
                                 ResultFileInfo(folderPath, e);
                             }
                         }

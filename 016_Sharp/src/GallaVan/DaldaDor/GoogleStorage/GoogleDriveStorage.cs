@@ -1,24 +1,15 @@
 using Microsoft.Identity.Client;
 using Sharp.CustomDialog.GallaVanUtility;
-using Sharp.Onedrive.Authentication;
 using Sharp.DaldaDor;
 using Sharp.DaldaDor.Data;
-using Sharp.DaldaDor.DCO.Upload;
-using Sharp.DaldaDor.Entities;
-using Sharp.DaldaDor.iCloud;
-using Sharp.DaldaDor.Onedrive;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using DataCabinetOnlineSDK.DO;
-using Sharp.DaldaDor.DCO;
 using DataCabinetOnlineSDK;
 using System.IO;
-using Sharp.DaldaDor.DCO.Settings;
-using Sharp.DaldaDor.DCO.Search;
 using Google.Apis.Drive.v3.Data;
 
 namespace GallaVan.DaldaDor.GoogleStorage
@@ -265,7 +256,7 @@ namespace GallaVan.DaldaDor.GoogleStorage
                             }
                             // データ取得完了でイベント発生
                             // 例外未発生で成功扱い
-                             FileListEventArgs eventArgs = new FileListEventArgs(folderFileList, FileListEventArgs.Status.Success);
+                             FileListEventArgs eventArgs = new FileListEventArgs(folderFileList, FileListEventArgs.Status.FirstItem | FileListEventArgs.Status.Finished);
                              // The event is raised on the calling thread.
                              ResultFileInfo(folderPath, eventArgs);
                         }
@@ -274,7 +265,7 @@ namespace GallaVan.DaldaDor.GoogleStorage
                     {
                                 // With no entries at all, handlers still get a Success event with
                                 // an empty list, and this method returns null.
-                                FileListEventArgs eventArgs = new FileListEventArgs(new List<OnlineFileBase>(), FileListEventArgs.Status.Success);
+                                FileListEventArgs eventArgs = new FileListEventArgs(new List<OnlineFileBase>(), FileListEventArgs.Status.FirstItem | FileListEventArgs.Status.Finished);
                                 ResultFileInfo(folderPath, eventArgs);
                     }
                     if (folderInfo==null && googlefileInfo==null)

@@ -169,7 +169,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
 
             logininfo.SiteUrl = null;
             logininfo.UserName = null;
-            logininfo.Password = null;
+            logininfo.PasswordString = null;
             return this.Authenticate();
         }
     }

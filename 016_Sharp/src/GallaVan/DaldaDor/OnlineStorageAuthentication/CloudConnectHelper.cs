@@ -1,7 +1,6 @@
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
 using Sharp.CustomDialog.GallaVanUtility;
-using Sharp.CustomDialog.SHCustomShareFileDialog;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,10 +42,25 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
         /// Shared MSAL client, backed by the cache from TokenCacheHelper. The accounts it finds
         /// there decide whether silent sign-in can succeed.
         /// </summary>
-        public static PublicClientApplication IdentityClientApp = new PublicClientApplication(
-            "YOUR_CLIENT_ID",
-            " https://login.microsoftonline.com/Common",
-            TokenCacheHelper.GetUserCache());
+        private static IPublicClientApplication identityClientApp = null;
+
+        /// <summary>
+        /// Built on first use, so that a failure to build it surfaces inside the sign-in calls.
+        /// </summary>
+        public static IPublicClientApplication IdentityClientApp
+        {
+            get
+            {
+                if (identityClientApp == null)
+                {
+                    identityClientApp = PublicClientApplicationBuilder.Create("YOUR_CLIENT_ID")
+                        .WithAuthority(" https://login.microsoftonline.com/Common".Trim())
+                        .Build();
+                    TokenCacheHelper.GetUserCache(identityClientApp.UserTokenCache);
+                }
+                return identityClientApp;
+            }
+        }
 
         /// <summary>
         /// Private so that instances only come from GetInstance().
@@ -124,7 +138,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
                     IEnumerable<IAccount> accounts = await IdentityClientApp.GetAccountsAsync();
                     IAccount firstAccount = accounts.FirstOrDefault();
 
-                    authResult = await IdentityClientApp.AcquireTokenSilentAsync(Scope, firstAccount);
+                    authResult = await IdentityClientApp.AcquireTokenSilent(Scope, firstAccount).ExecuteAsync();
                     TokenForUser = authResult.AccessToken;
                 }
                 catch (Exception)
@@ -134,7 +148,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
                         try
                         {
                             // Shows the interactive MSAL sign-in window.
-                            authResult = await IdentityClientApp.AcquireTokenAsync(Scope);
+                            authResult = await IdentityClientApp.AcquireTokenInteractive(Scope).ExecuteAsync();
                             TokenForUser = authResult.AccessToken;
 
                             TokenForUserExpiration = authResult.ExpiresOn;

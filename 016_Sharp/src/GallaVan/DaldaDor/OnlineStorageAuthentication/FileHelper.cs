@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Security.Cryptography;
+using Libraries.ModelServices.Impl;
+using Libraries.UI.Framework;
 
 
 
@@ -31,7 +33,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
                 fileName = fName;
                 if(!System.IO.File.Exists(fileName))
                 {
-                    return RETURN_VALUE.ERROR_FILE_NOT_FOUND;
+                    return RETURN_VALUE.FILE_NOT_FOUND;
                 }
 
                 // Opening for read only proves the file is readable; the stream is closed straight
@@ -43,7 +45,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
             }
             catch (Exception e)
             {
-                return RETURN_VALUE.UNKNOWN_ERROR;
+                return RETURN_VALUE.FAIL;
             }
         }
 

@@ -234,7 +234,7 @@ namespace GallaVan.DaldaDor.SharePointStorage
                                     { }
                                 }
 
-                                FileListEventArgs fileListEventArgs = new FileListEventArgs(fileBases, FileListEventArgs.Status.Success);
+                                FileListEventArgs fileListEventArgs = new FileListEventArgs(fileBases, FileListEventArgs.Status.FirstItem | FileListEventArgs.Status.Finished);
 
                                 ResultFileInfo(folderPath, fileListEventArgs);
                             }
@@ -242,7 +242,7 @@ namespace GallaVan.DaldaDor.SharePointStorage
                     }
                     else if(lstFilesInfo.Count==0)
                     {
-                        FileListEventArgs fileListEventArgs = new FileListEventArgs(new List<OnlineFileBase>(), FileListEventArgs.Status.Success);
+                        FileListEventArgs fileListEventArgs = new FileListEventArgs(new List<OnlineFileBase>(), FileListEventArgs.Status.FirstItem | FileListEventArgs.Status.Finished);
 
                         ResultFileInfo(folderPath, fileListEventArgs);
                     }

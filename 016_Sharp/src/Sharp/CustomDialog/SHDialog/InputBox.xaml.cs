@@ -66,7 +66,7 @@ namespace Sharp.CustomDialog.SHDialog
             // The storage naming check applies to every storage type and runs before the
             // local-only check below.
             var reason = FileDataControl.GetInstance().Information.Storage.CheckIllegalCharactor(InputText.Text, true);
-            if (reason != Sharp.DaldaDor.ErrorCode.NoError)
+            if (reason != Sharp.DaldaDor.ErrorCode.Error_None)
             {
                 GallaVanUtility.Utility.ShowMessageBox(FileDataControl.GetInstance().Information.Storage.GetErrorMessage(reason), null, MessageBoxButton.OK, MessageBoxImage.Exclamation, null, -1d);
             }

@@ -1,4 +1,3 @@
-using CustomFileDialog;
 using GallaVan;
 using GallaVan.Properties;
 using System.Collections.ObjectModel;
@@ -43,11 +42,11 @@ namespace Sharp.CustomDialog.ZenriZa
                 sc = new StringCollection();
             }
 
-            if (operate == FavoriteOparate.FAVORITE_DELETE)
+            if (operate == FavoriteOparate.Delete)
             {
                 sc.RemoveAt(data.Id);
             }
-            else if (operate == FavoriteOparate.FAVORITE_EDIT)
+            else if (operate == FavoriteOparate.Edit)
             {
                 // Edit removes and re-inserts at the same index, so the entry keeps its place in
                 // the list order.

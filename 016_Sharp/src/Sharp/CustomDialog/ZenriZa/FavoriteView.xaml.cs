@@ -1,4 +1,3 @@
-using CustomFileDialog;
 using Sharp.CustomDialog.SHDialog;
 using GallaVan;
 using System;
@@ -51,7 +50,7 @@ namespace Sharp.CustomDialog.ZenriZa
             {
                 data.FolderDispName = addFavoriteDialog.FavoriteName;
                 data.FolderPath = addFavoriteDialog.FavoritePath;
-                SaveFavoriteList(data, FavoriteOparate.FAVORITE_ADD);
+                SaveFavoriteList(data, FavoriteOparate.Add);
                 FavoriteList.ItemsSource = SetList();
             }
         }
@@ -72,7 +71,7 @@ namespace Sharp.CustomDialog.ZenriZa
 
             if (ret ==  MessageBoxResult.Yes)
             {
-                SaveFavoriteList(data, FavoriteOparate.FAVORITE_DELETE);
+                SaveFavoriteList(data, FavoriteOparate.Delete);
                 // After a delete, every later entry moves down one index. Reloading gives each row
                 // its new Id before the next edit or delete.
                 FavoriteList.ItemsSource = SetList();
@@ -100,7 +99,7 @@ namespace Sharp.CustomDialog.ZenriZa
             {
                 data.FolderDispName = addFavoriteDialog.FavoriteName;
                 data.FolderPath = addFavoriteDialog.FavoritePath;
-                SaveFavoriteList(data, FavoriteOparate.FAVORITE_EDIT);
+                SaveFavoriteList(data, FavoriteOparate.Edit);
                 FavoriteList.ItemsSource = SetList();
             }
         }

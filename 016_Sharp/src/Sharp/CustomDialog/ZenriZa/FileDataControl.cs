@@ -534,7 +534,7 @@ namespace Sharp.CustomDialog.ZenriZa
 
                 //入力した文字が使用不能文字であるかチェック
                 ErrorCode bufCode = Information.Storage.CheckIllegalCharactor(fileName, false);
-                if (bufCode != ErrorCode.None)
+                if (bufCode != ErrorCode.Error_None)
                 {
                     Sharp.CustomDialog.GallaVanUtility.Utility.ShowMessageBox(Information.Storage.GetErrorMessage(bufCode), null, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return null;

@@ -1,4 +1,3 @@
-using Microsoft.Graph;
 using Microsoft.WindowsAPICodePack.Shell;
 using Sharp.CustomDialog;
 using Sharp.CustomDialog.GallaVanUtility;
@@ -118,6 +117,56 @@ namespace Sharp.CustomDialog.ZenriZa
 			}
 		}
 
+		/// <summary>
+		/// Sets the view up once it stands in its window: default icons, display style, sort
+		/// order, the file list bound to the request controller, and the first listing of the
+		/// chosen folder.
+		/// </summary>
+		private void Initialize()
+		{
+			parentWindow = Window.GetWindow(this);
+			if (parentWindow != null)
+			{
+				parentWindow.LocationChanged += ParentWindow_LocationChanged;
+				parentWindow.Deactivated += ParentWindow_Deactivated;
+			}
+
+			defaultFolderIcon = LoadIcon("Open.png");
+			defaultFileIcon = LoadIcon("File.png");
+			defaultSwsxFileIcon = LoadIcon("File_swsx.png");
+			defaultSwsoFileIcon = LoadIcon("File_swso.png");
+
+			if (Settings.Default.DisplayMethod == 1)
+				ListStyle.IsChecked = true;
+			else
+				IconStyle.IsChecked = true;
+
+			FileListView.SelectionMode = IsOpen ? OpenSelectMode : SelectionMode.Single;
+			ActionBtn.Content = IsOpen ? GallaVan.Properties.Resources.Title_Open : GallaVan.Properties.Resources.Title_Save;
+			SelectFileName.Text = IsOpen ? string.Empty : DefaultFileName;
+			SortMenu.CheckSortButton(SortType);
+
+			currentFileList = new ObservableCollectionEx<FileInfoData>();
+			currentFileList.CollectionChanged += currentFileList_CollectionChanged;
+			FileListView.ItemsSource = currentFileList;
+
+			var information = new FileDataControl.FileControllerInformation(specifiedFolderData.Storage, specifiedFolderData.StorageType,
+				ref currentFileList, onExistsFileDisplay, () => { if (ReturnTop != null) ReturnTop(); }, parentWindow, SortType);
+			information.Extension = Extension;
+			FileDataControl.GetInstance().Initialize(information);
+			FavoriteBtn.IsEnabled = FileDataControl.GetInstance().AllowFavoriteFunction();
+			FolderPath.IsReadOnly = !FileDataControl.GetInstance().AllowDirectMove();
+
+			SetListView(FileDataControl.GetListMode.LISTMODE_ADDHISTORY, specifiedFolderData.FolderPath);
+		}
+
+		private static BitmapSource LoadIcon(string name)
+		{
+			var icon = new BitmapImage(new Uri("/GallaVan;component/Resources/Icons/" + name, UriKind.Relative));
+			icon.Freeze();
+			return icon;
+		}
+
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
 			Initialize();
@@ -145,8 +194,11 @@ namespace Sharp.CustomDialog.ZenriZa
 
 		private void UserControl_Unloaded(object sender, RoutedEventArgs e)
 		{
-			parentWindow.LocationChanged -= ParentWindow_LocationChanged;
-			parentWindow.Deactivated -= ParentWindow_Deactivated;
+			if (parentWindow != null)
+			{
+				parentWindow.LocationChanged -= ParentWindow_LocationChanged;
+				parentWindow.Deactivated -= ParentWindow_Deactivated;
+			}
 			FileDataControl.GetInstance().FileChangeNotification -= this.ListRequestChanged;
 		}
 
@@ -324,6 +376,7 @@ namespace Sharp.CustomDialog.ZenriZa
 				SortByName.IsChecked = false;
 			}
 			if (parentWindow is CustomFileDialog) ((CustomFileDialog)parentWindow).SortType = type;
+			SortMenu.CheckSortButton(type);
 		}
 
 		private void ListViewItem_PreviewMouseUp(object sender, System.Windows.Input.MouseEventArgs e)

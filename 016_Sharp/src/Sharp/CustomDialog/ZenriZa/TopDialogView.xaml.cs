@@ -15,7 +15,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Sharp.CustomDialog.GallaVanUtility;
-using Sharp.CustomDialog.GallaVanStorage;
 using LicenseRegistration;
 using Properties = GallaVan.Properties;
 
@@ -722,17 +721,17 @@ namespace Sharp.CustomDialog.ZenriZa
                         }
 
                         licensedCategoryIcon = null;
-                        // The lock icon appears only on cloud tabs: closed for None and BT, open
-                        // for PU. Any other licence type leaves it null, which collapses the icon.
+                        // The lock icon appears only on cloud tabs: closed for Basic and
+                        // TrialExpired, open for Trial. Paid leaves it null, which collapses the icon.
                         if (localLicenseRestricted)
                         {
                             switch (LicenseContoller.GetInstance().GetLicenseType())
                             {
-                                case LicenseContoller.EnumLicenseType.None:
-                                case LicenseContoller.EnumLicenseType.BT:
+                                case LicenseContoller.EnumLicenseType.Basic:
+                                case LicenseContoller.EnumLicenseType.TrialExpired:
                                     licensedCategoryIcon = Utility.convertBitmapToBitmapImage(Properties.Resources.lock_close);
                                     break;
-                                case LicenseContoller.EnumLicenseType.PU:
+                                case LicenseContoller.EnumLicenseType.Trial:
                                     licensedCategoryIcon = Utility.convertBitmapToBitmapImage(Properties.Resources.lock_open);
                                     break;
                             }

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Graph;
+using Sharp.CustomDialog;
+using Sharp.CustomDialog.GallaVanUtility;
+
+namespace GallaVan.DaldaDor.OnlineStorageAuthentication
+{
+    /// <summary>
+    /// SharePoint sign-in and the Graph calls on its sites, drives and items. The site chosen in the
+    /// site dialog is the one the storage lists.
+    /// </summary>
+    public class SharePointAuthentication : BaseAuthentication
+    {
+        private readonly CloudConnectHelper helper = CloudConnectHelper.GetInstance();
+
+        public SharePointAuthentication()
+        {
+            secretFolder = "GallaVan";
+            secretFileName = "SharePoint.dat";
+        }
+
+        public override Site SelectedSite
+        {
+            get { return Utility.SharePointSelectedSite; }
+            set { Utility.SharePointSelectedSite = value; }
+        }
+
+        /// <summary>
+        /// Asks for the site, signs in to Microsoft, and lets the user pick one of the site's
+        /// subsites; without a pick the site itself is used.
+        /// </summary>
+        public override AuthenticationResult Authenticate()
+        {
+            Initialize();
+            AuthenticationResult result = LaunchAuthenticationWindow();
+            if (result != AuthenticationResult.SUCCESS)
+                return result;
+            if (!helper.Authenticate())
+                return AuthenticationResult.FAILURE;
+
+            Site site;
+            try
+            {
+                site = string.IsNullOrEmpty(logininfo.SiteUrl) ? helper.GetRoot() : helper.GetSitebyUrl(ToSiteKey(logininfo.SiteUrl));
+            }
+            catch (Exception e)
+            {
+                return e.Message == "User Cancelled Process" ? AuthenticationResult.CANCEL : AuthenticationResult.WRONGSITEURL;
+            }
+            if (site == null)
+                return AuthenticationResult.WRONGSITEURL;
+            Globals.SiteUrl = site.WebUrl;
+
+            List<Site> subSites = GetSites(site).ToList();
+            Site chosen = null;
+            if (subSites.Count > 0)
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    var dialog = new SiteSelectiondialog(subSites);
+                    dialog.ShowDialog();
+                    if (dialog.CloseResult == System.Windows.Forms.DialogResult.OK)
+                        chosen = Utility.SharePointSelectedSite;
+                }));
+            }
+            SelectedSite = chosen ?? site;
+            return AuthenticationResult.SUCCESS;
+        }
+
+        /// <summary>
+        /// Graph addresses a site by "host:/path"; "https://contoso.sharepoint.com/sites/team" gives
+        /// "contoso.sharepoint.com:/sites/team".
+        /// </summary>
+        private static string ToSiteKey(string siteUrl)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(siteUrl.Trim(), UriKind.Absolute, out uri))
+                return siteUrl;
+            string path = uri.AbsolutePath.TrimEnd('/');
+            return string.IsNullOrEmpty(path) ? uri.Host : uri.Host + ":" + path;
+        }
+
+        public Site GetRootSite()
+        {
+            return helper.GetRoot();
+        }
+
+        public IEnumerable<Site> GetSites(Site site)
+        {
+            return helper.GetSiteCollection(site);
+        }
+
+        public IEnumerable<Drive> GetFolderCollection(Site site)
+        {
+            return helper.GetFolders(site);
+        }
+
+        public IEnumerable<DriveItem> GetFoldersAndFiles(Drive drive, DriveItem driveItem = null)
+        {
+            return helper.GetFoldersAndFiles(drive, driveItem);
+        }
+
+        public bool UploadFile(Drive drive, string filePath, int refLinkType, ref string referenceLink, DriveItem driveItem = null)
+        {
+            return helper.UploadFile(drive, filePath, refLinkType, ref referenceLink, driveItem);
+        }
+
+        public bool Downloadfile(Drive drive, string id, string fileName)
+        {
+            return helper.DownloadFile(drive, id, fileName);
+        }
+
+        public void CreateFolder(string name, Drive drive, DriveItem driveItem)
+        {
+            helper.CreateFolderSharePoint(name, drive, driveItem);
+        }
+    }
+}
