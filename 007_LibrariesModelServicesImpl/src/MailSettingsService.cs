@@ -360,8 +360,9 @@ namespace Libraries.ModelServices.Impl
         {
         }
         /// <summary>
-        /// SMTP copies the address, account and password fields. Any other protocol copies only the
-        /// Gmail server, port, security, timeout and sign-in fields.
+        /// SMTP copies the address, account and password fields. Any other protocol copies the
+        /// address (the sender of the Gmail message) and the Gmail server, port, security, timeout
+        /// and sign-in fields.
         /// </summary>
         private void InitializeMailSettingData(MailSettings mailSettingsData)
         {
@@ -378,6 +379,7 @@ namespace Libraries.ModelServices.Impl
             }
             else
             {
+                mailSettings.EmailAddress = mailSettingsData.EmailAddress;
                 mailSettings.GmailServerName = mailSettingsData.GmailServerName;
                 mailSettings.GmailPortNumber = mailSettingsData.GmailPortNumber;
                 mailSettings.GmailsecureConnection = mailSettingsData.GmailsecureConnection;

@@ -73,6 +73,22 @@ namespace Libraries.ModelServices.Impl.Tests
         }
 
         [Fact]
+        public void GmailSettingsKeepTheSenderAddress()
+        {
+            string dat = Path.Combine(dir, "smtp.dat");
+            var settings = new MailSettings { MailProtocol = Utilities.eMAILSERVER.GOOGLE, EmailAddress = "board@gmail.example", GmailPortNumber = "587", GmailTimeOut = "90", SigninStatus = true };
+            new MailSettingsService(dat).SetMailSettings(settings);
+
+            var read = new MailSettingsService(dat).GetMailSettings();
+
+            Assert.Equal(Utilities.eMAILSERVER.GOOGLE, read.MailProtocol);
+            Assert.Equal("board@gmail.example", read.EmailAddress);
+            Assert.Equal("587", read.PortNumber);
+            Assert.Equal("90", read.MailServerTimeOut);
+            Assert.True(read.SigninStatus);
+        }
+
+        [Fact]
         public void NoSettingsFileGivesNullAndSendMailFalse()
         {
             string dat = Path.Combine(dir, "smtp.dat");
