@@ -88,7 +88,7 @@ namespace Sharp.RenbeTix.SHPenControl
                 RecognitionCulture = recognitionCulture ?? CultureInfo.CurrentCulture;
 
                 //recognition enable check
-                if (System.IO.File.Exists(System.IO.Path.Combine(ElnoVo.MisaZo.Globals.GetAppDataFolder(), "DisableCharacterRecognition.cnf")))
+                if (System.IO.File.Exists(System.IO.Path.Combine(ElnoVo.Globals.GetAppDataFolder(), "DisableCharacterRecognition.cnf")))
                 {
                     CurrentRecognitionInterface = RecognitionInterface.NotUse;
                 }

@@ -13,6 +13,7 @@ using Sharp.RenbeTix.SHPenData.Types;
 using Sharp.RenbeTix.SHPenDataAccess;
 using System.Windows.Media.Imaging;
 using Sharp.RenbeTix.ElnoVo;
+using Point = System.Windows.Point;
 
 namespace Sharp.RenbeTix.SHPenControl
 {

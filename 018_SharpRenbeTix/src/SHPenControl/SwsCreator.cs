@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Windows.Ink;
 using Sharp.RenbeTix.SHPenDataAccess;
 using Sharp.RenbeTix.SHPenControl.BelderaWorkspace;
+using DrawItem = Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem;
 using Sharp.RenbeTix.ElnoVo;
 
 namespace Sharp.RenbeTix.SHPenControl

@@ -13,6 +13,7 @@ using System.Xml.Linq;
 using System.IO;
 using System.Windows.Threading;
 using Sharp.RenbeTix.SHPenData;
+using Types = Sharp.RenbeTix.SHPenData.Types;
 using System.Threading;
 using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;
@@ -22,6 +23,8 @@ using MessageBox = System.Windows.MessageBox;
 
 using Sharp.RenbeTix.SHPenUtility;
 using Sharp.RenbeTix.SHPenDataAccess;
+using BrownRecognitionAPI;
+using Page = Sharp.RenbeTix.SHPenControl.Page;
 using System.Windows.Media.Effects;
 using PointMB = System.Windows.Point;
 

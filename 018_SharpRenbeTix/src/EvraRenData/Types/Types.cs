@@ -195,4 +195,22 @@ namespace Sharp.RenbeTix.SHPenData.Types
 		Ascending,
 		Descending
 	}
+
+	/// <summary>
+	/// Values of PageData.PageType (an int column of the page tables): 0 a normal page, 1 a sticky note.
+	/// </summary>
+	public static class PageTypes
+	{
+		public const int Normal = 0;
+		public const int StickyNote = 1;
+	}
+
+	/// <summary>
+	/// Fit types of a page background as the note defaults compare them. Decimation is the fit that
+	/// keeps no background image, which FitTypes calls NONE.
+	/// </summary>
+	public static class BackgroundFitTypes
+	{
+		public const FitTypes Decimation = FitTypes.NONE;
+	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Sharp.RenbeTix.ElnoVo;
@@ -431,9 +432,8 @@ namespace ElnoVo.SHPenUtility.Test
 					bResult = false;
 				}
 
-				// LineDash is stored as a number in the detail and is cast to MiddleTypes, so the
-				// two must share the same numeric values for each dash style.
-				if (lineData.StyleMiddle != (Sharp.RenbeTix.SHPenData.Types.MiddleTypes)detail.LineDash)
+				// LineDash holds the same dash list as StyleMiddle; the two are compared element by element.
+				if (!(lineData.StyleMiddle ?? new List<double>()).SequenceEqual(detail.LineDash ?? new List<double>()))
 				{
 					bResult = false;
 				}
@@ -494,7 +494,7 @@ namespace ElnoVo.SHPenUtility.Test
 					bResult = false;
 				}
 
-				if (figData.StyleMiddle != (Sharp.RenbeTix.SHPenData.Types.MiddleTypes)detail.LineDash)
+				if (!(figData.StyleMiddle ?? new List<double>()).SequenceEqual(detail.LineDash ?? new List<double>()))
 				{
 					bResult = false;
 				}

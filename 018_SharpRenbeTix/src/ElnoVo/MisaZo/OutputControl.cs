@@ -1,0 +1,6 @@
+namespace Sharp.RenbeTix.ElnoVo.MisaZo
+{
+    public class OutputControl
+    {
+    }
+}

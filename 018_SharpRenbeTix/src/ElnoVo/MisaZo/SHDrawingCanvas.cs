@@ -1,0 +1,6 @@
+namespace Sharp.RenbeTix.ElnoVo.MisaZo
+{
+    public partial class SHDrawingCanvas : System.Windows.Controls.Canvas
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sharp.RenbeTix.SHPenControl
+{
+    internal partial class Page
+    {
+    }
+}

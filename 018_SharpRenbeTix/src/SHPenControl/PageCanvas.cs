@@ -1,0 +1,6 @@
+namespace Sharp.RenbeTix.SHPenControl
+{
+    internal class PageCanvas : System.Windows.Controls.Canvas
+    {
+    }
+}

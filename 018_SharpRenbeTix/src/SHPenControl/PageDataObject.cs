@@ -1,0 +1,7 @@
+namespace Sharp.RenbeTix.SHPenControl
+{
+    [System.Serializable]
+    public class PageDataObject
+    {
+    }
+}

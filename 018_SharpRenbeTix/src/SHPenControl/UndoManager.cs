@@ -1,0 +1,6 @@
+namespace Sharp.RenbeTix.SHPenControl
+{
+    internal class UndoManager
+    {
+    }
+}
