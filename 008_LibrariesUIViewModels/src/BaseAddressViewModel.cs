@@ -241,6 +241,8 @@ namespace Libraries.UI.ViewModels
             licenseContoller = LicenseRegistration.LicenseContoller.GetInstance();
             selectedldapMailMembers = new ObservableCollection<MailMember>();
             ldapmembers = new ObservableCollection<MailMember>();
+            // The LDAP search reads the search text by its type, so it must not be null.
+            nameSearchText = String.Empty;
             authenticationDataModel = mailMemberService.GetLdapAuthenticationData();
             ClearMailMembersAction = new Action<bool>(ClearMailMemberList);
 
