@@ -304,7 +304,7 @@ namespace PenSoft
             // Custom insert entries come from InsertImageControl and keep their RegistryPath so
             // the selection can find the configured action.
             InsertImageControl objInsertImageControl = new InsertImageControl();
-            List<InsertImageClass> objCustomInsertItemsList = objInsertImageControl.InitCustomInsertItems();
+            var objCustomInsertItemsList = objInsertImageControl.InitCustomInsertItems();
             foreach (InsertImageClass insertImageClass in objCustomInsertItemsList)
             {
                 AllFunctionList.Add(new AllFunctionItem()

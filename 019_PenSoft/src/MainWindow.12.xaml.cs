@@ -132,9 +132,9 @@ namespace PenSoft
         /// Only the marker draws with a rectangular tip. Every other pen type uses an elliptical
         /// tip.
         /// </summary>
-        private static StylusTip GetStylusTip(MisaZo.PenType penType)
+        private static StylusTip GetStylusTip(PenPropertyEventArgs.PenType penType)
         {
-            if (penType == MisaZo.PenType.Marker)
+            if (penType == PenPropertyEventArgs.PenType.Marker)
             {
                 return StylusTip.Rectangle;
             }

@@ -384,7 +384,7 @@ namespace PenSoft
             });
         }
 
-        public void SetSquaremenuIcon(Brush titleColor, bool updateSquaremenuIcon)
+        public void SetSquaremenuIcon(Brush titleColor, bool updateSquaremenuIcon = true)
         {
             if (CurrentPenAttributes.PenType == PenPropertyEventArgs.PenType.Figure)
             {
