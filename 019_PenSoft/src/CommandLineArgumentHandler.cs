@@ -308,7 +308,9 @@ namespace PenSoft
                     }
                 }
 
-                if (IsBackground && BackgroundFileLocation != null)
+                // 014 passes an image to use as the background; 017 passes its file.xml list of
+                // images, which ImportBackgroundList imports once the board is up.
+                if (IsBackground && BackgroundFileLocation != null && !IsImportList)
                 {
                     SetDefaultBackgroundImage(BackgroundFileLocation);
                 }
@@ -436,12 +438,28 @@ namespace PenSoft
                         CreateNewWhiteBoard((int)startupLocation.X, (int)startupLocation.Y);
                     }
                 }
+                ImportBackgroundList();
             }
             catch (Exception ex)
             {
                 throw ex;
             }
         }
+        private bool IsImportList
+        {
+            get { return IsBackground && Path.GetExtension(BackgroundFileLocation) == ".xml"; }
+        }
+
+        /// <summary>
+        /// Hands a -background file.xml to the active board once it has been activated, as a
+        /// running board gets the same list by WM_COPYDATA.
+        /// </summary>
+        private void ImportBackgroundList()
+        {
+            if (IsImportList)
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => (Application.Current as App).ActiveWindow?.HandleExternalAppCmdImportImageFiles(BackgroundFileLocation)), System.Windows.Threading.DispatcherPriority.Background);
+        }
+
         /// <summary>
         /// Method to handle the File Path that is opened by Windows Explorer or Double Click
         /// </summary>
