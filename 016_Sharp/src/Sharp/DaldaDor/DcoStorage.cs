@@ -151,7 +151,7 @@ namespace Sharp.DaldaDor
         /// ログイン初期化
         /// </summary>
         /// <param name="window">親ウィンドウ</param>
-        public void SetInitialState(Window window = null)
+        public void SetInitialState(DependencyObject window = null)
         {
             // Clearing the flag forces login() to sign in again on the next request. Credentials
             // are dropped only in dialog mode, so the user is prompted again; stored credentials

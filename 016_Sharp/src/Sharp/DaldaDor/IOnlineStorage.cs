@@ -13,7 +13,11 @@ namespace Sharp.DaldaDor
     {
         event EventHandler<FileListEventArgs> ResultFileInfo;
 
-        void SetInitialState(Window window);
+        /// <summary>
+        /// The owner is the dialog's window; it is typed by its WindowsBase base so that the storages
+        /// also load where WPF's window classes don't (Mono).
+        /// </summary>
+        void SetInitialState(DependencyObject window);
 
         OnlineFolderInfoEx RequestFileList(string folderPath, Func<bool> displayError, Func<string, bool> restrictMovement);
 

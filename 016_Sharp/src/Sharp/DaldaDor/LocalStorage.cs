@@ -30,9 +30,9 @@ namespace Sharp.DaldaDor
         /// <summary>
         /// 初期状態をセット
         /// </summary>
-        public void SetInitialState(Window window)
+        public void SetInitialState(DependencyObject window)
         {
-            this.window = window;
+            this.window = window as Window;
         }
 
         /// <summary>

@@ -344,10 +344,10 @@ namespace GallaVan.DaldaDor.GoogleStorage
         }
 
         // 初期設定を行う
-        public void SetInitialState(Window window)
+        public void SetInitialState(DependencyObject window)
         {
             // ウィンドウハンドル登録
-            this.window = Utility.ActiveWindow = window;
+            this.window = Utility.ActiveWindow = window as Window;
         }
 
         /// <summary>

@@ -28,9 +28,9 @@ namespace GallaVan.DaldaDor.OneDriveStorage
             nameRules = new SharePointStorage.SharePointStorage(thumbnailSavePath);
         }
 
-        public void SetInitialState(Window window)
+        public void SetInitialState(DependencyObject window)
         {
-            this.window = window;
+            this.window = window as Window;
         }
 
         private void SignIn()

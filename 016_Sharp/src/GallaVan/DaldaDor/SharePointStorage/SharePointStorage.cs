@@ -322,9 +322,9 @@ namespace GallaVan.DaldaDor.SharePointStorage
             return true;
         }
 
-        public void SetInitialState(Window window)
+        public void SetInitialState(DependencyObject window)
         {
-            this.window = window;
+            this.window = window as Window;
         }
 
         public bool UploadFile(string uploadLocalFilePath, string onlineFolderPath, string onlineFileName, int refLinkType, ref string referenceLink)
