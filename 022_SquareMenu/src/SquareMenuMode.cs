@@ -1,11 +1,15 @@
 namespace SquareMenu
 {
     /// <summary>
-    /// The tool or function a square menu button stands for. One member per meaning: the first
-    /// members are the ones the menu itself tells apart, the rest are the program's own modes.
+    /// The tool or function a square menu button stands for. One member per meaning: after None, the
+    /// first members are the ones the menu itself tells apart, the rest are the program's own modes.
     /// </summary>
     public enum SquareMenuMode
     {
+        /// <summary>
+        /// No mode; the value a mode field holds before one is assigned.
+        /// </summary>
+        None,
         AllFunctionMode,
         AreaZoomMode,
         BookMarkMode,
@@ -128,7 +132,6 @@ namespace SquareMenu
         NaviForMenuMoveRight,
         NaviForSettingsActionBtn,
         NewNoteVBar,
-        None,
         NoOperation,
         NoteMode,
         ObjectCreation,
