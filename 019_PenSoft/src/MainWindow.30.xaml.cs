@@ -40,7 +40,7 @@ namespace PenSoft
         /// <summary>
         /// Retrieves the squaremenu for the given pen ID, creating or assigning one if needed.
         /// </summary>
-        internal Squaremenu RetrieveSquareMenu(int Id, Point position, DeviceType deviceType, EventType eventType, OutputControl outCtrl = null, StylusDevice stylusDevice = null)
+        internal Squaremenu RetrieveSquareMenu(int Id, Point position, DeviceType deviceType = DeviceType.Mouse, EventType eventType = EventType.None, OutputControl outCtrl = null, StylusDevice stylusDevice = null)
         {
             // In digitizer mode or BigPad1 mode every input shares the single local menu, so pen
             // mapping is skipped.
