@@ -465,7 +465,7 @@ namespace PenSoft
         /// </summary>
         /// <param name="filePath">File Path to be opened</param>
         /// <returns>True if valid file is obtained</returns>
-        private bool IsSupportedFile(string filePath)
+        internal bool IsSupportedFile(string filePath)
         {
             var supportedfileFormat = false;
 
@@ -691,7 +691,7 @@ namespace PenSoft
         /// An overlay file forces overlay mode unless tokoroten mode is on; in that case the file
         /// is dropped. Note files force overlay off, and other types keep the current mode.
         /// </summary>
-        private bool CheckOverlayMode(string fileExtn)
+        internal bool CheckOverlayMode(string fileExtn)
         {
             if (string.Compare(fileExtn, ".swso", true) == 0)
             {
