@@ -56,10 +56,20 @@ namespace Microsoft.WindowsAPICodePack.Shell
             }
         }
 
+        // The shell's other virtual folders; here they hold no items.
+        private static readonly Dictionary<string, string> virtualFolders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "::{F02C1A0D-BE21-4350-88B0-7367FC96EF3C}", "Network" },
+            { "::{031E4825-7B94-4dc3-B131-E946B44C8DD5}", "Libraries" },
+        };
+
         public static ShellObject FromParsingName(string parsingName)
         {
             if (string.Equals(parsingName, ComputerParsingName, StringComparison.OrdinalIgnoreCase))
                 return new ShellComputerFolder();
+            string virtualName;
+            if (parsingName != null && virtualFolders.TryGetValue(parsingName, out virtualName))
+                return new ShellVirtualFolder(parsingName, virtualName);
             if (Directory.Exists(parsingName))
                 return new ShellFileSystemFolder(parsingName);
             if (System.IO.File.Exists(parsingName))
@@ -139,7 +149,7 @@ namespace Microsoft.WindowsAPICodePack.Shell
         internal ShellComputerFolder()
         {
             ParsingName = ComputerParsingName;
-            Name = Environment.MachineName;
+            Name = "This PC";
             Properties = new ShellProperties(SFGAO_FOLDER | SFGAO_FILESYSANCESTOR | SFGAO_HASSUBFOLDER, (uint)FileAttributes.Directory, null, null, null, null, null);
             Thumbnail = new ShellThumbnail(null);
         }
@@ -147,6 +157,22 @@ namespace Microsoft.WindowsAPICodePack.Shell
         protected override IEnumerable<string> ChildPaths()
         {
             return DriveInfo.GetDrives().Where(d => d.IsReady).Select(d => d.RootDirectory.FullName);
+        }
+    }
+
+    public class ShellVirtualFolder : ShellFolder
+    {
+        internal ShellVirtualFolder(string parsingName, string name)
+        {
+            ParsingName = parsingName;
+            Name = name;
+            Properties = new ShellProperties(SFGAO_FOLDER, (uint)FileAttributes.Directory, null, null, null, null, null);
+            Thumbnail = new ShellThumbnail(null);
+        }
+
+        protected override IEnumerable<string> ChildPaths()
+        {
+            return Enumerable.Empty<string>();
         }
     }
 

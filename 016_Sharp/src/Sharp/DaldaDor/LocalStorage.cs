@@ -23,7 +23,8 @@ namespace Sharp.DaldaDor
     public class LocalStorage : IOnlineStorage, System.IDisposable
     {
         private const string LOG_TAG = "LocalStorage";
-        private Window window;
+        // Held by its WindowsBase type (see IOnlineStorage.SetInitialState).
+        private DependencyObject window;
 
         public event System.EventHandler<FileListEventArgs> ResultFileInfo;
 
@@ -32,7 +33,7 @@ namespace Sharp.DaldaDor
         /// </summary>
         public void SetInitialState(DependencyObject window)
         {
-            this.window = window as Window;
+            this.window = window;
         }
 
         /// <summary>
@@ -55,7 +56,7 @@ namespace Sharp.DaldaDor
                 var inputPasswordDlg = new SHInputPasswordDialog();
                 if (this.window != null)
                 {
-                    inputPasswordDlg.Owner = this.window;
+                    inputPasswordDlg.Owner = this.window as Window;
                 }
                 inputPasswordDlg.ShowDialog();
 
