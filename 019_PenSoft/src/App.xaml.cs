@@ -593,7 +593,7 @@ namespace PenSoft
             // string comparison. Any one of them skips the screen chooser.
             List<string> excludecmplist = new List<string>() { "-noconfirmation", "-tokoroten", "-wideboard", "-displayX" , "-displayY" };
             if (((from item in e.Args.ToList() select item).ToList().Intersect(excludecmplist).ToList()).Count == 0
-                 && (ScreenDisplayBoardTypes)DefaultSettings.PensoftAppSettings.DisplayBoardType == ScreenDisplayBoardTypes.FullScreen)
+                 && DefaultSettings.PensoftAppSettings.DisplayBoardType == EnumDisplayBoardType.ShowSelectDialog)
             {
                 //Do not start the app unless the screen is selected for FullScreen display board
                 scrnCaptureVM.ChooseScreen();
