@@ -595,6 +595,15 @@ namespace PenSoft.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Set the mail server first..
+        /// </summary>
+        public static string MailServerNotSet {
+            get {
+                return ResourceManager.GetString("MailServerNotSet", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Segoe UI.
         /// </summary>
         public static string MainFont {
@@ -969,6 +978,15 @@ namespace PenSoft.Properties {
         public static string Save {
             get {
                 return ResourceManager.GetString("Save", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The file was saved..
+        /// </summary>
+        public static string SaveCompleted {
+            get {
+                return ResourceManager.GetString("SaveCompleted", resourceCulture);
             }
         }
         
