@@ -27,6 +27,9 @@ namespace GallaVan.Tests
             Assert.Equal(ErrorCode.Error_IllegalChara, storage.CheckIllegalCharactor("a＊b"));
             Assert.Equal(ErrorCode.Error_IllegalChara, storage.CheckIllegalCharactor("50%"));
             Assert.Equal(ErrorCode.Error_IllegalChara_Period, storage.CheckIllegalCharactor("name."));
+            // DCO names its own character list in the message.
+            Assert.Equal(GallaVan.Properties.Resources.DialogMessageCannotUseCharactersDCO, storage.GetErrorMessage(ErrorCode.Error_IllegalChara));
+            Assert.NotEqual(new LocalStorage().GetErrorMessage(ErrorCode.Error_IllegalChara), storage.GetErrorMessage(ErrorCode.Error_IllegalChara));
         }
 
         [Fact]
