@@ -110,6 +110,14 @@ namespace PenSoft
             base.LoadSubmenu(location, refWidth, refHeight);
         }
 
+        /// <summary>
+        /// Marks in the lists what shapePropertyEventArgs holds after it was set from outside.
+        /// </summary>
+        internal void ShowShapeArgs()
+        {
+            ShowArgs();
+        }
+
         private void Publish()
         {
             shapePropertyEventArgs.IsClosing = false;
