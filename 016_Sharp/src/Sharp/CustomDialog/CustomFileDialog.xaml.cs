@@ -29,10 +29,11 @@ namespace Sharp.CustomDialog
         }
 
         /// <summary>
-        /// Asked before a file is chosen for saving; returns false to keep the dialog open (for
-        /// example when the user refuses to overwrite one of existingFiles).
+        /// Asked before a file is chosen for saving. fileName is the chosen name and existingFiles
+        /// the names of all files in the folder; the callback looks for a clash itself and returns
+        /// false to keep the dialog open (for example when the user refuses to overwrite).
         /// </summary>
-        public delegate bool OnExistsFileDisplay(Window owner, string filePath, DialogResult.StorageType storageType, Collection<string> existingFiles);
+        public delegate bool OnExistsFileDisplay(Window owner, string fileName, DialogResult.StorageType storageType, Collection<string> existingFiles);
 
         /// <summary>
         /// Number of recent folders kept per storage.
