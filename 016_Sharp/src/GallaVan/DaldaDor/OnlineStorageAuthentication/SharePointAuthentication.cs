@@ -35,7 +35,8 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
         {
             Initialize();
             AuthenticationResult result = LaunchAuthenticationWindow();
-            if (result != AuthenticationResult.SUCCESS)
+            // After "Sign out" the window has already run a whole new sign-in, which chose the site.
+            if (result != AuthenticationResult.SUCCESS || SelectedSite != null)
                 return result;
             if (!helper.Authenticate())
                 return AuthenticationResult.FAILURE;
@@ -66,7 +67,28 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
                 }));
             }
             SelectedSite = chosen ?? site;
+
+            // Kept so that the sign-in window can show who is signed in and offer to sign out.
+            try
+            {
+                logininfo.UserName = helper.GetCurrentUser();
+                logininfo.SiteUrl = SelectedSite.WebUrl;
+                SaveCredentials();
+            }
+            catch (Exception)
+            { }
             return AuthenticationResult.SUCCESS;
+        }
+
+        /// <summary>
+        /// Drops the Microsoft sign-in and the chosen site as well as the stored details, then
+        /// signs in again.
+        /// </summary>
+        public override AuthenticationResult SignOut()
+        {
+            helper.SignOut();
+            SelectedSite = null;
+            return base.SignOut();
         }
 
         /// <summary>
