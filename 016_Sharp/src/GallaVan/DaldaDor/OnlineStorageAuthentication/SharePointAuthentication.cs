@@ -9,7 +9,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
 {
     /// <summary>
     /// SharePoint sign-in and the Graph calls on its sites, drives and items. The site chosen in the
-    /// site dialog is the one the storage lists.
+    /// site dialog (or the signed-in site) becomes SelectedSite, the one the storage lists.
     /// </summary>
     public class SharePointAuthentication : BaseAuthentication
     {
@@ -19,12 +19,6 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
         {
             secretFolder = "GallaVan";
             secretFileName = "SharePoint.dat";
-        }
-
-        public override Site SelectedSite
-        {
-            get { return Utility.SharePointSelectedSite; }
-            set { Utility.SharePointSelectedSite = value; }
         }
 
         /// <summary>
@@ -66,7 +60,8 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
                         chosen = Utility.SharePointSelectedSite;
                 }));
             }
-            SelectedSite = chosen ?? site;
+            // The storage lists this instance's site; the file view shows paths from the shared one.
+            SelectedSite = Utility.SharePointSelectedSite = chosen ?? site;
 
             // Kept so that the sign-in window can show who is signed in and offer to sign out.
             try
@@ -87,7 +82,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
         public override AuthenticationResult SignOut()
         {
             helper.SignOut();
-            SelectedSite = null;
+            SelectedSite = Utility.SharePointSelectedSite = null;
             return base.SignOut();
         }
 
