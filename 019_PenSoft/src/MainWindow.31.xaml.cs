@@ -15,6 +15,7 @@ using LibDCOSetting;
 using LibProgressWindow;
 using Sharp.RenbeTix.ElnoVo.MisaZo;
 using LicenseRegistration;
+using ObjectSelectionControl;
 using Color = System.Windows.Media.Color;
 using Cursors = System.Windows.Input.Cursors;
 using DataFormats = System.Windows.DataFormats;
