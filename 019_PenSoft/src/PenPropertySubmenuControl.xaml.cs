@@ -63,9 +63,11 @@ namespace PenSoft
             {
                 colorItems.Add(new PenColorButton { Text = color.ToString(), ColorValue = Globals.GetColorValueBasedOnCUDSetting(color) });
             }
-            foreach (double thickness in new double[] { 2, 4, 8, 16, 24 })
+            double[] thicknesses = { 2, 4, 8, 16, 24 };
+            for (int i = 0; i < thicknesses.Length; i++)
             {
-                thicknessItems.Add(new PenThicknessButton { PenThickness = thickness, Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + thickness + ".png" });
+                double thickness = thicknesses[i];
+                thicknessItems.Add(new PenThicknessButton { PenThickness = thickness, Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + (i + 1) + ".png" });
             }
             ColorView.ItemsSource = colorItems;
             ThicknessView.ItemsSource = thicknessItems;

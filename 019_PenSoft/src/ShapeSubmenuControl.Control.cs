@@ -90,7 +90,7 @@ namespace PenSoft
 
         public static BitmapImage GetImagePath()
         {
-            return new BitmapImage(new Uri(Globals.IconImageBasePath + "Figure.png", UriKind.RelativeOrAbsolute));
+            return new BitmapImage(new Uri(Globals.IconImageBasePath + "Shape.png", UriKind.RelativeOrAbsolute));
         }
 
         public static string GetTitle()
@@ -165,9 +165,11 @@ namespace PenSoft
             }
             // The fill may also be left empty.
             BackgroundColorItems.Add(new ShapeColorButton(Colors.Transparent) { ShapePropertyType = BackgroundColorType, Text = Properties.Resources.NoFill });
-            foreach (double thickness in new double[] { 2, 4, 8, 16, 24 })
+            double[] thicknesses = { 2, 4, 8, 16, 24 };
+            for (int i = 0; i < thicknesses.Length; i++)
             {
-                ThicknessItems.Add(new ShapeThicknessButton(thickness) { Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + thickness + ".png" });
+                double thickness = thicknesses[i];
+                ThicknessItems.Add(new ShapeThicknessButton(thickness) { Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + (i + 1) + ".png" });
             }
             foreach (ShapeBorderLineStyle style in Enum.GetValues(typeof(ShapeBorderLineStyle)))
             {

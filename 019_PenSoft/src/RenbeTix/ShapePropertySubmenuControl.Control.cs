@@ -203,9 +203,11 @@ namespace PenSoft
             }
             // The fill may also be left empty.
             BackgroundColorItems.Add(new ShapeColorButtonProp(Colors.Transparent) { ShapePropertyType = BackgroundColorType, Text = Properties.Resources.NoFill });
-            foreach (double thickness in new double[] { 2, 4, 8, 16, 24 })
+            double[] thicknesses = { 2, 4, 8, 16, 24 };
+            for (int i = 0; i < thicknesses.Length; i++)
             {
-                ThicknessItems.Add(new ShapeThicknessButtonProp(thickness) { Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + thickness + ".png" });
+                double thickness = thicknesses[i];
+                ThicknessItems.Add(new ShapeThicknessButtonProp(thickness) { Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + (i + 1) + ".png" });
             }
             foreach (ShapeBorderLineStyleProp style in Enum.GetValues(typeof(ShapeBorderLineStyleProp)))
             {
