@@ -77,7 +77,7 @@ namespace PensoftCLITool
                 Collection<PageId> pageIds = noteController.OpenNote(noteId);
                 // Only board notes saved as PDF get a screen capture as background; every other
                 // combination passes null.
-                var boardBackgroundScreenShot = backgroundTypes == BackgroundTypes.Board && FileTypes.PDF == gettingFileExtension.TypeofFile ? GetBoardBackgroundScreenShot() : null;
+                var boardBackgroundScreenShot = backgroundTypes == BackgroundTypes.Transparent && FileTypes.Pdf == gettingFileExtension.TypeofFile ? GetBoardBackgroundScreenShot() : null;
                 noteController.SaveTransparentBoardNote(gettingFileExtension.SavingFilePath, gettingFileExtension.TypeofFile, pageIds, boardBackgroundScreenShot, true);
                 // Each note is closed before the next one is opened, so only one note is open at a
                 // time.
@@ -106,9 +106,9 @@ namespace PensoftCLITool
             }
             System.Windows.Size migratedThumbnailSize = new System.Windows.Size(Limit.MIN_OBJECT_SIZE, Limit.MIN_OBJECT_SIZE);
             // The same tempDB folder is passed as both the first and third folder argument.
-            Sharp.RenbeTix.ElnoVo.BasicInfoData basicInfo = new Sharp.RenbeTix.ElnoVo.BasicInfoData(preBootupDBfolder, tempFolder, preBootupDBfolder, false, Globals.MaxNumberOfSheets, Limit.BASIC_INFO_MAX_OBJECT_COUNT, Limit.BASIC_INFO_MAX_IMAGE_OBJECT_COUNT, Limit.BASIC_INFO_MAX_UNDO, false, Application.Current.Dispatcher, new System.Drawing.Size(Limit.THUMBNAIL_SIZE, Limit.THUMBNAIL_SIZE), migratedThumbnailSize, new System.Windows.Size(Limit.MAX_PAGE_WIDTH, Limit.MAX_PAGE_HEIGHT), Limit.MIN_FONT_SIZE, new CultureInfo(currentLanguage), false);
+            Sharp.RenbeTix.ElnoVo.BasicInfoData basicInfo = new Sharp.RenbeTix.ElnoVo.BasicInfoData(preBootupDBfolder, tempFolder, preBootupDBfolder, false, Globals.MaxNumberOfSheets, Limit.MAX_STICKY_NOTE_LIMIT_PER_SHEET, Limit.BASIC_INFO_MAX_OBJECT_COUNT, Limit.BASIC_INFO_MAX_IMAGE_OBJECT_COUNT, Limit.BASIC_INFO_MAX_UNDO, false, Application.Current.Dispatcher, new System.Drawing.Size(Limit.THUMBNAIL_SIZE, Limit.THUMBNAIL_SIZE), migratedThumbnailSize, new System.Windows.Size(Limit.MAX_PAGE_WIDTH, Limit.MAX_PAGE_HEIGHT), Limit.MIN_FONT_SIZE, new CultureInfo(currentLanguage), false);
             controller.Initialize(basicInfo);
-            ListofNoteIds = controller.GetSortedNotes(NoteSortTypes.DateTime);
+            ListofNoteIds = controller.GetSortedNotes(NoteSortTypes.UpdateDateAscending);
             noteController= controller.CreateNoteController();
         }
         internal BitmapImage GetBoardBackgroundScreenShot()

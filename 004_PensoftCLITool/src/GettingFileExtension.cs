@@ -23,7 +23,7 @@ namespace PensoftCLITool
             {
                 case "-savepdf":
                 case "/savepdf":
-                    this.TypeofFile = FileTypes.PDF;
+                    this.TypeofFile = FileTypes.Pdf;
                     break;
                 case "-saveswsx":
                 case "/saveswsx":
@@ -39,21 +39,21 @@ namespace PensoftCLITool
             string fileIndexValue;
             switch (backgroundTypes)
             {
-                case BackgroundTypes.Paper:
+                case BackgroundTypes.White:
                     // Paper notes are numbered in save order: file, file-2, file-3 for paths like
                     // dir\file.ext.
                     fileIndexValue = this.fileIndex.ToString() == FILEINDEX_SWSX ? string.Empty : this.fileIndex.ToString();
-                    this.extensionType = FileTypes.PDF == this.TypeofFile ? ".pdf" : ".swsx";
+                    this.extensionType = FileTypes.Pdf == this.TypeofFile ? ".pdf" : ".swsx";
                     this.InitializefilePath(fileIndexValue);
                     // Only paper notes advance the counter; board notes never change the
                     // numbering.
                     this.fileIndex++;
                     break;
-                case BackgroundTypes.Board:
+                case BackgroundTypes.Transparent:
                     // Every board note maps to the same name (file-o.pdf or file.swso), so each
                     // later board note replaces the earlier one.
-                    fileIndexValue = FileTypes.PDF == this.TypeofFile ? FILEINDEX_SWSO : string.Empty;
-                    this.extensionType = FileTypes.PDF == this.TypeofFile ? ".pdf" : ".swso";
+                    fileIndexValue = FileTypes.Pdf == this.TypeofFile ? FILEINDEX_SWSO : string.Empty;
+                    this.extensionType = FileTypes.Pdf == this.TypeofFile ? ".pdf" : ".swso";
                     this.InitializefilePath(fileIndexValue);
                     break;
             }
