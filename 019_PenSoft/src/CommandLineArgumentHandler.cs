@@ -666,7 +666,7 @@ namespace PenSoft
 
             return response;
         }
-        private void SetDefaultBackgroundImage(string imagePath, FitTypes fitType = FitTypes.FitWindow)
+        private void SetDefaultBackgroundImage(string imagePath, FitTypes fitType = FitTypes.FitSheet)
         {
             if (!string.IsNullOrEmpty(imagePath))
             {
