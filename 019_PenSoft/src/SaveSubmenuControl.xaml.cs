@@ -243,7 +243,7 @@ namespace PenSoft
             SaveTypeView.SelectedItem = item;
             UnloadSubmenu();
 
-            FileTypes boardType = isTransparent ? FileTypes.LargePackl : FileTypes.Packl;
+            FileTypes boardType = isTransparent ? FileTypes.Swso : FileTypes.Swsx;
             switch (item.Kind)
             {
                 case SaveTypeButton.SaveKind.Overwrite:
@@ -253,7 +253,7 @@ namespace PenSoft
                     Action(SavePropertyEventArgs.ExchangeType.ALL, boardType, false, false);
                     break;
                 case SaveTypeButton.SaveKind.Pdf:
-                    Action(SavePropertyEventArgs.ExchangeType.ALL, FileTypes.PDF, false, false);
+                    Action(SavePropertyEventArgs.ExchangeType.ALL, FileTypes.Pdf, false, false);
                     break;
                 case SaveTypeButton.SaveKind.Image:
                     Action(SavePropertyEventArgs.ExchangeType.ALL, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileType, false, false);
