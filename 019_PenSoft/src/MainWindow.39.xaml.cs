@@ -98,7 +98,7 @@ using System.Windows.Interop;
                 Canvas.SetLeft(subcontrolElement, menuHeight);
                 // With a floating menu and a left-aligned horizontal classic menu, the pan window
                 // is placed just right of that menu rather than at the edge.
-                if (MenuStyle.FloatingMenu == settingsForCurrentWindow.PensoftAppSettings.MenuStyle && subcontrolElement is PanWindowControl && MenuNavigationOrientation.LeftAlignHorizontalNavigation == MainTab.currentSettings.PensoftAppSettings.classicMenuOrientation)
+                if (MenuStyle.FloatingMenu == settingsForCurrentWindow.PensoftAppSettings.MenuStyle && subcontrolElement is PanWindowControl && ClassicMenuControl.ClassicMenuOrientation.FromLeft == MainTab.currentSettings.PensoftAppSettings.classicMenuOrientation)
                 {
                     Canvas.SetLeft(subcontrolElement, PSClassicMenuControl.ActualWidth * dpiFactors.X);
                 }
@@ -588,11 +588,34 @@ using System.Windows.Interop;
 
         internal QuitSaveDialog SaveExitControl;
 
+        internal System.Windows.Controls.StackPanel zoomPanel;
+
+        internal System.Windows.Controls.Button btnZoomOut;
+
+        internal System.Windows.Controls.Slider zoomSlider;
+
+        internal System.Windows.Controls.Button btnZoomIn;
+
         /// <summary>
-        /// Builds the window layout and wires its events.
+        /// Builds the window layout and wires its events. The drawing canvas fills the sub grid
+        /// under the UI canvas; the note manager sits on the bottom edge, the sheet navigation
+        /// above it, and the save-exit dialog, import notifier, protector and dummy page canvases
+        /// stay hidden until the code shows them.
         /// </summary>
         public void InitializeComponent()
         {
+            Title = PenSoft.Properties.Resources.ApplicationTitle;
+            Loaded += new RoutedEventHandler(Window_Loaded);
+            Activated += new EventHandler(Window_Activated_1);
+            Deactivated += new EventHandler(Window_Deactivated_1);
+            SizeChanged += new SizeChangedEventHandler(Window_SizeChanged_1);
+            StateChanged += new EventHandler(Window_StateChanged);
+            Closing += new System.ComponentModel.CancelEventHandler(Window_Closing);
+            Closed += new EventHandler(Window_Closed);
+            LocationChanged += new EventHandler(MainWindow_OnLocationChanged);
+            PreviewMouseDown += new MouseButtonEventHandler(MainWindow_PrviewMouseDown);
+            Touch.FrameReported += new TouchFrameEventHandler(Touch_FrameReported);
+
             RootGrid = new System.Windows.Controls.Grid();
             RootGrid.PreviewMouseDown += new MouseButtonEventHandler(RootGrid_PreviewMouseDown_1);
             RootGrid.PreviewTouchDown += new EventHandler<TouchEventArgs>(RootGrid_PreviewTouchDown_1);
@@ -601,39 +624,62 @@ using System.Windows.Interop;
             Content = RootGrid;
 
             SubGrid = new System.Windows.Controls.Grid();
+            SubGrid.ClipToBounds = true;
             SubGrid.SizeChanged += new SizeChangedEventHandler(SubGrid_SizeChanged);
             RootGrid.Children.Add(SubGrid);
 
-            sheetExpansionBtnCanvas = new System.Windows.Controls.Canvas();
-            MwinTopBtn = CreateSheetExpansionButton();
-            MwinBottomBtn = CreateSheetExpansionButton();
-            MwinRightBtn = CreateSheetExpansionButton();
-            MwinLeftBtn = CreateSheetExpansionButton();
-            sheetExpansionBtnCanvas.Children.Add(MwinTopBtn);
-            sheetExpansionBtnCanvas.Children.Add(MwinBottomBtn);
-            sheetExpansionBtnCanvas.Children.Add(MwinRightBtn);
-            sheetExpansionBtnCanvas.Children.Add(MwinLeftBtn);
-            SubGrid.Children.Add(sheetExpansionBtnCanvas);
-
             multitouchCanvas = new MultiTouchCanvas();
             drawingCanvas = new SDKCanvas();
+            drawingCanvas.Loaded += new RoutedEventHandler(DrawingCanvas_Loaded);
+            drawingCanvas.SizeChanged += new SizeChangedEventHandler(drawingCanvas_SizeChanged);
+            drawingCanvas.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(DrawingCanvas_PreviewMouseDown);
+            drawingCanvas.PreviewMouseMove += new MouseEventHandler(DrawingCanvas_PreviewMouseMove);
+            drawingCanvas.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(DrawingCanvas_PreviewMouseUp);
+            drawingCanvas.PreviewTouchDown += new EventHandler<TouchEventArgs>(drawingCanvas_PreviewTouchDown_1);
+            drawingCanvas.PreviewTouchMove += new EventHandler<TouchEventArgs>(drawingCanvas_PreviewTouchMove_1);
+            drawingCanvas.PreviewTouchUp += new EventHandler<TouchEventArgs>(drawingCanvas_PreviewTouchUp_1);
+            drawingCanvas.PreviewStylusDown += new StylusDownEventHandler(drawingCanvas_PreviewStylusDown_1);
+            drawingCanvas.PreviewStylusMove += new StylusEventHandler(drawingCanvas_PreviewStylusMove_1);
+            drawingCanvas.PreviewStylusUp += new StylusEventHandler(drawingCanvas_PreviewStylusUp_1);
+            drawingCanvas.MouseLeave += new MouseEventHandler(drawingCanvas_MouseLeave);
+            drawingCanvas.StylusLeave += new StylusEventHandler(drawingCanvas_StylusLeave);
+            drawingCanvas.StylusEnter += new StylusEventHandler(drawingCanvas_StylusEnter);
             ContextMenu canvasContextMenu = new ContextMenu();
             canvasContextMenu.Opened += new RoutedEventHandler(ContextMenu_Opened);
             canvasContextMenu.Closed += new RoutedEventHandler(ContextMenu_Closed);
             canvasContextMenu.Loaded += new RoutedEventHandler(ContextMenu_Loaded);
             MenuItem selectAllMenuItem = new MenuItem();
+            selectAllMenuItem.Header = PenSoft.Properties.Resources.Select;
             selectAllMenuItem.Click += new RoutedEventHandler(SelectAllMenuClicked);
             canvasContextMenu.Items.Add(selectAllMenuItem);
             MenuItem pasteAllMenuItem = new MenuItem();
+            pasteAllMenuItem.Header = PenSoft.Properties.Resources.Paste;
             pasteAllMenuItem.Click += new RoutedEventHandler(PasteAllMenuClicked);
             canvasContextMenu.Items.Add(pasteAllMenuItem);
             drawingCanvas.ContextMenu = canvasContextMenu;
             multitouchCanvas.Children.Add(drawingCanvas);
             SubGrid.Children.Add(multitouchCanvas);
 
+            // The expansion buttons lie over the sheet; their names are their tags (see
+            // MwSheetExpansionBtn_Loaded and UpdateMwSheetExpansionBtnPosition).
+            sheetExpansionBtnCanvas = new System.Windows.Controls.Canvas();
+            MwinTopBtn = CreateSheetExpansionButton("MwinTopBtn");
+            MwinBottomBtn = CreateSheetExpansionButton("MwinBottomBtn");
+            MwinRightBtn = CreateSheetExpansionButton("MwinRightBtn");
+            MwinLeftBtn = CreateSheetExpansionButton("MwinLeftBtn");
+            sheetExpansionBtnCanvas.Children.Add(MwinTopBtn);
+            sheetExpansionBtnCanvas.Children.Add(MwinBottomBtn);
+            sheetExpansionBtnCanvas.Children.Add(MwinRightBtn);
+            sheetExpansionBtnCanvas.Children.Add(MwinLeftBtn);
+            SubGrid.Children.Add(sheetExpansionBtnCanvas);
+
             MagnifierPanel = new SHMagnifierCanvas();
+            MagnifierPanel.Visibility = Visibility.Hidden;
+            MagnifierPanel.HorizontalAlignment = HorizontalAlignment.Left;
+            MagnifierPanel.VerticalAlignment = VerticalAlignment.Top;
             magnifierScale = new System.Windows.Media.ScaleTransform();
             MagnifierBrush = new System.Windows.Media.VisualBrush();
+            MagnifierBrush.Visual = multitouchCanvas;
             MagnifierBrush.Transform = magnifierScale;
             MagnifierRectangle = new System.Windows.Shapes.Rectangle();
             MagnifierRectangle.Fill = MagnifierBrush;
@@ -642,35 +688,88 @@ using System.Windows.Interop;
 
             UICanvas = new PenSoft.UICanvas();
             panWindowCtrl = new PanWindowControl();
+            panWindowCtrl.PanDragstarted += new EventHandler<PanWindowControl.PanEventDragArgs>(PanControl_PanDragStarted);
+            panWindowCtrl.PanDragDelta += new EventHandler<PanWindowControl.PanEventDragArgs>(PanControl_PanDragDelta);
+            panWindowCtrl.PanDragComplete += new EventHandler<PanWindowControl.PanEventDragArgs>(PanControl_PanDragCompleted);
+            panWindowCtrl.PanFit += new EventHandler<PanWindowControl.PanEventFitArgs>(PanControl_PanFit);
+            panWindowCtrl.MouseLeave += new MouseEventHandler(PanControl_MouseLeave);
+            panWindowCtrl.StylusLeave += new StylusEventHandler(PanControl_StylusLeave);
             UICanvas.Children.Add(panWindowCtrl);
             PSClassicMenuControl = new ClassicMenuControl();
+            PSClassicMenuControl.Loaded += new RoutedEventHandler(PSClassicMenuControl_Loaded_1);
             UICanvas.Children.Add(PSClassicMenuControl);
             SubGrid.Children.Add(UICanvas);
+
+            // Zoom slider with its zoom-out and zoom-in buttons: slider value / 10 is the scale.
+            zoomPanel = new StackPanel();
+            zoomPanel.Orientation = Orientation.Horizontal;
+            zoomPanel.HorizontalAlignment = HorizontalAlignment.Right;
+            zoomPanel.VerticalAlignment = VerticalAlignment.Top;
+            zoomPanel.Visibility = Visibility.Collapsed;
+            btnZoomOut = new Button();
+            btnZoomOut.Content = "-";
+            btnZoomOut.Tag = "ZoomOut";
+            btnZoomOut.PreviewMouseUp += new MouseButtonEventHandler(btnZoomIn_PreviewMouseUp);
+            zoomPanel.Children.Add(btnZoomOut);
+            zoomSlider = new Slider();
+            zoomSlider.Width = 150;
+            zoomSlider.Minimum = 5;
+            zoomSlider.Maximum = 50;
+            zoomSlider.Value = 10;
+            zoomSlider.ValueChanged += new RoutedPropertyChangedEventHandler<double>(zoomSlider_ValueChanged);
+            zoomSlider.PreviewMouseDown += new MouseButtonEventHandler(zoomSlider_PreviewMouseDown);
+            zoomPanel.Children.Add(zoomSlider);
+            btnZoomIn = new Button();
+            btnZoomIn.Content = "+";
+            btnZoomIn.Tag = "ZoomIn";
+            btnZoomIn.PreviewMouseUp += new MouseButtonEventHandler(btnZoomIn_PreviewMouseUp);
+            zoomPanel.Children.Add(btnZoomIn);
+            SubGrid.Children.Add(zoomPanel);
 
             SubMenuGrid = new System.Windows.Controls.Grid();
             RootGrid.Children.Add(SubMenuGrid);
 
             ClassicMenuNavigationButton = new PenSoft.ClassicMenuNavigationButton();
+            ClassicMenuNavigationButton.HorizontalAlignment = HorizontalAlignment.Left;
+            ClassicMenuNavigationButton.VerticalAlignment = VerticalAlignment.Top;
             RootGrid.Children.Add(ClassicMenuNavigationButton);
 
             PSNoteManager = new NoteManagerControl();
+            PSNoteManager.VerticalAlignment = VerticalAlignment.Bottom;
+            PSNoteManager.CopyPageClick += new EventHandler(PSNoteManager_CopyPageClick);
             RootGrid.Children.Add(PSNoteManager);
 
             ImportImageNotifier = new ImportImages();
+            ImportImageNotifier.HorizontalAlignment = HorizontalAlignment.Right;
+            ImportImageNotifier.VerticalAlignment = VerticalAlignment.Top;
+            ImportImageNotifier.Visibility = Visibility.Hidden;
             RootGrid.Children.Add(ImportImageNotifier);
 
+            // A transparent cover that takes the input while it is shown.
             ProtecterCanvas = new System.Windows.Controls.Canvas();
+            ProtecterCanvas.Background = Brushes.Transparent;
+            ProtecterCanvas.Visibility = Visibility.Hidden;
             RootGrid.Children.Add(ProtecterCanvas);
 
             DummyPageCanvas = new System.Windows.Controls.Canvas();
+            DummyPageCanvas.Visibility = Visibility.Hidden;
             DummyPageCanvas.Loaded += new RoutedEventHandler(DummyPageCanvas_Loaded_1);
             DummyPageCanvas.Unloaded += new RoutedEventHandler(DummyPageCanvas_Unloaded_1);
             RootGrid.Children.Add(DummyPageCanvas);
 
             sheetNavigationControl = new SheetNavigationControl();
+            sheetNavigationControl.HorizontalAlignment = HorizontalAlignment.Center;
+            sheetNavigationControl.VerticalAlignment = VerticalAlignment.Bottom;
+            sheetNavigationControl.Visibility = Visibility.Collapsed;
             RootGrid.Children.Add(sheetNavigationControl);
 
             SaveExitControl = new QuitSaveDialog();
+            SaveExitControl.HorizontalAlignment = HorizontalAlignment.Center;
+            SaveExitControl.VerticalAlignment = VerticalAlignment.Center;
+            SaveExitControl.Visibility = Visibility.Hidden;
+            SaveExitControl.SaveandExitClick += new EventHandler(SaveExitControl_SaveandExitClick);
+            SaveExitControl.ExitWithoutSavingClick += new EventHandler(SaveExitControl_ExitWithoutSavingClick);
+            SaveExitControl.CancelClick += new EventHandler(SaveExitControl_CancelClick);
             RootGrid.Children.Add(SaveExitControl);
         }
 
@@ -678,9 +777,14 @@ using System.Windows.Interop;
         /// All four sheet expansion buttons share the same handlers, so the handlers must tell them
         /// apart by sender.
         /// </summary>
-        private System.Windows.Controls.Image CreateSheetExpansionButton()
+        private System.Windows.Controls.Image CreateSheetExpansionButton(string name)
         {
             System.Windows.Controls.Image expansionButton = new System.Windows.Controls.Image();
+            expansionButton.Name = name;
+            expansionButton.Tag = name;
+            expansionButton.Width = 48;
+            expansionButton.Height = 48;
+            expansionButton.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(Globals.IconImageBasePath + "Enlarge.png", UriKind.RelativeOrAbsolute));
             expansionButton.Loaded += new RoutedEventHandler(MwSheetExpansionBtn_Loaded);
             expansionButton.PreviewMouseUp += new MouseButtonEventHandler(MwinTopBtn_PreviewMouseUp);
             expansionButton.PreviewStylusUp += new StylusEventHandler(MwinTopBtn_PreviewStylusUp);

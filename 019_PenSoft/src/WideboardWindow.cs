@@ -725,7 +725,7 @@ namespace PenSoft
                 int popupWindowX = System.Convert.ToInt32(TokorotenUtilityClass.GetWindowLeftPosition(wideboardSize.Width, reference));
                 if (MenuStyle.SquareMenu != App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) && !this.PSClassicMenuControl.IsFloating())
                 { 
-                    popupWindowX = App.DefaultSettings.PensoftAppSettings.classicMenuOrientation == ClassicMenuOrientation.FromRight ? (int)(wideboardSize.Width - App.WIDEBOARDWIDTH) : 0;
+                    popupWindowX = App.DefaultSettings.PensoftAppSettings.classicMenuOrientation == ClassicMenuControl.ClassicMenuOrientation.FromRight ? (int)(wideboardSize.Width - App.WIDEBOARDWIDTH) : 0;
                 }
 
                 // Once the sheet manager is loaded, its left margin takes precedence over any
