@@ -28,6 +28,7 @@ using Sharp.RenbeTix.SHPenData.Types;
 using System.Security.Policy;
 using LicenseRegistration;
 using Screen = System.Windows.Forms.Screen;
+using DisplaySelector;
 
 namespace PenSoft
 {

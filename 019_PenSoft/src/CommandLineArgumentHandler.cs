@@ -266,6 +266,8 @@ namespace PenSoft
                             if (File.Exists(CommandLineArgsArray[0]))
                             {
                                 this.CommandLineFilePath = CommandLineArgsArray[0];
+                                if (string.Equals(Path.GetExtension(CommandLineFilePath), ".xml", StringComparison.OrdinalIgnoreCase))
+                                    CommandLineArguments |= CommandLineCommands.CustomToolsFilePath;
                                 CommandLineArgsArray.RemoveAt(0);
                             }
                             break;

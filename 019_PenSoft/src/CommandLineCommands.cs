@@ -14,6 +14,10 @@ namespace PenSoft
 		Normal = 4,
 		Location = 8,
 		Transparent = 0x10,
-		Writing = 0x20
+		Writing = 0x20,
+		/// <summary>
+		/// The file given is an XML file of objects (pen tool plus) to create on the board.
+		/// </summary>
+		CustomToolsFilePath = 0x40
 	}
 }

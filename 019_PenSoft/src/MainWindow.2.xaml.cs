@@ -24,6 +24,7 @@ using Sharp.RenbeTix.SHPenData.Types;
 using SquareMenu;
 using Sharp.RenbeTix.ElnoVo;
 using System.Windows.Threading;
+using PenSoft.UtilityWindows;
 
 namespace PenSoft
 {

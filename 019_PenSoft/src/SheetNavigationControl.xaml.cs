@@ -351,7 +351,7 @@ namespace PenSoft
             if (mainwindow != null && mainwindow.IsBigPad2PenOn)
             {
                 mainwindow.PSNoteManager.ShowNoteManager();
-                if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == Globals.MenuStyle.Classic)
+                if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                 {
                     mainwindow.PSClassicMenuControl.ShowClassicMenu(true);
                     // Opened again after the classic menu is shown, so it is not left behind the
@@ -371,7 +371,7 @@ namespace PenSoft
                 if (mainwindow != null && mainwindow.IsBigPad2PenOn)
                 {
                     mainwindow.PSNoteManager.ShowNoteManager();
-                    if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == Globals.MenuStyle.Classic)
+                    if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                     {
                         mainwindow.PSClassicMenuControl.ShowClassicMenu(true);
                     }

@@ -332,7 +332,7 @@ namespace PenSoft
             var app = Application.Current as App;
             if (app != null && App.DefaultSettings != null && App.DefaultSettings.PensoftAppSettings != null)
                 return App.DefaultSettings.PensoftAppSettings.CUD;
-            return CultureInfo.CurrentUICulture.Name == "ja-JP";
+            return ExternalCultureSetting.GetCultureInfo() == "ja-JP";
         }
 
         /// <summary>
@@ -754,9 +754,6 @@ namespace PenSoft
 
         #region Windows
 
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        private static extern int FindWindow(string lpClassName, string lpWindowName);
-
         [DllImport("user32.dll")]
         private static extern bool InvalidateRect(IntPtr hWnd, IntPtr lpRect, bool bErase);
 
@@ -765,11 +762,12 @@ namespace PenSoft
         public static extern bool IsWow64Process(IntPtr hProcess, out bool wow64Process);
 
         /// <summary>
-        /// The handle of the message window with the given title and class name, 0 when none.
+        /// The handle of the window titled windowName whose class name contains className (a WPF
+        /// window's class name holds its program's name); 0 when none.
         /// </summary>
-        public static int GetWindowHandle(string windowName, string className)
+        public static int GetWindowHandle(string className, string windowName)
         {
-            return FindWindow(className, windowName);
+            return new WindowsMessageHelper().GetWindowHandlerID(className, windowName);
         }
 
         /// <summary>
