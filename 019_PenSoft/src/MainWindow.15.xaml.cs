@@ -716,7 +716,7 @@ namespace PenSoft
                 if ((Application.Current as App).ApplicationMode == App.AppMode.Tokoroten)
                 {
                     OpenPageOnUndoRedo_Tokoroten(id);
-                    this.TokorotenMultipageController.UpdateSheetNavControlState();
+                    TokorotenMultipageController.UpdateSheetNavControlState();
                 }
                 else
                     OpenPageOnUndoRedo(id);

@@ -564,7 +564,7 @@ namespace PenSoft
                     CreateCacheWithoutErasableImage();
 
                     //SHPen-2241:
-                    this.TokorotenMultipageController.UpdateSheetNavControlState();
+                    TokorotenMultipageController.UpdateSheetNavControlState();
                 }
                 else
                 {
