@@ -293,7 +293,7 @@ namespace PenSoft
         /// Saves the note to a local file while a progress window is shown; returns true only when
         /// the save handler reports success.
         /// </summary>
-        protected virtual bool ProgreessForSaveNote(string filePath, FileTypes fileFormat, Collection<PageId> pageIds, bool idEditClear)
+        protected virtual bool ProgreessForSaveNote(string filePath, FileTypes fileFormat, Collection<PageId> pageIds, bool idEditClear = true)
         {
             Forms.IWin32Window p_owner = new LibProgressWindow.WindowWrapper(new System.Windows.Interop.WindowInteropHelper(this).Handle);
             // The order of these four entries must match the casts in handlerSave.

@@ -299,7 +299,7 @@ namespace PenSoft
             }
 
             SetCursor(Cursors.Pen, null);
-            initialWorkingArea = Globals.GetCurrentMonitorWorkArea();
+            initialWorkingArea = Globals.GetCurrentMonitorWorkArea(this);
             multitouchCanvas.UpdateMainWindowSheetExpansionBtn();
             this.ValidateMwSheetExpansionStatus();
         }

@@ -110,9 +110,7 @@ namespace PenSoft
 
             if (multitouchCanvas != null)
             {
-                // zoomPercentage / 100 is done before adding 1, so if zoomPercentage is an integer
-                // type the division truncates: 50 gives 1 + 0 = 1, 150 gives 1 + 1 = 2, and -50
-                // gives 1 + 0 = 1. Only multiples of 100 change the scale in that case.
+                // zoomPercentage is the zoom above 100 %: 50 gives a scale of 1.5, -50 gives 0.5.
                 multitouchCanvas.SetScaleAtCenter(1 + (zoomPercentage / 100));
             }
         }

@@ -155,7 +155,7 @@ namespace PenSoft
         /// Removes hit test objects to avoid loading context menu for any of
         /// the context menu change events
         /// </summary>
-        internal void RemovedObjectsFromCanvas(bool isFromContextMenu)
+        internal void RemovedObjectsFromCanvas(bool isFromContextMenu = false)
         {
             // Selection controls are removed from the drawing canvas before the selection list is
             // cleared, since the list holds the only references to them here.

@@ -296,7 +296,7 @@ namespace PenSoft
             }
             // The classic-menu update is guarded by the null check on areazoomControl, as the
             // block above is.
-            if (MainTab.currentSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.Classic && areazoomControl != null)
+            if (MainTab.currentSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu && areazoomControl != null)
             {
                 PSClassicMenuControl.SelectItemFromExternalApplication(areazoomControl);
                 PSClassicMenuControl.UpdateClassicMenuButtonProperties(areazoomControl);
@@ -475,7 +475,7 @@ namespace PenSoft
             }
             // On BigPad2 pen setups, outside the classic menu style, every square menu is switched
             // to Cursor mode as well.
-            if (IsBigPad2PenOn && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) != MenuStyle.Classic)
+            if (IsBigPad2PenOn && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) != MenuStyle.ClassicMenu)
             {
                 SetAllSquaremenuMode(SquareMenu.SquareMenuMode.Cursor);
             }
@@ -690,7 +690,7 @@ namespace PenSoft
             }
         }
 
-        public void HandleExternalAppCmdNavigateToNextPage(bool addNewPage)
+        public void HandleExternalAppCmdNavigateToNextPage(bool addNewPage = false)
         {
             // With no valid current page, canvas or controller, navigation is impossible. A page
             // is added to the dummy page instead.
