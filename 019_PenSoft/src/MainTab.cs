@@ -16,7 +16,7 @@ namespace PenSoft
     public partial class MainTab : System.Windows.Controls.UserControl
     {
         private List<SquareMenu.SquareMenuMode> lstSubMenuControlsMode;
-        public SettingsChangedEventArgs NewSettings;
+        public SettingsChangedEventArgs NewSettings = new SettingsChangedEventArgs();
         private int gridSpacing;
         private int captureInterval;
         private int screencapturedelay;

@@ -162,7 +162,7 @@ namespace PenSoft
             m_squareMenuMainControl.InitButtonUserControls(false);
             m_squareMenuMainControl.SetSelectedCenterIcon(selectionSubmenuControl.IconImage);
             SetSquareMenuIndicatorSettings(squareMenu);
-            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == UIMenuStyle.Classic)
+            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
             {
                 PSClassicMenuControl.UpdateClassicMenuButtonProperties(selectionSubmenuControl);
                 PSClassicMenuControl.selectedListView.SelectedItem = PSClassicMenuControl.GetSelectMenuObject(Squaremenu.SubSquareMenu.Select);
@@ -170,7 +170,7 @@ namespace PenSoft
             }
             // With the big pad pen on in classic style, every square menu is switched to this
             // selection mode.
-            if (IsBigPad2PenOn && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == UIMenuStyle.Classic)
+            if (IsBigPad2PenOn && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
             {
                 SetAllSquaremenuMode(m_squareMenuMainControl.Mode, null, true);
             }
@@ -193,7 +193,7 @@ namespace PenSoft
 
                 // With the big pad pen on in classic style, the local menu is updated. Outside
                 // digitizer mode, every menu except the pen device entry is updated as well.
-                if (IsBigPad2PenOn && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == UIMenuStyle.Classic)
+                if (IsBigPad2PenOn && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                 {
                     if (localSquareMenu != null && localSquareMenu.squareMenuControl != null)
                     {
@@ -769,7 +769,7 @@ namespace PenSoft
             // example, a 1064 wide canvas at scale 0.5 gives 2000.
             double Topmargin = 64;
             var maximumSize = new Size(0, 0);
-            if (App.DefaultSettings.PensoftAppSettings.MenuStyle == UIMenuStyle.Classic)
+            if (App.DefaultSettings.PensoftAppSettings.MenuStyle == MenuStyle.ClassicMenu)
             {
                 maximumSize.Width = (canvasSize.Width - (PSClassicMenuControl.ActualWidth + Topmargin)) * (1 / minScaleFactor);
             }

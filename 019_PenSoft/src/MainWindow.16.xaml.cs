@@ -366,7 +366,7 @@ namespace PenSoft
                 }
                 // In the classic menu, the dynamic form is placed on whichever side of the All
                 // Function menu has more room. It stays hidden until it has been laid out.
-                if (settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true) == SquareMenu.MenuStyle.ClassicMenu)
+                if (settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                 {
 
 
@@ -462,7 +462,7 @@ namespace PenSoft
                     
                     dynamicMenuControl.UpdateControlList();
 
-                    if (settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true) == SquareMenu.MenuStyle.SquareMenu)
+                    if (settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true) == MenuStyle.SquareMenu)
                     {
                         // The X position is cut to a whole number for the square menu.
                         cursorPos.X = (int)(cursorPos.X);

@@ -125,7 +125,7 @@ namespace PenSoft
                     {
 						// In the classic menu style, attributes come from localSquareMenu instead
 						// of the menu that raised the drag.
-						if((int)settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == (int)PensoftSettings.MenuStyle.Classic)
+						if((int)settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == (int)MenuStyle.ClassicMenu)
 						{
 							Squaremenu currentprops = localSquareMenu;
 
@@ -295,7 +295,7 @@ namespace PenSoft
 			}
 
 
-            if ((int)settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == (int)PensoftSettings.MenuStyle.Classic)
+            if ((int)settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == (int)MenuStyle.ClassicMenu)
             {
                 UnloadClassicSubmenu(null);
 

@@ -146,7 +146,7 @@ namespace PenSoft
             }
             // Classic menu style hides the square menu; square style hides the classic menu and
             // shows the square one instead.
-            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == Sharp.RenbeTix.ElnoVo.MisaZo.MenuStyle.ClassicMenu)
+            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
             {
                 // The default indicator is removed only in single-pen, non-digitizer use; with
                 // several pens it is managed below.
@@ -318,7 +318,7 @@ namespace PenSoft
                                 SetSquareMenuIndicatorSettings(tempSquaremenu);
                             }
                         }
-                        if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == Sharp.RenbeTix.ElnoVo.MisaZo.MenuStyle.ClassicMenu)
+                        if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                             tempSquaremenu.squareMenuControl.Visibility = Visibility.Collapsed;
                         if (kvp.Key > 0 && !isCursorSetFromIndicator && MenuStyle.SquareMenu == App.DefaultSettings.PensoftAppSettings.MenuStyle)
                         {

@@ -467,7 +467,7 @@ namespace PenSoft
             {
                 if (IsSelectWithFinger())
                 {
-                    if (!((App)Application.Current).isDigitizerMode && (int)(settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true)) == (int)MenuStyle.Classic && PSClassicMenuControl.currentSelected != null && PSClassicMenuControl.selectedListView.SelectedItem != null)
+                    if (!((App)Application.Current).isDigitizerMode && (int)(settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true)) == (int)MenuStyle.ClassicMenu && PSClassicMenuControl.currentSelected != null && PSClassicMenuControl.selectedListView.SelectedItem != null)
                     {
                         if (PSClassicMenuControl.selectedListView != null)
                         {

@@ -47,7 +47,7 @@ namespace PenSoft
                         // selection is done with the finger.
                         if (!isNavigating && !selectWithFinger)
                         {
-                            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.Classic)
+                            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                             {
                                 PSClassicMenuControl.setSelectSubMenu();
                             }

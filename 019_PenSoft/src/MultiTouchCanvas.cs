@@ -2067,7 +2067,7 @@ namespace PenSoft
                             parentMainWindow.localSquareMenu.squareMenuControl.SetSquareMenuCurrentMode(currentMode, -1);
                             parentMainWindow.SetSquareMenuIndicatorSettings(parentMainWindow.localSquareMenu);
                         }
-                        if(App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.VerticalMenu)
+                        if(App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                         {
                             parentMainWindow.SetAllSquaremenuMode(currentMode, null, true);
                         }
@@ -2095,7 +2095,7 @@ namespace PenSoft
                             {
                                 squareMenu.squareMenuControl.SetSquareMenuCurrentMode(currentMenu.SubmenuSquareMenuMode, -1);
                             }
-                            if(App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.VerticalMenu)
+                            if(App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                             {
                                 if(SquareMenu.SquareMenuMode.RectSelect == squareMenu.squareMenuControl.Mode ||
                                     SquareMenu.SquareMenuMode.LassoSelect == squareMenu.squareMenuControl.Mode ||

@@ -346,7 +346,7 @@ namespace PenSoft
         {
             // The classic menu is repositioned only when it is the active style. The bounds,
             // canvas scaling and sheet list are refreshed for every size change.
-            if (MenuStyle.Classic == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true))
+            if (MenuStyle.ClassicMenu == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true))
             {
                 PSClassicMenuControl.ParentWindowSizeChanged(sender, e);
             }
@@ -414,7 +414,7 @@ namespace PenSoft
                     squaremenu = RetrieveSquareMenu(e.StylusDevice.Id, stylusPoint, SquareMenu.DeviceType.Stylus);
                     // With the classic menu in two-pen mode, this window's own menu replaces the
                     // device's menu.
-                    if ((IsBigPad2PenOn) && (MenuStyle.Classic == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true)))
+                    if ((IsBigPad2PenOn) && (MenuStyle.ClassicMenu == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true)))
                     {
                         squaremenu = localSquareMenu;
                     }
@@ -438,7 +438,7 @@ namespace PenSoft
                     }
                     // The stroke is finalised here only when the sheet list is open or the classic
                     // menu is in use.
-                    if (!PSNoteManager.IsSheetListOpen && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) != MenuStyle.Classic)
+                    if (!PSNoteManager.IsSheetListOpen && App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) != MenuStyle.ClassicMenu)
                     {
                         return;
                     }
@@ -741,7 +741,7 @@ namespace PenSoft
 
         public void ChangeMenuAvailability(bool menuState)
         {
-            if (MenuStyle.Classic == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true))
+            if (MenuStyle.ClassicMenu == settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true))
             {
                 this.PSClassicMenuControl.IsEnabled = menuState;
             }

@@ -660,7 +660,7 @@ namespace PenSoft
             return GetCurrentMonitorWorkArea(null).Size;
         }
 
-        public static Rect GetCurrentMonitorWorkArea(Window window)
+        public static Rect GetCurrentMonitorWorkArea(Window window = null)
         {
             return ToWpf(GetMonitor(window).WorkingArea);
         }
@@ -804,14 +804,12 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// Closes an open context menu and detaches it from its target.
+        /// Closes the program's context menu (while an object under it is being moved).
         /// </summary>
-        public static void UnloadContextmenuHelper(System.Windows.Controls.ContextMenu contextMenu)
+        public static void UnloadContextmenuHelper(PensoftAllMenusBase contextMenu)
         {
-            if (contextMenu == null)
-                return;
-            contextMenu.IsOpen = false;
-            contextMenu.PlacementTarget = null;
+            if (contextMenu != null && contextMenu.Visibility == Visibility.Visible)
+                contextMenu.UnloadSubmenu();
         }
 
         /// <summary>

@@ -147,6 +147,25 @@ namespace PenSoft.UtilityWindows
         public event EventHandler<ExternalAppCommandHandlerEventArgs> OnExternalAppCommandReceived;
 
         /// <summary>
+        /// The window of the program that sent the last close command (its lParam), and the
+        /// message it sent; the outcome of the close is posted back to it with that message.
+        /// </summary>
+        public IntPtr TargetWindowHandler { get; set; }
+        public int TargetMessageId { get; set; }
+
+        [DllImport("user32.dll")]
+        private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        /// <summary>
+        /// Tells the program that asked for a close how it went (wParam: 0 closed, 1 not closed).
+        /// </summary>
+        public void PostMessageToLauncher(int result)
+        {
+            if (TargetWindowHandler != IntPtr.Zero)
+                PostMessage(TargetWindowHandler, TargetMessageId, new IntPtr(result), IntPtr.Zero);
+        }
+
+        /// <summary>
         /// The hidden window that receives the commands for the given board.
         /// </summary>
         public Window GetExternalAppCmdReceiverWindow(Window owner)
@@ -185,6 +204,11 @@ namespace PenSoft.UtilityWindows
             if (args == null)
                 return IntPtr.Zero;
             handled = true;
+            if (ExternalAppCommandParser.IsCloseCommand(args.ExternalAppCommandType))
+            {
+                TargetWindowHandler = lParam;
+                TargetMessageId = msg;
+            }
             PublishExternalAppCommandReceivedEvent(args);
             return args.ReturnValue;
         }
@@ -267,6 +291,17 @@ namespace PenSoft.UtilityWindows
                     commands.Add(key, command);
             }
             return commands;
+        }
+
+        /// <summary>
+        /// The close commands, whose lParam is the window of the program to answer.
+        /// </summary>
+        public static bool IsCloseCommand(ExternalAppCommandHandler.ExternalAppCommands command)
+        {
+            return command == ExternalAppCommandHandler.ExternalAppCommands.WMAPP1050_CloseWhiteBoardWithoutConfirmationCommand
+                || command == ExternalAppCommandHandler.ExternalAppCommands.WMAPP1051_CloseTransparentBoardWithoutConfirmationCommand
+                || command == ExternalAppCommandHandler.ExternalAppCommands.WMAPP106_CloseWhiteboardOrTransparentCommand
+                || command == ExternalAppCommandHandler.ExternalAppCommands.WMAPP108_CloseAllBoardWithoutRemovingDataCommand;
         }
 
         /// <summary>
