@@ -90,7 +90,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
 
         protected override void OnDraw(DrawingContext drawingContext, StylusPointCollection stylusPoints, Geometry geometry, Brush fillBrush)
         {
-            bool areaEraserFlag = this.drawingCanvas.AreaEraserFlag;
+            bool areaEraserFlag = this.drawingCanvas.AreaEraserFlag == 1;
             int width = this.drawingCanvas.AreaEraserWidth;
             int height = this.drawingCanvas.AreaEraserHeight;
             if (width == 0 || height == 0)

@@ -1,6 +1,213 @@
+using System;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Input.StylusPlugIns;
+using System.Windows.Media;
+using System.Windows.Threading;
+using Sharp.RenbeTix.ElnoVo.Note;
+
 namespace Sharp.RenbeTix.ElnoVo.MisaZo
 {
-    public class OutputControl
+    /// <summary>
+    /// The live-ink state of one pen: its drawing attributes (da), the renderer that draws the
+    /// stroke in progress (dr), the points of that stroke (st), the finished strokes not yet
+    /// stored (tempinkpresenter) and the timer that stores them (see PenTimer). A control can hand
+    /// its work on to a destination control.
+    /// </summary>
+    public class OutputControl : IDisposable
     {
+        /// <summary>
+        /// Draws the stroke in progress of its OutputControl. InputRenderer feeds it the raw
+        /// stylus input; the points are collected in the owner's st, and at the pen-up the stroke
+        /// moves to the owner's presenter on the UI thread.
+        /// </summary>
+        public class OutputRenderer : DynamicRenderer
+        {
+            private readonly OutputControl owner;
+            private bool erasing;
+
+            public OutputRenderer(OutputControl owner)
+            {
+                this.owner = owner;
+            }
+
+            /// <summary>Starts a stroke; with isEraser 1 it is an eraser stroke eraserSize wide.</summary>
+            public void CallOnStylusDown(RawStylusInput rawStylusInput, int isEraser, int eraserSize, int isMouse)
+            {
+                erasing = isEraser == 1;
+                if (erasing)
+                {
+                    owner.EraserFlag = 1;
+                    owner.EraserStarted = 1;
+                    owner.EraserWidth = owner.EraserHeight = eraserSize;
+                    var eraser = DrawingAttributes.Clone();
+                    eraser.StylusTip = StylusTip.Rectangle;
+                    eraser.Width = eraser.Height = Math.Max(eraserSize, 1);
+                    eraser.Color = Color.FromArgb(0x40, 0x80, 0x80, 0x80);
+                    DrawingAttributes = eraser;
+                }
+                owner.IsDrawing = true;
+                lock (owner.st)
+                {
+                    owner.st.Clear();
+                    AddPoints(rawStylusInput);
+                }
+                base.OnStylusDown(rawStylusInput);
+            }
+
+            public void CallOnStylusMove(RawStylusInput rawStylusInput, int penId)
+            {
+                lock (owner.st)
+                {
+                    AddPoints(rawStylusInput);
+                }
+                base.OnStylusMove(rawStylusInput);
+            }
+
+            /// <summary>Ends the stroke: a pen stroke goes to the unsettled strokes on the UI thread.</summary>
+            public void CallOnStylusUp(RawStylusInput rawStylusInput)
+            {
+                lock (owner.st)
+                {
+                    AddPoints(rawStylusInput);
+                }
+                base.OnStylusUp(rawStylusInput);
+                if (!erasing)
+                {
+                    owner.dispatcher.BeginInvoke(new Action(() => owner.BackupCurrentStroke(null)));
+                }
+                erasing = false;
+            }
+
+            private void AddPoints(RawStylusInput rawStylusInput)
+            {
+                foreach (StylusPoint point in rawStylusInput.GetStylusPoints())
+                {
+                    owner.st.Add(point);
+                }
+            }
+        }
+
+        public DrawingAttributes da;
+        public OutputRenderer dr;
+        /// <summary>Points of the stroke in progress.</summary>
+        public StylusPointCollection st = new StylusPointCollection();
+        /// <summary>Finished strokes that are not stored yet; also shows them.</summary>
+        public InkPresenter tempinkpresenter;
+        public DispatcherTimer dispatcherTimer;
+        /// <summary>When set, this control's strokes are settled by that control.</summary>
+        public OutputControl destinationControl;
+        public InputRenderer inputdynamicRenderer;
+        public PenType PenType = PenType.Normal;
+        public bool IsDrawing;
+        public bool Isusing;
+        public int EraserFlag;
+        public int EraserStarted;
+        public int EraserWidth;
+        public int EraserHeight;
+
+        private readonly Dispatcher dispatcher;
+        private EventHandler tick;
+
+        public OutputControl(InputRenderer renderer, DrawingAttributes attributes = null)
+        {
+            dispatcher = Dispatcher.CurrentDispatcher;
+            inputdynamicRenderer = renderer;
+            da = attributes ?? new DrawingAttributes();
+            tempinkpresenter = new InkPresenter() { IsHitTestVisible = false };
+            dr = new OutputRenderer(this) { DrawingAttributes = da.Clone() };
+            tempinkpresenter.AttachVisuals(dr.RootVisual, dr.DrawingAttributes);
+        }
+
+        /// <summary>Creates the settle timer; when it fires the unsettled strokes become a pen object of the canvas.</summary>
+        public void RegisterTimer(SHCanvas canvas, int penID)
+        {
+            UnRegisterTimer();
+            dispatcherTimer = new DispatcherTimer(DispatcherPriority.Normal, canvas.Dispatcher);
+            tick = (sender, e) => PenTimer.StopTimerAndSetTemporaryStrokesToCanvas(this, canvas, penID);
+            dispatcherTimer.Tick += tick;
+        }
+
+        public void UnRegisterTimer()
+        {
+            if (dispatcherTimer != null)
+            {
+                dispatcherTimer.Stop();
+                if (tick != null)
+                {
+                    dispatcherTimer.Tick -= tick;
+                }
+                dispatcherTimer = null;
+                tick = null;
+            }
+        }
+
+        /// <summary>Moves the stroke in progress (or the given points) to the unsettled strokes.</summary>
+        public void BackupCurrentStroke(StylusPointCollection points = null)
+        {
+            StylusPointCollection stroke;
+            lock (st)
+            {
+                stroke = points ?? st.Clone();
+                st.Clear();
+            }
+            if (stroke.Count > 0 && EraserFlag == 0)
+            {
+                tempinkpresenter.Strokes.Add(new Stroke(stroke, da.Clone()));
+            }
+        }
+
+        /// <summary>Takes the unsettled strokes (with any stroke still in progress) and clears them.</summary>
+        public StrokeCollection GetUnSettledStrokes()
+        {
+            if (st.Count > 0)
+            {
+                BackupCurrentStroke(null);
+            }
+            var strokes = tempinkpresenter.Strokes.Clone();
+            tempinkpresenter.Strokes.Clear();
+            return strokes;
+        }
+
+        /// <summary>Forgets the strokes and the stroke in progress.</summary>
+        public void Reset()
+        {
+            lock (st)
+            {
+                st.Clear();
+            }
+            tempinkpresenter.Strokes.Clear();
+            IsDrawing = false;
+            EraserFlag = 0;
+            EraserStarted = 0;
+        }
+
+        /// <summary>
+        /// Replaces the renderer so a stroke cut off mid-way leaves no trace; with reset the
+        /// unsettled strokes go as well.
+        /// </summary>
+        public void Recreate(bool reset = false)
+        {
+            tempinkpresenter.DetachVisuals(dr.RootVisual);
+            var renderer = new OutputRenderer(this) { DrawingAttributes = da.Clone() };
+            dr = renderer;
+            tempinkpresenter.AttachVisuals(dr.RootVisual, dr.DrawingAttributes);
+            if (reset)
+            {
+                Reset();
+            }
+        }
+
+        public void Dispose()
+        {
+            UnRegisterTimer();
+            if (dr != null && tempinkpresenter != null)
+            {
+                tempinkpresenter.DetachVisuals(dr.RootVisual);
+            }
+            destinationControl = null;
+        }
     }
 }
