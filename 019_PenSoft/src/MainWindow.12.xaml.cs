@@ -365,7 +365,7 @@ namespace PenSoft
                             {
                                 CloseallPages();
                                 SetSheetBackgroundColor(sheetPropEventArgs);
-                                HandleMultiSheetOpenInTokorotenMode(isSheetPropertyChanged: true);
+                                HandleMultiSheetOpenInTokorotenMode();
                             }
                             else
                             {
@@ -431,7 +431,7 @@ namespace PenSoft
                                 {
                                     CloseallPages();
                                     ClearBackgroundImageForWhiteboard(white);
-                                    HandleMultiSheetOpenInTokorotenMode(isSheetPropertyChanged: true);
+                                    HandleMultiSheetOpenInTokorotenMode();
                                 }
                                 else
                                 {
@@ -454,7 +454,7 @@ namespace PenSoft
                             {
                                 CloseallPages();
                                 SetBackgroundImageForWhiteBoard(sheetPropEventArgs, sheetpropertySubMenuControl);
-                                HandleMultiSheetOpenInTokorotenMode(isSheetPropertyChanged: true);
+                                HandleMultiSheetOpenInTokorotenMode();
                             }
                             else
                             {
@@ -486,7 +486,7 @@ namespace PenSoft
                             {
                                 CloseallPages();
                                 SetSheetSizeForWhiteBoard(sheetPropEventArgs);
-                                HandleMultiSheetOpenInTokorotenMode(isSheetPropertyChanged: true);
+                                HandleMultiSheetOpenInTokorotenMode();
                             }
                             else
                             {

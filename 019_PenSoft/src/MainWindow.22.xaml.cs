@@ -307,7 +307,7 @@ namespace PenSoft
                     {
                         try
                         {
-                            System.Drawing.Rectangle bounds = MainWindow.GetChildWindowArea();
+                            System.Drawing.Rectangle bounds = GetChildWindowArea();
                             IntPtr handle = new WindowInteropHelper(Window.GetWindow(this)).Handle;
                             System.Windows.Forms.IWin32Window mInWindow = new WindowWrapper(handle);
 

@@ -242,7 +242,7 @@ namespace PenSoft
         /// </summary>
         public void SetClassicMenuMode(SquareMenu.SquareMenuMode squareMenuMode)
         {
-            Squaremenu squablockselectionmodemenu = RetrieveSquareMenu(PSClassicMenuControl.currentSelected.ClassicSubmenuCtrl.Id);
+            Squaremenu squablockselectionmodemenu = RetrieveSquareMenu(((SubMenuBase)PSClassicMenuControl.currentSelected.ClassicSubmenuCtrl).Id);
             foreach (ClassicMenuClass classicSubmenuControl in PSClassicMenuControl.ClassicMenuItemsList.Where(p => ((squareMenuMode == SquareMenu.SquareMenuMode.Properties) ? p.Text == squablockselectionmodemenu.squareMenuControl.SelectedPenSubmenuControl.DisplayTitle : p.classicmenuMode == squareMenuMode)).ToList())
             {
                 if (PSClassicMenuControl.IsLargeMode())
@@ -272,7 +272,7 @@ namespace PenSoft
             }
             if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == SettingsMode.PreviousSelect && PSClassicMenuControl.currentSelected != null)
             {
-                Squaremenu squablockselectionmodemenu = RetrieveSquareMenu(PSClassicMenuControl.currentSelected.ClassicSubmenuCtrl.Id);
+                Squaremenu squablockselectionmodemenu = RetrieveSquareMenu(((SubMenuBase)PSClassicMenuControl.currentSelected.ClassicSubmenuCtrl).Id);
                 if (PSClassicMenuControl.IsLargeMode())
                 {
                     foreach (ClassicMenuClass classicSubmenuControl in PSClassicMenuControl.ClassicMenuItemsList.Where(p => p.classicsubmenu == Squaremenu.SubSquareMenu.Select))

@@ -184,7 +184,7 @@ namespace PenSoft
             {
                 if (!view.Equals(this))
                 {
-                    view.RemovedObjectsFromCanvas(removeFromMap: true);
+                    view.RemovedObjectsFromCanvas(true);
                 }
             }
         }

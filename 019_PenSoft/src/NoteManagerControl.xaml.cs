@@ -8,7 +8,7 @@ using System.Windows.Media.Imaging;
 namespace PenSoft
 {
     /// <summary>
-    /// The bar along the bottom of a board: sheet list toggle, previous/next/add sheet, board list,
+    /// The bar along the bottom of a board: sheet list toggle, previous/next/add/copy sheet, board list,
     /// quick search, pan window toggle, switch button, settings and the window buttons. It raises
     /// one event per button; the window (MainWindow.RegisterNotemanagerEvents) handles them. The
     /// sheet list itself is the PageThumbnailsControl above the bar.
@@ -355,6 +355,18 @@ namespace PenSoft
         private void BtnAdd_PreviewStylusUp(object sender, StylusEventArgs e)
         {
             FireEvent(e, AddPageClick);
+            e.Handled = true;
+        }
+
+        private void BtnCopyPage_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            if (e.StylusDevice != null) return;
+            FireEvent(e, CopyPageClick);
+        }
+
+        private void BtnCopyPage_PreviewStylusUp(object sender, StylusEventArgs e)
+        {
+            FireEvent(e, CopyPageClick);
             e.Handled = true;
         }
 
