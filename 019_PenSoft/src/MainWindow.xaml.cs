@@ -726,7 +726,7 @@ namespace PenSoft
 
                 // When the classic menu has an item other than All Function selected, it is
                 // switched to All Function.
-                if (PSClassicMenuControl.selectedListView.SelectedItem != null && PSClassicMenuControl.selectedListView.SelectedItem is ClassicMenuClass && ((PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicsubmenu != ClassicScreenMenuUtil.ClassicSubmenu.AllFunction))
+                if (PSClassicMenuControl.selectedListView.SelectedItem != null && PSClassicMenuControl.selectedListView.SelectedItem is ClassicMenuClass && ((PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicsubmenu != Squaremenu.SubSquareMenu.AllFunction))
                 {
                     SquareMenu.ISMSubmenuControl allFunctionSubMenuCtrl = localSquareMenu.subMenuControlList[Squaremenu.SubSquareMenu.AllFunction];
                     if (allFunctionSubMenuCtrl != null)
@@ -846,7 +846,7 @@ namespace PenSoft
                     SetAllSquaremenuMode(SquareMenuMode.PenMode, squareMenu.squaremenuProperties);
                 }
 
-                if (PSClassicMenuControl.selectedListView.SelectedItem != null && PSClassicMenuControl.selectedListView.SelectedItem is ClassicMenuClass && ((PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicsubmenu != ClassicScreenMenuUtil.ClassicSubmenu.AllFunction))
+                if (PSClassicMenuControl.selectedListView.SelectedItem != null && PSClassicMenuControl.selectedListView.SelectedItem is ClassicMenuClass && ((PSClassicMenuControl.selectedListView.SelectedItem as ClassicMenuClass).classicsubmenu != Squaremenu.SubSquareMenu.AllFunction))
                 {
                     SquareMenu.ISMSubmenuControl allFunctionSubMenuCtrl = localSquareMenu.subMenuControlList[Squaremenu.SubSquareMenu.AllFunction];
                     if (allFunctionSubMenuCtrl != null)
