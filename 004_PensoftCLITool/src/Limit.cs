@@ -21,7 +21,9 @@ namespace PensoftCLITool
         /// Constant for max count of Undo in each Page.
         /// </summary>
         internal const int BASIC_INFO_MAX_UNDO = 50;
-        // Maximum number of sticky notes per sheet (as in the pen program).
+        /// <summary>
+        /// Constant for maximum number of sticky notes per sheet (as in the pen program).
+        /// </summary>
         internal const int MAX_STICKY_NOTE_LIMIT_PER_SHEET = 300;
         /// <summary>
         /// Contant for thumbnail page width and height.
