@@ -582,7 +582,7 @@ namespace PenSoft
          this.saveFileType = fileType;
          this.openedfilePath = fileName;
          this.storageType = Sharp.CustomDialog.DialogResult.StorageType.Local;
-         List<AccessPointFolderData> btnSources = Globals.GetRemovableStorageList();
+         List<Sharp.CustomDialog.ZenriZa.AccessPointData.AccessPointFolderData> btnSources = Globals.GetRemovableStorageList();
 
          if (!string.IsNullOrEmpty(this.openedfilePath))
          {

@@ -117,27 +117,27 @@ namespace PenSoft
                     rdSheetNoNone.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopCenter:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterTop:
                     rdSheetNoTopCenter.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomCenter:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterBottom:
                     rdSheetNoBottomCenter.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopLeft:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftTop:
                     rdSheetNoTopLeft.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomLeft:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftBottom:
                     rdSheetNoBottomLeft.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopRight:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightTop:
                     rdSheetNoTopRight.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomRight:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightBottom:
                     rdSheetNoBottomRight.IsChecked = true;
                     break;
             }
@@ -148,27 +148,27 @@ namespace PenSoft
                     rdDateNone.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopCenter:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterTop:
                     rdDateTopCenter.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomCenter:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterBottom:
                     rdDateBottomCenter.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopLeft:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftTop:
                     rdDateTopLeft.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomLeft:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftBottom:
                     rdDateBottomLeft.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopRight:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightTop:
                     rdDateTopRight.IsChecked = true;
                     break;
 
-                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomRight:
+                case Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightBottom:
                     rdDateBottomRight.IsChecked = true;
                     break;
             }
@@ -627,27 +627,27 @@ namespace PenSoft
                         break;
 
                     case "TopCenter":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopCenter;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterTop;
                         break;
 
                     case "BottomCenter":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomCenter;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterBottom;
                         break;
 
                     case "TopLeft":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopLeft;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftTop;
                         break;
 
                     case "BottomLeft":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomLeft;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftBottom;
                         break;
 
                     case "TopRight":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopRight;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightTop;
                         break;
 
                     case "BottomRight":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomRight;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintDatePosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightBottom;
                         break;
                 }
             }
@@ -660,27 +660,27 @@ namespace PenSoft
                         break;
 
                     case "TopCenter":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopCenter;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterTop;
                         break;
 
                     case "BottomCenter":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomCenter;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.CenterBottom;
                         break;
 
                     case "TopLeft":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopLeft;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftTop;
                         break;
 
                     case "BottomLeft":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomLeft;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.LeftBottom;
                         break;
 
                     case "TopRight":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.TopRight;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightTop;
                         break;
 
                     case "BottomRight":
-                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.BottomRight;
+                        MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrintSheetNoPosition = Sharp.RenbeTix.SHPenExternal.Print.PositionTypes.RightBottom;
                         break;
                 }
             }
