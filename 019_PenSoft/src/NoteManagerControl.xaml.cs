@@ -53,6 +53,13 @@ namespace PenSoft
         public NoteManagerControl()
         {
             InitializeComponent();
+            foreach (string key in new[] { "HideNoteManager", "ShowNoteManager" })
+            {
+                foreach (Timeline timeline in ((Storyboard)Resources[key]).Children)
+                {
+                    Storyboard.SetTarget(timeline, NoteManagerGrid);
+                }
+            }
         }
 
         public bool IsSheetListOpen
