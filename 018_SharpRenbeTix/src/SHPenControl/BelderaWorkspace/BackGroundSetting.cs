@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Runtime.Serialization;
-using System.Windows.Media;
 using System.Xml;
 using Sharp.RenbeTix.ElnoVo;
 
@@ -133,26 +132,11 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
         }
     }
 
-    /// <summary>単色の背景（Background type="Color"）</summary>
+    /// <summary>単色の背景（Background type="Color"）。読込側は色を使わず白い背景として扱う。</summary>
     [DataContract(Namespace = "")]
     internal class BackGroundColor : BackGroundSetting
     {
         public override BackGroundType Type { get { return BackGroundType.Color; } }
-
-        [DataMember]
-        public Color? Color { get; set; }
-
-        protected override void parseAttributes(XmlReader reader)
-        {
-            string color = reader.GetAttribute(BackgroundAttributes.color.ToString());
-            Color = string.IsNullOrEmpty(color) ? (Color?)null : ParseColor(color);
-        }
-
-        protected override void writeAttributes(XmlWriter writer)
-        {
-            writer.WriteAttributeString(BackgroundAttributes.color.ToString(),
-                Color.HasValue ? string.Format(CultureInfo.InvariantCulture, "{0:X2}{1:X2}{2:X2}", Color.Value.B, Color.Value.G, Color.Value.R) : "NONE");
-        }
     }
 
     /// <summary>透明な背景（Background type="Transparent"）</summary>
