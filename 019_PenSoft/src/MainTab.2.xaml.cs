@@ -26,16 +26,16 @@ namespace PenSoft
                 // the sender is not one of them.
                 this.rdUseCheckUpdaterON.IsChecked = false;
                 this.rdUseCheckUpdaterOFF.IsChecked = true;
-                // NotInstalled is sticky: switching off only moves On to Off, so a missing updater
-                // is never marked as installed.
-                MainTab.currentSettings.PensoftAppSettings.CheckUpdater = (MainTab.currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.NotInstalled) ? DownloaderState.Off : MainTab.currentSettings.PensoftAppSettings.CheckUpdater;
+                // None (no updater installed) is sticky: switching off only moves On to Off, so a
+                // missing updater is never marked as installed.
+                MainTab.currentSettings.PensoftAppSettings.CheckUpdater = (MainTab.currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.None) ? DownloaderState.Off : MainTab.currentSettings.PensoftAppSettings.CheckUpdater;
                 return;
             }
             this.rdUseCheckUpdaterON.IsChecked = true;
             this.rdUseCheckUpdaterOFF.IsChecked = false;
-            // As with Off, a NotInstalled state is kept, so choosing On cannot make the app think
+            // As with Off, a None state is kept, so choosing On cannot make the app think
             // an updater exists.
-            MainTab.currentSettings.PensoftAppSettings.CheckUpdater = (MainTab.currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.NotInstalled) ? DownloaderState.On : MainTab.currentSettings.PensoftAppSettings.CheckUpdater;
+            MainTab.currentSettings.PensoftAppSettings.CheckUpdater = (MainTab.currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.None) ? DownloaderState.On : MainTab.currentSettings.PensoftAppSettings.CheckUpdater;
         }
 
         private void rdShowSelectDialog_Loaded_1(object sender, RoutedEventArgs e)
@@ -88,19 +88,20 @@ namespace PenSoft
             }
             switch (((App)System.Windows.Application.Current).licenseContoller.GetLicenseType())
             {
-            case LicenseRegistration.LicenseContoller.EnumLicenseType.PenSoftLtLicense:
+            case LicenseRegistration.LicenseContoller.EnumLicenseType.Basic:
+            case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialExpired:
                 {
-                    // A Lt licence opens the key-entry view, while trial and full licences open
-                    // the licence-type view; a true result means the licence changed and the
-                    // licence module must restart.
+                    // Without a licence (basic, or a trial that has run out) the key-entry view
+                    // opens, while trial and paid licences open the licence-type view; a true
+                    // result means the licence changed and the licence module must restart.
                     if (((App)System.Windows.Application.Current).licenseContoller.UpdateLicense(RegistrationProcess.EntryLicenseKey, window, leftValue2, App.AppMode.WideBoard == ((App)System.Windows.Application.Current).ApplicationMode))
                     {
                         MainTab.RestartLicenseModule(System.Windows.Window.GetWindow(this) as MainWindow);
                     }
                     break;
                 }
-            case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialLicense:
-            case LicenseRegistration.LicenseContoller.EnumLicenseType.PenSoftLicense:
+            case LicenseRegistration.LicenseContoller.EnumLicenseType.Trial:
+            case LicenseRegistration.LicenseContoller.EnumLicenseType.Paid:
                 {
                     if (((App)System.Windows.Application.Current).licenseContoller.UpdateLicense(RegistrationProcess.ViewLicenseType, window, leftValue2, App.AppMode.WideBoard == ((App)System.Windows.Application.Current).ApplicationMode))
                     {

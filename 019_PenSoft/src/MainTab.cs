@@ -15,7 +15,14 @@ namespace PenSoft
 {
     public partial class MainTab : System.Windows.Controls.UserControl
     {
-        private List<SquareMenu.SquareMenuMode> lstSubMenuControlsMode;
+        // The tools of the Default tab: after their defaults are saved, their square-menu button
+        // selects the tool again on the first click instead of opening its submenu.
+        private List<SquareMenu.SquareMenuMode> lstSubMenuControlsMode = new List<SquareMenu.SquareMenuMode>
+        {
+            SquareMenu.SquareMenuMode.PenMode, SquareMenu.SquareMenuMode.EraseMode, SquareMenu.SquareMenuMode.TextMode,
+            SquareMenu.SquareMenuMode.ShapeMode, SquareMenu.SquareMenuMode.PointSelect, SquareMenu.SquareMenuMode.RectSelect,
+            SquareMenu.SquareMenuMode.LassoSelect, SquareMenu.SquareMenuMode.StickyNoteMode
+        };
         public SettingsChangedEventArgs NewSettings = new SettingsChangedEventArgs();
         private int gridSpacing;
         private int captureInterval;
@@ -24,7 +31,7 @@ namespace PenSoft
         private SelectionDefaultSettingsSubmenuControl selectionDefaultControl;
         private ShapeDefaultSettingsSubmenuControl shapeDefaultControl;
         private StickyNoteDefaultSettingsSubMenuControl stickyNoteDefaultControl;
-        private ObservableCollection<SheetBackgroundColorClass> SheetBackgroundColorItems;
+        private ObservableCollection<SheetBgColorButton> SheetBackgroundColorItems;
         private bool IsActiveModeChanged;
         private Point currentMarkerPoint;
 
@@ -70,10 +77,10 @@ namespace PenSoft
         private void UpdaterIsAvailableCheck()
         {
             // Both updater radio buttons are disabled and an info label is shown when no updater
-            // is installed.
-            rdUseCheckUpdaterOFF.IsEnabled = currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.NotAvailable;
-            rdUseCheckUpdaterON.IsEnabled = currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.NotAvailable;
-            if (currentSettings.PensoftAppSettings.CheckUpdater == DownloaderState.NotAvailable)
+            // is installed (App leaves CheckUpdater at None then).
+            rdUseCheckUpdaterOFF.IsEnabled = currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.None;
+            rdUseCheckUpdaterON.IsEnabled = currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.None;
+            if (currentSettings.PensoftAppSettings.CheckUpdater == DownloaderState.None)
             {
                 lblCheckUpdaterInfo.Visibility = Visibility.Visible;
             }
@@ -111,13 +118,13 @@ namespace PenSoft
                 currentSettings.PensoftAppSettings.CustomDialogUSBHistory = emptyHistory;
             }
 
-            // The updater choice is written only when an updater exists. A NotAvailable state is
+            // The updater choice is written only when an updater exists. A None state is
             // never overwritten by the radio buttons.
-            if (rdUseCheckUpdaterOFF.IsChecked == true && currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.NotAvailable)
+            if (rdUseCheckUpdaterOFF.IsChecked == true && currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.None)
             {
                 currentSettings.PensoftAppSettings.CheckUpdater = DownloaderState.Off;
             }
-            else if (rdUseCheckUpdaterON.IsChecked == true && currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.NotAvailable)
+            else if (rdUseCheckUpdaterON.IsChecked == true && currentSettings.PensoftAppSettings.CheckUpdater != DownloaderState.None)
             {
                 currentSettings.PensoftAppSettings.CheckUpdater = DownloaderState.On;
             }

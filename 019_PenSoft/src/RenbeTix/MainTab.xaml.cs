@@ -76,7 +76,7 @@ namespace PenSoft
                 currentSettings.PensoftAppSettings.FileSortTypeOrder = App.DefaultSettings.PensoftAppSettings.FileSortTypeOrder;
 
                 //Need to save the Note File location to Localnoteroom before restore, otherwise restore will not setting the correct filestorage directory
-                currentSettings.PensoftAppSettings.StorageType = Sharp.CustomDialog.DialogResult.StorageType.LocalNoteRoom;
+                currentSettings.PensoftAppSettings.StorageType = Sharp.CustomDialog.DialogResult.StorageType.LocalStorage;
 
                 // The square menu position is only reset in WideBoard mode. In other modes the
                 // value from the new settings object is kept.
@@ -320,12 +320,13 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// Local and free client licenses get the license dialog instead of the cloud settings.
+        /// Unlicensed use (basic, or a trial that has run out) gets the license dialog instead of
+        /// the cloud settings.
         /// </summary>
         private void ShowCloudSettingBasedOnLicenseType()
         {
             var licenseType = ((App)System.Windows.Application.Current).licenseContoller.GetLicenseType();
-            if ((licenseType == LicLogic.ClientLclLicense) || licenseType == LicLogic.ClientFreeLicense)
+            if ((licenseType == LicLogic.TrialExpired) || licenseType == LicLogic.Basic)
             {
                 LicenseDialogLaunch();
             }
@@ -414,7 +415,7 @@ namespace PenSoft
             // connected and digitizer mode off. Otherwise the box is cleared again and an error is
             // shown.
             if (((App)System.Windows.Application.Current).postApplySettings.MenuStyle == MenuStyle.SquareMenu
-                && ((App)System.Windows.Application.Current).postApplySettings.TouchPenMode == TouchMode.Pen
+                && ((App)System.Windows.Application.Current).postApplySettings.TouchPenMode == UseActivePen.UseTouchPen
                 && ((App.IsBigPad2Connected) && (!((App)System.Windows.Application.Current).isDigitizerMode)))
             {
                 SetEachPenSettingsEnabled(true);
