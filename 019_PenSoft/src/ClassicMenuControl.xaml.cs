@@ -495,6 +495,12 @@ namespace PenSoft
         {
             classicMenuType = menuType;
             ChangeListView();
+            SetControlSize();
+            if (IsFloating())
+            {
+                Canvas.SetLeft(this, 0);
+                Canvas.SetTop(this, 0);
+            }
             ClassicmenuThumb.Visibility = IsFloating() ? Visibility.Visible : Visibility.Collapsed;
             if (IsFloating())
             {
@@ -532,10 +538,13 @@ namespace PenSoft
             ClassicMenuPanel.Orientation = orientation;
         }
 
+        /// <summary>
+        /// Places the menu at the given point of the board.
+        /// </summary>
         public void moveClassicMenu(double left, double top)
         {
-            Canvas.SetLeft(this, left);
-            Canvas.SetTop(this, top);
+            Canvas.SetLeft(ClassicmenurootGrid, left);
+            Canvas.SetTop(ClassicmenurootGrid, top);
         }
 
         private void ClassicmenuThumb_DragDelta(object sender, DragDeltaEventArgs e)
@@ -544,13 +553,28 @@ namespace PenSoft
             {
                 return;
             }
-            double left = Canvas.GetLeft(this);
-            double top = Canvas.GetTop(this);
+            double left = Canvas.GetLeft(ClassicmenurootGrid);
+            double top = Canvas.GetTop(ClassicmenurootGrid);
             moveClassicMenu((double.IsNaN(left) ? 0 : left) + e.HorizontalChange, (double.IsNaN(top) ? 0 : top) + e.VerticalChange);
             if (parentWindow != null)
             {
-                parentWindow.CheckBounds(this);
+                parentWindow.CheckBounds(ClassicmenurootGrid);
             }
+        }
+
+        /// <summary>
+        /// A docked menu takes the size of its buttons, so the board can keep its side free; a
+        /// floating one takes no room.
+        /// </summary>
+        private void ClassicmenurootGrid_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            SetControlSize();
+        }
+
+        private void SetControlSize()
+        {
+            Width = IsFloating() ? 0 : ClassicmenurootGrid.ActualWidth;
+            Height = IsFloating() ? 0 : ClassicmenurootGrid.ActualHeight;
         }
 
         /// <summary>
@@ -568,9 +592,11 @@ namespace PenSoft
             double left = 0;
             if (fromRight && parentWindow != null)
             {
-                left = parentWindow.UICanvas.ActualWidth - ActualWidth;
+                left = parentWindow.UICanvas.ActualWidth - ClassicmenurootGrid.ActualWidth;
             }
-            moveClassicMenu(left, 0);
+            moveClassicMenu(0, 0);
+            Canvas.SetLeft(this, left);
+            Canvas.SetTop(this, 0);
             if (OnClassicMenuOrientationChange != null)
             {
                 OnClassicMenuOrientationChange();
@@ -583,7 +609,7 @@ namespace PenSoft
             {
                 if (parentWindow != null)
                 {
-                    parentWindow.CheckBounds(this);
+                    parentWindow.CheckBounds(ClassicmenurootGrid);
                 }
             }
             else
