@@ -234,7 +234,7 @@ namespace PenSoft
 			{
 				// A creation failure from the pen core is shown to the user instead of propagating
 				// out of the input handler.
-				Globals.ShowPensoftMessage(Resources.ObjectCreationFailed, MessageBoxButton.OK, MessageBoxImage.Error,
+				Globals.ShowPensoftMessage(Properties.Resources.ObjectCreationFailed, MessageBoxButton.OK, MessageBoxImage.Error,
 					((App)Application.Current).ActiveWindow);
 			}
 		}

@@ -86,7 +86,7 @@ namespace PenSoft
             // Screen capture does nothing in Tokoroten mode.
             if (((App)Application.Current).ApplicationMode != App.AppMode.Tokoroten)
             {
-                string squareMenuId = (sender as SubMenuBase).Id;
+                int squareMenuId = (sender as SubMenuBase).Id;
                 Squaremenu squareMenuInfo = RetrieveSquareMenu(squareMenuId);
 
                 ScreenCapture(squareMenuInfo);

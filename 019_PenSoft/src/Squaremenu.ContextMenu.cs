@@ -400,7 +400,7 @@ namespace PenSoft
                     // The progress window is hidden before the message is shown.
                     LibProgressWindow.LibProgressWindow.HideProgressWindow(true);
 
-                    Globals.ShowPensoftMessage(Resources.MaxImageLimitReached, MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1d);
+                    Globals.ShowPensoftMessage(Properties.Resources.MaxImageLimitReached, MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1d);
                 }
             }
         }
