@@ -448,7 +448,7 @@ namespace Sharp.RenbeTix.SHPenControl
         {
             if (controls == null)
             {
-                return properties.GetObjectCount() - 0;
+                return properties.GetObjectCount();
             }
             return AllControls().Count(x => x.GetObjectType() != ObjectTypes.Group);
         }
