@@ -86,7 +86,7 @@ namespace PenSoft
                     // current submenu controls.
                     LoadAllSquaremenu();
 
-                    SquareMenuControl squareMenuControl = localSquareMenu.squareMenuControl;
+                    SquareMenuMainControl squareMenuControl = localSquareMenu.squareMenuControl;
                     // The branches below both read and write this map. In several of them
                     // CreateSubmenuControl is called without storing its result, and the following
                     // lookup relies on that method having filled the map entry itself.

@@ -307,7 +307,7 @@ namespace PenSoft
 			isContextMenuSelected = false;
 			SetSquareMenuState(((App)Application.Current).MOUSE_ID, false);
 
-			MisaZo.OutputControl outputControl = inputdynamicRenderer.GetOutputControl(((App)Application.Current).MOUSE_ID);
+			Sharp.RenbeTix.ElnoVo.MisaZo.OutputControl outputControl = inputdynamicRenderer.GetOutputControl(((App)Application.Current).MOUSE_ID);
 
 			// When the square menu is not loaded at startup, the first press only dismisses
 			// first-launch state. Any stroke it began is cancelled.
@@ -426,7 +426,7 @@ namespace PenSoft
 
 			SquareMenu.SquareMenuMainControl squareMenuControl = squareMenu.squareMenuControl;
 
-			MisaZo.OutputControl OC = inputdynamicRenderer.GetOutputControl(((App)Application.Current).MOUSE_ID);
+			Sharp.RenbeTix.ElnoVo.MisaZo.OutputControl OC = inputdynamicRenderer.GetOutputControl(((App)Application.Current).MOUSE_ID);
 
 			// Any movement cancels a pending long press.
 			squareMenuControl.StopLongPressTimer();
@@ -652,7 +652,7 @@ namespace PenSoft
 
 			SquareMenu.SquareMenuMainControl squareMenuControl = squareMenu.squareMenuControl;
 
-			MisaZo.OutputControl OC = inputdynamicRenderer.GetOutputControl(((App)Application.Current).MOUSE_ID);
+			Sharp.RenbeTix.ElnoVo.MisaZo.OutputControl OC = inputdynamicRenderer.GetOutputControl(((App)Application.Current).MOUSE_ID);
 
 			squareMenuControl.StopLongPressTimer(pointerPosition, true);
 

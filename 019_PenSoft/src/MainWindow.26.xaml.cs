@@ -276,7 +276,7 @@ namespace PenSoft {
                 // A press on the rotate thumb is meant to rotate, not to edit, so it is left out;
                 // editing also needs exactly one selected object.
                 if (source is ObjectSelectionControl.SelectionControl && originalSource != null && !(originalSource is ObjectSelectionControl.RotateThumb) && drawingCanvas.selectedObjectList.Count == 1) {
-                    if (drawingCanvas.selectedObjectList.First().Key.Id.ObjectType == Sharp.RenbeTix.EvraRenData.Types.ObjectTypes.Text) {
+                    if (drawingCanvas.selectedObjectList.First().Key.Id.ObjectType == Sharp.RenbeTix.SHPenData.Types.ObjectTypes.Text) {
                         // Only movement to the right and downward is accepted: a release at
                         // (103,102) after a press at (100,100) passes with the mouse limit of 3,
                         // while (99,100) fails.
@@ -497,7 +497,7 @@ namespace PenSoft {
         private void InitShapeLineAttributes(Squaremenu squareMenu) {
             // Earlier decorated lines are removed first so only one line preview is ever shown on
             // the canvas.
-            foreach (DecoratedLine line in this.drawingCanvas.Children.OfType<DecoratedLine>().ToList()) {
+            foreach (Sharp.RenbeTix.SHPenControl.DecoratedLine line in this.drawingCanvas.Children.OfType<Sharp.RenbeTix.SHPenControl.DecoratedLine>().ToList()) {
                 this.drawingCanvas.Children.Remove(line);
             }
             bool isOpacityTranslucent = Globals.IsAlphaTranslucent(squareMenu.figureData.Opacity);
@@ -509,7 +509,7 @@ namespace PenSoft {
             } else {
                 shapeLineColor.A = 0xFF;
             }
-            squareMenu.decoratedLineForShape = new Sharp.RenbeTix.EvraRenControl.DecoratedLine();
+            squareMenu.decoratedLineForShape = new Sharp.RenbeTix.SHPenControl.DecoratedLine();
             squareMenu.decoratedLineForShape.Fill = squareMenu.decoratedLineForShape.Stroke = new SolidColorBrush(shapeLineColor);
             // The preview is drawn one unit thinner than the chosen thickness.
             squareMenu.decoratedLineForShape.LineThickness = squareMenu.figureData.Thickness - 1;

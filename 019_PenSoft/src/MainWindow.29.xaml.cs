@@ -121,7 +121,7 @@ namespace PenSoft
                     // TextCannotBeConvertedToText, and that error is left silent rather than
                     // reported to the user.
                     RemovedObjectsFromCanvas(true);
-                    if (Pe.ErrorCode != SHPenException.Errors.TextCannotBeConvertedToText)
+                    if (Pe.ErrorCode != SHPenException.Errors.UnRecognition)
                     {
                         Globals.ShowPensoftMessage(Pe.Message, MessageBoxButton.OK, MessageBoxImage.Error, ((App)Application.Current).ActiveWindow, -1);
                     }
@@ -146,7 +146,7 @@ namespace PenSoft
 
             System.Collections.ObjectModel.Collection<ObjectId> selectedId = new System.Collections.ObjectModel.Collection<ObjectId>();
             selectedId.Add(penItem.Id);
-            Note.OperationObjects operationObjectData = new Note.OperationObjects();
+            Sharp.RenbeTix.ElnoVo.Note.OperationObjects operationObjectData = new Sharp.RenbeTix.ElnoVo.Note.OperationObjects();
             operationObjectData = objectCanvas.GetOperationObject(selectedId);
 
             ObjectInfoData data;
@@ -268,7 +268,7 @@ namespace PenSoft
 
             var deleteObjects = contentControls.ToList();
 
-            Note.OperationObjects hitObject = new Note.OperationObjects();
+            Sharp.RenbeTix.ElnoVo.Note.OperationObjects hitObject = new Sharp.RenbeTix.ElnoVo.Note.OperationObjects();
 
             // Tagged content controls are removed only while a selection exists. lstObjColection
             // entries are matched against the first selected object's id only.
@@ -490,7 +490,7 @@ namespace PenSoft
 
             // The output control is looked up on the active window's renderer, which need not be
             // this window's.
-            MisaZo.OutputControl outputControl = ((App)Application.Current).ActiveWindow.inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
+            Sharp.RenbeTix.ElnoVo.MisaZo.OutputControl outputControl = ((App)Application.Current).ActiveWindow.inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
 
             // In Line mode the lift point closes the straight stroke, and the stroke is committed
             // through the ink presenter and timer.
@@ -498,7 +498,7 @@ namespace PenSoft
             {
                 outputControl.st.Add(new System.Windows.Input.StylusPoint(eventInkpoint.X, eventInkpoint.Y));
                 outputControl.SetCurrentStrokeToInkPresenter(true);
-                MisaZo.PenTimer.StartTimer(outputControl, drawingCanvas, deviceID);
+                Sharp.RenbeTix.ElnoVo.MisaZo.PenTimer.StartTimer(outputControl, drawingCanvas, deviceID);
             }
             // Collected points are dropped unless an eraser stroke is still in progress. The
             // eraser marker is then reset in either case.

@@ -212,7 +212,7 @@ using System.Windows.Interop;
             // By default the LED colours come from every pen menu (key above 0). In digitizer or
             // finger mode only the local menu's pen colour is used.
             setColorsToLEDPen = new SetColorsToLED(SetLEDColorInDrawWithTouchPen);
-            if (MisaZo.InputRenderer.IsPenDigitizerMode || ((App)Application.Current).postApplySettings.TouchPenMode == UseActivePen.DonotUseActivePen)
+            if (Sharp.RenbeTix.ElnoVo.MisaZo.InputRenderer.IsPenDigitizerMode || ((App)Application.Current).postApplySettings.TouchPenMode == UseActivePen.DonotUseActivePen)
             {
                 setColorsToLEDPen = new SetColorsToLED(SetLEDColorInFingerOrOther);
             }

@@ -107,7 +107,7 @@ namespace PenSoft
             Squaremenu squaremenu = this.RetrieveSquareMenu(_subMenuControlPen.Id);
             if (squaremenu != null)
             {
-                SquareMenuControl squareMenuControl = squaremenu.squareMenuControl;
+                SquareMenuMainControl squareMenuControl = squaremenu.squareMenuControl;
             }
             return _subMenuControlPen;
         }

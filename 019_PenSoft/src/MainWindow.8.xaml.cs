@@ -268,7 +268,7 @@ namespace PenSoft
             if (null == squaremenu)
                 return;
 
-            MisaZo.OperationalMode operMode = ConverttoSDKMode(squaremenu.squareMenuControl.Mode);
+            Sharp.RenbeTix.ElnoVo.MisaZo.OperationalMode operMode = ConverttoSDKMode(squaremenu.squareMenuControl.Mode);
 
             // With pen input in digitizer mode, all notes use the fixed pen device ID rather than
             // the menu's.
@@ -294,7 +294,7 @@ namespace PenSoft
                 switch ((SquareMenuMode)squaremenu.squareMenuControl.Mode)
                 {
                     case SquareMenuMode.PenMode:
-                        stickyNoteView.SDKCanvasCtrl.SetOperationalMode(MisaZo.OperationalMode.Writing, deviceId);
+                        stickyNoteView.SDKCanvasCtrl.SetOperationalMode(Sharp.RenbeTix.ElnoVo.MisaZo.OperationalMode.Writing, deviceId);
                         stickyNoteView.DeviceId = deviceId;
                         stickyNoteView.PenColor = squaremenu.squaremenuProperties.PenAttributes.PenColor;
                         stickyNoteView.PenThickness = squaremenu.squaremenuProperties.PenAttributes.PenThickness;
