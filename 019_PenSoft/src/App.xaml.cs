@@ -280,7 +280,7 @@ namespace PenSoft
             }
 
             SHPenException penException = e.Exception as SHPenException;
-            if (penException != null && penException.ErrorCode == SHPenException.Errors.TabletPCNotAvailable)
+            if (penException != null && penException.ErrorCode == SHPenException.Errors.RecognitionInitialize)
             {
                 Globals.ShowPensoftMessage(PenSoft.Properties.Resources.TabletPCNotAvailable, MessageBoxButton.OK, MessageBoxImage.Error, ((App)Application.Current).ActiveWindow);
                 e.Handled = true;

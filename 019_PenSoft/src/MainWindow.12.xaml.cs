@@ -706,7 +706,7 @@ namespace PenSoft
                 {
                     // Any failure in the delete is rethrown as an SHPenException that wraps the
                     // inner exception of the failure rather than the failure itself.
-                    throw new SHPenException(SHPenException.Errors.MakeBorder_ProcessCatch, inner.InnerException);
+                    throw new SHPenException(SHPenException.Errors.System, inner.InnerException);
                 }
                 return false;
             }

@@ -587,7 +587,7 @@ namespace PenSoft
                     // The temporary folder is removed before throwing so a failed upload leaves no
                     // files behind; files already uploaded stay online.
                     Globals.DeleteFolder(tempFolder);
-                    throw new SHPenException(SHPenException.Errors.NotCompleted);
+                    throw new SHPenException(SHPenException.Errors.FileAccess);
                 }
             }
             Globals.DeleteFolder(tempFolder);
@@ -632,7 +632,7 @@ namespace PenSoft
                 if (!isFileUploaded)
                 {
                     Globals.DeleteFolder(tempFolder);
-                    throw new SHPenException(SHPenException.Errors.NotCompleted);
+                    throw new SHPenException(SHPenException.Errors.FileAccess);
                 }
             }
             Globals.DeleteFolder(tempFolder);
@@ -681,7 +681,7 @@ namespace PenSoft
                 if (!isFileUploaded)
                 {
                     Globals.DeleteFolder(tempFolder);
-                    throw new SHPenException(SHPenException.Errors.NotCompleted);
+                    throw new SHPenException(SHPenException.Errors.FileAccess);
                 }
             }
             Globals.DeleteFolder(tempFolder);

@@ -151,14 +151,14 @@ namespace PenSoft
                     case DialogResult.StorageType.DataCabinetOnline:
                         if (!ProgressSaveToDataCabinateOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
-                            throw new SHPenException(SHPenException.Errors.FileSaveFailed);
+                            throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         break;
 
                     case DialogResult.StorageType.GoogleDrive:
                         if (!ProgressSaveToGoogleDriveOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
-                            throw new SHPenException(SHPenException.Errors.FileSaveFailed);
+                            throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         Globals.DisplaySaveResult(Window.GetWindow(this));
                         break;
@@ -166,14 +166,14 @@ namespace PenSoft
                     case DialogResult.StorageType.OneDrive:
                         if (!ProgressSaveToOneDriveOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
-                            throw new SHPenException(SHPenException.Errors.FileSaveFailed);
+                            throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         Globals.DisplaySaveResult(Window.GetWindow(this));
                         break;
                     case DialogResult.StorageType.SharePoint:
                         if (!ProgressSaveToSharePointOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
-                            throw new SHPenException(SHPenException.Errors.FileSaveFailed);
+                            throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         Globals.DisplaySaveResult(Window.GetWindow(this));
                         break;
@@ -183,14 +183,14 @@ namespace PenSoft
                         {
                             if (!this.ProgreessForSaveTransparentBoardNote(savePropertyEventArgs.filePath, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                             {
-                                throw new SHPenException(SHPenException.Errors.FileSaveFailed);
+                                throw new SHPenException(SHPenException.Errors.FileAccess);
                             }
                         }
                         else
                         {
                             if (!this.ProgreessForSaveNote(savePropertyEventArgs.filePath, fileType, pagelist, IsDisplayResultMsg))
                             {
-                                throw new SHPenException(SHPenException.Errors.FileSaveFailed);
+                                throw new SHPenException(SHPenException.Errors.FileAccess);
                             }
                         }
                         break;
@@ -353,7 +353,7 @@ namespace PenSoft
                     // The temp folder is removed before throwing, so a failed upload leaves no
                     // temp files behind.
                     Globals.DeleteFolder(tempfolder);
-                    throw new SHPenException(SHPenException.Errors.FileSaveFailed);
+                    throw new SHPenException(SHPenException.Errors.FileAccess);
                 }
             }
             Globals.DeleteFolder(tempfolder);

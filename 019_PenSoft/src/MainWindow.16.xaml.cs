@@ -205,7 +205,7 @@ namespace PenSoft
                         }
                         catch (SHPenException spe)
                         {
-                            if (SHPenException.Errors.UnableToInsertObject == spe.ErrorCode)
+                            if (SHPenException.Errors.ObjectCountOver == spe.ErrorCode)
                             {
                                 LibProgressWindow.LibProgressWindow.HideProgressWindow(true);
                                 Globals.ShowPensoftMessage(PenSoft.Properties.Resources.MaxImageLimitReached, MessageBoxButton.OK, MessageBoxImage.Error);

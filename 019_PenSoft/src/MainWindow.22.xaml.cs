@@ -508,7 +508,7 @@ namespace PenSoft
             Collection<PageId> validPageIds = new Collection<PageId>();
             switch (checkLimit)
             {
-                case Errors.NoteMaxCountExceeded:
+                case Errors.PageCountOver:
                     int pageCount = noteController.GetPageCount();
                     foreach (PageId pages in pageIdsToCopy)
                     {
@@ -521,9 +521,9 @@ namespace PenSoft
                     }
                     // Records whether the whole set fits, so the sticky-note check that follows
                     // can keep or override this result.
-                    stickyNoteController.IsStickyNoteMaxCountExceeded = validPageIds.Count == pageIdsToCopy.Count ? Errors.NoError : Errors.NoteMaxCountExceeded;
+                    stickyNoteController.IsStickyNoteMaxCountExceeded = validPageIds.Count == pageIdsToCopy.Count ? Errors.None : Errors.PageCountOver;
                     break;
-                case Errors.StickyNoteCountExceeded:
+                case Errors.StickyNoteCountOver:
                     int stickyNoteCount = 0;
                     foreach (PageId pages in pageIdsToCopy)
                     {
@@ -537,7 +537,7 @@ namespace PenSoft
                     }
                     // Keeps the earlier sheet-limit result when every sheet fits here, so a
                     // sheet-limit failure from the first pass is not lost.
-                    stickyNoteController.IsStickyNoteMaxCountExceeded = validPageIds.Count == pageIdsToCopy.Count ? stickyNoteController.IsStickyNoteMaxCountExceeded : Errors.StickyNoteCountExceeded;
+                    stickyNoteController.IsStickyNoteMaxCountExceeded = validPageIds.Count == pageIdsToCopy.Count ? stickyNoteController.IsStickyNoteMaxCountExceeded : Errors.StickyNoteCountOver;
                     break;
             }
             if (validPageIds.Count == 0)
@@ -593,10 +593,10 @@ namespace PenSoft
             {
                 switch (ex.ErrorCode)
                 {
-                    case Errors.NoteMaxCountExceeded:
+                    case Errors.PageCountOver:
                         Globals.ShowPensoftMessage(Properties.Resources.MaxNumberOfSheets, MessageBoxButton.OK, MessageBoxImage.Error, ((App)Application.Current).ActiveWindow);
                         break;
-                    case Errors.MemoryOutofException:
+                    case Errors.OutOfMemory:
                         Globals.ShowPensoftMessage(Properties.Resources.OutOfMemoryException, MessageBoxButton.OK, MessageBoxImage.Error, ((App)Application.Current).ActiveWindow);
                         pages = noteController.GetSortedPages(SortTypes.SortByCreatedDate);
                         break;
@@ -617,9 +617,9 @@ namespace PenSoft
 
         private void ValidateBeforePasteOperation()
         {
-            Collection<PageId> pageIds = CheckLimitation(selectedThumbnailIds, Errors.NoteMaxCountExceeded);
+            Collection<PageId> pageIds = CheckLimitation(selectedThumbnailIds, Errors.PageCountOver);
             
-            Collection<PageId> pageIdsToRemove = CheckLimitation(pageIds, Errors.StickyNoteCountExceeded);
+            Collection<PageId> pageIdsToRemove = CheckLimitation(pageIds, Errors.StickyNoteCountOver);
 
             Collection<PageId> cachedPageIds = new Collection<PageId>(selectedThumbnailIds);
             Errors copyErrors = stickyNoteController.IsStickyNoteMaxCountExceeded;

@@ -164,7 +164,7 @@ namespace PenSoft
                 // WaitRequest runs before the sticky-note check, so the flag reflects the finished
                 // duplication. Throwing here sends a sticky-note overflow through the same catch
                 // block as page errors.
-                if (SHPenException.Errors.MaxPageCountOver == stickyNoteController.IsStickyNoteMaxCountExceeded || SHPenException.Errors.StickyNoteMaxCountExceeded == stickyNoteController.IsStickyNoteMaxCountExceeded)
+                if (SHPenException.Errors.PageCountOver == stickyNoteController.IsStickyNoteMaxCountExceeded || SHPenException.Errors.StickyNoteCountOver == stickyNoteController.IsStickyNoteMaxCountExceeded)
                 {
                     // throwing exception to revert back the changes.
                     throw new SHPenException(stickyNoteController.IsStickyNoteMaxCountExceeded, new Exception("page count over"));
@@ -180,10 +180,10 @@ namespace PenSoft
                         Globals.ShowPensoftMessage(Properties.Resources.OutOfMemoryException, MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1);
                         pages = noteController.GetSortedPages(SortTypes.PageIdUp);
                         break;
-                    case SHPenException.Errors.MaxPageCountOver:
+                    case SHPenException.Errors.PageCountOver:
                         Globals.ShowPensoftMessage(Properties.Resources.MaxNumberOfSheets, MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1);
                         break;
-                    case SHPenException.Errors.StickyNoteMaxCountExceeded:
+                    case SHPenException.Errors.StickyNoteCountOver:
                         Globals.ShowPensoftMessage(string.Format(Properties.Resources.MaxStickyNoteLimitReached, MainTab.currentSettings.PensoftAppSettings.MaximumStickyNotesPerSheet), MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1);
                         break;
                 }
@@ -194,7 +194,7 @@ namespace PenSoft
                 if (prgBarHdlr != null) prgBarHdlr.Close();
                 // The sticky-note overflow flag is reset on every exit path, so an overflow from
                 // this paste cannot block the next one.
-                stickyNoteController.IsStickyNoteMaxCountExceeded = SHPenException.Errors.NORMAL;
+                stickyNoteController.IsStickyNoteMaxCountExceeded = SHPenException.Errors.None;
             }
         }
 
@@ -627,7 +627,7 @@ namespace PenSoft
             {
                 // Any file error here is reported as a ConvertPage error carrying only the inner
                 // exception.
-                throw new SHPenException(SHPenException.Errors.ConvertPage, ex.InnerException);
+                throw new SHPenException(SHPenException.Errors.FileAccess, ex.InnerException);
             }
         }
 
@@ -745,25 +745,25 @@ namespace PenSoft
                                 case Sharp.CustomDialog.DialogResult.StorageType.DataCabinate:
                                     if (!ProgressSaveToDataCabinateOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
-                                        throw new SHPenException(SHPenException.Errors.ConvertPage);
+                                        throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
                                 case Sharp.CustomDialog.DialogResult.StorageType.GoogleDrive:
                                     if (!ProgressSaveToGoogleDriveOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
-                                        throw new SHPenException(SHPenException.Errors.ConvertPage);
+                                        throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
                                 case Sharp.CustomDialog.DialogResult.StorageType.OneDrive:
                                     if (!ProgressSaveToOneDriveOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
-                                        throw new SHPenException(SHPenException.Errors.ConvertPage);
+                                        throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
                                 case Sharp.CustomDialog.DialogResult.StorageType.SharePoint:
                                     if (!ProgressSaveToSharePointOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
-                                        throw new SHPenException(SHPenException.Errors.ConvertPage);
+                                        throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
                                 default:
@@ -774,12 +774,12 @@ namespace PenSoft
                                     {
                                         if (!ProgreessForSaveTransparentBoardNote(openedfilePath, fileType, editedPageIdList, bi))
                                         {
-                                            throw new SHPenException(SHPenException.Errors.ConvertPage);
+                                            throw new SHPenException(SHPenException.Errors.FileAccess);
                                         }
                                     }
                                     else if (!ProgreessForSaveNote(openedfilePath, fileType, editedPageIdList))
                                     {
-                                        throw new SHPenException(SHPenException.Errors.ConvertPage);
+                                        throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
                             }
@@ -833,12 +833,12 @@ namespace PenSoft
 
                         if (!ProgreessForSaveTransparentBoardNote(fullName, filetype, editedPageIdList, bi))
                         {
-                            throw new SHPenException(SHPenException.Errors.ConvertPage);
+                            throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                     }
                     else if (!ProgreessForSaveNote(fullName, filetype, editedPageIdList))
                     {
-                        throw new SHPenException(SHPenException.Errors.ConvertPage);
+                        throw new SHPenException(SHPenException.Errors.FileAccess);
                     }
                 }
                 return fullName;

@@ -383,7 +383,7 @@ namespace PenSoft
             {
                 // A blank file can still have added some pages before it failed. Those pages are
                 // shown before the sheet limit is checked.
-                if (ex.ErrorCode == SHPenException.Errors.BlankFile)
+                if (ex.ErrorCode == SHPenException.Errors.PageCountOver)
                 {
                     pages = noteController.GetSortedPages(SortTypes.MetadataCreated);
 
@@ -400,7 +400,7 @@ namespace PenSoft
                         return;
                     }
                 }
-                else if (ex.ErrorCode == SHPenException.Errors.OldFile)
+                else if (ex.ErrorCode == SHPenException.Errors.DBVersionUnknown)
                 {
                     LibProgressWindow.LibProgressWindow.HideProgressWindow(true);
                     Globals.ShowPensoftMessage(PenSoft.Properties.Resources.UpdateRequired, MessageBoxButton.OK, MessageBoxImage.Error, (App.Current as App).ActiveWindow);

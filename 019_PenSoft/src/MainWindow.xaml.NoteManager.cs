@@ -326,7 +326,7 @@ namespace PenSoft
                // Any failure to open the file closes this board window. AbruptlyClosed is set
                // before Close so that the close handling can tell this apart from a normal user
                // close.
-               if (e.ErrorCode == ElnoVo.SHPenException.Errors.UpdateNeeded)
+               if (e.ErrorCode == ElnoVo.SHPenException.Errors.DBVersionUnknown)
                {
                   Globals.ShowPensoftMessage(PenSoft.Properties.Resources.UpdateRequired, MessageBoxButton.OK, MessageBoxImage.Error, ((App)Application.Current).ActiveWindow);
                }

@@ -395,7 +395,7 @@ namespace PenSoft
             {
                 // Only the image-limit error is handled here. Any other SHPenException code is
                 // swallowed without a message.
-                if(SHPenException.Errors.DrawingNoteMaximumImageLimitExceeds == ex.ErrorCode)
+                if(SHPenException.Errors.ImageObjectCountOver == ex.ErrorCode)
                 {
                     // The progress window is hidden before the message is shown.
                     LibProgressWindow.LibProgressWindow.HideProgressWindow(true);

@@ -160,7 +160,7 @@ namespace PenSoft
                             // not covered.
                             LibSHSplashWindow.LibSHSplashWindow.HideSplashWindow();
 
-                            if (ex.ErrorCode == SHPenException.Errors.InvalidVersion)
+                            if (ex.ErrorCode == SHPenException.Errors.DBVersionUnknown)
                                 Globals.ShowPensoftMessage(PenSoft.Properties.Resources.UpdateRequired, MessageBoxButton.OK,
                                                 MessageBoxImage.Hand, ((App)App.Current).ActiveWindow, -1);
                             else

@@ -449,7 +449,7 @@ namespace PenSoft
                 {
                     LibProgressWindow.LibProgressWindow.HideProgressWindow(true);
                     LibSHSplashWindow.LibSHSplashWindow.HideSplashWindow();
-                    if (ex.ErrorCode == SHPenException.Errors.InvalidFileVersion)
+                    if (ex.ErrorCode == SHPenException.Errors.DBVersionUnknown)
                     {
                         Globals.ShowPensoftMessage(Properties.Resources.UpdateRequired, MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, ((App)System.Windows.Application.Current).ActiveWindow);
                     }

@@ -81,7 +81,7 @@ namespace PenSoft.StickyNotes
             SetStickynoteColor(0, stickynotecolorType);
         }
 
-        public Sharp.RenbeTix.ElnoVo.SHPenException.Errors IsStickyNoteMaxCountExceeded { get; set; } = Sharp.RenbeTix.ElnoVo.SHPenException.Errors.ErrorMaxStickyNoteCount;
+        public Sharp.RenbeTix.ElnoVo.SHPenException.Errors IsStickyNoteMaxCountExceeded { get; set; } = Sharp.RenbeTix.ElnoVo.SHPenException.Errors.None;
 
         public ObservableCollection<StickyNoteView> CreateStickyNote
             (PageId currentPageID, Point stickyNoteLocation, int stickynoteDeviceId, StickyNoteColor defaultStickyNoteColor = StickyNoteColor.Yellow)
