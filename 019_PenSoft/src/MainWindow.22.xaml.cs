@@ -309,7 +309,7 @@ namespace PenSoft
                         {
                             System.Drawing.Rectangle bounds = GetChildWindowArea();
                             IntPtr handle = new WindowInteropHelper(Window.GetWindow(this)).Handle;
-                            System.Windows.Forms.IWin32Window mInWindow = new WindowWrapper(handle);
+                            System.Windows.Forms.IWin32Window mInWindow = new LibProgressWindow.WindowWrapper(handle);
 
                             object[] args = { handle, pdfFileName, this.PSNoteManager.Margin.Left };
                             // An empty rectangle means no child window area, so the progress

@@ -452,7 +452,7 @@ namespace PenSoft
 
         protected virtual void LaunchProgressBarForOpenAndMergeNote()
         {
-            LibProgressWindow.LibProgressWindow.ShowProgressWindow(new WindowWrapper(new WindowInteropHelper(this).Handle));
+            LibProgressWindow.LibProgressWindow.ShowProgressWindow(new LibProgressWindow.WindowWrapper(new WindowInteropHelper(this).Handle));
         }
 
         private void DisplaySheets(Collection<PageId> prevPages)

@@ -25,7 +25,6 @@ using System.Xml.Xsl;
 using System.Windows.Ink;
 using System.Windows.Media.TextFormatting;
 using Brushes = System.Windows.Media.Brushes;
-using static PenSoft.DisplayCheck;
 
 namespace PenSoft
 {
@@ -529,7 +528,7 @@ namespace PenSoft
                 }
                 else if (IsBigPad2PenOn)//for BP2 modality
                 {
-                    if (Utils.MenuStyle.SquareMenu == settingsForCurrentWindow.PensoftAppSettings.MenuStyle)
+                    if (MenuStyle.SquareMenu == settingsForCurrentWindow.PensoftAppSettings.MenuStyle)
                     {
                         if (!UICanvas.Children.Contains(defaultIndicator))
                         {
@@ -595,7 +594,7 @@ namespace PenSoft
 
             drawingCanvas.SetCanvasTransparency(isTransparent);
             // Full page refresh is used only when the active pen is turned off.
-            bool completePageRefresh = ((App)(Application.Current)).postApplySettings.TouchPenMode == Utils.UseActivePen.DonotUseActivePen;
+            bool completePageRefresh = ((App)(Application.Current)).postApplySettings.TouchPenMode == UseActivePen.DonotUseActivePen;
             drawingCanvas.InitializeCanvas(completePageRefresh);
 
             //Set whether MW is whiteboard or overlay
