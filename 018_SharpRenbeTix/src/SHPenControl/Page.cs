@@ -538,7 +538,8 @@ namespace Sharp.RenbeTix.SHPenControl
                 }
                 if (isUndo)
                 {
-                    PushUndo(control.GetObjectId(), OperationTypes.Operation.Create, null, new UndoStructure(control.GetObjectId(), connection.TempFolderPath, control.GetObjectData(false), value));
+                    ObjectValue created = control.GetObjectValue(false);
+                    PushUndo(control.GetObjectId(), OperationTypes.Operation.Create, null, new UndoStructure(control.GetObjectId(), connection.TempFolderPath, created.Data, created));
                 }
                 IsUpdateEraserImage = true;
                 OnUpdated();
@@ -546,12 +547,13 @@ namespace Sharp.RenbeTix.SHPenControl
             }
         }
 
-        private IObjectControl BuildFromValue(ObjectValue value, bool attach)
+        /// <summary>Builds an object with its group members; keepIds recreates them under their old ids (undo).</summary>
+        private IObjectControl BuildFromValue(ObjectValue value, bool attach, bool keepIds = false)
         {
-            IObjectControl control = NewControl(value.Data.Clone() as BaseData, null, attach && !(value.Data is GroupData));
+            IObjectControl control = NewControl(value.Data.Clone() as BaseData, keepIds ? value.ID : null, attach && !(value.Data is GroupData));
             foreach (ObjectValue child in value.Group)
             {
-                control.SetChild(BuildFromValue(child, false), false);
+                control.SetChild(BuildFromValue(child, false, keepIds), false);
             }
             if (attach && value.Data is GroupData)
             {
@@ -1193,7 +1195,7 @@ namespace Sharp.RenbeTix.SHPenControl
             IObjectControl control;
             if (value != null && value.Group.Count > 0)
             {
-                control = BuildFromValue(value, canvas != null);
+                control = BuildFromValue(value, canvas != null, true);
             }
             else
             {
