@@ -16,10 +16,13 @@ namespace PenSoft
     {
         /// <summary>
         /// The working copy the tab edits. It is static because the pages that open from the tab
-        /// (cloud settings, the per-pen settings, the default-tool submenus) and the boards read it
-        /// too; it reaches App.DefaultSettings and the settings file through SaveSettings.
+        /// (cloud settings, the per-pen settings, the default-tool submenus) and the boards read and
+        /// write it too, and the last board to close saves it as the defaults; it reaches
+        /// App.DefaultSettings and the settings file through SaveSettings. It starts as a copy of
+        /// App.DefaultSettings taken when MainTab is first used, which App.OnStartup does after it
+        /// has read the settings file (SetBigPadVariableValues).
         /// </summary>
-        public static SettingsManager currentSettings = new SettingsManager();
+        public static SettingsManager currentSettings = new SettingsManager(App.DefaultSettings);
 
         /// <summary>
         /// The language last chosen on the Language tab; written to the settings with the restart.
@@ -88,14 +91,14 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// Each time the tab is shown it starts from the application's settings again, so what
-        /// was cancelled before is gone.
+        /// Each time the tab is shown its pages show currentSettings again (Cancel has put the
+        /// defaults back into it, OK has saved it as the defaults); hiding and showing also switch
+        /// the boards' menus off and on (MainTab_IsVisibleChanged).
         /// </summary>
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (IsVisible)
             {
-                currentSettings = new SettingsManager(App.DefaultSettings);
                 NewSettings = new SettingsChangedEventArgs();
                 InitializeDefaultValues();
                 LoadSettings();
