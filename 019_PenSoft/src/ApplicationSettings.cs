@@ -156,8 +156,8 @@ namespace PenSoft {
             MenuStyle = MenuStyle.SquareMenu;
             MenuSize4K = MenuSize4K.Large;
             DisplayBoardType = EnumDisplayBoardType.DisplayWhenLastClosed;
-            FileSortTypeOrder = CustomFileDialog.FileSortType.Name;
-            StorageType = DialogResult.StorageType.None;
+            FileSortTypeOrder = CustomFileDialog.FileSortType.ByName;
+            StorageType = DialogResult.StorageType.LocalStorage;
 
             // The edition check returns a string, and only the exact value "1" switches the
             // default menu to the classic style.

@@ -465,7 +465,7 @@ namespace PenSoft
                 // the user picked this one file.
                 activeCustomDialog.result = new Sharp.CustomDialog.DialogResult(
                     new Collection<string>() { saveArgs.filePath },
-                    Sharp.CustomDialog.DialogResult.StorageType.Local,
+                    Sharp.CustomDialog.DialogResult.StorageType.LocalStorage,
                     "",
                     "");
                 saveArgs.CustomFileDialogResult = activeCustomDialog;

@@ -148,14 +148,14 @@ namespace PenSoft
                 // other cloud branches.
                 switch (savePropertyEventArgs.CustomFileDialogResult.result.Storage)
                 {
-                    case DialogResult.StorageType.DataCabinetOnline:
+                    case DialogResult.StorageType.OnlineStorage:
                         if (!ProgressSaveToDataCabinateOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         break;
 
-                    case DialogResult.StorageType.GoogleDrive:
+                    case DialogResult.StorageType.GoogleStorage:
                         if (!ProgressSaveToGoogleDriveOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);
@@ -163,14 +163,14 @@ namespace PenSoft
                         Globals.DisplaySaveResult(Window.GetWindow(this));
                         break;
 
-                    case DialogResult.StorageType.OneDrive:
+                    case DialogResult.StorageType.OneDriveStorage:
                         if (!ProgressSaveToOneDriveOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         Globals.DisplaySaveResult(Window.GetWindow(this));
                         break;
-                    case DialogResult.StorageType.SharePoint:
+                    case DialogResult.StorageType.SharePointStorage:
                         if (!ProgressSaveToSharePointOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);

@@ -346,7 +346,7 @@ namespace PenSoft
             MyDialogResult myresult = new MyDialogResult();
             // The dialog result is built from the given file path, so the save runs without
             // showing a file dialog.
-            myresult.result = new Sharp.CustomDialog.DialogResult(new Collection<string> { savePropEventArgs.filePath }, Sharp.CustomDialog.DialogResult.StorageType.LocalLocation, "", "");
+            myresult.result = new Sharp.CustomDialog.DialogResult(new Collection<string> { savePropEventArgs.filePath }, Sharp.CustomDialog.DialogResult.StorageType.LocalStorage, "", "");
             savePropEventArgs.CustomFileDialogResult = myresult;
             // IsClosing is false, so this save is not treated as part of closing.
             savePropEventArgs.IsClosing = false;

@@ -742,25 +742,25 @@ namespace PenSoft
                             // save error with the path and returns null.
                             switch (savedCustomFileDialogResult.result.Storage)
                             {
-                                case Sharp.CustomDialog.DialogResult.StorageType.DataCabinate:
+                                case Sharp.CustomDialog.DialogResult.StorageType.OnlineStorage:
                                     if (!ProgressSaveToDataCabinateOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
                                         throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
-                                case Sharp.CustomDialog.DialogResult.StorageType.GoogleDrive:
+                                case Sharp.CustomDialog.DialogResult.StorageType.GoogleStorage:
                                     if (!ProgressSaveToGoogleDriveOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
                                         throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
-                                case Sharp.CustomDialog.DialogResult.StorageType.OneDrive:
+                                case Sharp.CustomDialog.DialogResult.StorageType.OneDriveStorage:
                                     if (!ProgressSaveToOneDriveOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
                                         throw new SHPenException(SHPenException.Errors.FileAccess);
                                     }
                                     break;
-                                case Sharp.CustomDialog.DialogResult.StorageType.SharePoint:
+                                case Sharp.CustomDialog.DialogResult.StorageType.SharePointStorage:
                                     if (!ProgressSaveToSharePointOnline(onlineArgs, fileType, editedPageIdList, bi))
                                     {
                                         throw new SHPenException(SHPenException.Errors.FileAccess);

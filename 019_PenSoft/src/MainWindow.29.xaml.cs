@@ -357,12 +357,12 @@ namespace PenSoft
 
             // The menu is shown only for plain mouse or touch input. BigPad, digitizer mode and
             // the Jezix style with a StrSquareMenu resource keep it hidden.
-            if (!IsBigPad2PenOn && !((App)Application.Current).isDigitizerMode && !IsBigPad1PenOn && ((string)Application.Current.Resources["StrSquareMenu"] == null || MenuStyle.JezixMenu != MainTab.currentSettings.PensoftAppSettings.MenuStyle))
+            if (!IsBigPad2PenOn && !((App)Application.Current).isDigitizerMode && !IsBigPad1PenOn && ((string)Application.Current.Resources["StrSquareMenu"] == null || MenuStyle.SquareMenu != MainTab.currentSettings.PensoftAppSettings.MenuStyle))
             {
                 localSquareMenu.squareMenuControl.Visibility = Visibility.Visible;
                 localSquareMenu.squareMenuControl.indicatorVisibility = true; //to show indicator for square menu in big/small menu switch
 
-                if (((string)Application.Current.Resources["StrSquareMenu"] != null || MenuStyle.ClassicMenu == MainTab.currentSettings.PensoftAppSettings.MenuStyle) && (MenuStyle.JezixMenu != App.DefaultSettings.PensoftAppSettings.MenuStyle))
+                if (((string)Application.Current.Resources["StrSquareMenu"] != null || MenuStyle.ClassicMenu == MainTab.currentSettings.PensoftAppSettings.MenuStyle) && (MenuStyle.SquareMenu != App.DefaultSettings.PensoftAppSettings.MenuStyle))
                 {
                     localSquareMenu.squareMenuControl.ShowDefaultIndicator(new Point(100, 100));
                 }
@@ -398,7 +398,7 @@ namespace PenSoft
                 }
                 localSquareMenu.firstTimeLaunch = true;
             }
-            else if (MenuStyle.SquareMenu == this.settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() || MenuStyle.JezixMenu == this.settingsForCurrentWindow.PensoftAppSettings.getMenuStyle())
+            else if (MenuStyle.SquareMenu == this.settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() || MenuStyle.SquareMenu == this.settingsForCurrentWindow.PensoftAppSettings.getMenuStyle())
             {
                 localSquareMenu.firstTimeLaunch = false;
             }

@@ -581,7 +581,7 @@ namespace PenSoft
       {
          this.saveFileType = fileType;
          this.openedfilePath = fileName;
-         this.storageType = Sharp.CustomDialog.DialogResult.StorageType.Local;
+         this.storageType = Sharp.CustomDialog.DialogResult.StorageType.LocalStorage;
          List<Sharp.CustomDialog.ZenriZa.AccessPointData.AccessPointFolderData> btnSources = Globals.GetRemovableStorageList();
 
          if (!string.IsNullOrEmpty(this.openedfilePath))
@@ -592,7 +592,7 @@ namespace PenSoft
             {
                if (item.AccessFolderPath == dir)
                {
-                  this.storageType = Sharp.CustomDialog.DialogResult.StorageType.USB;
+                  this.storageType = Sharp.CustomDialog.DialogResult.StorageType.USBStorage;
                   break;
                }
             }
@@ -731,7 +731,7 @@ namespace PenSoft
          // the cycle is none to dual, and anything else to none. Without an active pen, the cycle
          // is none to multi, dual to multi, multi to dual, and both on to none. Any other pen mode
          // changes nothing here, but the updates below still run.
-         if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == UseActivePen.UseActivePen && IsBigPad2PenOn)
+         if (App.DefaultSettings.PensoftAppSettings.ActivePenMode is UseActivePen.UseActivePenA or UseActivePen.UseActivePenB && IsBigPad2PenOn)
          {
             if (!App.DefaultSettings.PensoftAppSettings.DualTouch && !App.DefaultSettings.PensoftAppSettings.MultiTouch)
             {

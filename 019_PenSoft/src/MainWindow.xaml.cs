@@ -307,7 +307,7 @@ namespace PenSoft
                 if (pasteList.Count > 0)
                     paste = pasteList[0];
 
-                if (settingsForCurrentWindow.PensoftAppSettings.MenuStyle == MenuStyle.OriginalMenu)
+                if (settingsForCurrentWindow.PensoftAppSettings.MenuStyle == MenuStyle.SquareMenu)
                 {
                     // The notifier sits to the left of the classic menu. On 4K displays the menu
                     // width is multiplied by the horizontal scaling factor, so a 200-wide menu at
@@ -570,7 +570,7 @@ namespace PenSoft
             var sqMenu = RetrieveSquareMenu(((App)Application.Current).MOUSE_ID, drawingCanvas.TranslatePoint(GetCurrentSheetCenterPoint(), UICanvas), DeviceType.Mouse, EventType.MouseDown, null, null);
             // For BigPad2 pens outside the classic menu, the first registered menu is preferred,
             // then the local menu in digitizer mode, and otherwise null.
-            if (this.IsBigPad2PenOn && MainTab.currentSettings.PensoftAppSettings.getMenuStyle() != MenuStyle.OriginalMenu)
+            if (this.IsBigPad2PenOn && MainTab.currentSettings.PensoftAppSettings.getMenuStyle() != MenuStyle.SquareMenu)
             {
                 if (((App)Application.Current).firstRegisteredSqmenuId > 0)
                 {
@@ -626,7 +626,7 @@ namespace PenSoft
                 EngaugeStylus();
                 // Michigan2 STB on a transparent board, or BigPad2 pens with the classic menu,
                 // propagate eraser mode to all square menus.
-                if ((Globals.IsMichigan2STB() && isTransparent) || (this.IsBigPad2PenOn && MainTab.currentSettings.PensoftAppSettings.getMenuStyle() == MenuStyle.OriginalMenu))
+                if ((Globals.IsMichigan2STB() && isTransparent) || (this.IsBigPad2PenOn && MainTab.currentSettings.PensoftAppSettings.getMenuStyle() == MenuStyle.SquareMenu))
                 {
                     SetAllSquaremenuMode(SquareMenuMode.EraseMode, squareMenu.squaremenuProperties);
                 }
@@ -833,7 +833,7 @@ namespace PenSoft
                 penSubmenuControl.SetSquaremenuIcon(Brushes.Black, false);
                 SetBtnBackGroundFromExtApp(penSubmenuControl, squareMenu);
 
-                if (App.DefaultSettings.PensoftAppSettings.getMenuStyle() == MenuStyle.OriginalMenu)
+                if (App.DefaultSettings.PensoftAppSettings.getMenuStyle() == MenuStyle.SquareMenu)
                 {
                     PSClassicMenuControl.UpdateClassicMenuButtonProperties(penSubmenuControl);
                 }
@@ -841,7 +841,7 @@ namespace PenSoft
                 squareMenuCtrl.InitButtonUserControls();
 
                 // With the classic menu on BigPad2 pens, pen mode is applied to all square menus.
-                if (this.settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == MenuStyle.OriginalMenu && this.IsBigPad2PenOn)
+                if (this.settingsForCurrentWindow.PensoftAppSettings.getMenuStyle() == MenuStyle.SquareMenu && this.IsBigPad2PenOn)
                 {
                     SetAllSquaremenuMode(SquareMenuMode.PenMode, squareMenu.squaremenuProperties);
                 }

@@ -10,7 +10,11 @@ namespace PenSoft
         /// </summary>
         PointSelect = 0,
         RectSelect = 1,
-        LassoSelect = 2
+        LassoSelect = 2,
+        /// <summary>
+        /// No selection kind stored yet; start-up then takes the rectangle selection.
+        /// </summary>
+        None = -1
     }
     public enum UseActivePen
     {

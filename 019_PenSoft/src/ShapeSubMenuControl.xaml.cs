@@ -499,7 +499,7 @@ namespace PenSoft
                             int id = mainWnd.GetPenIdinPressureFactor(x);
                             // In MainMenu or FloatingMenu style the shared local square menu is
                             // closed instead of the per-id one.
-                            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.MainMenu || App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.FloatingMenu)
+                            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu || App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.FloatingMenu)
                             {
                                 if (mainWnd.localSquareMenu != null)
                                 {
