@@ -734,8 +734,12 @@ using System.Windows.Interop;
             ClassicMenuNavigationButton.VerticalAlignment = VerticalAlignment.Top;
             RootGrid.Children.Add(ClassicMenuNavigationButton);
 
+            // The note manager and the sheet navigation stay above the protector canvas and any
+            // band added to the root later (the wide board's bottom bar); the save-exit dialog
+            // above them.
             PSNoteManager = new NoteManagerControl();
             PSNoteManager.VerticalAlignment = VerticalAlignment.Bottom;
+            Panel.SetZIndex(PSNoteManager, 1);
             PSNoteManager.CopyPageClick += new EventHandler(PSNoteManager_CopyPageClick);
             RootGrid.Children.Add(PSNoteManager);
 
@@ -761,12 +765,14 @@ using System.Windows.Interop;
             sheetNavigationControl.HorizontalAlignment = HorizontalAlignment.Center;
             sheetNavigationControl.VerticalAlignment = VerticalAlignment.Bottom;
             sheetNavigationControl.Visibility = Visibility.Collapsed;
+            Panel.SetZIndex(sheetNavigationControl, 1);
             RootGrid.Children.Add(sheetNavigationControl);
 
             SaveExitControl = new QuitSaveDialog();
             SaveExitControl.HorizontalAlignment = HorizontalAlignment.Center;
             SaveExitControl.VerticalAlignment = VerticalAlignment.Center;
             SaveExitControl.Visibility = Visibility.Hidden;
+            Panel.SetZIndex(SaveExitControl, 2);
             SaveExitControl.SaveandExitClick += new EventHandler(SaveExitControl_SaveandExitClick);
             SaveExitControl.ExitWithoutSavingClick += new EventHandler(SaveExitControl_ExitWithoutSavingClick);
             SaveExitControl.CancelClick += new EventHandler(SaveExitControl_CancelClick);
