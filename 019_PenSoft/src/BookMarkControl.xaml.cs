@@ -127,14 +127,14 @@ namespace PenSoft
             {
                 // Expired and Invalid fall through to the same branch on purpose, so both get the
                 // locked icon.
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.Expired:
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.Invalid:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialExpired:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Basic:
                     img = new BitmapImage(new Uri(Globals.IconImageBasePath + "bookmark_locked.png", UriKind.RelativeOrAbsolute));
                     break;
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.Normal:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Trial:
                     img = new BitmapImage(new Uri(Globals.IconImageBasePath + "bookmark_trail.png", UriKind.RelativeOrAbsolute));
                     break;
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.Registered:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Paid:
                     img = new BitmapImage(new Uri(Globals.IconImageBasePath + "bookmark.png", UriKind.RelativeOrAbsolute));
                     break;
 

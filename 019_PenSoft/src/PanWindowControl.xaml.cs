@@ -64,14 +64,13 @@ namespace PenSoft
             // without a source.
             switch(((App)Application.Current).licenseContoller.GetLicenseType())
             {
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.PERMANENT:
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.SideBoardPermanent:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Basic:
                     tglBtnBookMark.Source = new BitmapImage(new Uri("../SubmenuControls/Resources/Icons/tag_locked.png", UriKind.RelativeOrAbsolute));
                     break;
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.TRIAL:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Trial:
                     tglBtnBookMark.Source = new BitmapImage(new Uri("../SubmenuControls/Resources/Icons/tag_trail.png", UriKind.RelativeOrAbsolute));
                     break;
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.SPECIAL:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Paid:
                     tglBtnBookMark.Source = new BitmapImage(new Uri("../SubmenuControls/Resources/Icons/tag.png", UriKind.RelativeOrAbsolute));
                     break;
             }

@@ -671,15 +671,15 @@ namespace PenSoft
             {
                 // Expired and invalid licences show the locked icon; any licence type not listed
                 // returns null.
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.ExpiredTrailLicense:
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.InvalidLicense:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialExpired:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Basic:
                         img = new BitmapImage(new Uri(Globals.IconImageBasePath + "stickynote_locked.png", UriKind.RelativeOrAbsolute));
                     break;
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.UnRegisteredTrailLicense:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Trial:
                     img = new BitmapImage(new Uri(Globals.IconImageBasePath + "stickynote_trail.png", UriKind.RelativeOrAbsolute));
                     break;
 
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.PermanentLicense:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Paid:
                     img = new BitmapImage(new Uri(Globals.IconImageBasePath + "stickynote.png", UriKind.RelativeOrAbsolute));
                     break;
             }
@@ -808,11 +808,11 @@ namespace PenSoft
             // Permanent and unlisted licence types keep the plain icon set just above.
             switch (((App)Application.Current).licenseContoller.GetLicenseType())
             {
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.ExpiredTrailLicense:
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.InvalidLicense:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialExpired:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Basic:
                     IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "stickynote_locked.png", UriKind.RelativeOrAbsolute));
                     break;
-                case LicenseRegistration.LicenseContoller.EnumLicenseType.UnRegisteredTrailLicense:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Trial:
                     IconImage = new BitmapImage(new Uri(Globals.IconImageBasePath + "stickynote_trail.png", UriKind.RelativeOrAbsolute));
                     break;
             }
