@@ -479,10 +479,19 @@ namespace Sharp.RenbeTix.SHPenControl
             }
         }
 
-        /// <summary>Creates the object's control (storing the object) and records a Create step unless disabled.</summary>
-        public IObjectControl CreateObject(BaseData data, bool disableUndo = false)
+        /// <summary>
+        /// Creates the object's control (storing the object) and records its creation: a pen's
+        /// strokes one undo step each unless disableUndoSplitStroke, any other object as one step.
+        /// </summary>
+        public IObjectControl CreateObject(BaseData data, bool disableUndoSplitStroke = false)
         {
-            return CreateObject(data, null, true, !disableUndo);
+            bool splitStrokes = data is PenData && !disableUndoSplitStroke;
+            IObjectControl control = CreateObject(data, null, true, !splitStrokes);
+            if (splitStrokes)
+            {
+                ((PenControl)control).PushUndoStroke(connection.TempFolderPath);
+            }
+            return control;
         }
 
         private IObjectControl CreateObject(BaseData data, ObjectId objectId, bool isAttached, bool isUndo)
@@ -1102,10 +1111,14 @@ namespace Sharp.RenbeTix.SHPenControl
             UndoManager.Page().PushOperation(new UndoData(id.ParentId, id, type, oldParam, newParam, 0));
         }
 
+        /// <summary>
+        /// Records a create/delete/ungroup of an object as a step of the page (the target is the
+        /// page; the structure names the object), the form PenControl records a new pen in.
+        /// </summary>
         private void PushUndo(ObjectId target, OperationTypes.Operation type, UndoStructure oldParam, UndoStructure newParam)
         {
             BaseData data = (oldParam ?? newParam).data;
-            UndoManager.Page().PushOperation(new UndoData(id.ParentId, target, type, oldParam, newParam, data == null ? 0 : MonitorManager.GetObjectByte(data)));
+            UndoManager.Page().PushOperation(new UndoData(id.ParentId, id, type, oldParam, newParam, data == null ? 0 : MonitorManager.GetObjectByte(data)));
         }
 
         /// <summary>Reverts one step: object creates and deletes here, other object changes through the control, page changes on the page.</summary>
@@ -1131,46 +1144,14 @@ namespace Sharp.RenbeTix.SHPenControl
                 using (new OpenScope(this))
                 {
                     var objectId = ud.Target as ObjectId;
-                    if (objectId == null)
+                    var structure = (ud.NewParam ?? ud.OldParam) as UndoStructure;
+                    if (objectId == null && structure != null && (ud.Type == OperationTypes.Operation.Create || ud.Type == OperationTypes.Operation.Delete || ud.Type == OperationTypes.Operation.CancelGroup))
+                    {
+                        ApplyToObject(ud.Type, structure, undo);
+                    }
+                    else if (objectId == null)
                     {
                         ApplyToPage(ud, undo);
-                    }
-                    else if (ud.Type == OperationTypes.Operation.Create || ud.Type == OperationTypes.Operation.Delete || ud.Type == OperationTypes.Operation.CancelGroup)
-                    {
-                        bool remove = (ud.Type == OperationTypes.Operation.Create) == undo;
-                        var structure = (UndoStructure)(ud.NewParam ?? ud.OldParam);
-                        if (ud.Type == OperationTypes.Operation.CancelGroup)
-                        {
-                            // undo rebuilds the group from its members; redo dissolves it again
-                            if (undo)
-                            {
-                                var value = structure.option as ObjectValue;
-                                foreach (var member in value.Group)
-                                {
-                                    IObjectControl c;
-                                    if (controls.TryGetValue(member.ID, out c))
-                                    {
-                                        RemoveControl(c, null);
-                                    }
-                                }
-                                Recreate(objectId, structure);
-                            }
-                            else
-                            {
-                                CancelGroup(objectId);
-                            }
-                        }
-                        else if (remove)
-                        {
-                            foreach (var pair in GetObjectControlInAllObject(objectId))
-                            {
-                                RemoveControl(pair.Key, pair.Value);
-                            }
-                        }
-                        else
-                        {
-                            Recreate(objectId, structure);
-                        }
                     }
                     else
                     {
@@ -1186,6 +1167,44 @@ namespace Sharp.RenbeTix.SHPenControl
             finally
             {
                 UndoManager.Page().ResumeOperation();
+            }
+        }
+
+        /// <summary>Reverts or repeats the creation, deletion or ungrouping of the structure's object.</summary>
+        private void ApplyToObject(OperationTypes.Operation type, UndoStructure structure, bool undo)
+        {
+            ObjectId objectId = structure.id;
+            if (type == OperationTypes.Operation.CancelGroup)
+            {
+                // undo rebuilds the group from its members; redo dissolves it again
+                if (undo)
+                {
+                    var value = structure.option as ObjectValue;
+                    foreach (var member in value.Group)
+                    {
+                        IObjectControl c;
+                        if (controls.TryGetValue(member.ID, out c))
+                        {
+                            RemoveControl(c, null);
+                        }
+                    }
+                    Recreate(objectId, structure);
+                }
+                else
+                {
+                    CancelGroup(objectId);
+                }
+            }
+            else if ((type == OperationTypes.Operation.Create) == undo)
+            {
+                foreach (var pair in GetObjectControlInAllObject(objectId))
+                {
+                    RemoveControl(pair.Key, pair.Value);
+                }
+            }
+            else
+            {
+                Recreate(objectId, structure);
             }
         }
 
