@@ -246,7 +246,7 @@ namespace PenSoft
                     // A digitizer pen that arrives while the canvas is still in finger mode
                     // switches the canvas back to drawing.
                     if (squaremenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode &&
-                        drawingCanvas.GetOperationalMode(deviceId) == OperationalMode.FINGER_MODE)
+                        drawingCanvas.GetOperationalMode(deviceId) == OperationalMode.Other)
                     {
                         SetModeToDrawingCanvas(squaremenu, deviceId);
                     }
@@ -378,14 +378,14 @@ namespace PenSoft
         };
 
 
-        // Pen and eraser operational modes map to the DRAWING and ERASER modes. Every other mode
+        // Pen and eraser operational modes map to the pen and erase modes. Every other mode
         // keeps the square menu's current mode.
         switch (drawingCanvas.GetOperationalMode(squaremenu.squareMenuControl.DeviceId))
         {
-            case OperationalMode.PEN_MODE:
+            case OperationalMode.Pen:
                 SetClassicMenuMode(SquareMenu.SquareMenuMode.PenMode);
                 break;
-            case OperationalMode.ERASER_MODE:
+            case OperationalMode.Eraser:
                 SetClassicMenuMode(SquareMenu.SquareMenuMode.EraseMode);
                 break;
             default:

@@ -714,15 +714,15 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// Only Draw and Eraser have canvas equivalents. Everything else gives DoNotChange.
+        /// Only the pen and the eraser have canvas modes. Everything else gives Other.
         /// </summary>
         private OperationalMode ConverttoSDKMode(SquareMenu.SquareMenuMode sqrMenuMode)
         {
-            OperationalMode newMode = OperationalMode.DoNotChange;
+            OperationalMode newMode = OperationalMode.Other;
             switch (sqrMenuMode)
             {
                 case SquareMenuMode.PenMode:
-                    newMode = OperationalMode.PenEdit;
+                    newMode = OperationalMode.Pen;
                     break;
                 case SquareMenuMode.EraseMode:
                     newMode = OperationalMode.Eraser;

@@ -251,10 +251,10 @@ using System.Windows.Interop;
 
             switch (operationalMode)
             {
-                case OperationalMode.Draw:
+                case OperationalMode.Pen:
                     drawingCanvas.Cursor = Cursors.Pen;
                     break;
-                case OperationalMode.Erase:
+                case OperationalMode.Eraser:
                     drawingCanvas.Cursor = localSquareMenu.subMenuControlList[Squaremenu.SubSquareMenu.Eraser].SubmenuCursor;
                     break;
             }

@@ -248,7 +248,7 @@ namespace PenSoft.StickyNotes.View
             {
                 cursorTypes.Add(squaremenuId,cursorType);
             }
-            DrawingCanvas_DrawingCanvasSettingsChanged(squaremenuId, OperationalMode.AssignPenOperation);
+            DrawingCanvas_DrawingCanvasSettingsChanged(squaremenuId, OperationalMode.Pen);
         }
 
         protected override void OnVisualParentChanged(DependencyObject oldParent)
