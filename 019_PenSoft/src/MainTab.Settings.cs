@@ -99,7 +99,6 @@ namespace PenSoft
         {
             if (IsVisible)
             {
-                NewSettings = new SettingsChangedEventArgs();
                 InitializeDefaultValues();
                 LoadSettings();
                 LoadWideBoardSettings();
