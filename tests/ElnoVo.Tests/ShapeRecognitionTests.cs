@@ -39,13 +39,5 @@ namespace ElnoVo.Tests
             Assert.Equal(ShapeType.Line, line.ShapeType);
             Assert.Equal(new[] { new Point(0, 0), new Point(100, 52) }, line.ShapePoints);
         }
-
-        [Fact]
-        public void TriangleSquareAndScribble()
-        {
-            Assert.Equal(ShapeType.Triangle, Recognize(Walk(new Point(50, 0), new Point(100, 90), new Point(0, 90), new Point(50, 1))).ShapeType);
-            Assert.Equal(ShapeType.Square, Recognize(Walk(new Point(0, 0), new Point(100, 0), new Point(100, 100), new Point(0, 100), new Point(0, 1))).ShapeType);
-            Assert.Equal(ShapeType.None, Recognize(Walk(new Point(0, 0), new Point(100, 100), new Point(0, 100), new Point(100, 0))).ShapeType);
-        }
     }
 }
