@@ -75,5 +75,23 @@ namespace PenSoft
         {
             drawingCanvas.SetIsLongPressStatus(penID, isLongPressStatus);
         }
+
+        /// <summary>
+        /// Fixed device ids of the canvas: in digitizer mode with one touch pen every input is
+        /// taken as this pen (the pen id 11 the window uses for the digitizer pen).
+        /// </summary>
+        public enum CursorType
+        {
+            SQM_DEVICEID_PEN = 11,
+        }
+
+        /// <summary>
+        /// The LED pens are addressed by their device id, so the index of a device's LED pen is
+        /// its id.
+        /// </summary>
+        public int GetLedPenIndex(int deviceId)
+        {
+            return deviceId;
+        }
     }
 }
