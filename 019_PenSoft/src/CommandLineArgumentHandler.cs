@@ -25,7 +25,7 @@ namespace PenSoft
         public bool IsBackground = false;
         public string BackgroundFileLocation;
         private string windowState = string.Empty;
-        public FileTypes inputFileType = FileTypes.NotAssigned;
+        public FileTypes inputFileType = FileTypes.Unknown;
         private OpenTypes openTypes = OpenTypes.NotAssigned;
         /// <summary>
         /// Starts from the last saved window position; -displayx and -displayy replace one
@@ -478,44 +478,44 @@ namespace PenSoft
                 switch (extn)
                 {
                     case ".swsx":
-                        inputFileType = FileTypes.MultiPageNote; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Swsx; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
 
                     case ".sws":
-                        inputFileType = FileTypes.SinglePageNote; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Sws; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
 
                     case ".swso":
-                        inputFileType = FileTypes.Overlay; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Swso; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
 
                     case ".jpg":
                     case ".jpeg":
-                        inputFileType = FileTypes.IMAGE_JPEG; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Jpeg; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
 
                     case ".tif":
                     case ".tiff":
-                        inputFileType = FileTypes.IMAGE_TIFF; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Tiff; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
 
                     case ".bmp":
-                        inputFileType = FileTypes.IMAGE_BMP; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Bmp; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
 
                     case ".png":
-                        inputFileType = FileTypes.IMAGE_PNG; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Png; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
 
                     case ".pdf":
-                        inputFileType = FileTypes.PDF; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Pdf; openTypes = OpenTypes.OpenDocument;
                         supportedfileFormat = true;
                         break;
                 }
@@ -599,7 +599,7 @@ namespace PenSoft
 
             // Overlay boards cannot open PDFs. No window is created, and showError is set for the
             // caller to act on.
-            if (FileTypes.PDF != inputFileType)
+            if (FileTypes.Pdf != inputFileType)
             {
                 if ((Application.Current as App).ActiveWindow != null)
                 {

@@ -441,7 +441,7 @@ namespace PenSoft
                 else if (isTransparentActive)
                 {
                     extensionID = ".swso";
-                    saveArgs.FileType = FileTypes.SwsO;
+                    saveArgs.FileType = FileTypes.Swso;
                 }
                 else
                 {

@@ -56,10 +56,10 @@ namespace PenSoft
             // "C:\out\note.pdf"; a path with another extension is left for the check below.
             if (!Path.HasExtension(externalAppCmdEventArgs.FilePath))
             {
-                externalAppCmdEventArgs.FilePath = externalAppCmdEventArgs.FilePath + '.' + FileTypes.PDF.ToString().ToLower();
+                externalAppCmdEventArgs.FilePath = externalAppCmdEventArgs.FilePath + '.' + FileTypes.Pdf.ToString().ToLower();
             }
 
-            if (!CheckExtForCopyDataCmdSave(externalAppCmdEventArgs.FilePath, FileTypes.PDF))
+            if (!CheckExtForCopyDataCmdSave(externalAppCmdEventArgs.FilePath, FileTypes.Pdf))
             {
                 // Zero tells the launcher the save was refused; the save is not attempted.
                 externalAppCmdEventArgs.ReturnValue = IntPtr.Zero;
@@ -72,7 +72,7 @@ namespace PenSoft
             Dispatcher.BeginInvoke(new Action(()
                 =>
             {
-                HandleWMCopyDataCmdSave(sender, externalAppCmdEventArgs.FilePath, externalAppCmdEventArgs, FileTypes.PDF);
+                HandleWMCopyDataCmdSave(sender, externalAppCmdEventArgs.FilePath, externalAppCmdEventArgs, FileTypes.Pdf);
                 if (isToCloseApplication)
                 {
                     // Closing runs after the save inside the same queued action, so the window is
@@ -349,7 +349,7 @@ namespace PenSoft
             {
                 if (count == 0)
                 {
-                    OpenFileInNewWindow(false, string.Empty, FileTypes.SWSX, OpenTypes.Invalid);
+                    OpenFileInNewWindow(false, string.Empty, FileTypes.Swsx, OpenTypes.Invalid);
                 }
                 else
                 {
@@ -384,12 +384,12 @@ namespace PenSoft
         {
             var point = CheckMonitorWrtLocation(externalAppCmdEventArgs);
             MainWindow transparentBoardWindow = new MainWindow(true, string.Empty,
-                                                  FileTypes.SWSO, OpenTypes.Dragged, point);
+                                                  FileTypes.Swso, OpenTypes.Dragged, point);
             // The new transparent board is sized to the work area of the monitor it was placed on.
             Rect rect = Globals.GetCurrentMonitorWorkAreaForLocation(transparentBoardWindow.Left, transparentBoardWindow.Top, transparentBoardWindow);
             transparentBoardWindow.Width = rect.Width;
             transparentBoardWindow.Height = rect.Height;
-            SetTransparentBoardProperties(string.Empty, FileTypes.SWSO, false, transparentBoardWindow);
+            SetTransparentBoardProperties(string.Empty, FileTypes.Swso, false, transparentBoardWindow);
         }
 
 
@@ -436,20 +436,20 @@ namespace PenSoft
             // A missing, empty or XML path opens an empty board instead of a file.
             if (!(String.IsNullOrEmpty(externalAppCmdEventArgs.FilePath)) && File.Exists(externalAppCmdEventArgs.FilePath) && !isXmlFile)
             {
-                var selectedFileType = FileTypes.Invalid;
+                var selectedFileType = FileTypes.Unknown;
                 // Unknown extensions stay Invalid and are still passed on to be opened.
                 switch (Path.GetExtension(externalAppCmdEventArgs.FilePath).ToLowerInvariant())
                 {
-                    case ".swsx": selectedFileType = FileTypes.SWSX; break;
-                    case ".sws": selectedFileType = FileTypes.SWS; break;
-                    case ".swso": selectedFileType = FileTypes.SWSO; break;
-                    case ".png": selectedFileType = FileTypes.PNG; break;
+                    case ".swsx": selectedFileType = FileTypes.Swsx; break;
+                    case ".sws": selectedFileType = FileTypes.Sws; break;
+                    case ".swso": selectedFileType = FileTypes.Swso; break;
+                    case ".png": selectedFileType = FileTypes.Png; break;
                     case ".jpeg":
-                    case ".jpg": selectedFileType = FileTypes.JPG; break;
+                    case ".jpg": selectedFileType = FileTypes.Jpeg; break;
                     case ".tif":
-                    case ".tiff": selectedFileType = FileTypes.TIFF; break;
-                    case ".bmp": selectedFileType = FileTypes.BMP; break;
-                    case ".pdf": selectedFileType = FileTypes.PDF; break;
+                    case ".tiff": selectedFileType = FileTypes.Tiff; break;
+                    case ".bmp": selectedFileType = FileTypes.Bmp; break;
+                    case ".pdf": selectedFileType = FileTypes.Pdf; break;
                 }
                 // Transparent boards reject PDF and whiteboard note formats; ordinary boards
                 // reject the transparent note format. Either rejection shows a message and opens
@@ -458,9 +458,9 @@ namespace PenSoft
                 {
                     switch (selectedFileType)
                     {
-                        case FileTypes.PDF:
-                        case FileTypes.SWSX:
-                        case FileTypes.SWS:
+                        case FileTypes.Pdf:
+                        case FileTypes.Swsx:
+                        case FileTypes.Sws:
                             Globals.ShowPensoftMessage(Properties.Resources.InvalidFileFormat,
                                                        MessageBoxButton.OK,
                                                        MessageBoxImage.Hand,
@@ -469,7 +469,7 @@ namespace PenSoft
                     }
                 }
 
-                if (!isTransparentBoardParam && (selectedFileType == FileTypes.SWSO))
+                if (!isTransparentBoardParam && (selectedFileType == FileTypes.Swso))
                 {
                     Globals.ShowPensoftMessage(Properties.Resources.InvalidFileFormat,
                                                MessageBoxButton.OK,
@@ -495,7 +495,7 @@ namespace PenSoft
             }
             else
             {
-                OpenFileInNewWindow(isTransparentBoardParam, string.Empty, FileTypes.Invalid,
+                OpenFileInNewWindow(isTransparentBoardParam, string.Empty, FileTypes.Unknown,
                                     OpenTypes.Invalid);
             }
         }
@@ -506,20 +506,20 @@ namespace PenSoft
         /// <param name="externalAppCmdEventArgs"></param>
         private void HandleExternalAppCmdAddSheet(ExternalAppCommandHandlerEventArgs externalAppCmdEventArgs)
         {
-            var selectedFileType = FileTypes.Invalid;
+            var selectedFileType = FileTypes.Unknown;
             // No existence or null check is made here; an unknown extension is merged as Invalid.
             switch (Path.GetExtension(externalAppCmdEventArgs.FilePath).ToLowerInvariant())
             {
-                case ".swsx": selectedFileType = FileTypes.SWSX; break;
-                case ".sws": selectedFileType = FileTypes.SWS; break;
-                case ".swso": selectedFileType = FileTypes.SWSO; break;
-                case ".png": selectedFileType = FileTypes.PNG; break;
+                case ".swsx": selectedFileType = FileTypes.Swsx; break;
+                case ".sws": selectedFileType = FileTypes.Sws; break;
+                case ".swso": selectedFileType = FileTypes.Swso; break;
+                case ".png": selectedFileType = FileTypes.Png; break;
                 case ".jpeg":
-                case ".jpg": selectedFileType = FileTypes.JPG; break;
+                case ".jpg": selectedFileType = FileTypes.Jpeg; break;
                 case ".tif":
-                case ".tiff": selectedFileType = FileTypes.TIFF; break;
-                case ".bmp": selectedFileType = FileTypes.BMP; break;
-                case ".pdf": selectedFileType = FileTypes.PDF; break;
+                case ".tiff": selectedFileType = FileTypes.Tiff; break;
+                case ".bmp": selectedFileType = FileTypes.Bmp; break;
+                case ".pdf": selectedFileType = FileTypes.Pdf; break;
             }
             OpenAndMergeNote(externalAppCmdEventArgs.FilePath, selectedFileType, IsTransparent);
         }
@@ -540,24 +540,24 @@ namespace PenSoft
             }
             if (!(String.IsNullOrEmpty(externalAppCmdEventArgs.FilePath)) && File.Exists(externalAppCmdEventArgs.FilePath) && !isXmlFile)
             {
-                var selectedFileType = FileTypes.Invalid;
+                var selectedFileType = FileTypes.Unknown;
                 switch (Path.GetExtension(externalAppCmdEventArgs.FilePath).ToLowerInvariant())
                 {
-                    case ".swsx": selectedFileType = FileTypes.SWSX; break;
-                    case ".sws": selectedFileType = FileTypes.SWS; break;
-                    case ".swso": selectedFileType = FileTypes.SWSO; break;
-                    case ".png": selectedFileType = FileTypes.PNG; break;
+                    case ".swsx": selectedFileType = FileTypes.Swsx; break;
+                    case ".sws": selectedFileType = FileTypes.Sws; break;
+                    case ".swso": selectedFileType = FileTypes.Swso; break;
+                    case ".png": selectedFileType = FileTypes.Png; break;
                     case ".jpeg":
-                    case ".jpg": selectedFileType = FileTypes.JPG; break;
+                    case ".jpg": selectedFileType = FileTypes.Jpeg; break;
                     case ".tif":
-                    case ".tiff": selectedFileType = FileTypes.TIFF; break;
-                    case ".bmp": selectedFileType = FileTypes.BMP; break;
-                    case ".pdf": selectedFileType = FileTypes.PDF; break;
+                    case ".tiff": selectedFileType = FileTypes.Tiff; break;
+                    case ".bmp": selectedFileType = FileTypes.Bmp; break;
+                    case ".pdf": selectedFileType = FileTypes.Pdf; break;
                 }
 
                 // Multi boards accept every format but the transparent note format. With no usable
                 // file they open an empty board as a whiteboard note.
-                if ((selectedFileType == FileTypes.SWSO))
+                if ((selectedFileType == FileTypes.Swso))
                 {
                     Globals.ShowPensoftMessage(Properties.Resources.InvalidFileFormat,
                                                MessageBoxButton.OK,
@@ -572,7 +572,7 @@ namespace PenSoft
             }
             else
             {
-                OpenFileInNewWindow(false, string.Empty, FileTypes.SWSX, OpenTypes.Invalid);
+                OpenFileInNewWindow(false, string.Empty, FileTypes.Swsx, OpenTypes.Invalid);
             }
         }
 

@@ -364,7 +364,7 @@ namespace PenSoft
             {
                 // PDF export never overwrites an existing file.
                 savePropEventArgs.canOverwrite = false;
-                savePropEventArgs.FileType = Sharp.RenbeTix.SHPenData.Types.FileTypes.PDF;
+                savePropEventArgs.FileType = Sharp.RenbeTix.SHPenData.Types.FileTypes.Pdf;
                 (subMenuControlList[Squaremenu.SubSquareMenu.Save] as SaveSubmenuControl).Action(SaveSubmenuControl.SavePropertyEventArgs.ExchangeType.ALL, savePropEventArgs.FileType, savePropEventArgs.canOverwrite, isCustomFile);
             }
             else

@@ -695,7 +695,7 @@ namespace PenSoft
                     fs.Close();
                     fs.Dispose();
                 }
-                pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, btImage, FileTypes.UnKnown);
+                pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, btImage, FileTypes.Unknown);
             }
         }
 
@@ -704,7 +704,7 @@ namespace PenSoft
         /// </summary>
         private string ConvertToPdf(Collection<PageId> ids, bool IsEmail)
         {
-           FileTypes fileType = FileTypes.PDF;
+           FileTypes fileType = FileTypes.Pdf;
             // Only pages with data are saved. If none have data, an empty-note message is shown
             // and null is returned.
             Collection<PageId> editedPageIdList = GetPagesWithData(ids);

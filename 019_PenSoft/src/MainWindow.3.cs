@@ -182,57 +182,57 @@ namespace PenSoft
                     return;
                 case FolderSubmenuControl.FileTypeToOpen.SWS:
                     {
-                        fileType = FileTypes.SWS;
-                        fileTypeToOpen = FileTypes.SWS;
+                        fileType = FileTypes.Sws;
+                        fileTypeToOpen = FileTypes.Sws;
                     }
                     break;
                 case FolderSubmenuControl.FileTypeToOpen.SWSX:
                     {
-                        fileType = FileTypes.SWSX;
-                        fileTypeToOpen = FileTypes.SWSX;
+                        fileType = FileTypes.Swsx;
+                        fileTypeToOpen = FileTypes.Swsx;
                     }
                     break;
                 case FolderSubmenuControl.FileTypeToOpen.PDF:
                     {
-                        fileType = FileTypes.PDF;
-                        fileTypeToOpen = FileTypes.PDF;
+                        fileType = FileTypes.Pdf;
+                        fileTypeToOpen = FileTypes.Pdf;
                     }
                     break;
                 case FolderSubmenuControl.FileTypeToOpen.BMP:
                     {
-                        fileType = FileTypes.BMP;
-                        fileTypeToOpen = FileTypes.BMP;
+                        fileType = FileTypes.Bmp;
+                        fileTypeToOpen = FileTypes.Bmp;
                     }
                     break;
                 case FolderSubmenuControl.FileTypeToOpen.JPG:
                     {
-                        fileType = FileTypes.JPG;
-                        fileTypeToOpen = FileTypes.JPG;
+                        fileType = FileTypes.Jpeg;
+                        fileTypeToOpen = FileTypes.Jpeg;
                     }
                     break;
                 case FolderSubmenuControl.FileTypeToOpen.PNG:
                     {
-                        fileType = FileTypes.PNG;
-                        fileTypeToOpen = FileTypes.PNG;
+                        fileType = FileTypes.Png;
+                        fileTypeToOpen = FileTypes.Png;
                     }
                     break;
                 case FolderSubmenuControl.FileTypeToOpen.SWSO:
                     {
                         IsCustomFile = true;
-                        fileType = FileTypes.OverLayFile;
-                        fileTypeToOpen = FileTypes.OverLayFile;
+                        fileType = FileTypes.Swso;
+                        fileTypeToOpen = FileTypes.Swso;
                     }
                     break;
                 case FolderSubmenuControl.FileTypeToOpen.TIFF:
                     {
-                        fileType = FileTypes.TIFF;
-                        fileTypeToOpen = FileTypes.TIFF;
+                        fileType = FileTypes.Tiff;
+                        fileTypeToOpen = FileTypes.Tiff;
                     }
                     break;
                 default:
                     {
-                        fileType = FileTypes.PNG;
-                        fileTypeToOpen = FileTypes.PNG;
+                        fileType = FileTypes.Png;
+                        fileTypeToOpen = FileTypes.Png;
                     }
                     break;
             }
@@ -257,10 +257,10 @@ namespace PenSoft
 
             // Overlay files skip the sheet expansion button update. PDF files also turn sheet
             // expansion off.
-            if (fileType != FileTypes.OverLayFile)
+            if (fileType != FileTypes.Swso)
                 multitouchCanvas.UpdateMainWindowSheetExpansionBtn();
 
-            if (FileTypes.PDF == fileType)
+            if (FileTypes.Pdf == fileType)
             {
                 EnableOrDisableSheetExpansionFeature(false);
             }
@@ -299,7 +299,7 @@ namespace PenSoft
             try
             {
                 LaunchProgressBarForOpenAndMergeNote();
-                if ((fileType != FileTypes.PNG) && (fileType != FileTypes.BMP) && (fileType != FileTypes.JPG) && (fileType != FileTypes.TIFF))
+                if ((fileType != FileTypes.Png) && (fileType != FileTypes.Bmp) && (fileType != FileTypes.Jpeg) && (fileType != FileTypes.Tiff))
                 {
                     if (!string.IsNullOrEmpty(fileName))
                     {
@@ -361,18 +361,18 @@ namespace PenSoft
                                                 switch (imageExtension.ToLowerInvariant())
                                                 {
                                                     case @".png":
-                                                        fileType = FileTypes.PNG;
+                                                        fileType = FileTypes.Png;
                                                         break;
                                                     case @".jpg":
                                                     case @".jpeg":
-                                                        fileType = FileTypes.JPG;
+                                                        fileType = FileTypes.Jpeg;
                                                         break;
                                                     case @".tif":
                                                     case @".tiff":
-                                                        fileType = FileTypes.TIFF;
+                                                        fileType = FileTypes.Tiff;
                                                         break;
                                                     case @".bmp":
-                                                        fileType = FileTypes.BMP;
+                                                        fileType = FileTypes.Bmp;
                                                         break;
                                                 }
                                                 ImportImageFiles(imageList, null, true, true);

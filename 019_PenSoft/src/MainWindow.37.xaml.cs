@@ -296,7 +296,7 @@ namespace PenSoft
                         {
                             if (((App)Application.Current).whiteBoardList.Count < MaximumNoOfWhiteBoards)
                             {
-                                CreateWhiteBoard(false, string.Empty, Sharp.RenbeTix.SHPenData.Types.FileTypes.None, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None, isAutoResize, false);
+                                CreateWhiteBoard(false, string.Empty, Sharp.RenbeTix.SHPenData.Types.FileTypes.Unknown, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None, isAutoResize, false);
                             }
                             else
                             {
@@ -310,7 +310,7 @@ namespace PenSoft
                                         mainwindow_1.Close();
                                         if (((App)Application.Current).whiteBoardList.Count < MaximumNoOfWhiteBoards)
                                         {
-                                            CreateWhiteBoard(false, string.Empty, Sharp.RenbeTix.SHPenData.Types.FileTypes.None, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None, isAutoResize, false);
+                                            CreateWhiteBoard(false, string.Empty, Sharp.RenbeTix.SHPenData.Types.FileTypes.Unknown, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None, isAutoResize, false);
                                             break;
                                         }
                                     }
@@ -320,7 +320,7 @@ namespace PenSoft
                         }
                         else if (pageData.Background.BackgroundType == BackgroundTypes.TRANSPARENT)
                         {
-                            CreateTransparentBoard(true, string.Empty, Sharp.RenbeTix.SHPenData.Types.FileTypes.None, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None, false);
+                            CreateTransparentBoard(true, string.Empty, Sharp.RenbeTix.SHPenData.Types.FileTypes.Unknown, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None, false);
                             break;
                         }
                     }

@@ -524,7 +524,7 @@ namespace PenSoft
                             imageStream.Close();
                             imageStream.Dispose();
                         }
-                        pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, img, Types.FileTypes.JPEG);
+                        pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, img, Types.FileTypes.Jpeg);
                     }
                     // The new page is appended at position count + 1, e.g. a note with 4 pages
                     // gets the new page at position 5.

@@ -648,11 +648,11 @@ namespace PenSoft
             PSClassicMenuControl.OnClassicMenuOrientationChange += new ClassicMenuControl.OrientationChange(PSClassicMenuControl_OnClassicMenuOrientationChange);
             // An invalid file type becomes the default document type for the board kind:
             // transparent overlay or pen data.
-            if ((FileTypes.Invalid == fileType) && (isTransparent == true))
+            if ((FileTypes.Unknown == fileType) && (isTransparent == true))
             {
                 fileType = FileTypes.StationaryTransparentDocumentsAll;
             }
-            else if ((FileTypes.Invalid == fileType) && (isTransparent == false))
+            else if ((FileTypes.Unknown == fileType) && (isTransparent == false))
             {
 
                 fileType = FileTypes.PenDataDocumentsAll;

@@ -128,7 +128,7 @@ namespace PenSoft
         /// <summary>
         /// Defines the saveFileType
         /// </summary>
-        public FileTypes saveFileType = FileTypes.None;
+        public FileTypes saveFileType = FileTypes.Unknown;
 
         /// <summary>
         /// Defines the viewModeStartPoint
@@ -426,11 +426,11 @@ namespace PenSoft
             this.PSClassicMenuControl.OnClassicMenuOrientationChange += PSClassicMenuControl_OnClassicMenuOrientationChange;
 
             //To check and open Tokoroten based on Transparency
-            if (isTransparent && fileType == FileTypes.None)
+            if (isTransparent && fileType == FileTypes.Unknown)
             {
                 fileType = FileTypes.TokorotenTransparent;
             }
-            if (!isTransparent && fileType == FileTypes.None)
+            if (!isTransparent && fileType == FileTypes.Unknown)
             {
                 fileType = FileTypes.TokorotenWhite;
             }

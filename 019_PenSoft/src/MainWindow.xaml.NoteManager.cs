@@ -273,9 +273,9 @@ namespace PenSoft
 
          // Image and PDF-folder types are not opened as notes. They fall through to the blank-page
          // path, which imports fileName as an image at the end of this method.
-         if (fileType != FileTypes.ImagePng &&
-             fileType != FileTypes.ImageBmp &&
-             fileType != FileTypes.ImageJpg &&
+         if (fileType != FileTypes.Png &&
+             fileType != FileTypes.Bmp &&
+             fileType != FileTypes.Jpeg &&
              fileType != FileTypes.PDFJpegOneFolder)
          {
             try
@@ -505,21 +505,21 @@ namespace PenSoft
             switch (System.IO.Path.GetExtension(fileName).ToLowerInvariant())
             {
                case ".png":
-                  fileType = FileTypes.ImagePng;
+                  fileType = FileTypes.Png;
                   break;
 
                case ".jpeg":
                case ".jpg":
-                  fileType = FileTypes.ImageJpg;
+                  fileType = FileTypes.Jpeg;
                   break;
 
                case ".tiff":
                case ".tif":
-                  fileType = FileTypes.ImageJpg;
+                  fileType = FileTypes.Jpeg;
                   break;
 
                case ".bmp":
-                  fileType = FileTypes.ImageBmp;
+                  fileType = FileTypes.Bmp;
                   break;
             }
 

@@ -67,7 +67,7 @@ namespace PenSoft
                 // A missing path, a plain file, an image or a PDF starts from a new note, which
                 // the first board then fills from the path; any other file type is opened as a
                 // note.
-                if (string.IsNullOrEmpty(CommandLineFilePath) || fileType == FileTypes.PlainFile || fileType == FileTypes.JPGFile || fileType == FileTypes.BMPFile || fileType == FileTypes.PDFFile)
+                if (string.IsNullOrEmpty(CommandLineFilePath) || fileType == FileTypes.PlainFile || fileType == FileTypes.Jpeg || fileType == FileTypes.Bmp || fileType == FileTypes.Pdf)
                 {
                     // create note if file name is empty or Image file or PDF file
                     CreateNote();
@@ -140,8 +140,8 @@ namespace PenSoft
 
         protected void OpenNote(string fileName, FileTypes fileType, OpenTypes openType) //te:683 moved to a function for simplicity
         {
-            if (fileType != FileTypes.JPGFile && fileType != FileTypes.PlainFile &&
-                fileType != FileTypes.BMPFile && fileType != FileTypes.PDFFile)
+            if (fileType != FileTypes.Jpeg && fileType != FileTypes.PlainFile &&
+                fileType != FileTypes.Bmp && fileType != FileTypes.Pdf)
             {
                 // Any error that escapes the inner handlers ends the application; the inner
                 // handlers catch every exception, so this is reached mostly when an error dialog
@@ -262,7 +262,7 @@ namespace PenSoft
                     fileStream.Close();
                     fileStream.Dispose();
                 }
-                pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, image, FileTypes.JPGFile);
+                pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, image, FileTypes.Jpeg);
             }
 
             var noteData = new NoteData(string.Empty, 1, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, FileTypes.SimpleNoteFile, string.Empty);

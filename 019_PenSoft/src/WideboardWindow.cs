@@ -112,7 +112,7 @@ namespace PenSoft
                 {
                     // Only note formats put the file name in the title; an image that is opened
                     // becomes a new blank sheet, so it keeps the plain application title.
-                    if (fileType == FileTypes.Annotation || fileType == FileTypes.Overlay)
+                    if (fileType == FileTypes.Annotation || fileType == FileTypes.Swso)
                     {
                         Title = System.IO.Path.GetFileNameWithoutExtension(fileName) + " - " + Title;
                     }
@@ -407,7 +407,7 @@ namespace PenSoft
             CreateBoardListControl();
             noteController = inputnoteController;
 
-            if (fileType != FileTypes.Png && fileType != FileTypes.Bmp && fileType != FileTypes.Jpg && fileType != FileTypes.Tiff)
+            if (fileType != FileTypes.Png && fileType != FileTypes.Bmp && fileType != FileTypes.Jpeg && fileType != FileTypes.Tiff)
             {
                 try
                 {
@@ -550,7 +550,7 @@ namespace PenSoft
                 {
                     canvasSize = new Size(monitor.WorkingArea.Width * ScalingFactorForDPI.X, monitor.WorkingArea.Height * ScalingFactorForDPI.Y);
                 }
-                fileType = FileTypes.Overlay;
+                fileType = FileTypes.Swso;
             }
             else
             {
@@ -602,7 +602,7 @@ namespace PenSoft
 
                 case ".jpeg":
                 case ".jpg":
-                    fileType = FileTypes.Jpg;
+                    fileType = FileTypes.Jpeg;
                     break;
 
                 case ".tiff":
@@ -897,7 +897,7 @@ namespace PenSoft
         public override MainWindow CreateWhiteBoard(bool IsOverlay, string fileName, FileTypes fileType, OpenTypes openType, bool restoreState = false, bool isCustomFile = false)
         {
             // A file type of -1 or None is treated as an annotation.
-            if ((int)fileType == -1 || fileType == FileTypes.None)
+            if ((int)fileType == -1 || fileType == FileTypes.Unknown)
             {
                 fileType = FileTypes.Annotation;
             }
@@ -980,7 +980,7 @@ namespace PenSoft
             {
                 potentialMediator.fileToOpen = fileName;
                 potentialMediator.fileTypeToOpen = fileType;
-                if (-1 == (int)potentialMediator.fileTypeToOpen || potentialMediator.fileTypeToOpen == FileTypes.None)
+                if (-1 == (int)potentialMediator.fileTypeToOpen || potentialMediator.fileTypeToOpen == FileTypes.Unknown)
                 {
                     potentialMediator.fileTypeToOpen = FileTypes.Annotation;
                 }
