@@ -1517,11 +1517,11 @@ namespace PenSoft
                         // A path without an extension gets the lower-cased type name appended, for
                         // example "board" becomes "board.pen2".
                         if (!Path.HasExtension(externalAppCmdEventArgs.FilePath))
-                            externalAppCmdEventArgs.FilePath += '.' + Sharp.RenbeTix.SHPenData.Types.FileTypes.pen2.ToString().ToLower();
+                            externalAppCmdEventArgs.FilePath += '.' + Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx.ToString().ToLower();
 
                         // The extension check runs after any default extension is added. A path
                         // with a different extension, such as "board.pdf", is refused with zero.
-                        if (!CheckExtForCopyDataCmdSave(externalAppCmdEventArgs.FilePath, Sharp.RenbeTix.SHPenData.Types.FileTypes.pen2))
+                        if (!CheckExtForCopyDataCmdSave(externalAppCmdEventArgs.FilePath, Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx))
                         {
                             externalAppCmdEventArgs.ReturnValue = IntPtr.Zero;
                             break;
@@ -1530,7 +1530,7 @@ namespace PenSoft
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             HandleWMCopyDataCmdSave(sender, externalAppCmdEventArgs.FilePath,
-                            externalAppCmdEventArgs, Sharp.RenbeTix.SHPenData.Types.FileTypes.pen2);
+                            externalAppCmdEventArgs, Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx);
                         }), System.Windows.Threading.DispatcherPriority.Background);
                         externalAppCmdEventArgs.ReturnValue = new IntPtr(1);
                         break;
@@ -1538,9 +1538,9 @@ namespace PenSoft
                 case ExternalAppCommands.WMCOPYDATA_SaveTransparentBoardCommand:
                     {
                         if (!Path.HasExtension(externalAppCmdEventArgs.FilePath))
-                            externalAppCmdEventArgs.FilePath += '.' + Sharp.RenbeTix.SHPenData.Types.FileTypes.pen3.ToString().ToLower();
+                            externalAppCmdEventArgs.FilePath += '.' + Sharp.RenbeTix.SHPenData.Types.FileTypes.Swso.ToString().ToLower();
 
-                        if (!CheckExtForCopyDataCmdSave(externalAppCmdEventArgs.FilePath, Sharp.RenbeTix.SHPenData.Types.FileTypes.pen3))
+                        if (!CheckExtForCopyDataCmdSave(externalAppCmdEventArgs.FilePath, Sharp.RenbeTix.SHPenData.Types.FileTypes.Swso))
                         {
                             externalAppCmdEventArgs.ReturnValue = IntPtr.Zero;
                             break;
@@ -1549,7 +1549,7 @@ namespace PenSoft
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             HandleWMCopyDataCmdSave(sender, externalAppCmdEventArgs.FilePath,
-                            externalAppCmdEventArgs, Sharp.RenbeTix.SHPenData.Types.FileTypes.pen3);
+                            externalAppCmdEventArgs, Sharp.RenbeTix.SHPenData.Types.FileTypes.Swso);
                         }), System.Windows.Threading.DispatcherPriority.Background);
                         externalAppCmdEventArgs.ReturnValue = new IntPtr(1);
                         break;
@@ -1574,7 +1574,7 @@ namespace PenSoft
                                 MainTab.currentSettings.PensoftAppSettings.MaxWhiteBoards)
                             {
                                 HandleExternalAppCmdSetBackground(externalAppCmdEventArgs.FilePath);
-                                CreateWhiteBoard(false, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.pen2, Sharp.RenbeTix.SHPenData.Types.OpenTypes.CreateNew);
+                                CreateWhiteBoard(false, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx, Sharp.RenbeTix.SHPenData.Types.OpenTypes.CreateNew);
                             }
                             else
                             {

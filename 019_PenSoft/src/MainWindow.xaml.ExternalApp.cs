@@ -112,8 +112,8 @@ namespace PenSoft
             // pair only fails validation when the extension is also not .pdf. The final clause
             // then demands that the extension minus its dot equals the lower-cased filetype name.
             if (string.IsNullOrEmpty(filePath)
-                    || (filetype == FileTypes.Sws && !isTransparent)
-                    || (filetype == FileTypes.swb && isTransparent)
+                    || (filetype == FileTypes.Swso && !isTransparent)
+                    || (filetype == FileTypes.Swsx && isTransparent)
                     || (!extn.ToLower().Equals(".swsx")
                             && !extn.ToLower().Equals(".swso"))
                     && !extn.ToLower().Equals(".pdf")
@@ -137,8 +137,8 @@ namespace PenSoft
             // The empty-extension check comes before any Remove(0, 1) call, so a path such as
             // "note" returns false instead of throwing.
             if (string.IsNullOrEmpty(filePath) || string.IsNullOrEmpty(extn) ||
-                    (FileTypes.Sws.ToString().ToLower() == extn.Remove(0, 1) && !IsTransparent)
-                    || (FileTypes.swb.ToString().ToLower() == extn.Remove(0, 1) && IsTransparent)
+                    (FileTypes.Swso.ToString().ToLower() == extn.Remove(0, 1) && !IsTransparent)
+                    || (FileTypes.Swsx.ToString().ToLower() == extn.Remove(0, 1) && IsTransparent)
                     || !extn.ToLower().Equals(".swsx")
                     && !extn.ToLower().Equals(".swso")
                     && !extn.ToLower().Equals(".pdf")
