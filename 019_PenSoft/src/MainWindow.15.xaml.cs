@@ -91,8 +91,8 @@ namespace PenSoft
                     fileType = FileTypes.MultiPageBitmap;
                     break;
 
-                case FileTypes.PenNote:
-                    fileType = FileTypes.PenNote;
+                case FileTypes.Swsx:
+                    fileType = FileTypes.Swsx;
                     break;
 
                 case FileTypes.SinglePageBitmap:
@@ -110,8 +110,8 @@ namespace PenSoft
                     fileType = FileTypes.Xps;
                     break;
 
-                case FileTypes.PNSN:
-                    fileType = FileTypes.PNSN;
+                case FileTypes.Swso:
+                    fileType = FileTypes.Swso;
                     break;
             }
               // Only pages that have content or at least one sticky note are saved.
@@ -200,8 +200,8 @@ namespace PenSoft
                 // title.
                 switch (fileType)
                 {
-                    case FileTypes.PNSN:
-                    case FileTypes.PenNote:
+                    case FileTypes.Swso:
+                    case FileTypes.Swsx:
                         this.Title = Path.GetFileNameWithoutExtension(savePropertyEventArgs.CustomFileDialogResult.result.FileName) + " - " + PenSoft.Properties.Resources.ApplicationTitle;
                         break;
                     default:
@@ -248,7 +248,7 @@ namespace PenSoft
             }
             if (App.AppMode.Tokoroten == (Application.Current as App).ApplicationMode)
             {
-                if (fileType == FileTypes.PenNote)
+                if (fileType == FileTypes.Swsx)
                 {
                     tokorotenArgs.SelectedEventType = TokorotenEventType.SaveFileInformation;
                     // calling out event

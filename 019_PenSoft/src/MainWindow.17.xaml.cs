@@ -436,7 +436,7 @@ namespace PenSoft
                                     if (pageIDsToDelete.Count > 0)
                                     {
                                         savePropArgs.canOverwrite = false;
-                                        savePropArgs.FileType = FileTypes.SAMPLEFORMATFILE;
+                                        savePropArgs.FileType = FileTypes.Swsx;
                                         (subMenuControlList[Squaremenu.SubSquareMenu.Save] as SaveSubmenuControl).Action(
                                                                                                                         SaveSubmenuControl.SavePropertyEventArgs.
                                                                                                                             ExchangeType.
@@ -468,15 +468,15 @@ namespace PenSoft
                                             // depending on whether the window is transparent, and
                                             // records the matching extension.
                                             savePropArgs.FileType = Globals.GetHKLMRegistryValue(allFuncPropEvtArgs.CustomRegistryPath, "SaveFormat") == "0" ?
-                                                FileTypes.PENSOFTFORMAT : FileTypes.TRASPARENTFORMAT;
-                                            if (savePropArgs.FileType != FileTypes.PENSOFTFORMAT)
+                                                FileTypes.Pdf : FileTypes.Swso;
+                                            if (savePropArgs.FileType != FileTypes.Pdf)
                                                 customFileFormats = ".swso";
                                         }
                                         else
                                         {
                                             savePropArgs.FileType = Globals.GetHKLMRegistryValue(allFuncPropEvtArgs.CustomRegistryPath, "SaveFormat") == "0" ?
-                                                FileTypes.PENSOFTFORMAT : FileTypes.SAMPLEFORMATFILE;
-                                            if (savePropArgs.FileType != FileTypes.PENSOFTFORMAT)
+                                                FileTypes.Pdf : FileTypes.Swsx;
+                                            if (savePropArgs.FileType != FileTypes.Pdf)
                                                 customFileFormats = ".swsx";
                                         }
 

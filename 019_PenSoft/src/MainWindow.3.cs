@@ -172,11 +172,11 @@ namespace PenSoft
                         // file for a transparent board, a plain file otherwise.
                         if (IsTransparent)
                         {
-                            OpenFileInNewWindow(true, "", FileTypes.NewOverLayFile, (OpenTypes)(-1));
+                            OpenFileInNewWindow(true, "", FileTypes.Swso, (OpenTypes)(-1));
                         }
                         else
                         {
-                            OpenFileInNewWindow(false, "", FileTypes.NewFile, (OpenTypes)(-1));
+                            OpenFileInNewWindow(false, "", FileTypes.Swsx, (OpenTypes)(-1));
                         }
                     }
                     return;
@@ -332,11 +332,11 @@ namespace PenSoft
                     {
                         backgroundSetting = new BackgroundSettingTransparent();
                         size = Globals.GetCurrentMonitorTotalSize(this);
-                        fileType = FileTypes.NewOverLayFile;
+                        fileType = FileTypes.Swso;
                     }
                     else
                     {
-                        fileType = FileTypes.NewFile;
+                        fileType = FileTypes.Swsx;
                         Color gridlines;
                         gridlines = App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground;
                         backgroundSetting = new BackgroundSettingWhite(gridlines);
@@ -533,9 +533,9 @@ namespace PenSoft
                             transparentWindow.fileTypeToOpen = fileType;
                             // The values -1 and Init both mean no file was given, so a new overlay
                             // board is opened.
-                            if ((int)transparentWindow.fileTypeToOpen == -1 || transparentWindow.fileTypeToOpen == FileTypes.Init)
+                            if ((int)transparentWindow.fileTypeToOpen == -1 || transparentWindow.fileTypeToOpen == FileTypes.Unknown)
                             {
-                                transparentWindow.fileTypeToOpen = FileTypes.NewOverLayFile;
+                                transparentWindow.fileTypeToOpen = FileTypes.Swso;
                             }
                             transparentWindow.createNewWindow = true;
                             transparentWindow.isCustomFile = isCustomFile;
@@ -646,9 +646,9 @@ namespace PenSoft
                                 mainWindow.fileToOpen = fileName;
                                 mainWindow.fileTypeToOpen = fileType;
                                 // The values -1 and Init fall back to a new plain board.
-                                if ((int)mainWindow.fileTypeToOpen == -1 || mainWindow.fileTypeToOpen == FileTypes.Init)
+                                if ((int)mainWindow.fileTypeToOpen == -1 || mainWindow.fileTypeToOpen == FileTypes.Unknown)
                                 {
-                                    mainWindow.fileTypeToOpen = FileTypes.NewFile;
+                                    mainWindow.fileTypeToOpen = FileTypes.Swsx;
                                 }
                                 mainWindow.createNewWindow = true;
                                 mainWindow.isCustomFile = isCustomFile;
@@ -671,9 +671,9 @@ namespace PenSoft
         {
             // When no file type is given, a new overlay board is made.
             if ((int)fileType == -1
-                            || fileType == FileTypes.Init)
+                            || fileType == FileTypes.Unknown)
             {
-                fileType = FileTypes.NewOverLayFile;
+                fileType = FileTypes.Swso;
             }
 
             Point currentMonitorLocation = Globals.GetCurrentMonitorLocation((App.Current as App).ActiveWindow);
@@ -715,9 +715,9 @@ namespace PenSoft
         public virtual MainWindow CreateWhiteBoard(bool IsOverlay, string fileName, FileTypes fileType, OpenTypes openType,
             bool restoreState = false, bool isCustomFile = false)
         {
-            if ((int)fileType == -1 || fileType == FileTypes.Init)
+            if ((int)fileType == -1 || fileType == FileTypes.Unknown)
             {
-                fileType = FileTypes.NewFile;
+                fileType = FileTypes.Swsx;
             }
 
             Point currentMonitorLocation = Globals.GetCurrentMonitorLocation((App.Current as App).ActiveWindow);

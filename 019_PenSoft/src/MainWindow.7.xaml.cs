@@ -650,12 +650,12 @@ namespace PenSoft
             // transparent overlay or pen data.
             if ((FileTypes.Unknown == fileType) && (isTransparent == true))
             {
-                fileType = FileTypes.StationaryTransparentDocumentsAll;
+                fileType = FileTypes.Swso;
             }
             else if ((FileTypes.Unknown == fileType) && (isTransparent == false))
             {
 
-                fileType = FileTypes.PenDataDocumentsAll;
+                fileType = FileTypes.Swsx;
             }
             saveFileType = fileType;
             InitMaxWhiteBoards();
@@ -683,8 +683,8 @@ namespace PenSoft
                 this.Background = new SolidColorBrush(Colors.LightGray);
 
 
-                if (!string.IsNullOrEmpty(fileName) && ((fileType == FileTypes.PenDataDocumentsAll)
-                    || (fileType == FileTypes.StationaryTransparentDocumentsAll)))
+                if (!string.IsNullOrEmpty(fileName) && ((fileType == FileTypes.Swsx)
+                    || (fileType == FileTypes.Swso)))
                 {
                     this.Title = System.IO.Path.GetFileNameWithoutExtension(fileName) + " - " + this.Title;
                 }
@@ -732,7 +732,7 @@ namespace PenSoft
             InitiallizeAndRegisterPanWindowEvents();
 
             // A plain whiteboard file type starts with sheet expansion disabled.
-            if (FileTypes.Whiteboard == fileType)
+            if (FileTypes.Swsx == fileType)
             {
                 EnableOrDisableSheetExpansionFeature(false);
             }

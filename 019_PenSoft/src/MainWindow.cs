@@ -428,11 +428,11 @@ namespace PenSoft
             //To check and open Tokoroten based on Transparency
             if (isTransparent && fileType == FileTypes.Unknown)
             {
-                fileType = FileTypes.TokorotenTransparent;
+                fileType = FileTypes.Swso;
             }
             if (!isTransparent && fileType == FileTypes.Unknown)
             {
-                fileType = FileTypes.TokorotenWhite;
+                fileType = FileTypes.Swsx;
             }
             saveFileType = fileType;
 
@@ -454,7 +454,7 @@ namespace PenSoft
             {
                 hideSheetBackgroundColorPanel = false;
                 this.Background = new Media.SolidColorBrush(Media.Colors.LightGray);
-                if (!string.IsNullOrEmpty(fileName) && (fileType == FileTypes.TokorotenWhite || fileType == FileTypes.TokorotenTransparent))
+                if (!string.IsNullOrEmpty(fileName) && (fileType == FileTypes.Swsx || fileType == FileTypes.Swso))
                 {
                     Title = System.IO.Path.GetFileNameWithoutExtension(fileName) + " - " + Title;
                 }
@@ -616,11 +616,11 @@ namespace PenSoft
                             // scale factors, giving pixels rather than device-independent units.
                             area = new Size(currentMonitor.WorkingArea.Width * scalefactors.X, currentMonitor.WorkingArea.Height * scalefactors.Y);
                         }
-                        fileType = FileTypes.TokorotenTransparent;
+                        fileType = FileTypes.Swso;
                     }
                     else
                     {
-                        fileType = FileTypes.TokorotenWhite;
+                        fileType = FileTypes.Swsx;
                         Media.Color color = App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground;
                         bool isShowGridline = App.DefaultSettings.PensoftAppSettings.ShowGridLines;
                         BackgroundSettingWhite whiteSetting = new BackgroundSettingWhite(color);

@@ -444,11 +444,11 @@ namespace PenSoft
                size = new Size(primaryScreen.WorkingArea.Width * dpi.X, primaryScreen.WorkingArea.Height * dpi.Y);
             }
 
-            fileType = FileTypes.InternalTransparent;
+            fileType = FileTypes.Swso;
          }
          else
          {
-            fileType = FileTypes.InternalWhite;
+            fileType = FileTypes.Swsx;
 
             Color bgColor = App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground;
 

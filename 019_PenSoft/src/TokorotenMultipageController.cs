@@ -599,7 +599,7 @@ namespace PenSoft
                             if (window.fileToOpen != string.Empty)
                                 Start(window.fileToOpen, OpenTypes.Insert, window.fileTypeToOpen);
                             else
-                                Start(string.Empty, OpenTypes.NoOpen, FileTypes.Others);// open tokoroten
+                                Start(string.Empty, OpenTypes.NoOpen, FileTypes.Unknown);// open tokoroten
                         }
                         else
                             TokorotenDummyWindow.CloseDummyHandlerWindow();

@@ -128,13 +128,13 @@ namespace PenSoft
             {
                 if (!window.IsTransparent)
                 {
-                    CreateTransparentBoard(WindowType,"",Sharp.RenbeTix.SHPenData.Types.FileTypes.TransparentBoard,Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
+                    CreateTransparentBoard(WindowType,"",Sharp.RenbeTix.SHPenData.Types.FileTypes.Swso,Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
                 }
                 else
                 {
                     if (Globals.ShowPensoftMessage(Properties.Resources.ResourceManager.GetString("TransparentBoard"), MessageBoxButton.YesNo, MessageBoxImage.Question, ((App)System.Windows.Application.Current).ActiveWindow, -1) == MessageBoxResult.Yes)
                     {
-                        CreateTransparentBoard(WindowType, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.TransparentBoard, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
+                        CreateTransparentBoard(WindowType, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.Swso, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
                         window.Close();
                     }
                 }
@@ -144,13 +144,13 @@ namespace PenSoft
                 // At most four whiteboards are tracked, keyed 0 to 3.
                 if (((App)System.Windows.Application.Current).whiteBoardList.Count < 4)
                 {
-                    CreateWhiteBoard(WindowType, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.WhiteBoard, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
+                    CreateWhiteBoard(WindowType, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
                 }
                 else
                 {
                     if (Globals.ShowPensoftMessage(Properties.Resources.ResourceManager.GetString("TransparentBoard"), MessageBoxButton.YesNo, MessageBoxImage.Question, ((App)System.Windows.Application.Current).ActiveWindow, -1) == MessageBoxResult.Yes)
                     {
-                        CreateWhiteBoard(WindowType, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.WhiteBoard, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
+                        CreateWhiteBoard(WindowType, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
                         window.Close();
                     }
                 }
