@@ -287,7 +287,7 @@ namespace PenSoft
                     this.DeletePage(pageIds);
                     App.UsageLog.TrackGeneric("Delete sheet at sheet list");
                     selectedSheets.Clear();
-                    Squaremenu.Squaremenu squaremenu = this.RetrieveSquareMenu(((App)Application.Current).MOUSE_ID);
+                    Squaremenu squaremenu = this.RetrieveSquareMenu(((App)Application.Current).MOUSE_ID);
                     if (squaremenu != null)
                     {
                         var value = this.CreateSubmenuControl(squaremenu, Squaremenu.SubSquareMenu.Background);
@@ -451,7 +451,7 @@ namespace PenSoft
 
         private void PrintSelectedPages()
         {
-            Squaremenu.Squaremenu squaremenu = null;
+            Squaremenu squaremenu = null;
             squaremenu = this.RetrieveSquareMenu(((App)Application.Current).MOUSE_ID);
             if (squaremenu == null)
                 squaremenu = this.RetrieveSquareMenu(((App)Application.Current).MOUSE_ID, new Point(-100.0, -100.0), SquareMenu.DeviceType.Tablet, MainWindow.EventType.MouseDown, (Sharp.RenbeTix.ElnoVo.MisaZo.OutputControl)null, (StylusDevice)null);
