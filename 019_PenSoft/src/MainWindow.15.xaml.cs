@@ -87,27 +87,24 @@ namespace PenSoft
 
             switch (savePropertyEventArgs.FileType)
             {
-                case FileTypes.MultiPageBitmap:
-                    fileType = FileTypes.MultiPageBitmap;
+                // Multi-page bitmap: one TIFF holding every sheet.
+                case FileTypes.Tiff:
+                    fileType = FileTypes.Tiff;
                     break;
 
                 case FileTypes.Swsx:
                     fileType = FileTypes.Swsx;
                     break;
 
-                case FileTypes.SinglePageBitmap:
-                    fileType = FileTypes.SinglePageBitmap;
-                    break;
-
-                case FileTypes.SinglePdf:
-                    fileType = FileTypes.SinglePdf;
+                // Single-page bitmaps: one image file per sheet.
+                case FileTypes.Jpeg:
+                case FileTypes.Png:
+                case FileTypes.Bmp:
+                    fileType = savePropertyEventArgs.FileType;
                     break;
 
                 case FileTypes.Pdf:
                     fileType = FileTypes.Pdf;
-                    break;
-                case FileTypes.Xps:
-                    fileType = FileTypes.Xps;
                     break;
 
                 case FileTypes.Swso:
@@ -337,7 +334,7 @@ namespace PenSoft
             for (int i = 0; i < tempFilesInfo.Length; i++)
             {
                 filepath = temppath;
-                if (fileType == (FileTypes.SinglePageBitmap) || fileType == (FileTypes.Pdf) || fileType == (FileTypes.SinglePdf))
+                if (fileType == FileTypes.Jpeg || fileType == FileTypes.Png || fileType == FileTypes.Bmp || fileType == (FileTypes.Pdf))
                 {
                     filepath = tempfolder + "/" + tempFilesInfo[i].ToString();
                     // The last segment of the remote path is swapped for the current file's name.

@@ -421,11 +421,11 @@ namespace PenSoft
                 // PerformSaveNew uses the same rule.
                 if (IsTransparent == true)
                 {
-                    savePropEventArgs.FileType = FileTypes.LargePackl;
+                    savePropEventArgs.FileType = FileTypes.Swso;
                 }
                 else
                 {
-                    savePropEventArgs.FileType = FileTypes.Packl;
+                    savePropEventArgs.FileType = FileTypes.Swsx;
                 }
                 (subMenuControlList[Squaremenu.SubSquareMenu.Save] as SaveSubmenuControl).Action(SaveSubmenuControl.SavePropertyEventArgs.ExchangeType.ALL, savePropEventArgs.FileType, savePropEventArgs.canOverwrite, isCustomFile);
             }
@@ -453,11 +453,11 @@ namespace PenSoft
                 savePropEventArgs.canOverwrite = false;
                 if (IsTransparent == true)
                 {
-                    savePropEventArgs.FileType = FileTypes.LargePackl;
+                    savePropEventArgs.FileType = FileTypes.Swso;
                 }
                 else
                 {
-                    savePropEventArgs.FileType = FileTypes.Packl;
+                    savePropEventArgs.FileType = FileTypes.Swsx;
                 }
                 (subMenuControlList[Squaremenu.SubSquareMenu.Save] as SaveSubmenuControl).Action(SaveSubmenuControl.SavePropertyEventArgs.ExchangeType.ALL, savePropEventArgs.FileType, savePropEventArgs.canOverwrite, isCustomFile);
             }

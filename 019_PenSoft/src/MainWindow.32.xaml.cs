@@ -271,7 +271,7 @@ namespace PenSoft
                         if (InputRenderer.IsBigPad1PenDrawing > 0)
                         {
                             //To HandleSelection on SquaremenuControl for Large Pad 1
-                            if (squareMenu.squareMenuControl.Mode != SquaremenuMode.SelectionShape && squareMenu.squareMenuControl.Mode != SquaremenuMode.Selection && squareMenu.squareMenuControl.Mode != SquaremenuMode.SelectionFreehand)
+                            if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect)
                             {
                                 CancelRectSelect();
                                 CancelLassoSelect();
@@ -282,7 +282,7 @@ namespace PenSoft
                         //Handle Touch on SquaremenuControl for Large Pad 1
                         if (id > 0 && InputRenderer.IsBigPad1PenDrawing != 0)
                         {
-                            if (squareMenu.squareMenuControl.Mode == SquaremenuMode.NoOperation)
+                            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.NoOperation)
                                 return;
                         }
 
@@ -299,7 +299,7 @@ namespace PenSoft
                     else
                     {
                         //To HandleSelection on SquaremenuControl for Finger
-                        if (id > 0 && squareMenu.squareMenuControl.Mode != SquaremenuMode.SelectionShape && squareMenu.squareMenuControl.Mode != SquaremenuMode.Selection && squareMenu.squareMenuControl.Mode != SquaremenuMode.SelectionFreehand && squareMenu.squareMenuControl.Mode != SquaremenuMode.selectarea)
+                        if (id > 0 && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect && squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.selectarea)
                         {
                             CancelRectSelect();
                             CancelLassoSelect();
@@ -307,7 +307,7 @@ namespace PenSoft
                         }
 
                         //Handle Touch on SquaremenuControl for Finger
-                        if (false == IsBigPad1PenOn && id > 0 && squareMenu.squareMenuControl.Mode == SquaremenuMode.NoOperation)
+                        if (false == IsBigPad1PenOn && id > 0 && squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.NoOperation)
                         {
                             SetCursorByMode(squareMenu, null);
                             return;
@@ -377,7 +377,7 @@ namespace PenSoft
             //Handling Modes of the Square Menu.
             switch (squareMenuControlEvent.Mode)
             {
-                case SquaremenuMode.multiTouch:
+                case SquareMenu.SquareMenuMode.multiTouch:
                     //To Disable Input from pen.
                     outputControl = inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
                     if (null == outputControl)
@@ -387,8 +387,8 @@ namespace PenSoft
                     outputControl.Changecolor(e.StylusDevice, Colors.Transparent, ((System.Windows.Input.StylusPlugIns.DynamicRenderer)outputControl.dr).DrawingAttributes.Width, false, false, false);
                     ResetMultiTouchCounterVars();
                     break;
-                case SquaremenuMode.SelectionShape:
-                case SquaremenuMode.selectarea:
+                case SquareMenu.SquareMenuMode.SelectionShape:
+                case SquareMenu.SquareMenuMode.selectarea:
                     if (e.StylusDevice.InRange && CheckEventSource(e, eventType))
                     {
                         // The first stylus to move in a selection owns it until stylus up resets
@@ -404,7 +404,7 @@ namespace PenSoft
                         HandleRectSelection(EventType.StylusMove, e.GetPosition(drawingCanvas), true, squareMenu);
                     }
                     break;
-                case SquaremenuMode.SelectionFreehand:
+                case SquareMenu.SquareMenuMode.LassoSelect:
                     if (CheckEventSource(e, eventType))
                     {
                         if (selectionFirstStylusId < 0)
@@ -416,7 +416,7 @@ namespace PenSoft
                         HandleLassoSelect(EventType.StylusMove, Position, squareMenu, e.Source);
                     }
                     break;
-                case SquaremenuMode.Line:
+                case SquareMenu.SquareMenuMode.Line:
                     // When the pen was only clearing a selection, the line tool does not start
                     // from that contact.
                     if (RemoveSelectionForPen(e))
@@ -425,12 +425,12 @@ namespace PenSoft
                     // share one path.
                     HandleLine(EventType.MouseMove, Position, squareMenu);
                     break;
-                case SquaremenuMode.Shape:
+                case SquareMenu.SquareMenuMode.ShapeMode:
                     if (RemoveSelectionForPen(e))
                         return;
                     HandleShape(EventType.StylusMove, Position, squareMenu, e);
                     break;
-                case SquaremenuMode.Pan:
+                case SquareMenu.SquareMenuMode.Pan:
                     // Panning turns the area eraser off for the drag. The stylus-up handler turns
                     // it back on.
                     drawingCanvas.SetIsAreaEraserEnabled(false);
@@ -441,7 +441,7 @@ namespace PenSoft
                         multitouchCanvas.HandlePanning(EventType.StylusMove, e.StylusDevice.GetPosition(SubGrid), e.StylusDevice.Id);
                     }
                     break;
-                case SquaremenuMode.Magnify:
+                case SquareMenu.SquareMenuMode.Magnifier:
                     SetCursorByMode(squareMenu, null);
                     HandleMagnifier(EventType.StylusMove, Position, e.StylusDevice.Id);
                     break;
@@ -548,8 +548,8 @@ namespace PenSoft
             // outside digitizer mode, without finger selection, has no output control and is not
             // in a selection mode. Only a missing menu also clears the selection rectangle.
             if (null == squareMenu || ((null == outputControl) && (false == IsSelectWithFinger() && (false == ((App)App.Current).isDigitizerMode) && true == drawingCanvas.IsDigitizerPen) &&
-                (squareMenu.squareMenuControl.Mode != SquaremenuMode.SelectionShape) && (squareMenu.squareMenuControl.Mode != SquaremenuMode.Selection) &&
-                (squareMenu.squareMenuControl.Mode != SquaremenuMode.SelectionFreehand)))
+                (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.SelectionShape) && (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PointSelect) &&
+                (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.LassoSelect)))
             {
                 if (null == squareMenu)
                 {
@@ -606,7 +606,7 @@ namespace PenSoft
             //Handling Modes of the Square Menu.
             switch (squareMenuControlEvent.Mode)
             {
-                case SquaremenuMode.multiTouch:
+                case SquareMenu.SquareMenuMode.multiTouch:
                     ResetMultiTouchCounterVars();
                     break;
                 case SquareMenu.SquareMenuMode.PointSelect:
@@ -749,17 +749,17 @@ namespace PenSoft
                     }
                     CancelLassoSelect();
                     break;
-                case SquaremenuMode.Line:
+                case SquareMenu.SquareMenuMode.Line:
                     if (RemoveSelectionForPen(e))
                         return;
                     HandleLine(EventType.MouseUp, Position, squareMenu);
                     break;
-                case SquaremenuMode.Shape:
+                case SquareMenu.SquareMenuMode.ShapeMode:
                     if (RemoveSelectionForPen(e))
                         return;
                     HandleShape(EventType.StylusUp, Position, squareMenu, e);
                     break;
-                case SquaremenuMode.Pan:
+                case SquareMenu.SquareMenuMode.Pan:
                     drawingCanvas.SetIsAreaEraserEnabled(true);
                     if (IsActiveStylus(e))
                     {
@@ -768,10 +768,10 @@ namespace PenSoft
                     // PS-899 - Update dashboard pan position and frame
                     UpdateClassicmenuPanFrame();
                     break;
-                case SquaremenuMode.Text:
+                case SquareMenu.SquareMenuMode.TextMode:
                     HandleText(EventType.StylusUp, e.Source, Position, squareMenu);
                     break;
-                case SquaremenuMode.Magnify:
+                case SquareMenu.SquareMenuMode.Magnifier:
                     HandleMagnifier(EventType.StylusUp, Position, e.StylusDevice.Id);
                     break;
                 case SquareMenu.SquareMenuMode.CreateStickyNote:
@@ -839,8 +839,8 @@ namespace PenSoft
             // Under finger selection, any mode other than rectangle, lasso or area zoom clears
             // both selection outlines.
             if (true == IsSelectWithFinger() &&
-                ((SquaremenuMode.SelectionShape != squareMenu.squareMenuControl.Mode) &&
-                (SquaremenuMode.SelectionFreehand != squareMenu.squareMenuControl.Mode) && (SquaremenuMode.selectarea != squareMenu.squareMenuControl.Mode)))
+                ((SquareMenu.SquareMenuMode.SelectionShape != squareMenu.squareMenuControl.Mode) &&
+                (SquareMenu.SquareMenuMode.LassoSelect != squareMenu.squareMenuControl.Mode) && (SquareMenu.SquareMenuMode.selectarea != squareMenu.squareMenuControl.Mode)))
             {
                 CancelLassoSelect();
                 CancelRectSelect();
@@ -900,11 +900,11 @@ namespace PenSoft
         {
             // True only when large pad 1 is on, its drawing flag is not 1, and the mode is one of
             // the listed tool or selection modes. Callers then drop the pen event.
-            return ((SquaremenuMode.NoOperation == squareMenu.squareMenuControl.Mode || SquaremenuMode.Eraser == squareMenu.squareMenuControl.Mode ||
-                   SquaremenuMode.Shape == squareMenu.squareMenuControl.Mode || SquaremenuMode.Text == squareMenu.squareMenuControl.Mode ||
-                   SquaremenuMode.SelectionShape == squareMenu.squareMenuControl.Mode || SquaremenuMode.SelectionFreehand == squareMenu.squareMenuControl.Mode ||
-                   SquaremenuMode.Selection == squareMenu.squareMenuControl.Mode || SquaremenuMode.Magnify == squareMenu.squareMenuControl.Mode ||
-                   SquaremenuMode.selectarea == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.multiTouch == squareMenu.squareMenuControl.Mode) && (true == IsBigPad1PenOn && !(1 == InputRenderer.IsBigPad1PenDrawing)));
+            return ((SquareMenu.SquareMenuMode.NoOperation == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.EraseMode == squareMenu.squareMenuControl.Mode ||
+                   SquareMenu.SquareMenuMode.ShapeMode == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.TextMode == squareMenu.squareMenuControl.Mode ||
+                   SquareMenu.SquareMenuMode.SelectionShape == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.LassoSelect == squareMenu.squareMenuControl.Mode ||
+                   SquareMenu.SquareMenuMode.PointSelect == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.Magnifier == squareMenu.squareMenuControl.Mode ||
+                   SquareMenu.SquareMenuMode.selectarea == squareMenu.squareMenuControl.Mode || SquareMenu.SquareMenuMode.multiTouch == squareMenu.squareMenuControl.Mode) && (true == IsBigPad1PenOn && !(1 == InputRenderer.IsBigPad1PenDrawing)));
         }
     }
 }

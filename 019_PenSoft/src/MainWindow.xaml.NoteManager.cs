@@ -276,7 +276,7 @@ namespace PenSoft
          if (fileType != FileTypes.Png &&
              fileType != FileTypes.Bmp &&
              fileType != FileTypes.Jpeg &&
-             fileType != FileTypes.PDFJpegOneFolder)
+             fileType != FileTypes.Tiff)
          {
             try
             {

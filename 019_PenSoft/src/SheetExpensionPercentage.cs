@@ -68,7 +68,7 @@ namespace PenSoft
             Size workingArea = parentMainWindow.GetWorkingArea();
             // A stored zoom of 0, an SHF save type, or a work area bigger than the page in either
             // direction falls back to 100%.
-            if ((0 == currentPageData.Scalefactor) || (FileTypes.SHF == parentMainWindow.saveFileType) || (workingArea.Width > currentPageData.PageSize.Width || workingArea.Height > currentPageData.PageSize.Height))
+            if ((0 == currentPageData.Scalefactor) || (FileTypes.Sws == parentMainWindow.saveFileType) || (workingArea.Width > currentPageData.PageSize.Width || workingArea.Height > currentPageData.PageSize.Height))
             {
                 OneHundredPercentageDisplay();
             }

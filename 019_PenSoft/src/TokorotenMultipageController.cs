@@ -67,7 +67,7 @@ namespace PenSoft
                 // A missing path, a plain file, an image or a PDF starts from a new note, which
                 // the first board then fills from the path; any other file type is opened as a
                 // note.
-                if (string.IsNullOrEmpty(CommandLineFilePath) || fileType == FileTypes.PlainFile || fileType == FileTypes.Jpeg || fileType == FileTypes.Bmp || fileType == FileTypes.Pdf)
+                if (string.IsNullOrEmpty(CommandLineFilePath) || fileType == FileTypes.Png || fileType == FileTypes.Jpeg || fileType == FileTypes.Bmp || fileType == FileTypes.Pdf)
                 {
                     // create note if file name is empty or Image file or PDF file
                     CreateNote();
@@ -101,7 +101,7 @@ namespace PenSoft
                         }
                         else
                         {
-                            if (fileType == FileTypes.SimpleNoteFile)
+                            if (fileType == FileTypes.Swsx)
                             {
 
                                 window = CreateTokorotenWindow(CommandLineFilePath, openType, fileType, i);
@@ -140,7 +140,7 @@ namespace PenSoft
 
         protected void OpenNote(string fileName, FileTypes fileType, OpenTypes openType) //te:683 moved to a function for simplicity
         {
-            if (fileType != FileTypes.Jpeg && fileType != FileTypes.PlainFile &&
+            if (fileType != FileTypes.Jpeg && fileType != FileTypes.Png &&
                 fileType != FileTypes.Bmp && fileType != FileTypes.Pdf)
             {
                 // Any error that escapes the inner handlers ends the application; the inner
@@ -265,7 +265,7 @@ namespace PenSoft
                 pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, image, FileTypes.Jpeg);
             }
 
-            var noteData = new NoteData(string.Empty, 1, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, FileTypes.SimpleNoteFile, string.Empty);
+            var noteData = new NoteData(string.Empty, 1, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, FileTypes.Swsx, string.Empty);
 
             var noOfTouchScreens = allScreens.Where(p => p.IsTouchScreen).Count();
             // One page for each board that Start will create: the touch screen count, capped at

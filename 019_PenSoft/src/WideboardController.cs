@@ -36,7 +36,7 @@ namespace PenSoft
                 TokorotenBackUpNote = GetBackupNoteForTokoroten();
                 // Imported documents and images start from a new note; the file path is instead
                 // handed to the window below so its content is loaded into that note.
-                if (string.IsNullOrEmpty(CommandLineFilePath) || fileType == FileTypes.WordFile || fileType == FileTypes.Pdf || fileType == FileTypes.XPSFile || fileType == FileTypes.Image)
+                if (string.IsNullOrEmpty(CommandLineFilePath) || fileType == FileTypes.Pdf || (fileType == FileTypes.Bmp || fileType == FileTypes.Jpeg || fileType == FileTypes.Png || fileType == FileTypes.Tiff))
                 {
                     CreateNote();
                 }
@@ -49,7 +49,7 @@ namespace PenSoft
 
                 // Native note files were already opened above, so the window gets an empty path
                 // for them; imported types get the real path.
-                if (fileType != FileTypes.Image && fileType != FileTypes.Pdf && fileType != FileTypes.WordFile && fileType != FileTypes.XPSFile)
+                if (fileType != FileTypes.Pdf && !(fileType == FileTypes.Bmp || fileType == FileTypes.Jpeg || fileType == FileTypes.Png || fileType == FileTypes.Tiff))
                 {
                     wideboardWindow = CreateWideBoardWindow(string.Empty, openType, fileType);
                 }

@@ -112,7 +112,7 @@ namespace PenSoft
                 {
                     // Only note formats put the file name in the title; an image that is opened
                     // becomes a new blank sheet, so it keeps the plain application title.
-                    if (fileType == FileTypes.Annotation || fileType == FileTypes.Swso)
+                    if (fileType == FileTypes.Swsx || fileType == FileTypes.Swso)
                     {
                         Title = System.IO.Path.GetFileNameWithoutExtension(fileName) + " - " + Title;
                     }
@@ -461,7 +461,7 @@ namespace PenSoft
                     // CreateWhiteBoard stop working with this window.
                     AbruptlyClosed = true;
                     Close();
-                    CreateWhiteBoard(false, string.Empty, FileTypes.Annotation, OpenTypes.Normal);
+                    CreateWhiteBoard(false, string.Empty, FileTypes.Swsx, OpenTypes.Normal);
                     return;
                 }
                 catch (Exception)
@@ -554,7 +554,7 @@ namespace PenSoft
             }
             else
             {
-                fileType = FileTypes.Annotation;
+                fileType = FileTypes.Swsx;
                 System.Windows.Media.Color color = App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground;
                 background = new BackgroundSettingWhite(color);
             }
@@ -899,7 +899,7 @@ namespace PenSoft
             // A file type of -1 or None is treated as an annotation.
             if ((int)fileType == -1 || fileType == FileTypes.Unknown)
             {
-                fileType = FileTypes.Annotation;
+                fileType = FileTypes.Swsx;
             }
 
             WideboardController wbController = new WideboardController();
@@ -982,7 +982,7 @@ namespace PenSoft
                 potentialMediator.fileTypeToOpen = fileType;
                 if (-1 == (int)potentialMediator.fileTypeToOpen || potentialMediator.fileTypeToOpen == FileTypes.Unknown)
                 {
-                    potentialMediator.fileTypeToOpen = FileTypes.Annotation;
+                    potentialMediator.fileTypeToOpen = FileTypes.Swsx;
                 }
 
                 potentialMediator.createNewWindow = true;
