@@ -295,7 +295,7 @@ namespace PenSoft
                         SetOperationalMode(SquareMenuMode.Magnifier, 0);
                         // The area eraser is turned off while the magnifier is showing and turned
                         // back on when it is hidden.
-                        drawingCanvas.SetIsAreaEraserEnabled(enable: false);
+                        drawingCanvas.SetIsAreaEraserEnabled(false);
                         SetMagnifierBackground();
                         MagnifierBrush.Visual = multitouchCanvas;
                         Squaremenu squaremenu = RetrieveSquareMenu(((App)Application.Current).MOUSE_ID);
@@ -329,7 +329,7 @@ namespace PenSoft
                         squaremenu2.squareMenuControl.SetSquareMenuCurrentMode(squaremenu2.squareMenuControl.Mode);
                     }
                     MagnifierPanel.Visibility = Visibility.Collapsed;
-                    drawingCanvas.SetIsAreaEraserEnabled(enable: true);
+                    drawingCanvas.SetIsAreaEraserEnabled(true);
                     MagnifierBrush.Visual = null;
                 }
             }
@@ -392,7 +392,7 @@ namespace PenSoft
                             {
                                 foreach (PageId item2 in selectedSheets)
                                 {
-                                    objectCanvas.ClosePage(isSheetPropertyChange: true);
+                                    objectCanvas.ClosePage(true);
                                     currentPageId = item2;
                                     objectCanvas.OpenPage(currentPageId);
                                     objectCanvas.SetBackgroundImage(null, FitTypes.Center);
@@ -584,7 +584,7 @@ namespace PenSoft
                 {
                     break;
                 }
-                objectCanvas.ClosePage(isSheetPropertyChange: true);
+                objectCanvas.ClosePage(true);
                 currentPageId = item;
                 objectCanvas.OpenPage(currentPageId);
                 // The offset is negated when it is passed as the page origin. The sticky note
@@ -593,7 +593,7 @@ namespace PenSoft
                 PSNoteManager.UpdateThumbnail(noteController.GetPageThumbnail(item, pageThumbnailSize), objectCanvas.GetPageIndex());
                 // The page is closed and opened again after resizing. This reloads it at its new
                 // size before the canvas size is reset.
-                objectCanvas.ClosePage(isSheetPropertyChange: true);
+                objectCanvas.ClosePage(true);
                 objectCanvas.OpenPage(currentPageId);
                 ResetCanvasSize();
                 multitouchCanvas.RescaleCanvasVisaully();
@@ -604,7 +604,7 @@ namespace PenSoft
         {
             foreach (PageId selectedSheet in selectedSheets)
             {
-                objectCanvas.ClosePage(isSheetPropertyChange: true);
+                objectCanvas.ClosePage(true);
                 currentPageId = selectedSheet;
                 objectCanvas.OpenPage(currentPageId);
                 if (!UpdateSheetBackgroundImage(sheetPropEventArgs, sheetpropertySubMenuControl, currentPageId))
@@ -620,7 +620,7 @@ namespace PenSoft
         {
             foreach (PageId selectedSheet in selectedSheets)
             {
-                objectCanvas.ClosePage(isSheetPropertyChange: true);
+                objectCanvas.ClosePage(true);
                 currentPageId = selectedSheet;
                 objectCanvas.OpenPage(currentPageId);
                 objectCanvas.SetWhiteBoard(white);
@@ -632,7 +632,7 @@ namespace PenSoft
         {
             foreach (PageId selectedSheet in selectedSheets)
             {
-                objectCanvas.ClosePage(isSheetPropertyChange: true);
+                objectCanvas.ClosePage(true);
                 currentPageId = selectedSheet;
                 objectCanvas.OpenPage(currentPageId);
                 objectCanvas.SetBackgroundColor(sheetPropEventArgs.BackgroundSelectedColor);
