@@ -248,7 +248,7 @@ namespace PenSoft
             SheetPropertyEventArgs sheetPropEventArgs = new SheetPropertyEventArgs();
             Globals.GetSheetSize();
 
-            Rect mcManiWindowCurrentMonitorWorkSize = Globals.GetCurrentMonitorWorkSize(this);
+            Rect mcManiWindowCurrentMonitorWorkSize = Globals.GetCurrentMonitorWorkArea(this);
 
             //Rect obtained with the top-left offset 
             Rect dcRect = multitouchCanvas.GetDraiwngcanvasPosition();
