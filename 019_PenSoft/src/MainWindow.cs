@@ -625,7 +625,7 @@ namespace PenSoft
                         bool isShowGridline = App.DefaultSettings.PensoftAppSettings.ShowGridLines;
                         BackgroundSettingWhite whiteSetting = new BackgroundSettingWhite(color);
                     }
-                    pages = noteController.GetSortedPages();
+                    pages = noteController.GetSortedPages(SortTypes.Ascending);
                     OpenPage();
 
                     if (!string.IsNullOrEmpty(fileName))
@@ -661,7 +661,7 @@ namespace PenSoft
 
         internal void PageSetup(int PageToOpen = 0)
         {
-            pages = noteController.GetSortedPages();
+            pages = noteController.GetSortedPages(SortTypes.Ascending);
             // Only a page number inside the sorted list is opened. Otherwise the call falls back
             // to an empty page.
             if (pages != null && pages.Count > 0 && PageToOpen >= 0 && pages.Count > PageToOpen)
@@ -802,7 +802,7 @@ namespace PenSoft
                 //Get current tokoroten instance number.
                 int currentwindowNumber = TokorotenMultipageController.tokorotenViews.Values.ToList().IndexOf(this);
 
-                this.pages = this.noteController.GetSortedPages();
+                this.pages = this.noteController.GetSortedPages(SortTypes.Ascending);
                 if (this.pages == null)
                 {
                     return;
@@ -956,7 +956,7 @@ namespace PenSoft
         internal void DeletePageTokoroten(List<int> pageIndexes)
         {
             var deletePages = new Collection<PageId>();
-            var pageIds = noteController.GetSortedPages();
+            var pageIds = noteController.GetSortedPages(SortTypes.Ascending);
             foreach (var index in pageIndexes)
             {
                 if (pageIds != null)
@@ -1005,7 +1005,7 @@ namespace PenSoft
                         this.stickyNoteController.DeleteStickyNotesOnPage(page);
                         this.bookMarkController.DeleteBookMark(page);
                     }
-                    noteController.DeletePage(noteController.GetSortedPages());
+                    noteController.DeletePage(noteController.GetSortedPages(SortTypes.Ascending));
                     this.PSNoteManager.PageThumbnailsControl.ThumbnailListData.Clear();
 
                     // The request queue has to drain before the replacement page is added, so the
@@ -1031,7 +1031,7 @@ namespace PenSoft
                         this.PSNoteManager.RemoveThumbnail(noteController.GetPageData(page).PageIndex);
                         noteController.DeletePage(page);
                     }
-                    pageIds = noteController.GetSortedPages();
+                    pageIds = noteController.GetSortedPages(SortTypes.Ascending);
 
                     this.CloseallPages();
                     // Pages left after deletion are indexed from 0, but the saved canvas index is
