@@ -395,13 +395,13 @@ namespace PenSoft
                                     objectCanvas.ClosePage(true);
                                     currentPageId = item2;
                                     objectCanvas.OpenPage(currentPageId);
-                                    objectCanvas.SetBackgroundImage(null, FitTypes.Center);
+                                    objectCanvas.SetBackgroundImage(null, Sharp.RenbeTix.SHPenData.Types.FitTypes.Center);
                                     PSNoteManager.UpdateThumbnail(noteController.GetPageThumbnail(item2, pageThumbnailSize), objectCanvas.GetPageIndex());
                                 }
                             }
                             else
                             {
-                                objectCanvas.SetBackgroundImage(null, FitTypes.Center);
+                                objectCanvas.SetBackgroundImage(null, Sharp.RenbeTix.SHPenData.Types.FitTypes.Center);
                                 PSNoteManager.UpdateThumbnail(noteController.GetPageThumbnail(currentPageId, pageThumbnailSize), objectCanvas.GetPageIndex());
                             }
                             squaremenu.squareMenuControl.ZoomOut();

@@ -55,7 +55,7 @@ namespace PenSoft
             // objectIds stays null.
             switch (SHPenController.GetInstance().GetClipboardDataType())
             {
-                case Types.ClipboardDataTypes.Text:
+                case ClipboardDataTypes.Text:
                     if (Clipboard.GetDataObject().GetDataPresent(DataFormats.Text))
                     {
                         // Text pastes use the square menu's current font settings, or defaults
@@ -133,7 +133,7 @@ namespace PenSoft
                     }
                     break;
 
-                case Types.ClipboardDataTypes.Image:
+                case ClipboardDataTypes.Image:
                     if (Clipboard.GetDataObject().GetDataPresent(DataFormats.Bitmap))
                     {
                         // Checked before decoding so that at the image limit the clipboard bitmap
@@ -196,7 +196,7 @@ namespace PenSoft
                         }
                     }
                     break;
-                case Types.ClipboardDataTypes.Object:
+                case ClipboardDataTypes.Object:
                     {
                         try
                         {
@@ -226,7 +226,7 @@ namespace PenSoft
             {
                 // A text object whose details cannot be read back is removed again, so no
                 // half-built text is left on the page.
-                if (SHPenController.GetInstance().GetClipboardDataType() == Types.ClipboardDataTypes.Text)
+                if (SHPenController.GetInstance().GetClipboardDataType() == ClipboardDataTypes.Text)
                 {
                     objectCanvas.RemoveObject(new Collection<ObjectId> { objectId });
                     Globals.ShowPensoftMessage(PenSoft.Properties.Resources.TextPasteErrorMsg, MessageBoxButton.OK, MessageBoxImage.Error);

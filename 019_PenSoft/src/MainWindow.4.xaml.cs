@@ -524,12 +524,12 @@ namespace PenSoft
                             imageStream.Close();
                             imageStream.Dispose();
                         }
-                        pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, img, Types.FileTypes.Jpeg);
+                        pageData.Background = new BackgroundSettingWhite(App.DefaultSettings.PensoftAppSettings.SheetSettings.DefaultBackground, App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, img, Sharp.RenbeTix.SHPenData.Types.FileTypes.Jpeg);
                     }
                     // The new page is appended at position count + 1, e.g. a note with 4 pages
                     // gets the new page at position 5.
                     pageId = noteController.AddPage(pageData, noteController.GetPageCount() + 1);
-                    Collection<PageId> sortedPages = noteController.GetSortedPages(Types.SortTypes.Ascending);
+                    Collection<PageId> sortedPages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
                     if (null != sortedPages)
                     {
                         // IndexOf is used to look the new page up in the ascending list; if pageId

@@ -659,7 +659,7 @@ namespace PenSoft
             }
             saveFileType = fileType;
             InitMaxWhiteBoards();
-            noteController = EvraRenController.GetInstance().CreateNoteController();
+            noteController = SHPenController.GetInstance().CreateNoteController();
             InitializeStickyNoteInterface();
             InitializeNoteManager(isTransparent, fileName, saveFileType, openType);
             // If note loading ended with the window closed abruptly, the rest of the setup is
