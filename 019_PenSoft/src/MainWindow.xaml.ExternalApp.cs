@@ -828,7 +828,7 @@ namespace PenSoft
                 }
                 this.EngaugeStylus();
 
-                string penListImage = FileUtility.CombinePath(Globals.IconImageBasePath, FiguretypeImage);
+                string penListImage = Globals.IconImageBasePath + "PentypeFigure.png";
                 penSubmenuControl.CurrentPenAttributes.IgnorePressure = squareMenu.squaremenuProperties.PenAttributes.IgnorePressure;
                 base.SetCursor(penSubmenuControl.SubmenuCursor, null);
                 penSubmenuControl.SetPenPropertiesFromExternalApp(PenPropertyEventArgs.PenType.Figure);
@@ -845,7 +845,7 @@ namespace PenSoft
             }
             catch (Exception e)
             {
-                LogManager.Instance.InsertToLog(e);
+                App.TraceLog.Trace(e.ToString());
             }
         }
     }
