@@ -84,7 +84,7 @@ namespace PenSoft
     
         public static string GetTitle()
         {
-            return Resources.Open;
+            return Properties.Resources.Open;
         }
 
         public static BitmapImage GetImagePath()
@@ -133,7 +133,7 @@ namespace PenSoft
         {
             this.InitializeComponent();
             this.InitDialog();
-            DisplayTitle = Resources.Open;
+            DisplayTitle = Properties.Resources.Open;
 
             IconImage = new BitmapImage(new System.Uri(@Globals.IconImageBasePath + ("Folder.png"), System.UriKind.RelativeOrAbsolute));
             SubmenuSquareMenuMode = SquareMenuMode.FolderMode;
@@ -165,21 +165,21 @@ namespace PenSoft
                 ImagePath = "../SubmenuControls/Resources/Icons/CreateNew.png",
                 OpenFileType = FileTypeToOpen.Office,
                 OpenControlType = OpenControlType.CreateNew,
-                Text = Resources.CreateNew
+                Text = Properties.Resources.CreateNew
             });
             this.OpenTypeItemsList.Add(new FolderOpenTypeButton()
             {
                 ImagePath = "../SubmenuControls/Resources/Icons/OpenNew.png",
                 OpenFileType = FileTypeToOpen.SWS,
                 OpenControlType = OpenControlType.OpenNewly,
-                Text = Resources.Opennewly
+                Text = Properties.Resources.Opennewly
             });
             this.OpenTypeItemsList.Add(new FolderOpenTypeButton()
             {
                 ImagePath = "../SubmenuControls/Resources/Icons/OpenAdd CUD.png",
                 OpenFileType = FileTypeToOpen.SWSX,
                 OpenControlType = OpenControlType.Merge,
-                Text = Resources.Merge
+                Text = Properties.Resources.Merge
             });
 
             foreach (var item in InitCustomOpenItems())
