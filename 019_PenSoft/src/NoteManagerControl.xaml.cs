@@ -117,11 +117,6 @@ namespace PenSoft
 
         public void HideNoteManager()
         {
-            // While the sheet list is open the bar stays, or the list would lose its buttons.
-            if (IsSheetListOpen)
-            {
-                return;
-            }
             RunStoryboard("HideNoteManager");
         }
 
