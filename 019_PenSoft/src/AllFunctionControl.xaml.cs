@@ -319,16 +319,16 @@ namespace PenSoft
                 });
             }
 
-            // The sticky-note icon shows the license state: locked for Expirated or Lock, a trial
-            // icon for Trail, the normal one otherwise.
+            // The sticky-note icon shows the license state: locked for an expired trial or the basic
+            // licence, a trial icon for a trial, the normal one otherwise.
             String stickynoteIconPath = "Resources\\Icons\\stickynote.png";
             switch (((App)Application.Current).licenseContoller.GetLicenseType())
             {
-                case EnumLicenseType.Expirated:
-                case EnumLicenseType.Lock:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialExpired:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Basic:
                     stickynoteIconPath = "Resources\\Icons\\stickynote_locked.png";
                     break;
-                case EnumLicenseType.Trail:
+                case LicenseRegistration.LicenseContoller.EnumLicenseType.Trial:
                     stickynoteIconPath = "Resources\\Icons\\stickynote_trail.png";
                     break;
                 default:

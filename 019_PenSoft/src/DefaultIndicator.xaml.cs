@@ -110,7 +110,7 @@ namespace PenSoft
                 parentWindow.PSNoteManager.ShowNoteManager();
                 // This handler reads the menu style through getMenuStyle(true), while the stylus
                 // handler reads the MenuStyle property.
-                if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == (int)MenuStyleType.Classic)
+                if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                 {
                     parentWindow.PSClassicMenuControl.ShowClassicMenu(true);
                 }
@@ -135,7 +135,7 @@ namespace PenSoft
                     t.squareMenuControl.ZoomIn(0);
                 }
                 parentWindow.PSNoteManager.ShowNoteManager();
-                if (App.DefaultSettings.PensoftAppSettings.MenuStyle == MenuStyleType.Classic)
+                if (App.DefaultSettings.PensoftAppSettings.MenuStyle == MenuStyle.ClassicMenu)
                 {
                     parentWindow.PSClassicMenuControl.ShowClassicMenu(true);
                 }

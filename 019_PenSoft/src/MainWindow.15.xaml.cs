@@ -145,14 +145,14 @@ namespace PenSoft
                 // other cloud branches.
                 switch (savePropertyEventArgs.CustomFileDialogResult.result.Storage)
                 {
-                    case DialogResult.StorageType.OnlineStorage:
+                    case Sharp.CustomDialog.DialogResult.StorageType.OnlineStorage:
                         if (!ProgressSaveToDataCabinateOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         break;
 
-                    case DialogResult.StorageType.GoogleStorage:
+                    case Sharp.CustomDialog.DialogResult.StorageType.GoogleStorage:
                         if (!ProgressSaveToGoogleDriveOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);
@@ -160,14 +160,14 @@ namespace PenSoft
                         Globals.DisplaySaveResult(Window.GetWindow(this));
                         break;
 
-                    case DialogResult.StorageType.OneDriveStorage:
+                    case Sharp.CustomDialog.DialogResult.StorageType.OneDriveStorage:
                         if (!ProgressSaveToOneDriveOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);
                         }
                         Globals.DisplaySaveResult(Window.GetWindow(this));
                         break;
-                    case DialogResult.StorageType.SharePointStorage:
+                    case Sharp.CustomDialog.DialogResult.StorageType.SharePointStorage:
                         if (!ProgressSaveToSharePointOnline(savePropertyEventArgs, fileType, pagelist, transperentBoardBackground, IsDisplayResultMsg))
                         {
                             throw new SHPenException(SHPenException.Errors.FileAccess);
@@ -832,7 +832,7 @@ namespace PenSoft
 
             // When the classic menu is docked on the left, the paste point is moved past it so the
             // image does not land under the menu.
-            if (MisaZo.PensoftMenuAlignment.Left == App.DefaultSettings.PensoftAppSettings.MenuStyle && System.Windows.HorizontalAlignment.Left == PSClassicMenuControl.HorizontalAlignment)
+            if (MenuStyle.ClassicMenu == App.DefaultSettings.PensoftAppSettings.MenuStyle && System.Windows.HorizontalAlignment.Left == PSClassicMenuControl.HorizontalAlignment)
                 pastePoint.X = PSClassicMenuControl.ActualWidth + offsetPoint;
             else
                 pastePoint.X = offsetPoint;

@@ -270,7 +270,7 @@ namespace PenSoft
 
         private void DrawingCanvas_Loaded(object sender, RoutedEventArgs e)
         {
-            if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == ConfigSettings.OperationMode.BigPad2 &&
+            if (App.DefaultSettings.PensoftAppSettings.ActivePenMode is UseActivePen.UseActivePenA or UseActivePen.UseActivePenB &&
                 App.IsBigPad2Connected)
             {
                 IsBigPad2PenOn = true;
@@ -278,7 +278,7 @@ namespace PenSoft
 
             // This sets the BigPad1 pen flag when BigPad2 is the active mode and a BigPad1 is
             // connected.
-            if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == ConfigSettings.OperationMode.BigPad2 &&
+            if (App.DefaultSettings.PensoftAppSettings.ActivePenMode is UseActivePen.UseActivePenA or UseActivePen.UseActivePenB &&
                 App.IsBigPad1Connected)
             {
                 IsBigPad1PenOn = true;
@@ -288,7 +288,7 @@ namespace PenSoft
 
             // More than one square menu is allowed only when BigPad2 is the active mode and a
             // BigPad2 is connected.
-            if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == ConfigSettings.OperationMode.BigPad2
+            if (App.DefaultSettings.PensoftAppSettings.ActivePenMode is UseActivePen.UseActivePenA or UseActivePen.UseActivePenB
                 && App.IsBigPad2Connected)
             {
                 ((App)(App.Current)).OnlyOneSquareMenu = false;

@@ -279,7 +279,7 @@ namespace PenSoft
 			App.TraceLog.TraceFunc("MainWindow:PreviewMouseDown", "Position=", pointerPosition, ", SqMode=", squareMenu.squareMenuControl.Mode);
 
 			// If in view mode, drawing control is retuned, if no finger selection is on 
-			if (PenModeType.PenMode == App.DefaultSettings.PensoftAppSettings.ActivePenMode && !IsSelectWithFinger())
+			if (UseActivePen.UseTouchPen == App.DefaultSettings.PensoftAppSettings.ActivePenMode && !IsSelectWithFinger())
 			{
 				if (IsMouseEnabledForViewMode(squareMenu, e))
 				{
@@ -409,7 +409,7 @@ namespace PenSoft
 			}
 
 			// If in view mode, drawing control is retuned, if no finger selection is on 
-			if (PenModeType.PenMode == App.DefaultSettings.PensoftAppSettings.ActivePenMode && !IsSelectWithFinger())
+			if (UseActivePen.UseTouchPen == App.DefaultSettings.PensoftAppSettings.ActivePenMode && !IsSelectWithFinger())
 			{
 				if (IsMouseEnabledForViewMode(squareMenu, e))
 				{
@@ -634,7 +634,7 @@ namespace PenSoft
 			App.TraceLog.TraceFunc("MainWindow:PreviewMouseUp", "Position=", (object)pointerPosition, ", SqMode=", (object)squareMenu.squareMenuControl.Mode);
 
 			// If in view mode, drawing control is retuned, if no finger selection is on 
-			if (null != App.DefaultSettings && PenModeType.PenMode == App.DefaultSettings.PensoftAppSettings.ActivePenMode && !IsSelectWithFinger())
+			if (null != App.DefaultSettings && UseActivePen.UseTouchPen == App.DefaultSettings.PensoftAppSettings.ActivePenMode && !IsSelectWithFinger())
 			{
 				if (IsMouseEnabledForViewMode(squareMenu, e))
 				{

@@ -270,7 +270,7 @@ namespace PenSoft
             {
                 return;
             }
-            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == SettingsMode.PreviousSelect && PSClassicMenuControl.currentSelected != null)
+            if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu && PSClassicMenuControl.currentSelected != null)
             {
                 Squaremenu squablockselectionmodemenu = RetrieveSquareMenu(((SubMenuBase)PSClassicMenuControl.currentSelected.ClassicSubmenuCtrl).Id);
                 if (PSClassicMenuControl.IsLargeMode())

@@ -711,7 +711,7 @@ namespace PenSoft
         {
             // The menu style decides the type: classic menu uses the shared classic submenu
             // dictionary, and any other style uses the square menu's button assignments.
-            if ((int)settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true) == (int)AppearanceSettings.ClassicMenu)
+            if ((int)settingsForCurrentWindow.PensoftAppSettings.getMenuStyle(true) == (int)MenuStyle.ClassicMenu)
             {
                 IDictionary<int, ISMSubmenuControl> submenuList = PSClassicMenuControl.getSubmenuDictionary();
 

@@ -289,7 +289,7 @@ namespace PenSoft
                 InputRenderer.IsBigPad1PenDrawing == 1 ||
                 !UICanvas.Children.Contains(defaultIndicator))
             {
-                if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == ActivePenMode.SquareMenu)
+                if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == UseActivePen.UseTouchPen)
                 {
                     if (defaultIndicator == null)
                     {

@@ -75,7 +75,7 @@ namespace PenSoft
         }
 
         // In ModeB the output control comes from the pen API by pen ID, not by stylus ID.
-        if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == ActivePenMode.ModeB && (IsBigPad2PenOn || ((App)Application.Current).isDigitizerMode) &&
+        if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == UseActivePen.UseActivePenB && (IsBigPad2PenOn || ((App)Application.Current).isDigitizerMode) &&
             !drawingCanvas.IsDigitizerPen)
         {
            deviceId = GetPenID(e);

@@ -98,9 +98,8 @@ namespace PenSoft
                     IsCalledFromActivatedEvent = true;
                     DispatcherTimer timer = null;
                     // The capture runs on a timer so the desktop behind the overlay is grabbed
-                    // after a wait; the wait is BackGroundCaptureWait read as ticks, so 10,000,000
-                    // means one second.
-                    timer = new DispatcherTimer(TimeSpan.FromTicks(App.DefaultSettings.PensoftAppSettings.BackGroundCaptureWait), DispatcherPriority.Normal, (x, y) =>
+                    // after a wait of BackGroundCaptureWait milliseconds (300 by default).
+                    timer = new DispatcherTimer(TimeSpan.FromMilliseconds(App.DefaultSettings.PensoftAppSettings.BackGroundCaptureWait), DispatcherPriority.Normal, (x, y) =>
                     {
                         // The timer is stopped first so the capture runs a single time per
                         // activation, not on every interval.

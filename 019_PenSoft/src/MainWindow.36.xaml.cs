@@ -291,7 +291,7 @@ namespace PenSoft
                 // 11, whatever id the caller passed, so every touch menu shares one sticky note
                 // colour slot. The closing branch below also looks up the menu by this replaced
                 // id.
-                squareMenuId = ((App)App.Current).isDigitizerMode && ((App)App.Current).postApplySettings.TouchPenMode == TouchPenModeType.Touch ? 11 : squareMenuId;
+                squareMenuId = ((App)App.Current).isDigitizerMode && ((App)App.Current).postApplySettings.TouchPenMode == UseActivePen.UseTouchPen ? 11 : squareMenuId;
                 // The below is the code to set the Stiky Note default color
                 stickyNoteController.SetStickynoteColor(squareMenuId, stickyNoteColorItem);
                 ((App)App.Current).squareMenuList.ToList().ForEach(p => { if (0 < p.Key && MenuStyle.SquareMenu != App.DefaultSettings.PensoftAppSettings.getMenuStyle(true)) { stickyNoteController.SetStickynoteColor(p.Key, stickyNoteColorItem); } });

@@ -40,7 +40,7 @@ namespace PenSoft
         {
             // In case of 4K panel having digitizer disabled and Big Pad to Pen & 4k settings enabled, squaremenu is behaving similar to multi-sheet open in tokoroten
             // and ids are displaying incorrectly. Hence added below workaround.
-            int stickyNoteId = (App.Current as App).postApplySettings.TouchPenMode == PensoftApplicationSettings.AppliedSettings.Settings.TouchPenMode.Pen_mode &&
+            int stickyNoteId = (App.Current as App).postApplySettings.TouchPenMode == UseActivePen.UseTouchPen &&
                 (Application.Current as App).isDigitizerMode ? (int)Squaremenu.SquareMenuButton.StickyNoteButton : squareMenuid;
 
             StickyNoteSubMenuControl _subMenuControlSticky = new StickyNoteSubMenuControl();

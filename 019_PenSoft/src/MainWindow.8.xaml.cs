@@ -100,7 +100,7 @@ namespace PenSoft
                     // pen device ID instead of the menu's own device ID, so any input source
                     // writes on it.
                     deviceId = ((App)Application.Current).isDigitizerMode &&
-                            CommandServices.TouchPenMode.Single == ((App)Application.Current).postApplySettings.TouchPenMode ?
+                            UseActivePen.UseTouchPen == ((App)Application.Current).postApplySettings.TouchPenMode ?
                             (int)SDKCanvas.CursorType.SQM_DEVICEID_PEN : squareMenu.squareMenuControl.DeviceId;
 
                     ObservableCollection<StickyNoteView> stickyNoteViews = stickyNoteController.CreateStickyNote(currentPageId, position, deviceId, App.DefaultSettings.PensoftAppSettings.StickyNoteColorValue);
@@ -152,7 +152,7 @@ namespace PenSoft
 
             // In single touch-pen mode the given menu's own selection must also be a pen submenu,
             // since a single device shares one mode.
-            if ((((App)Application.Current).postApplySettings.TouchPenMode == CommandServices.TouchPenMode.Single) &&
+            if ((((App)Application.Current).postApplySettings.TouchPenMode == UseActivePen.UseTouchPen) &&
                 !(squareMenu.squareMenuControl.SelectedPenSubmenuControl is PenSubmenuControl))
             {
                 squareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[(int)SubmenuType.Pen];
@@ -175,7 +175,7 @@ namespace PenSoft
             if (((App)Application.Current).isDigitizerMode)
             {
                 deviceid = (((App)Application.Current).postApplySettings.TouchPenMode) ==
-                            CommandServices.TouchPenMode.Single ? (int)SDKCanvas.CursorType.SQM_DEVICEID_PEN : deviceid;
+                            UseActivePen.UseTouchPen ? (int)SDKCanvas.CursorType.SQM_DEVICEID_PEN : deviceid;
                 SetModeToDrawingCanvas(squareMenu, deviceid);
             }
             else

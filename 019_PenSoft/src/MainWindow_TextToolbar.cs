@@ -205,7 +205,7 @@ namespace PenSoft
             {
                 if (MainTab.currentSettings.PensoftAppSettings.SelectWithFinger)
                 {
-                    if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == ActiveRegion.PenMode)
+                    if (App.DefaultSettings.PensoftAppSettings.ActivePenMode == UseActivePen.UseTouchPen)
                     {
                         selectWithFinger = true;
                     }

@@ -776,7 +776,7 @@ namespace PenSoft
 
                     if (tokorotenWin.IsActive && (Visibility.Collapsed == tokorotenWin.DummyPageCanvas.Visibility))
                     {
-                        if ((MenuStyleTypes.Classic == App.DefaultSettings.PensoftAppSettings.MenuStyle))
+                        if ((MenuStyle.ClassicMenu == App.DefaultSettings.PensoftAppSettings.MenuStyle))
                         {
                             tokorotenWin.ClassicMenuNavigationButton.Visibility = Visibility.Visible;
                         }
