@@ -678,10 +678,15 @@ using System.Windows.Interop;
             MagnifierPanel.HorizontalAlignment = HorizontalAlignment.Left;
             MagnifierPanel.VerticalAlignment = VerticalAlignment.Top;
             magnifierScale = new System.Windows.Media.ScaleTransform();
+            // The lens shows the part of the page the code sets as Viewbox (in page units) once
+            // the magnifier sets the page canvas as its visual.
             MagnifierBrush = new System.Windows.Media.VisualBrush();
-            MagnifierBrush.Visual = multitouchCanvas;
+            MagnifierBrush.ViewboxUnits = BrushMappingMode.Absolute;
             MagnifierBrush.Transform = magnifierScale;
             MagnifierRectangle = new System.Windows.Shapes.Rectangle();
+            MagnifierRectangle.Width = 200;
+            MagnifierRectangle.Height = 200;
+            MagnifierRectangle.Stroke = Brushes.Gray;
             MagnifierRectangle.Fill = MagnifierBrush;
             MagnifierPanel.Children.Add(MagnifierRectangle);
             SubGrid.Children.Add(MagnifierPanel);
