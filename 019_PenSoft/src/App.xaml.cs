@@ -722,7 +722,7 @@ namespace PenSoft
 
                 // Notes still in the temporary database are boards from an earlier session that
                 // were never saved.
-                BackUpNotes = core.GetSortedNotes(NoteSortTypes.ByUpdatedDate);
+                BackUpNotes = core.GetSortedNotes(NoteSortTypes.UpdateDateAscending);
 
                 #endregion
 
@@ -887,7 +887,7 @@ namespace PenSoft
                         }
 
                         oldNote.IsEdited();
-                        Collection<PageId> pages = oldNote.GetSortedPages(SortTypes.ByUpdatedDate);
+                        Collection<PageId> pages = oldNote.GetSortedPages(SortTypes.Ascending);
                         Collection<PageId> nonemptypages = new Collection<PageId>();
 
                         foreach (PageId page in pages)

@@ -26,7 +26,7 @@ namespace PenSoft
         public string BackgroundFileLocation;
         private string windowState = string.Empty;
         public FileTypes inputFileType = FileTypes.Unknown;
-        private OpenTypes openTypes = OpenTypes.NotAssigned;
+        private OpenTypes openTypes = OpenTypes.None;
         /// <summary>
         /// Starts from the last saved window position; -displayx and -displayy replace one
         /// coordinate each.
@@ -478,44 +478,44 @@ namespace PenSoft
                 switch (extn)
                 {
                     case ".swsx":
-                        inputFileType = FileTypes.Swsx; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Swsx; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
 
                     case ".sws":
-                        inputFileType = FileTypes.Sws; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Sws; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
 
                     case ".swso":
-                        inputFileType = FileTypes.Swso; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Swso; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
 
                     case ".jpg":
                     case ".jpeg":
-                        inputFileType = FileTypes.Jpeg; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Jpeg; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
 
                     case ".tif":
                     case ".tiff":
-                        inputFileType = FileTypes.Tiff; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Tiff; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
 
                     case ".bmp":
-                        inputFileType = FileTypes.Bmp; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Bmp; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
 
                     case ".png":
-                        inputFileType = FileTypes.Png; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Png; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
 
                     case ".pdf":
-                        inputFileType = FileTypes.Pdf; openTypes = OpenTypes.OpenDocument;
+                        inputFileType = FileTypes.Pdf; openTypes = OpenTypes.Open;
                         supportedfileFormat = true;
                         break;
                 }
