@@ -628,6 +628,19 @@ using System.Windows.Interop;
             SubGrid.SizeChanged += new SizeChangedEventHandler(SubGrid_SizeChanged);
             RootGrid.Children.Add(SubGrid);
 
+            // The expansion buttons lie under the page canvas, beside the sheet; their names are
+            // their tags (see MwSheetExpansionBtn_Loaded and UpdateMwSheetExpansionBtnPosition).
+            sheetExpansionBtnCanvas = new System.Windows.Controls.Canvas();
+            MwinTopBtn = CreateSheetExpansionButton("MwinTopBtn");
+            MwinBottomBtn = CreateSheetExpansionButton("MwinBottomBtn");
+            MwinRightBtn = CreateSheetExpansionButton("MwinRightBtn");
+            MwinLeftBtn = CreateSheetExpansionButton("MwinLeftBtn");
+            sheetExpansionBtnCanvas.Children.Add(MwinTopBtn);
+            sheetExpansionBtnCanvas.Children.Add(MwinBottomBtn);
+            sheetExpansionBtnCanvas.Children.Add(MwinRightBtn);
+            sheetExpansionBtnCanvas.Children.Add(MwinLeftBtn);
+            SubGrid.Children.Add(sheetExpansionBtnCanvas);
+
             multitouchCanvas = new MultiTouchCanvas();
             drawingCanvas = new SDKCanvas();
             drawingCanvas.Loaded += new RoutedEventHandler(DrawingCanvas_Loaded);
@@ -659,19 +672,6 @@ using System.Windows.Interop;
             drawingCanvas.ContextMenu = canvasContextMenu;
             multitouchCanvas.Children.Add(drawingCanvas);
             SubGrid.Children.Add(multitouchCanvas);
-
-            // The expansion buttons lie over the sheet; their names are their tags (see
-            // MwSheetExpansionBtn_Loaded and UpdateMwSheetExpansionBtnPosition).
-            sheetExpansionBtnCanvas = new System.Windows.Controls.Canvas();
-            MwinTopBtn = CreateSheetExpansionButton("MwinTopBtn");
-            MwinBottomBtn = CreateSheetExpansionButton("MwinBottomBtn");
-            MwinRightBtn = CreateSheetExpansionButton("MwinRightBtn");
-            MwinLeftBtn = CreateSheetExpansionButton("MwinLeftBtn");
-            sheetExpansionBtnCanvas.Children.Add(MwinTopBtn);
-            sheetExpansionBtnCanvas.Children.Add(MwinBottomBtn);
-            sheetExpansionBtnCanvas.Children.Add(MwinRightBtn);
-            sheetExpansionBtnCanvas.Children.Add(MwinLeftBtn);
-            SubGrid.Children.Add(sheetExpansionBtnCanvas);
 
             MagnifierPanel = new SHMagnifierCanvas();
             MagnifierPanel.Visibility = Visibility.Hidden;
