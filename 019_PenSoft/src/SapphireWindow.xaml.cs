@@ -188,7 +188,7 @@ namespace PenSoft
                     {
                         if (selectedSubmenuControl.HasSubmenuUI)
                         {
-                            squareMenu.squareMenuControl.StartSubMenuAnimation(e.UIElement.Name);
+                            squareMenu.squareMenuControl.StartSubMenuAnimation(((FrameworkElement)e.UIElement).Name);
                         }
 
 
@@ -271,7 +271,7 @@ namespace PenSoft
                         }
                         // The panel is anchored at the button's bottom-right corner in window
                         // coordinates.
-                        Point buttonPosition = e.UIElement.TransformToAncestor(this).Transform(new Point(e.UIElement.Width, e.UIElement.Height));
+                        Point buttonPosition = e.UIElement.TransformToAncestor(this).Transform(new Point(((FrameworkElement)e.UIElement).Width, ((FrameworkElement)e.UIElement).Height));
                         selectedSubmenuControl.LoadSubmenu(buttonPosition, 85, 85);
                         // An exit panel can deactivate the window. If it has, the rest of the
                         // handling is skipped.
@@ -287,7 +287,7 @@ namespace PenSoft
                     {
                         if (squareMenu.squareMenuControl.SqmenuState == SquareMenuMainControl.SquaremenuState.OpenedByZoomTap)
                         {
-                            squareMenu.squareMenuControl.StartSubMenuAnimationZoomIn(e.UIElement.Name);
+                            squareMenu.squareMenuControl.StartSubMenuAnimationZoomIn(((FrameworkElement)e.UIElement).Name);
                         }
                         selectedSubmenuControl.ShowSubmenuOnFirstClick = true;
                         squareMenu.squareMenuControl.SqmenuState = SquareMenuMainControl.SquaremenuState.ZoomedIn;
@@ -320,7 +320,7 @@ namespace PenSoft
                 {
                     // Second tap on an open submenu: zoom the menu back in and close the panel.
                     squareMenu.squareMenuControl.isSqmenuClicked = false;
-                    squareMenu.squareMenuControl.StartSubMenuAnimationZoomIn(e.UIElement.Name);
+                    squareMenu.squareMenuControl.StartSubMenuAnimationZoomIn(((FrameworkElement)e.UIElement).Name);
                     selectedSubmenuControl.UnloadSubmenu();
                 }
 
@@ -482,13 +482,13 @@ namespace PenSoft
                     Squaremenu.SubSquareMenu type = squaremenu.subMenuControlList.Where(p => p.Value == e.SelectedSubmenuControl).FirstOrDefault().Key;
                     foreach (KeyValuePair<int, Squaremenu> sqmenu in ((App)Application.Current).squareMenuList)
                     {
-                        if (e.UIElement != null && sqmenu.Value.squareMenuControl.SquareMenuButtonAssignmentList.ContainsKey(Convert.ToInt32(e.UIElement.Tag)))
+                        if (e.UIElement != null && sqmenu.Value.squareMenuControl.SquareMenuButtonAssignmentList.ContainsKey(Convert.ToInt32(((FrameworkElement)e.UIElement).Tag)))
                         {
                             if (sqmenu.Value.squareMenuControl.SquareMenuButtonAssignmentList[Convert.ToInt16((e.UIElement as Button).Tag)] is DummySubmenuControl)
                             {
                                 if (sqmenu.Value.squareMenuControl.Mode != SquareMenuMode.PenMode && sqmenu.Value.squareMenuControl.Mode != SquareMenuMode.EraseMode)
                                 {
-                                    sqmenu.Value.squareMenuControl.SquareMenuButtonAssignmentList[Convert.ToInt32(e.UIElement.Tag)] = CreateSubmenuControl(sqmenu.Value, type);
+                                    sqmenu.Value.squareMenuControl.SquareMenuButtonAssignmentList[Convert.ToInt32(((FrameworkElement)e.UIElement).Tag)] = CreateSubmenuControl(sqmenu.Value, type);
                                 }
                             }
                         }
