@@ -749,10 +749,10 @@ namespace PenSoft
                         // BlankPage becomes 1 when currentPageId appears in GetEditedPages. Any
                         // other value means the page is unedited, and the warning is shown.
                         int BlankPage = 0;
-                        List<int> EditedPages = GetEditedPages();
+                        System.Collections.ObjectModel.Collection<Sharp.RenbeTix.SHPenData.PageId> EditedPages = GetEditedPages();
                         foreach (var i in EditedPages)
                         {
-                            if (i == currentPageId)
+                            if (i.Equals(currentPageId))
                             {
                                 BlankPage = 1;
                                 break;
