@@ -672,7 +672,7 @@ namespace PenSoft
 			{
 				case SquareMenuMode.PenMode:
 					if(OC != null)
-					OC.PenType = squareMenu.squaremenuProperties.PenAttributes.PenType;
+					OC.PenType = (Sharp.RenbeTix.ElnoVo.MisaZo.PenType)squareMenu.squaremenuProperties.PenAttributes.PenType;
 					contextMenuMode = ContextMenuMode.PropertiesPen;
 					break;
 
