@@ -124,6 +124,18 @@ namespace PenSoft
             PanWindowArea.MouseLeave += PanWindowArea_MouseLeave;
             PanWindowArea.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler(PanWindowArea_DragStarted));
             PanWindowArea.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(PanWindowArea_DragCompleted));
+            IsVisibleChanged += ClassicMenuControl_IsVisibleChanged;
+        }
+
+        /// <summary>
+        /// A menu shown before its window had a local square menu gets its buttons now.
+        /// </summary>
+        private void ClassicMenuControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (IsVisible && ClassicMenuItemsList.Count == 0)
+            {
+                UpdateClassicMenu(MainTab.currentSettings.PensoftAppSettings.DynamicClassicSettings.Button);
+            }
         }
 
         private void ClassicMenuControl_Loaded(object sender, RoutedEventArgs e)
@@ -721,6 +733,7 @@ namespace PenSoft
             PanWindowArea.PanDragComplete -= PanWindowArea_PanDragComplete;
             PanWindowArea.PanFit -= PanWindowArea_PanFit;
             PanWindowArea.MouseLeave -= PanWindowArea_MouseLeave;
+            IsVisibleChanged -= ClassicMenuControl_IsVisibleChanged;
             ClassicMenuItemsList.Clear();
             submenuDictionary.Clear();
             parentWindow = null;
