@@ -123,10 +123,10 @@ namespace PenSoft
             this.bookMarkModel = new BookMarkModel(noteController, defaultBookmarkData);
 
             // The command parameter has to be the BookMarkView, because the lambda reads its
-            // DataGrid and hides it.
+            // ListView and hides it.
             this.bookMarkSelectionChanged = new DelegateCommand((parameter) => {
-                //Get the BootMarkWindowObject that is transfered from the DataGrid 
-                System.Windows.Controls.DataGrid senderObj = (parameter as BookMarkView).lstViewBookMark;
+                //Get the BootMarkWindowObject that is transfered from the ListView 
+                System.Windows.Controls.ListView senderObj = (parameter as BookMarkView).lstViewBookMark;
 
                 //Handle the bookmark operation selectionchanged event only when the bookmark is selected atleast once
                 if (-1 == senderObj.SelectedIndex)
@@ -181,7 +181,7 @@ namespace PenSoft
             // page is no longer in the note is skipped.
             noteController.GetBookmarkData().ToList().ForEach((BookmarkData bookMarkInfo) =>
             {
-                PageId matchedPage = noteController.GetSortedPages(SortTypes.ID).ToList().Find((pageItem) =>
+                PageId matchedPage = noteController.GetSortedPages(SortTypes.Ascending).ToList().Find((pageItem) =>
                 {
                     // Compares the page IDs as strings, so both types only need matching ToString
                     // output.
