@@ -434,7 +434,7 @@ namespace PenSoft
         /// list. It uses the Win32 DEVMODE exchange, and it requires a selected item, because
         /// SelectedItem is read without a null check.
         /// </summary>
-        public void ShowPrinterProperties(IWin32Window window, PrintDocument pd)
+        public void ShowPrinterProperties(System.Windows.Forms.IWin32Window window, PrintDocument pd)
         {
             IntPtr devHandle = IntPtr.Zero, winHandle = IntPtr.Zero, DevMode1 = IntPtr.Zero, DevMode2 = IntPtr.Zero, ptrMem = IntPtr.Zero;
             int fMode;
@@ -542,7 +542,7 @@ namespace PenSoft
         {
             // The driver dialog needs a Win32 owner window, so the handle is taken from the
             // hosting Window found by walking up the visual tree.
-            IWin32Window win32window = new WindowWrapper(new WindowInteropHelper(this.GetTopLevelParent(this) as Window).Handle);
+            System.Windows.Forms.IWin32Window win32window = new LibProgressWindow.WindowWrapper(new WindowInteropHelper(this.GetTopLevelParent(this) as Window).Handle);
 
             using (PrintDocument pd = new PrintDocument())
             {

@@ -67,14 +67,14 @@ namespace PenSoft
             }
 
             // The handle from OpenPrinter is not passed to a close call within this method.
-            if (!AllMFP.Utility.DeviceInfo.pInvoke.OpenPrinter(selectedPrinter, out h, IntPtr.Zero))
+            if (!pInvoke.OpenPrinter(selectedPrinter, out h, IntPtr.Zero))
             {
                 return;
             }
 
             // The first call passes a null buffer only to learn the required size in cbNeeded. The
             // second call then fills a buffer of exactly that size.
-            AllMFP.Utility.DeviceInfo.pInvoke.GetPrinterDriver(h, null, 1, IntPtr.Zero, 0, out cbNeeded);
+            pInvoke.GetPrinterDriver(h, null, 1, IntPtr.Zero, 0, out cbNeeded);
 
             if (cbNeeded > 0)
             {
@@ -84,10 +84,10 @@ namespace PenSoft
 
                 // A zero return means failure, and the flags and driver name then keep their
                 // values from the previous printer.
-                if (AllMFP.Utility.DeviceInfo.pInvoke.GetPrinterDriver(h, null, 1, buff, cbNeeded, out cbNeeded) != 0)
+                if (pInvoke.GetPrinterDriver(h, null, 1, buff, cbNeeded, out cbNeeded) != 0)
                 {
-                    AllMFP.Utility.DeviceInfo.DRIVER_INFO_1 DriverInfo = default(AllMFP.Utility.DeviceInfo.DRIVER_INFO_1);
-                    DriverInfo = (AllMFP.Utility.DeviceInfo.DRIVER_INFO_1)Marshal.PtrToStructure(buff, typeof(AllMFP.Utility.DeviceInfo.DRIVER_INFO_1));
+                    DRIVER_INFO_1 DriverInfo = default(DRIVER_INFO_1);
+                    DriverInfo = (DRIVER_INFO_1)Marshal.PtrToStructure(buff, typeof(DRIVER_INFO_1));
 
                     // We need the user friendly printer name instead of the inf name
                     PrinterDriverName = DriverInfo.pName;
@@ -165,10 +165,10 @@ namespace PenSoft
             IntPtr hDevMode = printerSettings.GetHdevmode();
             if (hDevMode != IntPtr.Zero)
             {
-                IntPtr pDevMode = AllMFP.Utility.DeviceInfo.pInvoke.GlobalLock(hDevMode);
+                IntPtr pDevMode = pInvoke.GlobalLock(hDevMode);
                 if (pDevMode != IntPtr.Zero)
                 {
-                    AllMFP.Utility.DeviceInfo.DEVMODE devMode = (AllMFP.Utility.DeviceInfo.DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(AllMFP.Utility.DeviceInfo.DEVMODE));
+                    DEVMODE devMode = (DEVMODE)Marshal.PtrToStructure(pDevMode, typeof(DEVMODE));
                     // dmDriverExtra selects which private layout follows the public DEVMODE.
                     // Values other than those tested keep Simplex and leave DriverModel as it was.
                     if (devMode.dmDriverExtra == 4264)
@@ -196,9 +196,9 @@ namespace PenSoft
                         DriverModel = PrinterDriverModel.SharpCR4Driver;
                         // The private data starts dmSize bytes after the DEVMODE, and the extended
                         // block is found at dwExtOffset within it.
-                        AllMFP.Utility.DeviceInfo.SCDM scdm = (AllMFP.Utility.DeviceInfo.SCDM)Marshal.PtrToStructure(pDevMode + devMode.dmSize, typeof(AllMFP.Utility.DeviceInfo.SCDM));
-                        AllMFP.Utility.DeviceInfo._EXTDMODE extdmode = (AllMFP.Utility.DeviceInfo._EXTDMODE)Marshal.PtrToStructure(pDevMode + devMode.dmSize + scdm.dwExtOffset,
-                                    typeof(AllMFP.Utility.DeviceInfo._EXTDMODE));
+                        SCDM scdm = (SCDM)Marshal.PtrToStructure(pDevMode + devMode.dmSize, typeof(SCDM));
+                        _EXTDMODE extdmode = (_EXTDMODE)Marshal.PtrToStructure(pDevMode + devMode.dmSize + scdm.dwExtOffset,
+                                    typeof(_EXTDMODE));
                         switch (extdmode.dmDuplexSave)
                         {
                             case Constants.DMDUP_SIMPLEX:
@@ -223,9 +223,9 @@ namespace PenSoft
                             DriverModel = PrinterDriverModel.SharpPrintSystem;
                         }
 
-                        AllMFP.Utility.DeviceInfo.SCDM scdm = (AllMFP.Utility.DeviceInfo.SCDM)Marshal.PtrToStructure(pDevMode + devMode.dmSize, typeof(AllMFP.Utility.DeviceInfo.SCDM));
-                        AllMFP.Utility.DeviceInfo._EXTDMODE extdmode = (AllMFP.Utility.DeviceInfo._EXTDMODE)Marshal.PtrToStructure(pDevMode + devMode.dmSize + scdm.dwExtOffset,
-                                    typeof(AllMFP.Utility.DeviceInfo._EXTDMODE));
+                        SCDM scdm = (SCDM)Marshal.PtrToStructure(pDevMode + devMode.dmSize, typeof(SCDM));
+                        _EXTDMODE extdmode = (_EXTDMODE)Marshal.PtrToStructure(pDevMode + devMode.dmSize + scdm.dwExtOffset,
+                                    typeof(_EXTDMODE));
                         switch (extdmode.dmDuplexSave)
                         {
                             case Constants.DMDUP_SIMPLEX:
@@ -263,9 +263,9 @@ namespace PenSoft
                     }
                     // The unlock pairs with the successful GlobalLock. The free runs even when the
                     // lock failed.
-                    AllMFP.Utility.DeviceInfo.pInvoke.GlobalUnlock(hDevMode);
+                    pInvoke.GlobalUnlock(hDevMode);
                 }
-                AllMFP.Utility.DeviceInfo.pInvoke.GlobalFree(hDevMode);
+                pInvoke.GlobalFree(hDevMode);
             } 
 
             return mode;
