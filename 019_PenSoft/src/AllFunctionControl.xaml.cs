@@ -448,7 +448,7 @@ namespace PenSoft
             // Custom open entries come from FolderSubmenuControl, built with the same transparency
             // flag as this panel.
             FolderSubmenuControl objFolderSubmenu = new FolderSubmenuControl(isTransparent);
-            List<FolderSubmenuControl.FolderOpenTypeButton> objCustomOpenItemsList = objFolderSubmenu.InitCustomOpenItems();
+            IList<FolderSubmenuControl.FolderOpenTypeButton> objCustomOpenItemsList = objFolderSubmenu.InitCustomOpenItems();
             foreach (FolderSubmenuControl.FolderOpenTypeButton openTypeButton in objCustomOpenItemsList)
             {
                 AllFunctionList.Add(new AllFunctionItem()

@@ -902,7 +902,7 @@ namespace PenSoft
                         var firstpage = oldNote.GetDefaultPageData(item);
                         oldNote.CloseNote();
                         //Task# 88827 Handling of Snipping Backup: while relaunching
-                        if (firstpage?.Background.BackgroundType == BackgroundTypes.Snipping && Globals.IsMichigan2STB() == true)
+                        if (firstpage?.Background.BackgroundType == BackgroundTypes.Transparent && Globals.IsMichigan2STB() == true)
                         {
                             SHPenController.GetInstance().DeleteNote(item);
                             BackUpNotes.Remove(item);

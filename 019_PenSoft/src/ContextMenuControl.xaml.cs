@@ -160,7 +160,7 @@ namespace PenSoft
                     // out to be.
                     UnloadPropertySubmenu();
                     double canvasLeft = Canvas.GetLeft(this) + this.ActualWidth / 2;
-                    double dialogLeft = TokorotenClass.CustomDialogTokoroten.TokorotenUtilityClass.GetWindowLeftPosition((Window.GetWindow(this) as MainWindow).ActualWidth, canvasLeft);
+                    double dialogLeft = TokorotenUtilityClass.GetWindowLeftPosition((Window.GetWindow(this) as MainWindow).ActualWidth, canvasLeft);
                     MessageBoxResult result = Globals.ShowPensoftMessage(PenSoft.Properties.Resources.DeleteObjectConfirm, MessageBoxButton.YesNo, MessageBoxImage.Question, ((App)Application.Current).ActiveWindow, dialogLeft);
                     if (result == MessageBoxResult.Yes)
                     {

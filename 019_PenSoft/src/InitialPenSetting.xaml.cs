@@ -58,11 +58,11 @@ namespace PenSoft
         /// </summary>
         private void AutoBtn_PreviewStylusDown(object sender, StylusDownEventArgs e)
         {
-            AutoButtonHandler(e, InputRenderer.PenActivity.Down);
+            AutoButtonHandler(e, InputRenderer.PenActivity.DOWN);
         }
         private void AutoBtn_PreviewStylusMove(object sender, StylusEventArgs e)
         {
-            AutoButtonHandler(e, InputRenderer.PenActivity.Move);
+            AutoButtonHandler(e, InputRenderer.PenActivity.MOVE);
         }
         private void AutoBtn_PreviewStylusUp(object sender, StylusEventArgs e)
         {

@@ -217,7 +217,7 @@ namespace PenSoft
             if ((transformRect.Right + siftSize.X) < defLimitright)
             {
                 int pageIndex = drawingCanvas.GetPageIndex();
-                Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.NoteId);
+                Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
                 if (pages != null && pages.Count > pageIndex)
                 {
                     pageSwitched_InPanOperation = true;
@@ -272,7 +272,7 @@ namespace PenSoft
             if ((transformRect.Right + siftSize.X) < defLimitright)
             {
                 int pageIndex = drawingCanvas.GetPageIndex();
-                Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.NoteId);
+                Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
                 if (pages != null && pages.Count > pageIndex)
                 {
                     pageSwitched_InPanOperation = true;
@@ -769,7 +769,7 @@ namespace PenSoft
             if (MultiTouchMode.PanOrRotate == multiTouchMode && (siftSize.X < 0) && siftSize.X < -defLimitLeft && Globals.IsDoubleValuesSame(currentScaleFactorX, parentMainWindow.defaultScaleFactor))
             {
                 int pageIndex = objectCanvas.GetPageIndex();
-                Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.NoteId);
+                Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
                 if (pages != null && pages.Count > pageIndex)
                 {
                     pageSwitched_InPanOperation = true;
@@ -1644,7 +1644,7 @@ namespace PenSoft
             Rect transformRect = this.TransformToVisual(subGrid).TransformBounds(rec);
            
             int pageIndex = objectCanvas.GetPageIndex();
-            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.NoteId);
+            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             int previousIndex = objectCanvas.GetPageIndex() - 1;
             bool isZoomout = false;
             bool isZoomoutPanLeft = false;
@@ -2248,7 +2248,7 @@ namespace PenSoft
             else if (0 > siftSize.X)
                 isLeft = true;
             int pageIndex = objectCanvas.GetPageIndex();
-            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.NoteId);
+            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             if ((0 > siftSize.X) && (siftSize.X < -defLimitLeft && Globals.IsDoubleValuesSame(currentScaleFactorX, parentMainWindow.defaultScaleFactor)))
             {
 
@@ -2605,7 +2605,7 @@ namespace PenSoft
             else if (0 > siftSize.X)
                 isLeft = true;
             int pageIndex = objectCanvas.GetPageIndex();
-            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.NoteId);
+            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             if ((0 > siftSize.X) && (siftSize.X < -defLimitLeft && Globals.IsDoubleValuesSame(currentScaleFactorX, parentMainWindow.defaultScaleFactor)) && isNavigatePage)
             {
                 if (pages != null && pages.Count > pageIndex)

@@ -866,7 +866,7 @@ namespace PenSoft
                             this.IsMultiPageMove = selectedPages.Count > 1;
                             foreach (var source in selectedPages)
                             {
-                                var currentPages = parentWindow.noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.PAGE_INDEX);
+                                var currentPages = parentWindow.noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
                                 if (currentPages != null)
                                 {
                                     // Tells the window which page is moving before ReorderPage,
@@ -2409,7 +2409,7 @@ namespace PenSoft
             if (this.IsSheetListFullScreen)
             {
                 Collection<Sharp.RenbeTix.SHPenData.PageId> pages = new Collection<Sharp.RenbeTix.SHPenData.PageId>();
-                Collection<Sharp.RenbeTix.SHPenData.PageId> currentPages = parent.noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.PAGE_INDEX);
+                Collection<Sharp.RenbeTix.SHPenData.PageId> currentPages = parent.noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
                 if (currentPages != null && 0 < currentPages.Count)
                 {
                     if (this.NoteThumbnailList.SelectedItems.Count != 0)

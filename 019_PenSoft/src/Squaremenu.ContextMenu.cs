@@ -113,16 +113,16 @@ namespace PenSoft
 
         /// <summary>
         /// Maps the submenu's end-point style to the drawing type. Flat and any unlisted value both
-        /// map to None.
+        /// map to Flat.
         /// </summary>
         private PointStyleTypes GetLinePointStyle(ShapePropertySubmenuControl.LinePointStyleProp LinePointStyle)
         {
-            PointStyleTypes objNewtype = PointStyleTypes.None;
+            PointStyleTypes objNewtype = PointStyleTypes.Flat;
 
             switch (LinePointStyle)
             {
                 case ShapePropertySubmenuControl.LinePointStyleProp.Flat:
-                    objNewtype = PointStyleTypes.None;
+                    objNewtype = PointStyleTypes.Flat;
                     break;
                 case ShapePropertySubmenuControl.LinePointStyleProp.Arrow1:
                     objNewtype = PointStyleTypes.Arrow1;
@@ -156,25 +156,25 @@ namespace PenSoft
         private void contextMenu_BringForwardUpdate()
         {
             if (hitObjects.Count == 0) { drawingCanvas.selectedObjectList.Keys.ToList().ForEach(p => { hitObjects.Add(p); }); }
-            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.BringForward);
+            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.Front);
         }
 
         private void contextMenu_SendBackwardUpdate()
         {
             if (hitObjects.Count == 0) { drawingCanvas.selectedObjectList.Keys.ToList().ForEach(p => { hitObjects.Add(p); }); }
-            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.SendBackward);
+            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.Rear);
         }
 
         private void contextMenu_BringtoFrontUpdate()
         {
             if (hitObjects.Count == 0) { drawingCanvas.selectedObjectList.Keys.ToList().ForEach(p => { hitObjects.Add(p); }); }
-            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.BringToTop);
+            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.Forefront);
         }
 
         private void contextMenu_SendToBackUpdate()
         {
             if (hitObjects.Count == 0) { drawingCanvas.selectedObjectList.Keys.ToList().ForEach(p => { hitObjects.Add(p); }); }
-            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.SendToBottom);
+            objectCanvas.ReorderObject(hitObjects.GetObjectIds(), OrderTypes.Rearmost);
         }
 
         /// <summary>

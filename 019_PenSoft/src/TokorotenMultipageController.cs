@@ -152,7 +152,7 @@ namespace PenSoft
                     {
                         try
                         {
-                            _notecontroller.OpenNote(fileName, fileType, openType, new Size(768, 768), new Size(3840, 2160), FitTypes.FitToScreenWidth, null);
+                            _notecontroller.OpenNote(fileName, fileType, openType, new Size(768, 768), new Size(3840, 2160), FitTypes.Horizontal, null);
                         }
                         catch (SHPenException ex)
                         {
@@ -192,7 +192,7 @@ namespace PenSoft
 
         private void OpenPagesFromRight()
         {
-            var pages = _notecontroller.GetSortedPages(SortTypes.FileOrder);
+            var pages = _notecontroller.GetSortedPages(SortTypes.Ascending);
             // A note with no pages leaves every board without PageSetup; the -1 reset below never
             // runs.
             if (pages == null)
@@ -382,7 +382,9 @@ namespace PenSoft
                     break;
 
                 case TokorotenEventType.AddSheet:
-                    if (e.EventGenerated == AddSheetControlType.NavigationControl)
+                    // The sheet navigation control's add button sends None; the sheet list sends
+                    // SheetListEvent.
+                    if (e.EventGenerated == TokorotenUserControlType.None)
                     {
                         // Both add paths check the count against MaxNumberOfSheets, so at the
                         // limit nothing is added but the menus and nav state below still refresh.
@@ -407,7 +409,7 @@ namespace PenSoft
                         return;
                     window.ZoomOutAllSquareMenu();
                     window.ZoomOutSubMenu();
-                    var loadedPages = _notecontroller.GetSortedPages(SortTypes.FileOrder);
+                    var loadedPages = _notecontroller.GetSortedPages(SortTypes.Ascending);
                     // loadedPages is used before any null check here; GetSortedPages returning
                     // null throws on Last().
                     if (window.currentPageId != loadedPages.Last())
@@ -458,7 +460,7 @@ namespace PenSoft
                         return;
                     window.ZoomOutAllSquareMenu();
                     window.ZoomOutSubMenu();
-                    loadedPages = _notecontroller.GetSortedPages(SortTypes.FileOrder);
+                    loadedPages = _notecontroller.GetSortedPages(SortTypes.Ascending);
                     // The null check comes after loadedPages.First(), so a null list has already
                     // thrown here.
                     if ((window.currentPageId != loadedPages.First()) && loadedPages != null)
@@ -576,7 +578,7 @@ namespace PenSoft
                     // and menus and decides whether to restart.
                     if (tokorotenViews.Count == 0)
                     {
-                        if (SHPenController.GetInstance().GetSortedNotes(NoteSortTypes.CreatedTime).Count() > 0)
+                        if (SHPenController.GetInstance().GetSortedNotes(NoteSortTypes.None).Count() > 0)
                         {
                             window.CloseallPages(true);
                             if (window.localSquareMenu != null && window.localSquareMenu.squareMenuControl != null)
@@ -597,9 +599,9 @@ namespace PenSoft
                         {
                             LibSHSplashWindow.LibSHSplashWindow.ShowSplashWindow();
                             if (window.fileToOpen != string.Empty)
-                                Start(window.fileToOpen, OpenTypes.Insert, window.fileTypeToOpen);
+                                Start(window.fileToOpen, OpenTypes.Import, window.fileTypeToOpen);
                             else
-                                Start(string.Empty, OpenTypes.NoOpen, FileTypes.Unknown);// open tokoroten
+                                Start(string.Empty, OpenTypes.None, FileTypes.Unknown);// open tokoroten
                         }
                         else
                             TokorotenDummyWindow.CloseDummyHandlerWindow();

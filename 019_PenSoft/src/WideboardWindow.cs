@@ -431,7 +431,7 @@ namespace PenSoft
 
                             // The first size is passed as 768 x 768 and the second as 3840 x 2160;
                             // both are handed to the note controller as given.
-                            pages = noteController.OpenNote(fileName, fileType, openType, new Size(768, 768), new Size(3840, 2160), FitTypes.Expand);
+                            pages = noteController.OpenNote(fileName, fileType, openType, new Size(768, 768), new Size(3840, 2160), FitTypes.FitSheet);
 							
 							if (pages != null)
                             {
@@ -461,7 +461,7 @@ namespace PenSoft
                     // CreateWhiteBoard stop working with this window.
                     AbruptlyClosed = true;
                     Close();
-                    CreateWhiteBoard(false, string.Empty, FileTypes.Swsx, OpenTypes.Normal);
+                    CreateWhiteBoard(false, string.Empty, FileTypes.Swsx, OpenTypes.None);
                     return;
                 }
                 catch (Exception)
@@ -486,12 +486,12 @@ namespace PenSoft
                     pageData = noteController.GetDefaultPageData(backUpNote);
                     if (pageData != null)
                     {
-                        if (pageData.Background.BackgroundType == BackgroundTypes.Written && !isOverlay)
+                        if (pageData.Background.BackgroundType == BackgroundTypes.White && !isOverlay)
                         {
                             requiredNote = backUpNote;
                             break;
                         }
-                        if (pageData.Background.BackgroundType == BackgroundTypes.Partly && isOverlay)
+                        if (pageData.Background.BackgroundType == BackgroundTypes.Transparent && isOverlay)
                         {
                             // Under the IsMichigan2STB condition, a matching overlay backup is
                             // dropped from the list without being opened, and the search stops.
@@ -580,7 +580,7 @@ namespace PenSoft
                     App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, bitmap, FileTypes.Png);
             }
             noteController.CreateNote(newNoteData, pgData, 1);
-            pages = noteController.GetSortedPages(SortTypes.ByModifiedTimeDescending);
+            pages = noteController.GetSortedPages(SortTypes.Descending);
             if (pages != null)
             {
                 PageSetup();
@@ -799,7 +799,7 @@ namespace PenSoft
             List<string> imageFiles = new List<string>();
             List<string> deleteFileList = new List<string>();
             string paste = string.Empty;
-            FitTypes fitType = FitTypes.NoSetting;
+            FitTypes fitType = FitTypes.NONE;
             if (System.IO.File.Exists(xmlFilePath))
             {
                 if (System.IO.Path.GetExtension(xmlFilePath) == ".xml")

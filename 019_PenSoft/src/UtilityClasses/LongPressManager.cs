@@ -151,8 +151,8 @@ namespace PenSoft.UtilityClasses
             if (parentWindow == null)
                 return;
             Point dpi = Globals.GetCurrentScalingFactor();
-            int screenHeight = Convert.ToInt32(parentWindow.Content.RenderSize.Height);
-            int screenWidth = Convert.ToInt32(parentWindow.Content.RenderSize.Width);
+            int screenHeight = Convert.ToInt32(((UIElement)parentWindow.Content).RenderSize.Height);
+            int screenWidth = Convert.ToInt32(((UIElement)parentWindow.Content).RenderSize.Width);
             // The window size is converted into unscaled units so it can be compared with Canvas
             // positions.
             double height = screenHeight / dpi.Y;

@@ -1,6 +1,7 @@
 using PenSoft.BookMark.ViewComponent;
 using Sharp.RenbeTix.ElnoVo;
 using Sharp.RenbeTix.ElnoVo.Note;
+using Sharp.RenbeTix.ElnoVo.MisaZo;
 using SquareMenu;
 using System;
 using System.Linq;

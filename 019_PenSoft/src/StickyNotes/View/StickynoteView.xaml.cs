@@ -108,7 +108,7 @@ namespace PenSoft.StickyNotes.View
             try
             {
                 sdkCanvas.drawingCanvas.inputdynamicRenderer.StylusIdtoPenIdforUI.TryGetValue(e.StylusDevice.Id, out deviceid);
-                SquareMenu.Squaremenu dynamieSquareMenu;
+                Squaremenu dynamieSquareMenu;
                 (App.Current as App).squareMenuList.TryGetValue(deviceid, out dynamieSquareMenu);
                 var dd = dynamieSquareMenu.squareMenuControl.DeviceId;
             }
