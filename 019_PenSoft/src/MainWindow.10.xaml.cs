@@ -147,7 +147,7 @@ namespace PenSoft
             if (ocControl != null)
             {
                 PenTimer.StopTimerAndSetTemporaryStrokesToCanvas(ocControl, objectCanvas, e.InstanceID);
-                ocControl.CancelCurrentStroke(null);
+                ocControl.CancelCurrentStroke();
             }
         }
 

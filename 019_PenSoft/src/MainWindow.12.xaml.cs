@@ -235,7 +235,7 @@ namespace PenSoft
             }
             if (outCtrl != null)
             {
-                outCtrl.CancelCurrentStroke(null);
+                outCtrl.CancelCurrentStroke();
             }
         }
 

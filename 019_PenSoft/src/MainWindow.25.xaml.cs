@@ -319,7 +319,7 @@ namespace PenSoft
 
 					if ((null != outputControl))
 					{
-						outputControl.CancelCurrentStroke(null);
+						outputControl.CancelCurrentStroke();
 					}
 					return;
 				}

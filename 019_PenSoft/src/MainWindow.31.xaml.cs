@@ -209,7 +209,7 @@ namespace PenSoft
         if (!MainTab.currentSettings.PensoftAppSettings.LoadSquareMenuOnStartUp && squaremenu.firstTimeLaunch)
         {
             squaremenu.firstTimeLaunch = false;
-            outputControl.CancelCurrentStroke(null);
+            outputControl.CancelCurrentStroke();
             return;
         }
 

@@ -277,7 +277,7 @@ namespace PenSoft
                                 if (lastOutputControl != null)
                                 {
                                     if (null != lastOutputControl)
-                                        lastOutputControl.CancelCurrentStroke(null);
+                                        lastOutputControl.CancelCurrentStroke();
                                 }
                             }
                         }

@@ -1539,7 +1539,7 @@ namespace PenSoft
                         if (output.dispatcherTimer != null)
                         {
                             output.dispatcherTimer.Stop();
-                            output.ip.Strokes.Clear();
+                            output.tempinkpresenter.Strokes.Clear();
                         }
                         output.CancelCurrentStroke();
                         // Temporary strokes still pending on that device's timer are committed to
@@ -1911,7 +1911,7 @@ namespace PenSoft
                     if (output.dispatcherTimer != null)
                     {
                         output.dispatcherTimer.Stop();
-                        output.ip.Strokes.Clear();
+                        output.tempinkpresenter.Strokes.Clear();
                     }
                     output.CancelCurrentStroke();
                 }
@@ -2126,7 +2126,7 @@ namespace PenSoft
                         if (output.dispatcherTimer != null)
                         {
                             output.dispatcherTimer.Stop();
-                            output.ip.Strokes.Clear();
+                            output.tempinkpresenter.Strokes.Clear();
                         }
                         output.CancelCurrentStroke();
                     }

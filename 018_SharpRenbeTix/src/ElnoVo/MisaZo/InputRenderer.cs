@@ -321,6 +321,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                         this.outrendererDict[penid] = tempoutputControl;
 
                         outputCtrl = tempoutopCtrl;
+                        outputCtrl.UniqueID = penid;
                         // The break is required because the dictionary being enumerated was just
                         // modified.
                         break;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
@@ -49,6 +50,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                     DrawingAttributes = eraser;
                 }
                 owner.IsDrawing = true;
+                owner.CurrentStylusDeviceId = rawStylusInput.StylusDeviceId;
                 lock (owner.st)
                 {
                     owner.st.Clear();
@@ -74,6 +76,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                     AddPoints(rawStylusInput);
                 }
                 base.OnStylusUp(rawStylusInput);
+                owner.CurrentStylusDeviceId = -1;
                 if (!erasing)
                 {
                     owner.dispatcher.BeginInvoke(new Action(() => owner.BackupCurrentStroke(null)));
@@ -107,6 +110,10 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         public int EraserStarted;
         public int EraserWidth;
         public int EraserHeight;
+        /// <summary>The stylus device whose stroke is in progress here; -1 while none is.</summary>
+        public int CurrentStylusDeviceId = -1;
+        /// <summary>The pen id this control draws for.</summary>
+        public int UniqueID;
 
         private readonly Dispatcher dispatcher;
         private EventHandler tick;
@@ -171,6 +178,75 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             return strokes;
         }
 
+        /// <summary>
+        /// Ends the stroke in progress here and moves it to the unsettled strokes; with recreate
+        /// the renderer is replaced so only the presenter shows the stroke.
+        /// </summary>
+        public void SetCurrentStrokeToInkPresenter(bool recreate)
+        {
+            BackupCurrentStroke(null);
+            CurrentStylusDeviceId = -1;
+            if (recreate)
+            {
+                Recreate(false);
+            }
+        }
+
+        /// <summary>
+        /// Ends the open stroke of the given stylus device at a point given in screen coordinates
+        /// (the stylus left the canvas, so no pen-up will come) and moves it to its unsettled strokes.
+        /// </summary>
+        public void SetCurrentStrokeToInkPresenter(int stylusDeviceId, Point screenPoint, bool recreate)
+        {
+            OutputControl control = inputdynamicRenderer == null ? null : inputdynamicRenderer.GetOutputControl(stylusDeviceId, true);
+            if (control == null)
+            {
+                control = this;
+            }
+            if (inputdynamicRenderer != null && inputdynamicRenderer.drawingCanvas != null && PresentationSource.FromVisual(inputdynamicRenderer.drawingCanvas) != null)
+            {
+                Point point = inputdynamicRenderer.drawingCanvas.PointFromScreen(screenPoint);
+                lock (control.st)
+                {
+                    control.st.Add(new StylusPoint(point.X, point.Y));
+                }
+            }
+            control.SetCurrentStrokeToInkPresenter(recreate);
+        }
+
+        /// <summary>Drops the stroke in progress: its points and what the renderer drew of it.</summary>
+        public void CancelCurrentStroke()
+        {
+            lock (st)
+            {
+                st.Clear();
+            }
+            CurrentStylusDeviceId = -1;
+            Recreate(false);
+        }
+
+        /// <summary>
+        /// Sets the attributes the next strokes of the stylus device (the one this control serves)
+        /// are drawn with; with recreate the renderer is replaced at once, so they apply to a
+        /// stroke already begun.
+        /// </summary>
+        public void Changecolor(StylusDevice stylusDevice, Color color, double thickness, bool ignorePressure, bool isSmoothing, bool recreate)
+        {
+            da.Color = color;
+            da.Width = thickness;
+            da.Height = thickness;
+            da.IgnorePressure = ignorePressure;
+            da.FitToCurve = isSmoothing;
+            if (recreate)
+            {
+                Recreate(false);
+            }
+            else
+            {
+                dr.DrawingAttributes = da.Clone();
+            }
+        }
+
         /// <summary>Forgets the strokes and the stroke in progress.</summary>
         public void Reset()
         {
@@ -180,6 +256,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             }
             tempinkpresenter.Strokes.Clear();
             IsDrawing = false;
+            CurrentStylusDeviceId = -1;
             EraserFlag = 0;
             EraserStarted = 0;
         }

@@ -94,6 +94,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         private int captureInterval = 500;
         private IntPtr areaEraserWindow = IntPtr.Zero;
         private Vector screenOffset;
+        private bool isOperationalModeDisabled;
 
         public SHDrawingCanvas()
         {
@@ -156,6 +157,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                     continue;
                 }
                 var control = NewOutputControl();
+                control.UniqueID = Math.Abs(slot);
                 renderer.outrendererDict[slot] = control;
                 renderer.outrendererDictforAPIPenId[Math.Abs(slot)] = control;
                 renderer.outrendererDictforStylusId[Math.Abs(slot)] = control;
@@ -308,7 +310,35 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
 
         public OperationalMode GetOperationalMode(int penId = -1)
         {
+            if (isOperationalModeDisabled)
+            {
+                return OperationalMode.Other;
+            }
             return penId == -1 ? defaults.Mode : Pen(penId).Mode;
+        }
+
+        /// <summary>
+        /// While disabled every pen reads as OperationalMode.Other, so input draws and erases
+        /// nothing (e.g. while a sticky note is dragged); the pens keep their own modes.
+        /// </summary>
+        public void DisableOperationalMode() { isOperationalModeDisabled = true; }
+        public void EnabelOperationalMode() { isOperationalModeDisabled = false; }
+
+        /// <summary>The pen id of a stylus event: the pen the input renderer found for its device, else the device id.</summary>
+        public int GetPenID(StylusEventArgs e)
+        {
+            int penId;
+            if (inputdynamicRenderer != null && inputdynamicRenderer.StylusIdtoPenIdforUI.TryGetValue(e.StylusDevice.Id, out penId))
+            {
+                return penId;
+            }
+            return e.StylusDevice.Id;
+        }
+
+        /// <summary>Forgets which pens are drawing at the moment.</summary>
+        public void ResetMultiTouchCounterVars()
+        {
+            activePens.Clear();
         }
 
         /// <summary>The mode pens return to (set for every pen at once).</summary>
@@ -426,6 +456,27 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                 control.EraserFlag = 0;
                 control.EraserStarted = 0;
                 control.Recreate(false);
+            }
+        }
+
+        /// <summary>
+        /// A stylus leaving the canvas gets no pen-up here: its open stroke is ended now and
+        /// settled on the page canvas by its timer.
+        /// </summary>
+        public void CommitStrokes(StylusEventArgs e)
+        {
+            if (inputdynamicRenderer == null || e == null || e.StylusDevice == null)
+            {
+                return;
+            }
+            OutputControl control = inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id, true) ?? inputdynamicRenderer.GetOutputControl(e.StylusDevice.Id);
+            if (control != null && control.EraserFlag == 0 && control.st.Count > 0)
+            {
+                control.SetCurrentStrokeToInkPresenter(true);
+                if (shCanvas != null)
+                {
+                    PenTimer.StartTimer(control, shCanvas, GetPenID(e));
+                }
             }
         }
 
