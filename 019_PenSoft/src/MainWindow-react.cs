@@ -349,7 +349,7 @@ namespace PenSoft
             {
                 if (count == 0)
                 {
-                    OpenFileInNewWindow(false, string.Empty, FileTypes.Swsx, OpenTypes.Invalid);
+                    OpenFileInNewWindow(false, string.Empty, FileTypes.Swsx, OpenTypes.None);
                 }
                 else
                 {
@@ -384,7 +384,7 @@ namespace PenSoft
         {
             var point = CheckMonitorWrtLocation(externalAppCmdEventArgs);
             MainWindow transparentBoardWindow = new MainWindow(true, string.Empty,
-                                                  FileTypes.Swso, OpenTypes.Dragged, point);
+                                                  FileTypes.Swso, OpenTypes.Open, point);
             // The new transparent board is sized to the work area of the monitor it was placed on.
             Rect rect = Globals.GetCurrentMonitorWorkAreaForLocation(transparentBoardWindow.Left, transparentBoardWindow.Top, transparentBoardWindow);
             transparentBoardWindow.Width = rect.Width;
@@ -488,7 +488,7 @@ namespace PenSoft
                 OpenFileInNewWindow(isTransparentBoardParam,
                             fileToOpen,
                             fileTypeToOpen,
-                            OpenTypes.Dragged,
+                            OpenTypes.Open,
                             externalAppCmdEventArgs.isCustomFile);
 
                 IsBlockingToSleep = false;
@@ -496,7 +496,7 @@ namespace PenSoft
             else
             {
                 OpenFileInNewWindow(isTransparentBoardParam, string.Empty, FileTypes.Unknown,
-                                    OpenTypes.Invalid);
+                                    OpenTypes.None);
             }
         }
 
@@ -568,11 +568,11 @@ namespace PenSoft
                 OpenFileInNewWindow(false,
                             externalAppCmdEventArgs.FilePath,
                             selectedFileType,
-                            OpenTypes.Invalid);
+                            OpenTypes.None);
             }
             else
             {
-                OpenFileInNewWindow(false, string.Empty, FileTypes.Swsx, OpenTypes.Invalid);
+                OpenFileInNewWindow(false, string.Empty, FileTypes.Swsx, OpenTypes.None);
             }
         }
 

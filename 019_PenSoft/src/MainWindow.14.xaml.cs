@@ -111,7 +111,7 @@ namespace PenSoft
                 PrinterSettings selectedPrinterProperties = SetPrintValues(valueOfargs, selectedPrinter);
 
                 PrinterData printerData = new PrinterData(_selectedPrinter, backgroundColor, _printSheetNumberPosition, _printDatePosition, valueOfargs.NoOfCopies, GetSelectedDuplex(valueOfargs.PrintStyle),
-                        GetSelectedColor(valueOfargs.ColorMode), NUpTypes.OnePageUp, true);
+                        GetSelectedColor(valueOfargs.ColorMode), NUpTypes.Normal, true);
 
                 // The context-menu path wins only when sheets are actually selected; otherwise the
                 // PrintAll flag and current page decide what is printed.
@@ -249,16 +249,16 @@ namespace PenSoft
         private Sharp.RenbeTix.SHPenExternal.Print.ColorTypes GetSelectedColor(ColorModeSettings selectedColorSettings)
         {
             // Colour is the default, so any setting other than BlackAndWhite prints in colour.
-            Sharp.RenbeTix.SHPenExternal.Print.ColorTypes colorMode = Sharp.RenbeTix.SHPenExternal.Print.ColorTypes.Colour;
+            Sharp.RenbeTix.SHPenExternal.Print.ColorTypes colorMode = Sharp.RenbeTix.SHPenExternal.Print.ColorTypes.Color;
 
             switch (selectedColorSettings)
             {
                 case ColorModeSettings.Color:
-                    colorMode = Sharp.RenbeTix.SHPenExternal.Print.ColorTypes.Colour;
+                    colorMode = Sharp.RenbeTix.SHPenExternal.Print.ColorTypes.Color;
                     break;
 
                 case ColorModeSettings.BlackAndWhite:
-                    colorMode = Sharp.RenbeTix.SHPenExternal.Print.ColorTypes.BlackandWhite;
+                    colorMode = Sharp.RenbeTix.SHPenExternal.Print.ColorTypes.Monochrome;
                     break;
             }
             return colorMode;

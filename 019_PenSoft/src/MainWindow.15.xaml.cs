@@ -235,7 +235,7 @@ namespace PenSoft
             if (this.IsSaveQuit && status == 0)
             {
                 // All pages are deleted before Close is called.
-                foreach (var item in noteController.GetSortedPages(SortTypes.PageNoAsc))
+                foreach (var item in noteController.GetSortedPages(SortTypes.Ascending))
                 {
                     noteController.DeletePage(item);
                 }
@@ -269,7 +269,7 @@ namespace PenSoft
                     // image of its own. The thumbnail is refreshed even when nothing was applied.
                     if (currentsheetdata.Background.BgImage == null && transperentBoardBackground != null)
                     {
-                        objectCanvas.SetBackgroundImage(transperentBoardBackground, FitTypes.Fit);
+                        objectCanvas.SetBackgroundImage(transperentBoardBackground, FitTypes.FitSheet);
                     }
                 }
 
@@ -386,7 +386,7 @@ namespace PenSoft
         {
             Collection<PageId> pageList = null;
             Collection<PageId> savePageList = new Collection<PageId>();
-            pageList = noteController.GetSortedPages(SortTypes.PageNoAsc);
+            pageList = noteController.GetSortedPages(SortTypes.Ascending);
 
             if (pageList != null)
             {

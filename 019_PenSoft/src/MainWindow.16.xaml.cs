@@ -133,7 +133,7 @@ namespace PenSoft
                     }
                     break;
 
-                case ClipboardDataTypes.Image:
+                case ClipboardDataTypes.Bitmap:
                     if (Clipboard.GetDataObject().GetDataPresent(DataFormats.Bitmap))
                     {
                         // Checked before decoding so that at the image limit the clipboard bitmap

@@ -109,7 +109,7 @@ namespace PenSoft
         {
             // Pages are sorted ascending so the PDF holds them in page order. With no pages,
             // nothing is converted or sent, but the menus are still closed below.
-            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascend);
+            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             if( pages != null && pages.Count > 0)
             {
                 string pdfpath = ConvertToPdf(pages, true);
@@ -145,7 +145,7 @@ namespace PenSoft
         public virtual System.Drawing.Rectangle GetChildWindowArea() { return new System.Drawing.Rectangle(); }
         private void PerformSendEmailWthProgress(Squaremenu squareMenu)
         {
-            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascend);
+            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             if (pages != null && pages.Count > 0)
             {
                 // Here the menus are closed and zoomed out before the mail server check, so any

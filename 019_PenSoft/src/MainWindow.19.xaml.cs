@@ -39,7 +39,7 @@ namespace PenSoft
             if (selectedSheets == null || selectedSheets.Count == 0 ||
                 !PSNoteManager.PageThumbnailsControl.IsPrintFromContextMenu)
             {
-                allPages = noteController.GetSortedPages(SortTypes.PageIdAscending);
+                allPages = noteController.GetSortedPages(SortTypes.Ascending);
             }
             else
             {

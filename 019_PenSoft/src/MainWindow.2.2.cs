@@ -253,7 +253,7 @@ namespace PenSoft
 
                     break;
                 }
-                else if (objInfo.Id.ObjectType == ObjectTypes.Stroke)
+                else if (objInfo.Id.ObjectType == ObjectTypes.Pen)
                 {
                     Dictionary<ObjectId, PenInfoData> penInfo = new Dictionary<ObjectId, PenInfoData>();
                     penInfo = objectCanvas.GetObjectPenPropertys(objInfo.Id);

@@ -706,8 +706,8 @@ namespace PenSoft
                     squareMenu.decoratedLineForShape = new DecoratedLine();
                     squareMenu.decoratedLineForShape.Stroke = squareMenu.decoratedLineForShape.Fill=new SolidColorBrush(squareMenu.figureData.LineColor);
                     squareMenu.decoratedLineForShape.LineThickness = squareMenu.figureData.Thickness;
-                    squareMenu.decoratedLineForShape.SetStyleMiddle(StyleMiddle.None);
-                    squareMenu.decoratedLineForShape.SetStyleEnd(Sharp.RenbeTix.SHPenData.Types.PointStyleTypes.FullDot);
+                    squareMenu.decoratedLineForShape.SetStyleMiddle(StyleMiddle.Solid);
+                    squareMenu.decoratedLineForShape.SetStyleEnd(Sharp.RenbeTix.SHPenData.Types.PointStyleTypes.Circle);
                     squareMenu.decoratedLineForShape.SetStartPoint(squareMenu.ShapeStartPoint);
                     // Start and end begin at the same point, so the line has zero length until the
                     // first move.

@@ -403,7 +403,7 @@ namespace PenSoft
                 // PageNumber is a 1-based string, and this turns it into an index into
                 // sortedPages. int.Parse throws if the text is not a number.
                 int selectedPageNo = int.Parse(selectedThumbNail.PageNumber) - 1;
-                Collection<PageId> sortedPages = noteController.GetSortedPages(SortTypes.ReverseModifiedTime);
+                Collection<PageId> sortedPages = noteController.GetSortedPages(SortTypes.Ascending);
                 // GetPageIndex is 1-based, which is why it is compared with selectedPageNo + 1.
                 if (objectCanvas.GetPageIndex() == selectedPageNo + 1)
                 {
@@ -636,7 +636,7 @@ namespace PenSoft
                     BitmapImage bs = GetBoardBackgroundScreenShotFromNavigation(0);
                     if (bs != null)
                     {
-                        objectCanvas.SetBackgroundImage(bs, FitTypes.Stretch);
+                        objectCanvas.SetBackgroundImage(bs, FitTypes.FitSheet);
                     }
                 }
             }
@@ -703,7 +703,7 @@ namespace PenSoft
                     {
                         newPageId = noteController.AddPage(newPageData, noteController.GetPageCount() + 1);
                     }
-                    Collection<PageId> sortedPages = noteController.GetSortedPages(SortTypes.ReverseModifiedTime);
+                    Collection<PageId> sortedPages = noteController.GetSortedPages(SortTypes.Ascending);
                     // The old page's thumbnail is refreshed before currentPageId changes. It must
                     // happen first, because afterwards currentPageId points to the new page.
                     if (sortedPages != null)
@@ -798,7 +798,7 @@ namespace PenSoft
             // GetPageIndex is 1-based, so this value is a 0-based index. A value of 0 means the
             // current page is already the first one.
             int currentPageIndex = objectCanvas.GetPageIndex() - 1;
-            Collection<PageId> sortedPages = noteController.GetSortedPages(SortTypes.ReverseModifiedTime);
+            Collection<PageId> sortedPages = noteController.GetSortedPages(SortTypes.Ascending);
             if (PSNoteManager.NoteThumbnailList.Items.Count == 0)
             {
                 PSNoteManager.SetThumbnails(noteController.GetPageThumbnails(pageThumbnailSize), isTransparent);

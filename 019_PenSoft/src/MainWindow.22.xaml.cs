@@ -81,7 +81,7 @@ namespace PenSoft
                     // the next sheet in edited-date order. On the last sheet the count check fails
                     // and false is returned.
                     int idx = objectCanvas.GetPageIndex();
-                    Collection<PageId> collection = noteController.GetSortedPages(SortTypes.SortByEditedDate);
+                    Collection<PageId> collection = noteController.GetSortedPages(SortTypes.Ascending);
 
                     //Update thumbnails
                     if (this.PSNoteManager.NoteThumbnailList.Items.Count == 0)
@@ -120,7 +120,7 @@ namespace PenSoft
         public List<int> PageIndexDetails()
         {
             List<int> indexes = new List<int>();
-            Collection<PageId> collection = noteController.GetSortedPages(SortTypes.SortByEditedDate);
+            Collection<PageId> collection = noteController.GetSortedPages(SortTypes.Ascending);
             if (collection != null)
                 indexes.Add(collection.Count);
             indexes.Add(objectCanvas.GetPageIndex());
@@ -252,7 +252,7 @@ namespace PenSoft
             if (noteController == null)
                 return;
             Collection<PageId> pageIds = new Collection<PageId>();
-            Collection<PageId> pids = noteController.GetSortedPages(SortTypes.SortByEditedDate);
+            Collection<PageId> pids = noteController.GetSortedPages(SortTypes.Ascending);
             // Renderer enable and disable only switch input and need neither page ids nor canvas
             // clean-up.
             if (string.Compare(operation, "EnableInputRenderer") == 0 || string.Compare(operation, "DisableInputRenderer") == 0)
@@ -598,7 +598,7 @@ namespace PenSoft
                         break;
                     case Errors.OutOfMemory:
                         Globals.ShowPensoftMessage(Properties.Resources.OutOfMemoryException, MessageBoxButton.OK, MessageBoxImage.Error, ((App)Application.Current).ActiveWindow);
-                        pages = noteController.GetSortedPages(SortTypes.SortByCreatedDate);
+                        pages = noteController.GetSortedPages(SortTypes.Ascending);
                         break;
                 }
             }

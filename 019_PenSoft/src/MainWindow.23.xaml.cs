@@ -178,7 +178,7 @@ namespace PenSoft
                 {
                     case SHPenException.Errors.OutOfMemory:
                         Globals.ShowPensoftMessage(Properties.Resources.OutOfMemoryException, MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1);
-                        pages = noteController.GetSortedPages(SortTypes.PageIdUp);
+                        pages = noteController.GetSortedPages(SortTypes.Ascending);
                         break;
                     case SHPenException.Errors.PageCountOver:
                         Globals.ShowPensoftMessage(Properties.Resources.MaxNumberOfSheets, MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1);
@@ -267,7 +267,7 @@ namespace PenSoft
                 if (ex.ErrorCode == SHPenException.Errors.OutOfMemory)
                 {
                     Globals.ShowPensoftMessage(Properties.Resources.OutOfMemoryException, MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow, -1);
-                    pages = noteController.GetSortedPages(SortTypes.PageIdUp);
+                    pages = noteController.GetSortedPages(SortTypes.Ascending);
                 }
                 return;
             }
@@ -304,7 +304,7 @@ namespace PenSoft
             // Pages come back sorted by page index, so the counter starting at 1 tracks the
             // 1-based sheet position. A null result skips the renumbering but still updates the
             // page index details.
-            var sortedPageIds = noteController.GetSortedPages(SortTypes.PageIndexDown);
+            var sortedPageIds = noteController.GetSortedPages(SortTypes.Descending);
             if (sortedPageIds != null)
             {
                 foreach (var pid in sortedPageIds)
@@ -535,7 +535,7 @@ namespace PenSoft
                         stickyNoteController.DeleteStickyNotesOnPage(pageId);
                         bookMarkController.DeleteBookMark(pageId);
                     }
-                    noteController.DeletePage(noteController.GetSortedPages(SortTypes.PageIndexDown));
+                    noteController.DeletePage(noteController.GetSortedPages(SortTypes.Descending));
                     PSNoteManager.PageThumbnailsControl.ThumbnailListData.Clear();
                     // insert one sheet after delete...
                     this.InsertPageAfterDelete();
@@ -561,7 +561,7 @@ namespace PenSoft
                     }
                 }
 
-                Collection<PageId> sortedIds = noteController.GetSortedPages(SortTypes.PageIndexDown);
+                Collection<PageId> sortedIds = noteController.GetSortedPages(SortTypes.Descending);
                 if (sortedIds != null)
                 {
                     // If the old index is past the remaining pages, the last page is opened.

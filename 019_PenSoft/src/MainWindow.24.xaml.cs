@@ -188,7 +188,7 @@ namespace PenSoft
             SaveExitControl.Visibility = System.Windows.Visibility.Hidden;
 
             //no need of saving. just delete all the page directories.
-            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.CreateAtAscending);
+            Collection<PageId> pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             if (pages != null)
             {
                 foreach (var page in pages)
@@ -863,7 +863,7 @@ namespace PenSoft
         private void UpdateButtonTag()
         {
             int pageIndex = 1;
-            Collection<PageId> sortedPages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.CreateAtAscending);
+            Collection<PageId> sortedPages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             if (sortedPages != null)
             {
                 foreach (var page in sortedPages)
@@ -892,7 +892,7 @@ namespace PenSoft
 
         public void UpdatePageIndexDetails()
         {
-            Collection<PageId> sortedPages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.CreateAtAscending);
+            Collection<PageId> sortedPages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
             if (sortedPages != null && this.IsCurrentPageValid(this.currentPageId))
             {
                 // The page index from objectCanvas is one based, shown as "3/5", while the list

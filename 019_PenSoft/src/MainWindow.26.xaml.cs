@@ -73,7 +73,7 @@ namespace PenSoft {
                         Stroke styluspenstroke = new Stroke(currentOpCtrl.st.Clone(), da);
                         var strokecollection = new StrokeCollection();
                         strokecollection.Add(styluspenstroke);
-                        objectCanvas.EraseStroke(new DrawingStrokeCollection(strokecollection, PenTypes.Pen));
+                        objectCanvas.EraseStroke(new DrawingStrokeCollection(strokecollection, PenTypes.Normal));
                     }
                 }
                 currentOpCtrl.st.Clear();

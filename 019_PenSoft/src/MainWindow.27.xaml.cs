@@ -71,7 +71,7 @@ namespace PenSoft
                 OperationObjects hitObjects1 = new OperationObjects(hitObjects.ToList());
                 // Counts hit images drawn with the image-shape pen. If there is at least one,
                 // convert-to-text and web search stay hidden for the whole selection.
-                int convertToTextCount = hitObjects1.ToList().Where(p => p.Id.ObjectType == ObjectTypes.Image).ToList().Where(p => objectCanvas.GetObjectPenProperty(p.Id) != null && objectCanvas.GetObjectPenProperty(p.Id).PenType == PenTypes.ImageShape).Count();
+                int convertToTextCount = hitObjects1.ToList().Where(p => p.Id.ObjectType == ObjectTypes.Pen).ToList().Where(p => objectCanvas.GetObjectPenProperty(p.Id) != null && objectCanvas.GetObjectPenProperty(p.Id).PenType == PenTypes.Figure).Count();
 
                 foreach (var data in hitObjects1)
                 {
@@ -83,7 +83,7 @@ namespace PenSoft
                     }
                     switch (data.Id.ObjectType)
                     {
-                        case ObjectTypes.Image:
+                        case ObjectTypes.Pen:
                             contextMenuMode = ContextMenuMode.PropertiesPen;
                             if (convertToTextCount < 1)
                             {
@@ -99,7 +99,7 @@ namespace PenSoft
                                 contextMenu.WebSearchButtonlVisiblity = false;
                             }
                             break;
-                        case ObjectTypes.Shape:
+                        case ObjectTypes.Figure:
                             contextMenuMode = ContextMenuMode.PropertiesShape;
                             break;
                         case ObjectTypes.Line:
@@ -117,7 +117,7 @@ namespace PenSoft
                             contextMenuMode = ContextMenuMode.GroupMode;
                             contextMenu.OrderPanelVisiblity = true;
                             break;
-                        case ObjectTypes.Erasable:
+                        case ObjectTypes.Image:
                             contextMenuMode = ContextMenuMode.PropertiesImage;
                             contextMenu.PropertyPanelVisiblity = false;
                             if (hitObjects.Count == 1)
@@ -136,7 +136,7 @@ namespace PenSoft
                         ObjectSelectionControl.SelectionControl rect = null;
                         switch (data.Id.ObjectType)
                         {
-                            case ObjectTypes.Image:
+                            case ObjectTypes.Pen:
                                 rect = new ObjectSelectionControl.SelectionControl(data.OriginalImage, data.Rectangle.Size.Height, data.Rectangle.Size.Width, ObjectSelectionControl.SelectionObjectType.Object);
                                 break;
                             case ObjectTypes.Line:
@@ -145,10 +145,10 @@ namespace PenSoft
                             case ObjectTypes.Text:
                                 rect = new ObjectSelectionControl.SelectionControl(data.OriginalImage, data.Rectangle.Size.Height, data.Rectangle.Size.Width, ObjectSelectionControl.SelectionObjectType.Text);
                                 break;
-                            case ObjectTypes.Erasable:
+                            case ObjectTypes.Image:
                                 rect = new ObjectSelectionControl.SelectionControl(data.OriginalImage, data.Rectangle.Size.Height, data.Rectangle.Size.Width, ObjectSelectionControl.SelectionObjectType.Object);
                                 break;
-                            case ObjectTypes.Shape:
+                            case ObjectTypes.Figure:
                                 rect = new ObjectSelectionControl.SelectionControl(data.OriginalImage, data.Rectangle.Size.Height, data.Rectangle.Size.Width, ObjectSelectionControl.SelectionObjectType.Object);
                                 break;
                             case ObjectTypes.Group:
@@ -472,7 +472,7 @@ namespace PenSoft
                 Squaremenu squareMenu = RetrieveSquareMenu(deviceID);
                 // A shape squeezed to the pen thickness or less in either direction is dropped
                 // from the selection instead of being applied.
-                if (ObjectTypes.Shape == updateObject.Id.ObjectType)
+                if (ObjectTypes.Figure == updateObject.Id.ObjectType)
                 {
                     if (selectionControl.ActualHeight <= squareMenu.figureData.Thickness || selectionControl.ActualWidth <= squareMenu.figureData.Thickness)
                     {

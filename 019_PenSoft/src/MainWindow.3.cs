@@ -290,7 +290,7 @@ namespace PenSoft
             // This snapshot of the pages before the merge is compared with the result to learn how
             // many sheets were added. Its count is also the index of the first new sheet. With 3
             // pages before and 5 after, pages[3] (the fourth sheet) is opened.
-            Collection<PageId> previousPages = noteController.GetSortedPages(SortTypes.MetadataCreated);
+            Collection<PageId> previousPages = noteController.GetSortedPages(SortTypes.Ascending);
 
             this.fileName = fileName;
             fileOpenedinTokoroten = fileName;
@@ -308,7 +308,7 @@ namespace PenSoft
                         // 3840x2160. noteAdded comes back true when the merge hit the sticky note
                         // limit.
                         pages = noteController.MergeNote(fileName, fileType, ref noteAdded,
-                            new Size(768, 768), new Size(3840, 2160), FitTypes.Stretch);
+                            new Size(768, 768), new Size(3840, 2160), FitTypes.FitSheet);
 
                         // The sticky note is closed only when the merge changed the page count. A
                         // merge that adds nothing leaves it open.
@@ -349,7 +349,7 @@ namespace PenSoft
                     objectCanvas.ClosePage(true);
                     objectCanvas.OpenPage(currentPageId);
 
-                    pages = noteController.GetSortedPages(SortTypes.MetadataCreated);
+                    pages = noteController.GetSortedPages(SortTypes.Ascending);
                     if (!string.IsNullOrEmpty(fileName))
                     {
                                                 List<string> imageList = new List<string>();
@@ -385,7 +385,7 @@ namespace PenSoft
                 // shown before the sheet limit is checked.
                 if (ex.ErrorCode == SHPenException.Errors.PageCountOver)
                 {
-                    pages = noteController.GetSortedPages(SortTypes.MetadataCreated);
+                    pages = noteController.GetSortedPages(SortTypes.Ascending);
 
                     if ((null != pages) && (pages.Count > previousPages.Count))
                     {

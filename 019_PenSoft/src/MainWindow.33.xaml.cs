@@ -197,7 +197,7 @@ namespace PenSoft
                             Stroke stroke = new Stroke(tmpoutControl.st.Clone(), da);
                             StrokeCollection strokeCollection = new StrokeCollection();
                             strokeCollection.Add(stroke);
-                            this.objectCanvas.EraseStroke(new DrawingStrokeCollection(strokeCollection, PenTypes.Eraser));
+                            this.objectCanvas.EraseStroke(new DrawingStrokeCollection(strokeCollection, PenTypes.Normal));
                         }
                     }
                     tmpoutControl.st.Clear();

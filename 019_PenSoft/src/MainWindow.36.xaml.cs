@@ -369,7 +369,7 @@ namespace PenSoft
                 Stroke stroke = new Stroke(mouseOutputControlForEraser.st.Clone(), drawingAttributes);
                 StrokeCollection strokeCollection = new StrokeCollection();
                 strokeCollection.Add(stroke);
-                this.objectCanvas.EraseStroke(new DrawingStrokeCollection(strokeCollection, PenTypes.DIGITAL));
+                this.objectCanvas.EraseStroke(new DrawingStrokeCollection(strokeCollection, PenTypes.Stylus));
                 this.MouseOutputControlForEraser.Recreate(false);
                 // -1 frees the eraser from the device that was using it, so another input can take
                 // it.

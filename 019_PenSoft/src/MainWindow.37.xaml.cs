@@ -292,7 +292,7 @@ namespace PenSoft
                     PageData pageData = noteController.GetDefaultPageData(noteid);
                     if (pageData != null)
                     {
-                        if (pageData.Background.BackgroundType == BackgroundTypes.WHITE)
+                        if (pageData.Background.BackgroundType == BackgroundTypes.White)
                         {
                             if (((App)Application.Current).whiteBoardList.Count < MaximumNoOfWhiteBoards)
                             {
@@ -318,7 +318,7 @@ namespace PenSoft
                             }
                             break;
                         }
-                        else if (pageData.Background.BackgroundType == BackgroundTypes.TRANSPARENT)
+                        else if (pageData.Background.BackgroundType == BackgroundTypes.Transparent)
                         {
                             CreateTransparentBoard(true, string.Empty, Sharp.RenbeTix.SHPenData.Types.FileTypes.Unknown, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None, false);
                             break;

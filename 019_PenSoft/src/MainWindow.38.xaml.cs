@@ -668,7 +668,7 @@ namespace PenSoft
                 {
 
                     ObjectTypes objectType = objectInfo.Id.ObjectType;
-                    if (!(source is ObjectSelectionControl.SelectionControl) && objectType != ObjectTypes.TYPE_TEXT)
+                    if (!(source is ObjectSelectionControl.SelectionControl) && objectType != ObjectTypes.Text)
                     {
                         RemoveTextObject(true);
                     }

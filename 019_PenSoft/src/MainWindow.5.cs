@@ -127,7 +127,7 @@ namespace PenSoft
                             try
                             {
                                 Collection<PageId> selectedPages = CheckIsEmptyPage();
-                                Collection<PageId> _pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.OldestFirst);
+                                Collection<PageId> _pages = noteController.GetSortedPages(Sharp.RenbeTix.SHPenData.Types.SortTypes.Ascending);
                                 if (isImportLast)
                                 {
                                     currentPageId = _pages.Last();
@@ -370,7 +370,7 @@ namespace PenSoft
             if (App.DefaultSettings.PensoftAppSettings.UnlimitImageSize)
             {
                 objectIds = new Collection<ObjectId>();
-                objectCanvas.SetBackgroundImage(Sharp.RenbeTix.SHPenData.Types.FitTypes.Visible, file);
+                objectCanvas.SetBackgroundImage(Sharp.RenbeTix.SHPenData.Types.FitTypes.Center, file);
             }
             else
             {
@@ -379,7 +379,7 @@ namespace PenSoft
                 //Check if the image is not null
                 if (null != bmp)
                 {
-                    objectCanvas.SetBackgroundImage(bmp, Sharp.RenbeTix.SHPenData.Types.FitTypes.Visible);
+                    objectCanvas.SetBackgroundImage(bmp, Sharp.RenbeTix.SHPenData.Types.FitTypes.Center);
                 }
             }
         }

@@ -69,7 +69,7 @@ namespace PenSoft
                 else
                 {
                     // The thumbnail index is 1-based: sorted position 0 is passed as 1.
-                    int CurrentPageindex = noteController.GetSortedPages(SortTypes.AscendingPageIndex).IndexOf(id.FirstOrDefault() as PageId);
+                    int CurrentPageindex = noteController.GetSortedPages(SortTypes.Ascending).IndexOf(id.FirstOrDefault() as PageId);
                     if (CurrentPageindex >= 0)
                     {
                         UpdateSheetThumbnails(id.FirstOrDefault() as PageId, CurrentPageindex + 1);
@@ -335,7 +335,7 @@ namespace PenSoft
         }
         internal void NavigateToNext()
         {
-            Collection<PageId> pageIds = noteController.GetSortedPages(SortTypes.AscendingPageIndex);
+            Collection<PageId> pageIds = noteController.GetSortedPages(SortTypes.Ascending);
             // Last() throws on an empty sequence, so this assumes the note always has at least one
             // sheet. When this window already shows the last sheet, the call goes straight to
             // OpenPage(null).
@@ -427,7 +427,7 @@ namespace PenSoft
                     var currentPageId = (TokorotenMultipageController.tokorotenViews.Values.ToList()[displayNoByWindow - 1].currentPageId);
                     if(currentPageId != null)
                     {
-                        Collection<PageId> pageIds = noteController.GetSortedPages(SortTypes.AscendingPageIndex);
+                        Collection<PageId> pageIds = noteController.GetSortedPages(SortTypes.Ascending);
                         if (pageIds != null)
                         {
                             int pageIndex = pageIds.IndexOf(currentPageId);
@@ -547,7 +547,7 @@ namespace PenSoft
                             {
                                 // Multiple sheets in Tokoroten
                                 Collection<PageId> emptyPageIds = CheckIsEmptyPage();
-                                var tokorotenSortedsheets = noteController.GetSortedPages(SortTypes.AscendingPageIndex);
+                                var tokorotenSortedsheets = noteController.GetSortedPages(SortTypes.Ascending);
                                 if (isImportLast)
                                 {
                                     currentPageId = tokorotenSortedsheets.Last();

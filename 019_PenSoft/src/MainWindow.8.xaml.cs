@@ -140,14 +140,14 @@ namespace PenSoft
         {
             int deviceid = 0;
             // Both a missing selected submenu and a non-pen one are replaced by the pen entry of
-            // the given menu's button list.
+            // the given menu's button list (button 1 holds the pen).
             if (this.localSquareMenu.squareMenuControl.SelectedPenSubmenuControl == null)
             {
-                this.localSquareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[(int)SubmenuType.Pen];
+                this.localSquareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[1];
             }
             else if (!(this.localSquareMenu.squareMenuControl.SelectedPenSubmenuControl is PenSubmenuControl))
             {
-                this.localSquareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[(int)SubmenuType.Pen];
+                this.localSquareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[1];
             }
 
             // In single touch-pen mode the given menu's own selection must also be a pen submenu,
@@ -155,7 +155,7 @@ namespace PenSoft
             if ((((App)Application.Current).postApplySettings.TouchPenMode == UseActivePen.UseTouchPen) &&
                 !(squareMenu.squareMenuControl.SelectedPenSubmenuControl is PenSubmenuControl))
             {
-                squareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[(int)SubmenuType.Pen];
+                squareMenu.squareMenuControl.SelectedPenSubmenuControl = squareMenu.squareMenuControl.SquareMenuButtonAssignmentList[1];
             }
 
             squareMenu.squareMenuControl.SetSquareMenuCurrentMode(SquareMenuMode.PenMode, -1, false);
@@ -294,7 +294,7 @@ namespace PenSoft
                 switch ((SquareMenuMode)squaremenu.squareMenuControl.Mode)
                 {
                     case SquareMenuMode.PenMode:
-                        stickyNoteView.SDKCanvasCtrl.SetOperationalMode(Sharp.RenbeTix.ElnoVo.MisaZo.OperationalMode.Writing, deviceId);
+                        stickyNoteView.SDKCanvasCtrl.SetOperationalMode(Sharp.RenbeTix.ElnoVo.MisaZo.OperationalMode.Pen, deviceId);
                         stickyNoteView.DeviceId = deviceId;
                         stickyNoteView.PenColor = squaremenu.squaremenuProperties.PenAttributes.PenColor;
                         stickyNoteView.PenThickness = squaremenu.squaremenuProperties.PenAttributes.PenThickness;

@@ -1574,7 +1574,7 @@ namespace PenSoft
                                 MainTab.currentSettings.PensoftAppSettings.MaxWhiteBoards)
                             {
                                 HandleExternalAppCmdSetBackground(externalAppCmdEventArgs.FilePath);
-                                CreateWhiteBoard(false, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx, Sharp.RenbeTix.SHPenData.Types.OpenTypes.CreateNew);
+                                CreateWhiteBoard(false, "", Sharp.RenbeTix.SHPenData.Types.FileTypes.Swsx, Sharp.RenbeTix.SHPenData.Types.OpenTypes.None);
                             }
                             else
                             {

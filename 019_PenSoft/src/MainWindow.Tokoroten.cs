@@ -193,7 +193,7 @@ namespace PenSoft
         {
             // A null page list leaves every Previous button in its current state. An empty list is
             // not checked, so indexing the first element throws there.
-            var tokoSortedPages = noteController.GetSortedPages(SortTypes.PageId);
+            var tokoSortedPages = noteController.GetSortedPages(SortTypes.Ascending);
             foreach (var view in TokorotenMultipageController.tokorotenViews.Values)
             {
                 var tokoPrevButton = view.PSNoteManager.BtnPrevious;
@@ -649,7 +649,7 @@ namespace PenSoft
             {
                 // Sheet property submenus left open in the previously active window are unloaded,
                 // but only when the note has at least one page.
-                if (((App)Application.Current).ActiveWindow != null && ((App)Application.Current).ActiveWindow != this && ((App)Application.Current).ActiveWindow.IsLoaded && ((App)Application.Current).ActiveWindow.UICanvas.Children.OfType<SheetPropertySubmenuControl>().Count() > 0 && noteController.GetSortedPages(SortTypes.PageId).Count > 0)
+                if (((App)Application.Current).ActiveWindow != null && ((App)Application.Current).ActiveWindow != this && ((App)Application.Current).ActiveWindow.IsLoaded && ((App)Application.Current).ActiveWindow.UICanvas.Children.OfType<SheetPropertySubmenuControl>().Count() > 0 && noteController.GetSortedPages(SortTypes.Ascending).Count > 0)
                 {
                     UnloadSheetPropertySubmenu();
                 }

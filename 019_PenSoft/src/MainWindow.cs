@@ -210,7 +210,7 @@ namespace PenSoft
         /// <summary>
         /// Defines the bgFitType
         /// </summary>
-        FitTypes bgFitType = FitTypes.Stretch;
+        FitTypes bgFitType = FitTypes.FitSheet;
 
         /// <summary>
         /// Defines the insertImglocX
@@ -553,7 +553,7 @@ namespace PenSoft
                                 noteIdToOpen = noteId;
                                 break;
                             }
-                            else if (pageIndex.Background.BackgroundType == BackgroundTypes.Overlay && isOverlay)
+                            else if (pageIndex.Background.BackgroundType == BackgroundTypes.Transparent && isOverlay)
                             {
                                 // On this device check, an overlay backup is dropped from the list
                                 // instead of opened, and a blank sheet is used.

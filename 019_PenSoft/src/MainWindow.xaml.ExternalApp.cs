@@ -700,7 +700,7 @@ namespace PenSoft
                 return;
             }
             int currentPageIndex = objectCanvas.GetPageIndex();
-            Collection<PageId> pages = noteController.GetSortedPages(SortTypes.Modifieddate);
+            Collection<PageId> pages = noteController.GetSortedPages(SortTypes.Ascending);
             // A new page is added only when the request allows it and the current index equals the
             // page count. That is taken to mean the last page is showing. Otherwise the board just
             // moves to the next page.

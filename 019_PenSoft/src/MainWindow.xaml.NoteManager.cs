@@ -302,7 +302,7 @@ namespace PenSoft
                   // controller. If OpenNote returns null, PageSetup is skipped, but the file
                   // information is still recorded and the method still returns.
                   pages = noteController.OpenNote(fileName, fileType, openType, new Size(768, 768),
-                                                  new Size(3840, 2160), FitTypes.FitPage, null);
+                                                  new Size(3840, 2160), FitTypes.FitSheet, null);
 
 
                   if (pages != null)
@@ -364,12 +364,12 @@ namespace PenSoft
                var backUpPage = noteController.GetDefaultPageData(id);
                if (backUpPage != null)
                {
-                  if (backUpPage.Background.BackgroundType == BackgroundTypes.ColorWhite && !isOverlay)
+                  if (backUpPage.Background.BackgroundType == BackgroundTypes.White && !isOverlay)
                   {
                      backUpNote = id;
                      break;
                   }
-                  else if (backUpPage.Background.BackgroundType == BackgroundTypes.ColorTransparent && isOverlay)
+                  else if (backUpPage.Background.BackgroundType == BackgroundTypes.Transparent && isOverlay)
                   {
                      // When IsMichigan2STB is true, a transparent backup is never restored. It is
                      // removed from BackUpNotes, and the board starts blank.
@@ -474,7 +474,7 @@ namespace PenSoft
                   }
                   else
                   {
-                     pageData.Background.BgFitType = FitTypes.FitPage;
+                     pageData.Background.BgFitType = FitTypes.FitSheet;
                   }
                }
             }
@@ -484,7 +484,7 @@ namespace PenSoft
          NoteData noteData = new NoteData(string.Empty, 1, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, fileType, string.Empty);
          this.noteController.CreateNote(noteData, pageData, 1);
 
-         this.pages = this.noteController.GetSortedPages(SortTypes.Index);
+         this.pages = this.noteController.GetSortedPages(SortTypes.Ascending);
 
          if (this.pages != null)
          {
@@ -547,7 +547,7 @@ namespace PenSoft
                var backUpPage = noteController.GetDefaultPageData(id);
                if (backUpPage != null)
                {
-                  if (backUpPage.Background.BackgroundType == BackgroundTypes.ColorTransparent)
+                  if (backUpPage.Background.BackgroundType == BackgroundTypes.Transparent)
                   {
                      whiteNoteCounter++;
                   }

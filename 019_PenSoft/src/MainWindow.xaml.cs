@@ -293,7 +293,7 @@ namespace PenSoft
         {
             List<string> imageList = new List<string>();
             string paste = String.Empty;
-            FitTypes fitType = FitTypes.Normal;
+            FitTypes fitType = FitTypes.NONE;
 
             // Requires the file to exist and to end in exactly ".xml". The check is case
             // sensitive, so ".XML" is rejected.
