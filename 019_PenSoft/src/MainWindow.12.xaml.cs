@@ -57,7 +57,7 @@ namespace PenSoft
             color2.A = byte.MaxValue;
             if (penAttr.PenAttributes.PenType == PenPropertyEventArgs.PenType.Figure)
             {
-                squaremenu.figureType = FigureTypes.Rectangle;
+                squaremenu.figureType = Sharp.RenbeTix.SHPenData.Types.FigureTypes.Square;
             }
             // A translucent pen gets the alpha value from Globals. Otherwise the alpha is forced
             // to fully opaque, whatever alpha the chosen colour had.
@@ -198,7 +198,7 @@ namespace PenSoft
             // stored as 30.
             squaremenu.squaremenuProperties.EraserSize = eraserAttr.EraserSize * Globals.GetCurrentScalingFactor().X;
             squaremenu.squaremenuProperties.DefaultEraserSize = eraserAttr.EraserSize * Globals.GetCurrentScalingFactor().X;
-            eraserSubMenu.SetSquaremenuIcon(System.Windows.Media.Brushes.Black, squareCenterIconUpdate: true);
+            eraserSubMenu.SetSquaremenuIcon(System.Windows.Media.Brushes.Black, updateSquaremenuIcon: true);
             squareMenuControl.InitButtonUserControls();
             squareMenuControl.SetSelectedCenterIcon(eraserSubMenu.IconImage);
             SetSquareMenuIndicatorSettings(squaremenu);

@@ -203,7 +203,7 @@ namespace PenSoft
                     {
                         foreach (KeyValuePair<int, Squaremenu> controls in ((App)Application.Current).squareMenuList)
                         {
-                            if (controls.Key != (int)SeparateDevices.PenDevices)
+                            if (controls.Key != (int)SDKCanvas.CursorType.SQM_DEVICEID_PEN)
                             {
                                 UpdateFigureInfoData(shapePropertyEventArgs, controls.Value);
                             }

@@ -149,9 +149,8 @@ namespace PenSoft
                                         allFuncPropEvtArgs.PositionY);
                                     localSquareMenu.squareMenuControl.ZoomOut();
                                     // The eraser is set directly on the canvas for this menu's
-                                    // device. SHPenMode.Erase is cast to the core OperationalMode
-                                    // type, so the two enums must keep matching values.
-                                    drawingCanvas.SetOperationalMode((Sharp.RenbeTix.ElnoVo.MisaZo.OperationalMode)SHPenMode.Erase, localSquareMenu.squareMenuControl.DeviceId);
+                                    // device.
+                                    drawingCanvas.SetOperationalMode(Sharp.RenbeTix.ElnoVo.MisaZo.OperationalMode.Eraser, localSquareMenu.squareMenuControl.DeviceId);
                                     break;
                             }
                             break;

@@ -41,7 +41,7 @@ namespace PenSoft
             // In case of 4K panel having digitizer disabled and Big Pad to Pen & 4k settings enabled, squaremenu is behaving similar to multi-sheet open in tokoroten
             // and ids are displaying incorrectly. Hence added below workaround.
             int stickyNoteId = (App.Current as App).postApplySettings.TouchPenMode == UseActivePen.UseTouchPen &&
-                (Application.Current as App).isDigitizerMode ? (int)Squaremenu.SquareMenuButton.StickyNoteButton : squareMenuid;
+                (Application.Current as App).isDigitizerMode ? (int)Squaremenu.SubSquareMenu.StickyNote : squareMenuid;
 
             StickyNoteSubMenuControl _subMenuControlSticky = new StickyNoteSubMenuControl();
             ((StickyNoteSubMenuControl)_subMenuControlSticky).OnColorChanged -= MainWindow_OnColorChanged;

@@ -53,10 +53,11 @@ namespace PenSoft
                 return;
             }
 
-            // In free next-sheet mode, nearly every command first goes through the sheet-list
-            // handler with its own command type. Execution then continues through the remaining
-            // gates, so the handler runs in addition to the command, not in place of it.
-            if (PSNoteManager.PageThumbnailsControl.NextSheetMode == NextSheetMode.Free)
+            // While the sheet list is full screen (its next toggle hides it), nearly every
+            // command first goes through the sheet-list handler with its own command type.
+            // Execution then continues through the remaining gates, so the handler runs in
+            // addition to the command, not in place of it.
+            if (PSNoteManager.PageThumbnailsControl.NextSheetMode == PageThumbnailControl.NoteManagerSheetMode.HideAll)
             {
                 if (externalAppCmdEventArgs.ExternalAppCommandType != ExternalAppCommands.WMAPP10142_SheetListCommand
                     && externalAppCmdEventArgs.ExternalAppCommandType != ExternalAppCommands.WMCOPYDATA_ImportImageFilesCommand

@@ -790,7 +790,7 @@ namespace PenSoft
 
                 var squareMenuControl = squareMenu.squareMenuControl;
                 var color = penSubmenuControl.CurrentPenAttributes.PenColor;
-                squareMenu.figureType = Model.Helper.FigureTypes.FreeHand;
+                squareMenu.figureType = Sharp.RenbeTix.SHPenData.Types.FigureTypes.Unknown;
                 // Translucent pens take the global alpha. Otherwise the colour is forced fully
                 // opaque (A = 255) so a stored alpha does not carry over.
                 if (penSubmenuControl.CurrentPenAttributes.IsPenTranslucent)

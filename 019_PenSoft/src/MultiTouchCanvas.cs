@@ -1621,7 +1621,7 @@ namespace PenSoft
             {
                 if (parentMainWindow.localSquareMenu.squareMenuControl != null)
                 {
-                    parentMainWindow.SetOperationalMode(parentMainWindow.localSquareMenu.squareMenuControl.Mode, SHStrokingOptions.PenEventType.Unknown);
+                    parentMainWindow.SetOperationalMode(parentMainWindow.localSquareMenu.squareMenuControl.Mode, 0); // pen id 0: no identified pen (the finger)
                 }
             }
             parentMainWindow.EnableDisableGestureSheetexpansionButtons(MainTab.currentSettings.PensoftAppSettings.SheetExpansionGestureButtonStatus);
