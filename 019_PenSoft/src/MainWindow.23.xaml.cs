@@ -304,7 +304,7 @@ namespace PenSoft
             // Pages come back sorted by page index, so the counter starting at 1 tracks the
             // 1-based sheet position. A null result skips the renumbering but still updates the
             // page index details.
-            var sortedPageIds = noteController.GetSortedPages(SortTypes.Descending);
+            var sortedPageIds = noteController.GetSortedPages(SortTypes.Ascending);
             if (sortedPageIds != null)
             {
                 foreach (var pid in sortedPageIds)
@@ -535,7 +535,7 @@ namespace PenSoft
                         stickyNoteController.DeleteStickyNotesOnPage(pageId);
                         bookMarkController.DeleteBookMark(pageId);
                     }
-                    noteController.DeletePage(noteController.GetSortedPages(SortTypes.Descending));
+                    noteController.DeletePage(noteController.GetSortedPages(SortTypes.Ascending));
                     PSNoteManager.PageThumbnailsControl.ThumbnailListData.Clear();
                     // insert one sheet after delete...
                     this.InsertPageAfterDelete();
@@ -561,7 +561,7 @@ namespace PenSoft
                     }
                 }
 
-                Collection<PageId> sortedIds = noteController.GetSortedPages(SortTypes.Descending);
+                Collection<PageId> sortedIds = noteController.GetSortedPages(SortTypes.Ascending);
                 if (sortedIds != null)
                 {
                     // If the old index is past the remaining pages, the last page is opened.

@@ -580,7 +580,7 @@ namespace PenSoft
                     App.DefaultSettings.PensoftAppSettings.SheetSettings.FileFitType, bitmap, FileTypes.Png);
             }
             noteController.CreateNote(newNoteData, pgData, 1);
-            pages = noteController.GetSortedPages(SortTypes.Descending);
+            pages = noteController.GetSortedPages(SortTypes.Ascending);
             if (pages != null)
             {
                 PageSetup();
