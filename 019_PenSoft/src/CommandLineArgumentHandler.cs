@@ -478,44 +478,44 @@ namespace PenSoft
                 switch (extn)
                 {
                     case ".swsx":
-                        inputFileType = FileTypes.Swsx; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Swsx; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
 
                     case ".sws":
-                        inputFileType = FileTypes.Sws; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Sws; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
 
                     case ".swso":
-                        inputFileType = FileTypes.Swso; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Swso; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
 
                     case ".jpg":
                     case ".jpeg":
-                        inputFileType = FileTypes.Jpeg; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Jpeg; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
 
                     case ".tif":
                     case ".tiff":
-                        inputFileType = FileTypes.Tiff; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Tiff; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
 
                     case ".bmp":
-                        inputFileType = FileTypes.Bmp; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Bmp; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
 
                     case ".png":
-                        inputFileType = FileTypes.Png; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Png; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
 
                     case ".pdf":
-                        inputFileType = FileTypes.Pdf; openTypes = OpenTypes.Open;
+                        inputFileType = FileTypes.Pdf; openTypes = OpenTypes.Import;
                         supportedfileFormat = true;
                         break;
                 }

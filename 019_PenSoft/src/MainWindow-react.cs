@@ -384,7 +384,7 @@ namespace PenSoft
         {
             var point = CheckMonitorWrtLocation(externalAppCmdEventArgs);
             MainWindow transparentBoardWindow = new MainWindow(true, string.Empty,
-                                                  FileTypes.Swso, OpenTypes.Open, point);
+                                                  FileTypes.Swso, OpenTypes.Import, point);
             // The new transparent board is sized to the work area of the monitor it was placed on.
             Rect rect = Globals.GetCurrentMonitorWorkAreaForLocation(transparentBoardWindow.Left, transparentBoardWindow.Top, transparentBoardWindow);
             transparentBoardWindow.Width = rect.Width;
@@ -488,7 +488,7 @@ namespace PenSoft
                 OpenFileInNewWindow(isTransparentBoardParam,
                             fileToOpen,
                             fileTypeToOpen,
-                            OpenTypes.Open,
+                            OpenTypes.Import,
                             externalAppCmdEventArgs.isCustomFile);
 
                 IsBlockingToSleep = false;

@@ -154,7 +154,7 @@ namespace PenSoft
             // The value -1 marks "no file type chosen". The board creation methods treat -1 and
             // Init as a request for a new, empty board.
             FileTypes fileType = (FileTypes)(-1);
-            OpenTypes openType = OpenTypes.Add;
+            OpenTypes openType = OpenTypes.Import;
             string fileName = eventArgs.FileName;
             if (!string.IsNullOrEmpty(fileName) && !File.Exists(fileName))
             {
