@@ -81,8 +81,10 @@ namespace Sharp.JALMETRA.SoftDSS
 		/// Takes a pointer to caller-allocated memory; the struct must stay at that address until
 		/// it is deleted.
 		/// </summary>
-		[DllImport("kernel32.dll")]
-		private static extern void InitializeCriticalSection(_RTL_CRITICAL_SECTION* lpCriticalSection);
+		private static void InitializeCriticalSection(_RTL_CRITICAL_SECTION* lpCriticalSection)
+		{
+			Module1.InitializeCriticalSection(lpCriticalSection);
+		}
 
 		private string m_logFilePath;
 		private Encoding m_logFileEnc;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics; 
 using System.Reflection;
 using System.Security.Principal;
-using std;
 
 namespace Sharp.JALMETRA.SoftDSS
 {
@@ -39,7 +38,7 @@ namespace Sharp.JALMETRA.SoftDSS
         private bool m_NetFramework40Installed;
 
         private unsafe _RTL_CRITICAL_SECTION* m_pcsIdRequest;
-        private unsafe dl* m_pIdRequest;
+        private List<int> m_pIdRequest;       // このインスタンスが受け付けたジョブID
 
         private static string[] m_pdfList = new string[] { ".pdf", ".pdfa" };
         private static string[] m_tifList = new string[] { ".tif", ".tiff" };

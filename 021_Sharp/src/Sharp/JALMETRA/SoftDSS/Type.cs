@@ -12,7 +12,8 @@ namespace Sharp.JALMETRA.SoftDSS
         HighCompression = 1,
         HighCompression_HQ = 2,
         HighCompression_Auto = 5,
-        HighCompression_HQ_Auto = 6
+        HighCompression_HQ_Auto = 6,
+        Default = HighCompression
     }
 
     /// <summary>
@@ -46,6 +47,7 @@ namespace Sharp.JALMETRA.SoftDSS
     {
         BPS_OFF = 0,
         BPS = 1,
+        Default = BPS_OFF,
     }
 
     public enum ACSMode : byte
@@ -57,6 +59,7 @@ namespace Sharp.JALMETRA.SoftDSS
         Text_Photo = 4,
         Photo = 5,
         Map = 6,
+        Enable = Auto,
     }
 
     public enum TranslationMode : byte
@@ -65,6 +68,7 @@ namespace Sharp.JALMETRA.SoftDSS
         Translation = 1,
         Search = 2,
         Translation_Search = 3,
+        Default = Translation_OFF,
     }
 
     public enum FunctionMode : byte
@@ -89,6 +93,11 @@ namespace Sharp.JALMETRA.SoftDSS
         Skew = 13,
         Crop = 14,
         All_Off = 15,
+        /// <summary>
+        /// Analyzes the page (orientation, skew, attribute) and returns the results without
+        /// OCR, crop or other changes.
+        /// </summary>
+        ImageAnalyzeReturn = 16,
     };
 
     public enum MarkerShape : byte
@@ -98,7 +107,8 @@ namespace Sharp.JALMETRA.SoftDSS
         /// </summary>
         Area = 1,
         Line = 2,
-        Area_Line = 3
+        Area_Line = 3,
+        Rectangle = Area
     };
 
     public enum MarkerFillColor : byte
@@ -119,19 +129,22 @@ namespace Sharp.JALMETRA.SoftDSS
         Crop_Marker_2 = 5,
         MultiCrop_Marker_2 = 7,
         Fill_Marker = 8,
-        Fill_OutsideMarker = 24
+        Fill_OutsideMarker = 24,
+        Default = Off
     };
 
     public enum MarkerRemoveTarget : byte
     {
         None = 0,
         Ocr = 1,
+        Default = None,
     }
 
     public enum MarkerOutputMarkerLayer : byte
     {
         Off = 0,
         On = 1,
+        Default = Off,
     }
 
     public enum SbCTarget : byte
@@ -186,6 +199,7 @@ namespace Sharp.JALMETRA.SoftDSS
         /// Crop_Remove (3) equals Crop | Remove.
         /// </summary>
         Crop_Remove = 3,
+        Disable = Off,
     }
 
     public enum ModeSbCFunc : byte
