@@ -127,25 +127,9 @@ namespace PenSoft
             OnPenPropertyAttributeChanged?.Invoke(this, propEventArgs);
         }
 
-        private void Item_PreviewClick(object sender, MouseButtonEventArgs e)
+        private void Item_PreviewClick(object sender, InputEventArgs e)
         {
-            if (e.StylusDevice == null)
-            {
-                ItemSelected(sender);
-            }
-            e.Handled = true;
-        }
-
-        private void Item_PreviewClick(object sender, StylusEventArgs e)
-        {
-            ItemSelected(sender);
-            e.Handled = true;
-        }
-
-        private void Item_PreviewClick(object sender, TouchEventArgs e)
-        {
-            ItemSelected(sender);
-            e.Handled = true;
+            OnPress(e, () => ItemSelected(sender));
         }
 
         private void ItemSelected(object sender)
@@ -216,25 +200,9 @@ namespace PenSoft
             SendDragStatus(PenPropEventArgs.SubmenuControlDragStatus.DragCompleted);
         }
 
-        private void SubMenuCloseBtn_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private void SubMenuCloseBtn_PreviewMouseUp(object sender, InputEventArgs e)
         {
-            if (e.StylusDevice == null)
-            {
-                CloseSubmenu();
-            }
-            e.Handled = true;
-        }
-
-        private void SubMenuCloseBtn_PreviewMouseUp(object sender, StylusEventArgs e)
-        {
-            CloseSubmenu();
-            e.Handled = true;
-        }
-
-        private void SubMenuCloseBtn_PreviewMouseUp(object sender, TouchEventArgs e)
-        {
-            CloseSubmenu();
-            e.Handled = true;
+            OnPress(e, CloseSubmenu);
         }
 
         private void CloseSubmenu()

@@ -124,25 +124,9 @@ namespace PenSoft
             selectionEventArgs.IsClosing = false;
         }
 
-        private void Item_PreviewClick(object sender, MouseButtonEventArgs e)
+        private void Item_PreviewClick(object sender, InputEventArgs e)
         {
-            if (e.StylusDevice == null)
-            {
-                ItemSelected(sender);
-            }
-            e.Handled = true;
-        }
-
-        private void Item_PreviewClick(object sender, StylusEventArgs e)
-        {
-            ItemSelected(sender);
-            e.Handled = true;
-        }
-
-        private void Item_PreviewClick(object sender, TouchEventArgs e)
-        {
-            ItemSelected(sender);
-            e.Handled = true;
+            OnPress(e, () => ItemSelected(sender));
         }
 
         private void ItemSelected(object sender)
@@ -158,25 +142,9 @@ namespace PenSoft
             OnSelectPropertyChanged?.Invoke(this, selectionEventArgs);
         }
 
-        private void SubMenuCloseBtn_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private void SubMenuCloseBtn_PreviewMouseUp(object sender, InputEventArgs e)
         {
-            if (e.StylusDevice == null)
-            {
-                CloseSubmenu();
-            }
-            e.Handled = true;
-        }
-
-        private void SubMenuCloseBtn_PreviewMouseUp(object sender, StylusEventArgs e)
-        {
-            CloseSubmenu();
-            e.Handled = true;
-        }
-
-        private void SubMenuCloseBtn_PreviewMouseUp(object sender, TouchEventArgs e)
-        {
-            CloseSubmenu();
-            e.Handled = true;
+            OnPress(e, CloseSubmenu);
         }
 
         private void CloseSubmenu()

@@ -347,6 +347,20 @@ namespace PenSoft
             return false;
        }
 
+        /// <summary>
+        /// A press on a submenu's item or close button, raised as mouse, stylus and touch up: the
+        /// action runs once (a mouse event promoted from a stylus is left to the stylus event) and
+        /// the event is marked handled.
+        /// </summary>
+        protected static void OnPress(InputEventArgs e, Action action)
+        {
+            if (!(e is MouseEventArgs mouse) || mouse.StylusDevice == null)
+            {
+                action();
+            }
+            e.Handled = true;
+        }
+
         private MainWindow mainWnd = null;
         private bool registeredEventHandlers;
 
