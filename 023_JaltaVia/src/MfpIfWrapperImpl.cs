@@ -233,7 +233,7 @@ namespace JaltaVia
         {
             try
             {
-                if (type == SecurityType.Normal)
+                if (type == SecurityType.PlainHttp)
                 {
                     mfpif.Url = new Uri("http://" + deviceinfo.Address + "/mfpif-service").AbsoluteUri;
                 }

@@ -84,9 +84,9 @@ namespace JaltaVia
         {
             try
             {
-                // SecurityType.None selects http; every other type selects https on the same host
+                // SecurityType.PlainHttp selects http; every other type selects https on the same host
                 // and path.
-                if (type == SecurityType.None)
+                if (type == SecurityType.PlainHttp)
                 {
 
                     this.mfpif.Url = new Uri(Uri.UriSchemeHttp + Uri.SchemeDelimiter + deviceinfo.Address + serviceAppName).AbsoluteUri;

@@ -190,6 +190,7 @@ namespace JaltaVia
             // Reports writing while getTimes is zero and complete otherwise; the version strings
             // are fixed placeholders.
             if (getTimes == 0) status = JaltaVia.Server.UpdateStatus.writing.ToString();
+            getTimes++;
             return new UpdateStatus(status, "current", "prev");
         }
 
@@ -304,9 +305,9 @@ namespace JaltaVia
             return JaltaVia.mfpif.ResultCode.ok;
         }
 
-        public ResultCode managePower(RequestType request) {
+        public JaltaVia.mfpif.ResultCode managePower(RequestType request) {
             // Power requests are refused rather than faked.
-            return ResultCode.unsupportedoperation;
+            return JaltaVia.mfpif.ResultCode.unsupportedoperation;
         }
     }
 }

@@ -1,0 +1,15 @@
+namespace JaltaVia
+{
+    /// <summary>
+    /// The kind of failure an MfpIfException reports.
+    /// </summary>
+    public enum FaultCode
+    {
+        Unknown,
+        InvalidArgument,
+        NotAvailable,
+        NetworkError,
+        FileSystemError,
+        InvalidData,
+    }
+}
