@@ -59,15 +59,14 @@ namespace PenSoft
         public PenPropertySubmenuControl(DrawingAttributes attributes)
         {
             InitializeComponent();
-            foreach (Globals.ColorsList color in new[] { Globals.ColorsList.Black, Globals.ColorsList.Red, Globals.ColorsList.Blue, Globals.ColorsList.Green, Globals.ColorsList.Yellow, Globals.ColorsList.White })
+            foreach (Globals.ColorsList color in Globals.MenuColors)
             {
                 colorItems.Add(new PenColorButton { Text = color.ToString(), ColorValue = Globals.GetColorValueBasedOnCUDSetting(color) });
             }
-            double[] thicknesses = { 2, 4, 8, 16, 24 };
-            for (int i = 0; i < thicknesses.Length; i++)
+            for (int i = 0; i < Globals.MenuThicknesses.Length; i++)
             {
-                double thickness = thicknesses[i];
-                thicknessItems.Add(new PenThicknessButton { PenThickness = thickness, Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + (i + 1) + ".png" });
+                double thickness = Globals.MenuThicknesses[i];
+                thicknessItems.Add(new PenThicknessButton { PenThickness = thickness, Text = thickness.ToString(), ImagePath = Globals.ThicknessIconPath(i) });
             }
             ColorView.ItemsSource = colorItems;
             ThicknessView.ItemsSource = thicknessItems;

@@ -187,27 +187,17 @@ namespace PenSoft
             {
                 ShapeItems.Add(new ShapeMenuButtonProp(shape) { Text = shape.ToString(), ImagePath = Globals.IconImageBasePath + "Shape" + shape + ".png", SelectedImagePath = Globals.IconImageBasePath + "Shape" + shape + "_select.png" });
             }
-            Color[] colors =
-            {
-                Globals.GetColorValueBasedOnCUDSetting(Globals.ColorsList.Black),
-                Globals.GetColorValueBasedOnCUDSetting(Globals.ColorsList.Red),
-                Globals.GetColorValueBasedOnCUDSetting(Globals.ColorsList.Blue),
-                Globals.GetColorValueBasedOnCUDSetting(Globals.ColorsList.Green),
-                Globals.GetColorValueBasedOnCUDSetting(Globals.ColorsList.Yellow),
-                Globals.GetColorValueBasedOnCUDSetting(Globals.ColorsList.White),
-            };
-            foreach (Color color in colors)
+            foreach (Color color in Globals.MenuColors.Select(Globals.GetColorValueBasedOnCUDSetting))
             {
                 BorderLineColorItems.Add(new ShapeColorButtonProp(color) { ShapePropertyType = BorderColorType });
                 BackgroundColorItems.Add(new ShapeColorButtonProp(color) { ShapePropertyType = BackgroundColorType });
             }
             // The fill may also be left empty.
             BackgroundColorItems.Add(new ShapeColorButtonProp(Colors.Transparent) { ShapePropertyType = BackgroundColorType, Text = Properties.Resources.NoFill });
-            double[] thicknesses = { 2, 4, 8, 16, 24 };
-            for (int i = 0; i < thicknesses.Length; i++)
+            for (int i = 0; i < Globals.MenuThicknesses.Length; i++)
             {
-                double thickness = thicknesses[i];
-                ThicknessItems.Add(new ShapeThicknessButtonProp(thickness) { Text = thickness.ToString(), ImagePath = Globals.IconImageBasePath + "pensub-thickness" + (i + 1) + ".png" });
+                double thickness = Globals.MenuThicknesses[i];
+                ThicknessItems.Add(new ShapeThicknessButtonProp(thickness) { Text = thickness.ToString(), ImagePath = Globals.ThicknessIconPath(i) });
             }
             foreach (ShapeBorderLineStyleProp style in Enum.GetValues(typeof(ShapeBorderLineStyleProp)))
             {
