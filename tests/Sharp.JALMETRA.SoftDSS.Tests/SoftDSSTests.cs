@@ -24,11 +24,11 @@ namespace Sharp.JALMETRA.SoftDSS.Tests
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
-        // A JPEG header with a 32x16 frame: enough for the engine stand-in to size the page.
-        private string Page(string name)
+        // A JPEG header with a width x 16 frame: enough for the engine stand-in to size the page.
+        private string Page(string name, byte width = 0x20)
         {
             string path = Path.Combine(_dir, name);
-            File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0x00, 0x11, 0x08, 0x00, 0x10, 0x00, 0x20, 0x03, 0x01, 0x11, 0x00, 0x02, 0x11, 0x01, 0x03, 0x11, 0x01, 0xFF, 0xD9 });
+            File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0x00, 0x11, 0x08, 0x00, 0x10, 0x00, width, 0x03, 0x01, 0x11, 0x00, 0x02, 0x11, 0x01, 0x03, 0x11, 0x01, 0xFF, 0xD9 });
             return path;
         }
 
@@ -84,6 +84,31 @@ namespace Sharp.JALMETRA.SoftDSS.Tests
                 Assert.Equal(2, Regex.Matches(pdf, @"/Type /Page ").Count);
                 // Ended jobs are no longer counted and take no more pages.
                 Assert.Equal(3, dss.Add(Page("p3.jpg"), jobId));
+            }
+        }
+
+        [Fact]
+        public void RemovePageAndMovePage_ChangeThePagesThatReachThePdf()
+        {
+            using (SoftDSS dss = NewEngine())
+            {
+                string output = Path.Combine(_dir, "edit.pdf");
+                int jobId = 0;
+                Assert.Equal(0, dss.Execute(Page("p1.jpg", 10), output, _dir, new InputParams(), ref jobId));
+                dss.Add(Page("p2.jpg", 20), jobId);
+                dss.Add(Page("p3.jpg", 30), jobId);
+                SpinWait.SpinUntil(() => { lock (_events) { return _events.Count == 4; } }, 10000);
+
+                Assert.Equal(0, dss.RemovePage(jobId, 2));
+                // Page 1 goes behind the last page (position 3 of the 2 left).
+                Assert.Equal(0, dss.MovePage(jobId, 1, jobId, 3));
+                Assert.Equal(2, dss.RemovePage(jobId, 3));
+                dss.Fin(jobId);
+                Assert.True(_ended.WaitOne(10000));
+
+                MatchCollection boxes = Regex.Matches(File.ReadAllText(output), @"/MediaBox \[0 0 (\d+) 16\]");
+                Assert.Equal(new[] { "30", "10" }, new[] { boxes[0].Groups[1].Value, boxes[1].Groups[1].Value });
+                Assert.Equal(2, boxes.Count);
             }
         }
 

@@ -680,6 +680,17 @@ namespace Sharp.JALMETRA.SoftDSS
             return free >= used + requestSize.QuadPart ? 1 : 0;
         }
 
+        /// <summary>
+        /// The preview files of a job in page order. The renumbering code indexes this list by
+        /// page, and Directory.GetFiles lists names in order only on some file systems.
+        /// </summary>
+        private static string[] getPreviewFiles(string previewDir)
+        {
+            string[] files = Directory.GetFiles(previewDir);
+            Array.Sort(files, StringComparer.OrdinalIgnoreCase);
+            return files;
+        }
+
         // プレビュー画像フォルダ
         public unsafe string getPreviewImageDir(_JobParam* pJobParam)
         {

@@ -565,7 +565,7 @@ namespace Sharp.JALMETRA.SoftDSS
 
                 int resFunc = 0;
                 string PreFilePath = getPreviewImageDir(pJobParam);
-                getNowFiles = Directory.GetFiles(PreFilePath);
+                getNowFiles = getPreviewFiles(PreFilePath);
                 for (int i = renStartPageNum; i <= pJobParam->outPageEnd + 1; i++)
                 {
                     if (i - 1 == 1)
@@ -732,7 +732,7 @@ namespace Sharp.JALMETRA.SoftDSS
             string sourceFilePath = "";
             string destinationFilePath = "";
             getNowFiles
-                 = System.IO.Directory.GetFiles(PreFilePath);
+                 = getPreviewFiles(PreFilePath);
 
             sourceFilePath = getNowFiles[sourcePageNum - 1];
             destinationFilePath = sourceFilePath;
@@ -843,7 +843,7 @@ namespace Sharp.JALMETRA.SoftDSS
             string[] getNowFiles = null;
             string PreFilePath = getPreviewImageDir(pJobParam);
             resFunc = 0;
-            getNowFiles = System.IO.Directory.GetFiles(PreFilePath);
+            getNowFiles = getPreviewFiles(PreFilePath);
             for (int i = pJobParam->outPageEnd - 1; i >= destinationPageNum; i--)
             {
                 string sourceFilePath = getNowFiles[i - 1];
@@ -1041,7 +1041,7 @@ namespace Sharp.JALMETRA.SoftDSS
             bool job_bool = true;
 
             PreFilePath = getPreviewImageDir(pJobParam);
-            getNowFiles = Directory.GetFiles(PreFilePath);
+            getNowFiles = getPreviewFiles(PreFilePath);
 
             sourceFilePath =
                 getNowFiles[sourcePageNum - 1];
@@ -1715,7 +1715,7 @@ namespace Sharp.JALMETRA.SoftDSS
             int resFunc;
             string PreFilePath =  getPreviewImageDir(pJobParam);
             string[] getNowFiles =
-                System.IO.Directory.GetFiles(PreFilePath);
+                getPreviewFiles(PreFilePath);
 
             resFunc = singlePageFileRemove(getNowFiles[targetPageNum - 1]);
             if (0 != resFunc)
@@ -1758,8 +1758,8 @@ namespace Sharp.JALMETRA.SoftDSS
                 return resFunc;
             }
             // Listed after renameBackFile so the destination names are the shifted ones.
-            getNowFiles = Directory.GetFiles(PreFilePath);
-            getNowFilesDes = Directory.GetFiles(destPreFilePath);
+            getNowFiles = getPreviewFiles(PreFilePath);
+            getNowFilesDes = getPreviewFiles(destPreFilePath);
 
             // 移動先のフォルダにファイルを移動
             string extension = Path.GetExtension(getNowFiles[sourcePageNum - 1]);
@@ -1838,8 +1838,8 @@ namespace Sharp.JALMETRA.SoftDSS
                 return 0;
             }
 
-            getNowFiles = Directory.GetFiles(PreFilePath);
-            getNowFilesDes = Directory.GetFiles(destPreFilePath);
+            getNowFiles = getPreviewFiles(PreFilePath);
+            getNowFilesDes = getPreviewFiles(destPreFilePath);
 
             // 移動先のフォルダにファイルをコピー
             string sourceFile_extension =
@@ -1873,7 +1873,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 }
 
                 string[] getNowFiles =
-                    Directory.GetFiles(PreFilePath);
+                    getPreviewFiles(PreFilePath);
                 string extension =
                     Path.GetExtension(getNowFiles[sourcePageNum - 1]);
                 string destinationFile_first
