@@ -106,20 +106,24 @@ namespace PenSoft
         /// The pen submenus open at the button's X and a fixed Y of 15, as the text and shape
         /// submenus do. A mouse event promoted from a pen tap is left to the stylus handler.
         /// </summary>
-        private void Pen1Btn_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private void OpenPenSubmenu(object sender, InputEventArgs e, Action<Point> loadPen)
         {
-            if (e.StylusDevice != null)
+            if (e is MouseEventArgs mouse && mouse.StylusDevice != null)
             {
                 return;
             }
-            LoadPen1(new Point(GetLocationToDispalySubmenu(sender).X, 15d));
+            loadPen(new Point(GetLocationToDispalySubmenu(sender).X, 15d));
             e.Handled = true;
+        }
+
+        private void Pen1Btn_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            OpenPenSubmenu(sender, e, LoadPen1);
         }
 
         private void Pen1Btn_PreviewStylusUp(object sender, StylusEventArgs e)
         {
-            LoadPen1(new Point(GetLocationToDispalySubmenu(sender).X, 15d));
-            e.Handled = true;
+            OpenPenSubmenu(sender, e, LoadPen1);
         }
 
         /// <summary>
@@ -132,18 +136,12 @@ namespace PenSoft
 
         private void Pen2Btn_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (e.StylusDevice != null)
-            {
-                return;
-            }
-            LoadPen2(new Point(GetLocationToDispalySubmenu(sender).X, 15d));
-            e.Handled = true;
+            OpenPenSubmenu(sender, e, LoadPen2);
         }
 
         private void Pen2Btn_PreviewStylusUp(object sender, StylusEventArgs e)
         {
-            LoadPen2(new Point(GetLocationToDispalySubmenu(sender).X, 15d));
-            e.Handled = true;
+            OpenPenSubmenu(sender, e, LoadPen2);
         }
 
         private void Pen2Btn_PreviewTouchUp(object sender, TouchEventArgs e)
@@ -152,18 +150,12 @@ namespace PenSoft
 
         private void Pen3Btn_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (e.StylusDevice != null)
-            {
-                return;
-            }
-            LoadPen3(new Point(GetLocationToDispalySubmenu(sender).X, 15d));
-            e.Handled = true;
+            OpenPenSubmenu(sender, e, LoadPen3);
         }
 
         private void Pen3Btn_PreviewStylusUp(object sender, StylusEventArgs e)
         {
-            LoadPen3(new Point(GetLocationToDispalySubmenu(sender).X, 15d));
-            e.Handled = true;
+            OpenPenSubmenu(sender, e, LoadPen3);
         }
 
         private void Pen3Btn_PreviewTouchUp(object sender, TouchEventArgs e)
