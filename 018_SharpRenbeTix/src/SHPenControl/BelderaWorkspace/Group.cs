@@ -44,9 +44,7 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
 
         public static Group Create(XmlReader reader, IWorkspaceElements parent, FindWorkSpaceElement onFind = null, LoadWorkSpaceElement onLoad = null, LoadXmlComplete onComplete = null)
         {
-            var group = new Group() { Parent = parent, OnFindItem = onFind, OnLoadItem = onLoad, OnLoadComplete = onComplete };
-            group.loadXml(reader);
-            return group;
+            return DrawElement.Load(new Group(), reader, parent, onFind, onLoad, onComplete);
         }
 
         public static void WriteElements(XmlWriter writer, Group group)

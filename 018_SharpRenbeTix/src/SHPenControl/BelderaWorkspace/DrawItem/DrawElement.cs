@@ -52,6 +52,17 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
             return Color.FromArgb(a, b, g, r);
         }
 
+        /// <summary>読み込む要素に親とイベントを渡し、reader の位置の要素を読む（各 Create の共通部分）。</summary>
+        internal static T Load<T>(T element, XmlReader reader, IWorkspaceElements parent, FindWorkSpaceElement onFind, LoadWorkSpaceElement onLoad, LoadXmlComplete onComplete) where T : WorkspaceElement
+        {
+            element.Parent = parent;
+            element.OnFindItem = onFind;
+            element.OnLoadItem = onLoad;
+            element.OnLoadComplete = onComplete;
+            element.loadXml(reader);
+            return element;
+        }
+
         /// <summary>Object 要素の開始と共通属性（id, type, 位置, 大きさ, 倍率, 回転）を書く。</summary>
         protected static void WriteStart(XmlWriter writer, DrawElement element, string type)
         {

@@ -29,9 +29,7 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
 
         public static SheetElement Create(XmlReader reader, IWorkspaceElements parent, FindWorkSpaceElement onFind = null, LoadWorkSpaceElement onLoad = null, LoadXmlComplete onComplete = null)
         {
-            var obj = new LineItem() { Parent = parent, OnFindItem = onFind, OnLoadItem = onLoad, OnLoadComplete = onComplete };
-            obj.loadXml(reader);
-            return obj;
+            return Load(new LineItem(), reader, parent, onFind, onLoad, onComplete);
         }
 
         public static void WriteElements(XmlWriter writer, LineItem line)
@@ -99,9 +97,7 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
 
         public static SheetElement Create(XmlReader reader, IWorkspaceElements parent, FindWorkSpaceElement onFind = null, LoadWorkSpaceElement onLoad = null, LoadXmlComplete onComplete = null)
         {
-            var obj = new DrawingItem() { Parent = parent, OnFindItem = onFind, OnLoadItem = onLoad, OnLoadComplete = onComplete };
-            obj.loadXml(reader);
-            return obj;
+            return Load(new DrawingItem(), reader, parent, onFind, onLoad, onComplete);
         }
 
         public static void WriteElements(XmlWriter writer, DrawingItem item)
@@ -191,9 +187,7 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
 
         public static SheetElement Create(XmlReader reader, IWorkspaceElements parent, FindWorkSpaceElement onFind = null, LoadWorkSpaceElement onLoad = null, LoadXmlComplete onComplete = null)
         {
-            var obj = new ImageItem() { Parent = parent, OnFindItem = onFind, OnLoadItem = onLoad, OnLoadComplete = onComplete };
-            obj.loadXml(reader);
-            return obj;
+            return Load(new ImageItem(), reader, parent, onFind, onLoad, onComplete);
         }
 
         public static void WriteElements(XmlWriter writer, ImageItem item)
@@ -263,9 +257,7 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
 
         public static SheetElement Create(XmlReader reader, IWorkspaceElements parent, FindWorkSpaceElement onFind = null, LoadWorkSpaceElement onLoad = null, LoadXmlComplete onComplete = null)
         {
-            var obj = new TextItem() { Parent = parent, OnFindItem = onFind, OnLoadItem = onLoad, OnLoadComplete = onComplete };
-            obj.loadXml(reader);
-            return obj;
+            return Load(new TextItem(), reader, parent, onFind, onLoad, onComplete);
         }
 
         public static void WriteElements(XmlWriter writer, TextItem item)
