@@ -53,14 +53,7 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
             {
                 writer.WriteStartElement(AcceptNodes.Group.ToString());
                 writer.WriteAttributeString(GroupAttributes.id.ToString(), group.GroupId.ToString(CultureInfo.InvariantCulture));
-                writer.WriteAttributeString(GroupAttributes.x.ToString(), group.PosX.ToString(CultureInfo.InvariantCulture));
-                writer.WriteAttributeString(GroupAttributes.y.ToString(), group.PosY.ToString(CultureInfo.InvariantCulture));
-                writer.WriteAttributeString(GroupAttributes.rotation.ToString(), group.Rotation.ToString(CultureInfo.InvariantCulture));
-                writer.WriteAttributeString(GroupAttributes.width.ToString(), group.Width.ToString(CultureInfo.InvariantCulture));
-                writer.WriteAttributeString(GroupAttributes.height.ToString(), group.Height.ToString(CultureInfo.InvariantCulture));
-                writer.WriteAttributeString(GroupAttributes.magnification_x.ToString(), group.StretchX.ToString(CultureInfo.InvariantCulture) + "%");
-                writer.WriteAttributeString(GroupAttributes.magnification_y.ToString(), group.StretchY.ToString(CultureInfo.InvariantCulture) + "%");
-                writer.WriteAttributeString(GroupAttributes.reverse.ToString(), group.Reverse.ToString());
+                DrawElement.WritePlacement(writer, group);
                 foreach (var child in group.Children)
                 {
                     if (child.ObjectId != 0)

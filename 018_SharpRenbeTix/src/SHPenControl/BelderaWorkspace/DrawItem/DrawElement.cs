@@ -69,6 +69,12 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
             writer.WriteStartElement("Object");
             writer.WriteAttributeString("id", element.Id.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("type", type);
+            WritePlacement(writer, element);
+        }
+
+        /// <summary>位置・大きさ・倍率・回転・反転の属性（Object と Group で共通）を書く。</summary>
+        internal static void WritePlacement(XmlWriter writer, SheetElement element)
+        {
             writer.WriteAttributeString("x", element.PosX.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("y", element.PosY.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("rotation", element.Rotation.ToString(CultureInfo.InvariantCulture));
