@@ -92,23 +92,31 @@ namespace Sharp.RenbeTix.SHPenControl
             Size old = GetPageSize();
             using (new OpenScope(this))
             {
-                if (rect.X != 0 || rect.Y != 0)
-                {
-                    foreach (var control in controls.Values)
-                    {
-                        Rect r = control.GetObjectRect();
-                        r.Offset(-rect.X, -rect.Y);
-                        control.Move(r, true);
-                    }
-                }
-                properties.SetPageSize(rect.Size);
-                if (canvas != null)
-                {
-                    canvas.SetSize(rect.Size);
-                }
+                ApplyPageRect(rect);
             }
             PushUndo(OperationTypes.Operation.Resize, new Rect(-rect.X, -rect.Y, old.Width, old.Height), rect);
             OnUpdated();
+        }
+
+        /// <summary>
+        /// Objects move by -rect.Location; the page and its canvas take rect's size.
+        /// </summary>
+        private void ApplyPageRect(Rect rect)
+        {
+            if (rect.X != 0 || rect.Y != 0)
+            {
+                foreach (var control in controls.Values)
+                {
+                    Rect r = control.GetObjectRect();
+                    r.Offset(-rect.X, -rect.Y);
+                    control.Move(r, true);
+                }
+            }
+            properties.SetPageSize(rect.Size);
+            if (canvas != null)
+            {
+                canvas.SetSize(rect.Size);
+            }
         }
 
         public void SetPageData(double scalefactor, Point displayPosition, int pageType, int zindex, bool isToUpdate = false)
@@ -1231,21 +1239,7 @@ namespace Sharp.RenbeTix.SHPenControl
             {
                 case OperationTypes.Operation.Resize:
                     {
-                        Rect rect = (Rect)param;
-                        if (rect.X != 0 || rect.Y != 0)
-                        {
-                            foreach (var control in controls.Values)
-                            {
-                                Rect r = control.GetObjectRect();
-                                r.Offset(-rect.X, -rect.Y);
-                                control.Move(r, true);
-                            }
-                        }
-                        properties.SetPageSize(rect.Size);
-                        if (canvas != null)
-                        {
-                            canvas.SetSize(rect.Size);
-                        }
+                        ApplyPageRect((Rect)param);
                     }
                     break;
                 case OperationTypes.Operation.Property:
