@@ -59,8 +59,7 @@ namespace PenSoft
             fontPropEventArgs.fontItalic = textInfo.FontItalic;
             fontPropEventArgs.fontUnderline = textInfo.FontUnderline;
             fontPropEventArgs.fontTransparent = textInfo.Opacity < 1.0;
-            view.Show(fontPropEventArgs.fontName, fontPropEventArgs.fontSize, fontPropEventArgs.fontColor, fontPropEventArgs.fontBackgroundColor,
-                fontPropEventArgs.fontBlock, fontPropEventArgs.fontItalic, fontPropEventArgs.fontUnderline, fontPropEventArgs.fontTransparent);
+            view.Show(fontPropEventArgs);
         }
 
         public void SetSquaremenuIcon(Brush titleColor, bool updateSquaremenuIcon)
@@ -79,14 +78,7 @@ namespace PenSoft
             {
                 return;
             }
-            fontPropEventArgs.fontName = view.FontName(fontPropEventArgs.fontName);
-            fontPropEventArgs.fontSize = view.FontSize(fontPropEventArgs.fontSize);
-            fontPropEventArgs.fontColor = view.FontColor(fontPropEventArgs.fontColor);
-            fontPropEventArgs.fontBackgroundColor = view.BackgroundColor(fontPropEventArgs.fontBackgroundColor);
-            fontPropEventArgs.fontBlock = view.HasStyle("Bold");
-            fontPropEventArgs.fontItalic = view.HasStyle("Italic");
-            fontPropEventArgs.fontUnderline = view.HasStyle("Underline");
-            fontPropEventArgs.fontTransparent = view.Transparent;
+            view.Read(fontPropEventArgs);
             fontPropEventArgs.isPropertyChange = true;
             fontPropEventArgs.visibilityChange = false;
             fontPropEventArgs.IsClosing = false;

@@ -72,8 +72,7 @@ namespace PenSoft
 
         private void ShowArgs()
         {
-            view.Show(fontPropEventArgs.fontName, fontPropEventArgs.fontSize, fontPropEventArgs.fontColor, fontPropEventArgs.fontBackgroundColor,
-                fontPropEventArgs.fontBlock, fontPropEventArgs.fontItalic, fontPropEventArgs.fontUnderline, fontPropEventArgs.fontTransparent);
+            view.Show(fontPropEventArgs);
         }
 
         /// <summary>
@@ -85,14 +84,7 @@ namespace PenSoft
             {
                 return;
             }
-            fontPropEventArgs.fontName = view.FontName(fontPropEventArgs.fontName);
-            fontPropEventArgs.fontSize = view.FontSize(fontPropEventArgs.fontSize);
-            fontPropEventArgs.fontColor = view.FontColor(fontPropEventArgs.fontColor);
-            fontPropEventArgs.fontBackgroundColor = view.BackgroundColor(fontPropEventArgs.fontBackgroundColor);
-            fontPropEventArgs.fontBlock = view.HasStyle("Bold");
-            fontPropEventArgs.fontItalic = view.HasStyle("Italic");
-            fontPropEventArgs.fontUnderline = view.HasStyle("Underline");
-            fontPropEventArgs.fontTransparent = view.Transparent;
+            view.Read(fontPropEventArgs);
             fontPropEventArgs.fontOpacity = view.Transparent ? (Globals.IsCUD() ? 0.6 : 0.5) : 1.0;
             fontPropEventArgs.IsClosing = false;
             FontPropertyAttributesChanged?.Invoke(this, fontPropEventArgs);

@@ -57,10 +57,9 @@ namespace PenSoft
     }
 
     /// <summary>
-    /// The font the text tool writes with, sent by the square menu's text submenu. A new one
-    /// starts from the font settings; fontSize is in points.
+    /// The font both font submenus send: name, size in points, colours, styles and translucency.
     /// </summary>
-    public class FontPropertyEventArgs : BaseSMSubmenuPropertyChangedEventArgs
+    public abstract class FontEventArgsBase : BaseSMSubmenuPropertyChangedEventArgs
     {
         public string fontName;
         public double fontSize;
@@ -70,6 +69,18 @@ namespace PenSoft
         public bool fontItalic;
         public bool fontUnderline;
         public bool fontTransparent;
+
+        protected FontEventArgsBase(SMSubmenuEventArgsType eventArgsType) : base(eventArgsType)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The font the text tool writes with, sent by the square menu's text submenu. A new one
+    /// starts from the font settings; fontSize is in points.
+    /// </summary>
+    public class FontPropertyEventArgs : FontEventArgsBase
+    {
         public double fontOpacity;
 
         public FontPropertyEventArgs() : base(SMSubmenuEventArgsType.PropertyChange)
@@ -90,16 +101,8 @@ namespace PenSoft
     /// <summary>
     /// The font of a text object, sent by its property submenu (context menu).
     /// </summary>
-    public class FontPropEventArgs : BaseSMSubmenuPropertyChangedEventArgs
+    public class FontPropEventArgs : FontEventArgsBase
     {
-        public string fontName;
-        public double fontSize;
-        public Color fontColor;
-        public Color fontBackgroundColor;
-        public bool fontBlock;
-        public bool fontItalic;
-        public bool fontUnderline;
-        public bool fontTransparent;
         public bool isPropertyChange;
         public bool visibilityChange;
 
@@ -195,7 +198,27 @@ namespace PenSoft
             backgrounds.ItemsSource = BackgroundItems;
         }
 
-        public void Show(string fontName, double fontSize, Color fontColor, Color backgroundColor, bool bold, bool italic, bool underline, bool transparent)
+        public void Show(FontEventArgsBase font)
+        {
+            Show(font.fontName, font.fontSize, font.fontColor, font.fontBackgroundColor, font.fontBlock, font.fontItalic, font.fontUnderline, font.fontTransparent);
+        }
+
+        /// <summary>
+        /// Takes the font the lists show into the arguments; what no list marks stays as it was.
+        /// </summary>
+        public void Read(FontEventArgsBase font)
+        {
+            font.fontName = FontName(font.fontName);
+            font.fontSize = FontSize(font.fontSize);
+            font.fontColor = FontColor(font.fontColor);
+            font.fontBackgroundColor = BackgroundColor(font.fontBackgroundColor);
+            font.fontBlock = HasStyle("Bold");
+            font.fontItalic = HasStyle("Italic");
+            font.fontUnderline = HasStyle("Underline");
+            font.fontTransparent = Transparent;
+        }
+
+        private void Show(string fontName, double fontSize, Color fontColor, Color backgroundColor, bool bold, bool italic, bool underline, bool transparent)
         {
             Updating = true;
             names.SelectedItem = fontName;
