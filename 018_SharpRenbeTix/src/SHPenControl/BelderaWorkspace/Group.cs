@@ -85,10 +85,7 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
                     onFindItem(this);
                     break;
                 case 1:
-                    if (node == AcceptNodes.Object)
-                        checkInState(reader.NodeType, AcceptEmpty.Deny, reader, ref inChildObject);
-                    else
-                        checkInState(reader.NodeType, AcceptEmpty.Deny, reader, ref inChildGroup);
+                    checkInChild(reader, node);
                     break;
                 default:
                     throw new SHPenException(SHPenException.Errors.Xml);
@@ -109,15 +106,21 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
                     onLoadItem(this);
                     break;
                 case 1:
-                    if (node == AcceptNodes.Object)
-                        checkInState(reader.NodeType, AcceptEmpty.Deny, reader, ref inChildObject);
-                    else
-                        checkInState(reader.NodeType, AcceptEmpty.Deny, reader, ref inChildGroup);
+                    checkInChild(reader, node);
                     break;
                 default:
                     throw new SHPenException(SHPenException.Errors.Xml);
             }
             return !Loaded;
+        }
+
+        /// <summary>子の &lt;Object&gt; / &lt;Group&gt; の開始・終了を記録する。</summary>
+        void checkInChild(XmlReader reader, AcceptNodes node)
+        {
+            if (node == AcceptNodes.Object)
+                checkInState(reader.NodeType, AcceptEmpty.Deny, reader, ref inChildObject);
+            else
+                checkInState(reader.NodeType, AcceptEmpty.Deny, reader, ref inChildGroup);
         }
 
         protected override bool parseText(XmlReader reader)
