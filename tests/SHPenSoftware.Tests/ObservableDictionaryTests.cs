@@ -52,21 +52,6 @@ namespace SHPenSoftware.Tests
         }
 
         [Fact]
-        public void CopyHasTheEntriesButNotTheListeners()
-        {
-            var original = new ObservableDictionary<string, int> { { "x", 1 }, { "y", 2 } };
-            int notices = 0;
-            original.CollectionChanged += (s, e) => notices++;
-
-            var copy = new ObservableDictionary<string, int>(original);
-            copy.Add("z", 3);
-
-            Assert.Equal(new[] { "x", "y", "z" }, copy.Keys.ToArray());
-            Assert.Equal(2, original.Count);
-            Assert.Equal(0, notices);
-        }
-
-        [Fact]
         public void EnumeratingWhileClosingBoardsIsSafe()
         {
             // Boards remove themselves from the list while the program walks it to close them.

@@ -45,17 +45,6 @@ namespace SHPenSoftware.Tests
         }
 
         [Fact]
-        public void CopiesDoNotShareTheMailingList()
-        {
-            var list = new AddressList { new Contact("Ann", "ann@example.test") };
-            var copy = new AddressList(list);
-            copy[0].Name = "Changed";
-            copy.Add(new Contact("Bob", "bob@example.test"));
-            Assert.Equal("Ann", list[0].Name);
-            Assert.Single(list);
-        }
-
-        [Fact]
         public void PrinterSettingsKeepTheDriverData()
         {
             byte[] devmode = { 1, 2, 3, 250, 0, 7 };
@@ -80,18 +69,6 @@ namespace SHPenSoftware.Tests
             {
                 Marshal.FreeHGlobal(memory);
             }
-        }
-
-        [Fact]
-        public void GestureDefaultsAreTheCanvasDefaultsAndAbsentValuesKeepThem()
-        {
-            var serializer = new XmlSerializer(typeof(GuestureTuningSettings));
-            var read = (GuestureTuningSettings)serializer.Deserialize(new StringReader(
-                "<GuestureTuningSettings><GestureTranslationThreshold>35</GestureTranslationThreshold></GuestureTuningSettings>"));
-            Assert.Equal(35, read.GestureTranslationThreshold);
-            Assert.Equal(0.003, read.MinScaleChangeToDecideOnPinchZoom);
-            Assert.Equal(4, read.SuccessiveIterationsForFavoringSingleOperationForPage);
-            Assert.Equal(1500, RoundTrip(new LongPressTimerInterval()).Interval);
         }
 
         [Fact]

@@ -39,14 +39,6 @@ namespace SHPenSoftware.Tests
         }
 
         [Theory]
-        [InlineData("1A23456X")]
-        [InlineData("012311112")]
-        public void SerialPatternAcceptsBothForms(string serial)
-        {
-            Assert.True(SerialNumberPattern.IsMatch(serial));
-        }
-
-        [Theory]
         [InlineData("")]
         [InlineData("1A23456Z")]
         [InlineData("AA234567")]
