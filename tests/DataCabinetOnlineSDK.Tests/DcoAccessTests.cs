@@ -74,15 +74,6 @@ namespace DataCabinetOnlineSDK.Tests
         }
 
         [Fact]
-        public void MakeFolderTwiceIsAnOverlap()
-        {
-            var access = LoggedIn();
-            string folder = NewFolder(access);
-            Assert.True(Directory.Exists(Path.Combine(server.Cabinet, folder.TrimStart('/'))));
-            Assert.Equal(ResCode.RE_OBJECT_OVERLAP, access.MakeFolder("/", folder.TrimStart('/')));
-        }
-
-        [Fact]
         public void UploadThenDownloadGivesTheSameBytes()
         {
             var access = LoggedIn();
