@@ -25,9 +25,9 @@ namespace LibDCOSetting
 
             public DCOAccount(string companyID, string userName, string password)
             {
-                m_companyID = companyID ?? string.Empty;
-                m_userName = userName ?? string.Empty;
-                m_password = password ?? string.Empty;
+                m_companyID = companyID;
+                m_userName = userName;
+                m_password = password;
             }
 
             public string GetCompanyID()
