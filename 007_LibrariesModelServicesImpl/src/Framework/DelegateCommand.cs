@@ -9,19 +9,17 @@ namespace Libraries.UI.Framework
     public class DelegateCommand : ICommand
     {
         private readonly Action<object> commandAction;
-        private readonly Predicate<object> commandCondition;
 
-        public DelegateCommand(Action<object> executeFunction, Predicate<object> canExecute = null)
+        public DelegateCommand(Action<object> executeFunction)
         {
             commandAction = executeFunction;
-            commandCondition = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public bool CanExecute(object parameter)
         {
-            return commandCondition == null || commandCondition(parameter);
+            return true;
         }
 
         public void Execute(object parameter)
