@@ -277,7 +277,6 @@ namespace Libraries.UI.ViewModels
                     backgrdCircularProgressWorker.RunWorkerAsync(parameter);
             });
             AuthenticationCancelCommand = new DelegateCommand(closeView);
-            UpdatePasswordData = new DelegateCommand(parameter => authenticationDataModel.Password = (parameter as PasswordBox).Password);
             RememberPasswordCommand = new DelegateCommand(parameter => authenticationDataModel.RememberPassword = (parameter as CheckBox).IsChecked == true);
             SignOutCommand = new DelegateCommand(parameter =>
             {
@@ -299,7 +298,6 @@ namespace Libraries.UI.ViewModels
                 else
                     ClearMailMemberList(true);
             });
-            SearchCommand = new DelegateCommand(parameter => SearchMember = parameter as string ?? SearchMember);
             LdapMemberSelectionCommand = new DelegateCommand(parameter =>
             {
                 LdapOkEnablestatus = ldapmembers.Any(member => member.IsSelected);
