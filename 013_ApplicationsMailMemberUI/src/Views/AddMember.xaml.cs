@@ -7,19 +7,6 @@ namespace Libraries.UI.Views
     /// </summary>
     public partial class AddMember : Window
     {
-        /// <summary>
-        /// Declared width of the hosted content, used to place the window on a wide board.
-        /// </summary>
-        public double ViewActualWidth
-        {
-            get { return this.addMailMemberComponent.Width; }
-        }
-
-        public double ViewActualHeight
-        {
-            get { return this.addMailMemberComponent.Height; }
-        }
-
         public AddMember()
         {
             this.InitializeComponent();

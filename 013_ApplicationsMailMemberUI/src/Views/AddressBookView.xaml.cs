@@ -8,13 +8,8 @@ namespace Libraries.UI.Views
     public partial class AddressBookView : Window
     {
         /// <summary>
-        /// Declared width of the hosted content, used to place the window on a wide board.
+        /// Declared height of the hosted content, used to place the window on a wide board.
         /// </summary>
-        public double ViewActualWidth
-        {
-            get { return this.viewRoot.Width; }
-        }
-
         public double ViewActualHeight
         {
             get { return this.viewRoot.Height; }

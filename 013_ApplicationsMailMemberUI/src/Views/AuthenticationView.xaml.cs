@@ -7,19 +7,6 @@ namespace Libraries.UI.Views
     /// </summary>
     public partial class AuthenticationView : Window
     {
-        /// <summary>
-        /// Declared width of the hosted content, used to place the window on a wide board.
-        /// </summary>
-        public double ViewActualWidth
-        {
-            get { return this.authenticationComponent.Width; }
-        }
-
-        public double ViewActualHeight
-        {
-            get { return this.authenticationComponent.Height; }
-        }
-
         public AuthenticationView()
         {
             this.InitializeComponent();
