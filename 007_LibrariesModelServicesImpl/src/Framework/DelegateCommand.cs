@@ -9,17 +9,19 @@ namespace Libraries.UI.Framework
     public class DelegateCommand : ICommand
     {
         private readonly Action<object> commandAction;
+        private readonly Predicate<object> commandCondition;
 
-        public DelegateCommand(Action<object> executeFunction)
+        public DelegateCommand(Action<object> executeFunction, Predicate<object> canExecute = null)
         {
             commandAction = executeFunction;
+            commandCondition = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged { add { } remove { } }
+        public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(object parameter)
         {
-            return true;
+            return commandCondition == null || commandCondition(parameter);
         }
 
         public void Execute(object parameter)
