@@ -24,15 +24,7 @@ namespace System.Windows.Interactivity
             OnAttached();
         }
 
-        public void Detach()
-        {
-            OnDetaching();
-            associatedObject = null;
-        }
-
         protected virtual void OnAttached() { }
-
-        protected virtual void OnDetaching() { }
 
         protected override Freezable CreateInstanceCore()
         {
@@ -52,15 +44,11 @@ namespace System.Windows.Interactivity
     {
         private readonly DependencyObject owner;
 
-        public BehaviorCollection() { }
-
         internal BehaviorCollection(DependencyObject owner)
         {
             this.owner = owner;
             ((INotifyCollectionChanged)this).CollectionChanged += (s, e) =>
             {
-                if (e.OldItems != null)
-                    foreach (Behavior behavior in e.OldItems) behavior.Detach();
                 if (e.NewItems != null)
                     foreach (Behavior behavior in e.NewItems) behavior.Attach(this.owner);
             };
