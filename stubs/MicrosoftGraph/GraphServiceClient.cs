@@ -54,18 +54,13 @@ namespace Microsoft.Graph
             NullValueHandling = NullValueHandling.Ignore,
         };
 
-        public string BaseUrl { get; set; }
+        public string BaseUrl { get; private set; }
         public IAuthenticationProvider AuthenticationProvider { get; private set; }
         public IHttpProvider HttpProvider { get; private set; }
 
         public GraphServiceClient(IAuthenticationProvider authenticationProvider, IHttpProvider httpProvider = null)
-            : this("https://graph.microsoft.com/v1.0", authenticationProvider, httpProvider)
         {
-        }
-
-        public GraphServiceClient(string baseUrl, IAuthenticationProvider authenticationProvider, IHttpProvider httpProvider = null)
-        {
-            BaseUrl = baseUrl.TrimEnd('/');
+            BaseUrl = "https://graph.microsoft.com/v1.0";
             AuthenticationProvider = authenticationProvider;
             HttpProvider = httpProvider;
         }

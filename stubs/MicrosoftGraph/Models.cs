@@ -33,24 +33,20 @@ namespace Microsoft.Graph
     {
         public File File { get; set; }
         public Folder Folder { get; set; }
-        public long? Size { get; set; }
     }
 
     public class ItemReference
     {
         public string Id { get; set; }
         public string DriveId { get; set; }
-        public string Path { get; set; }
     }
 
     public class File
     {
-        public string MimeType { get; set; }
     }
 
     public class Folder
     {
-        public int? ChildCount { get; set; }
     }
 
     public class User : Entity
@@ -60,8 +56,6 @@ namespace Microsoft.Graph
 
     public class SharingLink
     {
-        public string Type { get; set; }
-        public string Scope { get; set; }
         public string WebUrl { get; set; }
     }
 
@@ -73,8 +67,6 @@ namespace Microsoft.Graph
     public class UploadSession
     {
         public string UploadUrl { get; set; }
-        public DateTimeOffset? ExpirationDateTime { get; set; }
-        public IEnumerable<string> NextExpectedRanges { get; set; }
     }
 
     /// <summary>
