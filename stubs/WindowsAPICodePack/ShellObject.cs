@@ -13,15 +13,12 @@ namespace Microsoft.WindowsAPICodePack.Shell
     public enum DisplayNameType
     {
         Default = 0,
-        RelativeToParent = unchecked((int)0x8001c001),
-        FileSystemPath = unchecked((int)0x80058000),
     }
 
     public enum ShellThumbnailFormatOption
     {
         Default,
         ThumbnailOnly,
-        IconOnly,
     }
 
     public class ShellException : Exception
@@ -79,7 +76,7 @@ namespace Microsoft.WindowsAPICodePack.Shell
 
         public virtual string GetDisplayName(DisplayNameType displayNameType)
         {
-            return displayNameType == DisplayNameType.FileSystemPath ? ParsingName : Name;
+            return Name;
         }
 
         internal void SetFileSystemProperties(FileSystemInfo info, uint sfgao)
@@ -207,8 +204,7 @@ namespace Microsoft.WindowsAPICodePack.Shell
         {
             get
             {
-                if (path == null || FormatOption == ShellThumbnailFormatOption.IconOnly
-                    || !imageExtensions.Contains(System.IO.Path.GetExtension(path).ToLowerInvariant()))
+                if (path == null || !imageExtensions.Contains(System.IO.Path.GetExtension(path).ToLowerInvariant()))
                     return null;
                 var image = new BitmapImage();
                 image.BeginInit();
