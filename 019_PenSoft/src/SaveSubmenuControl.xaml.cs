@@ -73,7 +73,6 @@ namespace PenSoft
         private readonly bool isTransparent;
         private readonly string openedFilePath;
         private readonly MyDialogResult savedDialogResult;
-        private readonly Sharp.CustomDialog.DialogResult.StorageType storageType;
 
         public BitmapImage IconImage { get; set; }
         public bool HasSubmenuUI { get; set; }
@@ -116,7 +115,6 @@ namespace PenSoft
             this.isTransparent = isTransparent;
             this.openedFilePath = openedFilePath;
             this.savedDialogResult = savedDialogResult;
-            this.storageType = storageType;
             savePropEventArgs.FileType = saveFileType;
             savePropEventArgs.filePath = openedFilePath;
             savePropEventArgs.CustomFileDialogResult = savedDialogResult;

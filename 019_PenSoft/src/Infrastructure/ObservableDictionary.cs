@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
 
 namespace PenSoft
 {
@@ -9,13 +8,12 @@ namespace PenSoft
     /// A dictionary that keeps the order entries were added in and tells listeners when entries
     /// are added, replaced, removed or cleared (the board lists, the page extras).
     /// </summary>
-    public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, INotifyCollectionChanged, INotifyPropertyChanged
+    public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, INotifyCollectionChanged
     {
         private readonly Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>();
         private readonly List<TKey> order = new List<TKey>();
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public ObservableDictionary()
         {
@@ -147,8 +145,6 @@ namespace PenSoft
         private void OnChanged(NotifyCollectionChangedEventArgs e)
         {
             CollectionChanged?.Invoke(this, e);
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Count"));
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item[]"));
         }
     }
 }

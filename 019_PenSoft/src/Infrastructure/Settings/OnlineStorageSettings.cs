@@ -78,11 +78,5 @@ namespace PenSoft
         public CustomFileDialogFavoriteSetting()
         {
         }
-
-        public CustomFileDialogFavoriteSetting(string favoriteName, string favoritePath)
-        {
-            FavoriteName = favoriteName;
-            FavoritePath = favoritePath;
-        }
     }
 }

@@ -81,14 +81,6 @@ namespace PenSoft
             ColorPickerTransform = penSettings.ColorPickerTransform;
             BrightnessSliderValue = penSettings.BrightnessSliderValue;
         }
-
-        /// <summary>
-        /// The pen as the usage log writes it.
-        /// </summary>
-        public override string ToString()
-        {
-            return string.Format("{0} {1} {2}{3}", PenType, PenColor, PenThickness, IsPenTranslucent ? " translucent" : string.Empty);
-        }
     }
 
     /// <summary>
