@@ -12,7 +12,6 @@ namespace System.Windows.Ink
 
     public class AnalysisStatus
     {
-        public bool Successful { get; internal set; }
     }
 
     public class AnalysisAlternate
@@ -39,7 +38,6 @@ namespace System.Windows.Ink
 
     public class CustomRecognizerNode
     {
-        public Guid RecognizerGuid { get; internal set; }
     }
 
     public class InkAnalyzer
@@ -92,7 +90,7 @@ namespace System.Windows.Ink
         public AnalysisStatus Analyze()
         {
             recognized = string.Empty;
-            return new AnalysisStatus { Successful = true };
+            return new AnalysisStatus();
         }
 
         public string GetRecognizedString()
