@@ -88,30 +88,20 @@ namespace Sharp.RenbeTix.SHPenControl.CabLib
 		public int FolderBytesCopied { get; internal set; }
 		/// <summary>FolderComplete: size of the folder.</summary>
 		public int FolderSize { get; internal set; }
-		/// <summary>CabinetComplete: size of the finished cabinet.</summary>
-		public int CabinetSize { get; internal set; }
 		/// <summary>-1 aborts; for CabinetComplete, a new cabinet size.</summary>
 		public int Result { get; set; }
 	}
 
 	public class FilePlacedEventArgs : EventArgs
 	{
-		public object UserData { get; internal set; }
-		public CabInfo CabInfo { get; internal set; }
-		public string FileName { get; internal set; }
-		public int FileSize { get; internal set; }
 		public Continuation Continuation { get; internal set; }
 		/// <summary>-1 aborts.</summary>
 		public int Result { get; set; }
 	}
 
+	/// <summary>Arguments of NextCabinetEventHandler; a cabinet made here never spans a next one.</summary>
 	public class NextCabinetEventArgs : EventArgs
 	{
-		public object UserData { get; internal set; }
-		public CabInfo CabInfo { get; internal set; }
-		public int PreviousCabinetSize { get; internal set; }
-		/// <summary>false aborts.</summary>
-		public bool Result { get; set; }
 	}
 
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -146,7 +136,6 @@ namespace Sharp.RenbeTix.SHPenControl.CabLib
 		public event ProgressEventHandler FileAdded;
 		public event ProgressEventHandler FolderComplete;
 		public event ProgressEventHandler CabinetComplete;
-		public event NextCabinetEventHandler NextCabinet;
 
 		public object UserData { get; set; }
 		public CabInfo CabInfo { get; private set; }
@@ -237,7 +226,7 @@ namespace Sharp.RenbeTix.SHPenControl.CabLib
 
 		int OnFilePlaced(CabInfo cab, string fileName, int fileSize, bool continuation, IntPtr pv)
 		{
-			var e = new FilePlacedEventArgs { UserData = UserData, CabInfo = cab, FileName = fileName, FileSize = fileSize, Continuation = continuation ? Continuation.Continued : Continuation.Start };
+			var e = new FilePlacedEventArgs { Continuation = continuation ? Continuation.Continued : Continuation.Start };
 			if (FilePlaced != null) FilePlaced(this, e);
 			return e.Result;
 		}
@@ -258,7 +247,6 @@ namespace Sharp.RenbeTix.SHPenControl.CabLib
 					if (FolderComplete != null) FolderComplete(this, e);
 					break;
 				case FciStatus.Cabinet:
-					e.CabinetSize = cb2;
 					e.Result = cb2;
 					if (CabinetComplete != null) CabinetComplete(this, e);
 					return type == FciStatus.Cabinet && e.Result == 0 ? cb2 : e.Result;
@@ -266,11 +254,10 @@ namespace Sharp.RenbeTix.SHPenControl.CabLib
 			return e.Result;
 		}
 
+		/// <summary>No next cabinet: one cabinet holds everything (MakeCab sets a size that is never reached).</summary>
 		bool OnNextCabinet(CabInfo cab, int previousSize, IntPtr pv)
 		{
-			var e = new NextCabinetEventArgs { UserData = UserData, CabInfo = cab, PreviousCabinetSize = previousSize, Result = false };
-			if (NextCabinet != null) NextCabinet(this, e);
-			return e.Result;
+			return false;
 		}
 
 		IntPtr Add(Stream s)
