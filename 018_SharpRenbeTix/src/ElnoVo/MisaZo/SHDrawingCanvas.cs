@@ -158,9 +158,12 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                 }
                 var control = NewOutputControl();
                 control.UniqueID = Math.Abs(slot);
+                // Every table holds the same key, so that a BigPad2 placeholder (a negative slot) can
+                // be re-keyed to a real pen id in all four (InputRenderer.GetOutputControlFromAPI).
                 renderer.outrendererDict[slot] = control;
-                renderer.outrendererDictforAPIPenId[Math.Abs(slot)] = control;
-                renderer.outrendererDictforStylusId[Math.Abs(slot)] = control;
+                renderer.outrendererDictforAPIPenId[slot] = control;
+                renderer.outrendererDictforStylusId[slot] = control;
+                renderer.outrendererDictforUI[slot] = control;
             }
             if (MouseOutputControl == null)
             {
