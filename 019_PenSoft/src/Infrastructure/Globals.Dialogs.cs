@@ -223,7 +223,7 @@ namespace PenSoft
         /// </summary>
         public static void DisplaySaveResult(Window owner)
         {
-            string message = PenSoft.Properties.Resources.ResourceManager.GetString("SaveCompleted") ?? "The file was saved.";
+            string message = PenSoft.Properties.Resources.SaveCompleted;
             ShowPensoftMessage(message, MessageBoxButton.OK, MessageBoxImage.Information, owner);
         }
 
@@ -321,7 +321,7 @@ namespace PenSoft
             MailSettings mail = App.DefaultSettings.PensoftAppSettings.MailSettings;
             if (mail != null && !string.IsNullOrEmpty(mail.MailServer) && !string.IsNullOrEmpty(mail.Account))
                 return true;
-            string message = PenSoft.Properties.Resources.ResourceManager.GetString("MailServerNotSet") ?? "Set the mail server first.";
+            string message = PenSoft.Properties.Resources.MailServerNotSet;
             ShowPensoftMessage(message, MessageBoxButton.OK, MessageBoxImage.Warning, owner);
             return false;
         }

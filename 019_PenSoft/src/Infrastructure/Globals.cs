@@ -540,7 +540,7 @@ namespace PenSoft
             isMessageDisplayed = true;
             try
             {
-                string caption = PenSoft.Properties.Resources.ResourceManager.GetString("ApplicationTitle") ?? "Pen Software";
+                string caption = PenSoft.Properties.Resources.ApplicationTitle;
                 if (owner != null && owner.IsLoaded && owner.IsVisible)
                     return MessageBox.Show(owner, message, caption, button, image);
                 return MessageBox.Show(message, caption, button, image);
