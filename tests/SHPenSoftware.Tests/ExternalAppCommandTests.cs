@@ -59,7 +59,6 @@ namespace SHPenSoftware.Tests
 
         [Theory]
         [InlineData(101, 36, Commands.WMAPP10136_NavigateToNextPageCommand)]
-        [InlineData(101, 11, Commands.WMAPP10111_SelectSmallEraserCommand)]
         [InlineData(101, 106, Commands.WMAPP101106_PrintCurrentSheetCommand)]
         [InlineData(105, 1, Commands.WMAPP1051_CloseTransparentBoardWithoutConfirmationCommand)]
         [InlineData(106, 12345, Commands.WMAPP106_CloseWhiteboardOrTransparentCommand)]

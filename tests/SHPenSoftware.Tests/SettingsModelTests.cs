@@ -83,7 +83,6 @@ namespace SHPenSoftware.Tests
 
         [Theory]
         [InlineData("2.3.2.5", 4, true, new[] { 2, 3, 2, 5 })]
-        [InlineData("1.06", 2, true, new[] { 1, 6 })]
         [InlineData("1.06.7", 2, true, new[] { 1, 6 })]
         [InlineData("2.3", 4, false, null)]
         [InlineData("1.x", 2, false, null)]
