@@ -398,11 +398,7 @@ namespace PenSoft
         /// </summary>
         public static SettingsManager DeSerializeSettings(SettingsManager defaultSettings)
         {
-            return DeSerializeSettings(defaultSettings, SettingsFilePath);
-        }
-
-        internal static SettingsManager DeSerializeSettings(SettingsManager defaultSettings, string filePath)
-        {
+            string filePath = SettingsFilePath;
             NewlyCreatedSettingFile = false;
             if (File.Exists(filePath))
             {
@@ -421,17 +417,13 @@ namespace PenSoft
                 }
             }
             NewlyCreatedSettingFile = true;
-            SerializeSettings(defaultSettings, filePath);
+            SerializeSettings(defaultSettings);
             return defaultSettings;
         }
 
         public static void SerializeSettings(SettingsManager settings)
         {
-            SerializeSettings(settings, SettingsFilePath);
-        }
-
-        internal static void SerializeSettings(SettingsManager settings, string filePath)
-        {
+            string filePath = SettingsFilePath;
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
