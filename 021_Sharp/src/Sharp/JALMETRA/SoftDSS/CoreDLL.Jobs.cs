@@ -498,11 +498,30 @@ namespace Sharp.JALMETRA.SoftDSS
         private unsafe void reportProgress(_JobParam* pJobParam, CoreStatus status, int current, int total,
             int progress, int err, byte pageAttribute, byte orientation, short skewAngle)
         {
-            OnJobProgress handler = onJobProgress;
-            if (handler != null)
+            SoftDssApp_Main.SoftDssApp_Main_NativeMethods.EnterCriticalSection(m_pcsProgress);
+            try
             {
-                handler(pJobParam->jobId, status, current, total, progress, err, pageAttribute, orientation, skewAngle, 0);
+                OnJobProgress handler = onJobProgress;
+                if (handler != null)
+                {
+                    handler(pJobParam->jobId, status, current, total, progress, err, pageAttribute, orientation, skewAngle, 0);
+                }
             }
+            finally
+            {
+                SoftDssApp_Main.SoftDssApp_Main_NativeMethods.LeaveCriticalSection(m_pcsProgress);
+            }
+        }
+
+        /// <summary>
+        /// Removes a progress handler. Reports are made under m_pcsProgress, so once this returns
+        /// the handler is not running and is not called again.
+        /// </summary>
+        public unsafe void removeJobProgress(OnJobProgress handler)
+        {
+            SoftDssApp_Main.SoftDssApp_Main_NativeMethods.EnterCriticalSection(m_pcsProgress);
+            onJobProgress -= handler;
+            SoftDssApp_Main.SoftDssApp_Main_NativeMethods.LeaveCriticalSection(m_pcsProgress);
         }
 
         // 要求キューから外す（呼び出し側で m_pcsRequestQueue を保持）

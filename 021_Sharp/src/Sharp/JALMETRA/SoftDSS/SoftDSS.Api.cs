@@ -314,7 +314,8 @@ namespace Sharp.JALMETRA.SoftDSS
                 }
                 m_pIdRequest.Clear();
                 Module1.LeaveCriticalSection(m_pcsIdRequest);
-                m_coreDLL.onJobProgress -= m_onJobProgress;
+                // Waits for a report still calling onJobProgress, which locks m_pcsIdRequest (freed below).
+                m_coreDLL.removeJobProgress(m_onJobProgress);
             }
 
             delCriticalSection(m_pcsLanguage);
