@@ -13,6 +13,11 @@ namespace SharpMail.Tests
     /// </summary>
     public class CommandlineArgHandlerTests
     {
+        // xvfb-run's Xvfb resets when its last client disconnects. libgdiplus' startup opens and closes a display
+        // connection of its own, so System.Drawing's first display, opened just then, could be refused during
+        // that reset. WinForms' X11 driver connects first here and stays connected, as a desktop session would.
+        static CommandlineArgHandlerTests() { _ = System.Windows.Forms.Screen.PrimaryScreen; }
+
         private static string[] Split(string commandLine)
         {
             var args = new List<string>();
