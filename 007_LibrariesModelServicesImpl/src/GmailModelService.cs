@@ -233,24 +233,10 @@ namespace Libraries.ModelServices.Impl
                 // when the outermost call ends.
                 ++recursiveCount;
 
-                var personRequest = pplservice.People.Connections.List("people/me");
-
-                personRequest.RequestMaskIncludeField = "person.names,person.emailAddresses";
-
-                // pageToken is empty on the first call and set to null in finally, so it is sent
-                // only while the recursion is in progress.
-                if (pageToken != null)
-                {
-                    personRequest.PageToken = pageToken;
-                }
-
                 var firstName = string.Empty;
                 var lastName = string.Empty;
                 var email = string.Empty;
                 var searchValue = string.Empty;
-
-                var response = personRequest.Execute();
-                retVal = new List<MailMember>();
 
                 foreach (var item in param)
                 {
@@ -264,6 +250,20 @@ namespace Libraries.ModelServices.Impl
                             break;
                     }
                 }
+
+                var personRequest = pplservice.People.Connections.List("people/me");
+
+                personRequest.RequestMaskIncludeField = "person.names,person.emailAddresses";
+
+                // pageToken is empty on the first call and set to null in finally, so it is sent
+                // only while the recursion is in progress.
+                if (pageToken != null)
+                {
+                    personRequest.PageToken = pageToken;
+                }
+
+                var response = personRequest.Execute();
+                retVal = new List<MailMember>();
 
                 if (response != null && response.Connections != null && response.Connections.Count > 0)
                 {

@@ -80,6 +80,15 @@ namespace Libraries.ModelServices.Impl.Tests
         }
 
         [Fact]
+        public void GmailContactsWithoutSignInEndTheLoading()
+        {
+            var got = new List<MailMember>();
+            new GmailModelService(null, null).FetchmailIDS(new List<object> { 0, null, "", new Action<MailMember>(got.Add) });
+
+            Assert.Null(Assert.Single(got));
+        }
+
+        [Fact]
         public void LdapSignInDataRoundTripKeepsPasswordOnlyWhenRemembered()
         {
             var service = new MailMemberService(Path.Combine(dir, "Addr.dat"));
