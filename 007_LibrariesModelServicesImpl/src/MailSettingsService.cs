@@ -286,8 +286,8 @@ namespace Libraries.ModelServices.Impl
             ConvertToBin();
         }
         /// <summary>
-        /// Each line is split on '=' and only the first two pieces are used, so a value that
-        /// contains '=' is cut off at it. A line with no '=' throws IndexOutOfRangeException, and a
+        /// Each line is split at its first '=' only, so a value that contains '=' is kept whole.
+        /// A line with no '=' throws IndexOutOfRangeException, and a
         /// non-numeric security or sign-in flag throws FormatException. Unknown keys are ignored.
         /// </summary>
         public void UpdateSettings(string text)
@@ -296,7 +296,7 @@ namespace Libraries.ModelServices.Impl
             string[] messageList = text.Split(new[] { "\n", "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var message in messageList)
             {
-                var list = message.Split('=');
+                var list = message.Split(new[] { '=' }, 2);
                 if (list[0].ToLower().Equals("host"))
                 {
                     mailSettings.SmtpServerName = list[1];

@@ -56,7 +56,7 @@ namespace Libraries.ModelServices.Impl.Tests
             var settings = SmtpSettings(2525);
             settings.SecureConnection = true;
             settings.UserID = "board";
-            settings.Password = "p@ss word";
+            settings.Password = "p@ss=word";
             new MailSettingsService(dat).SetMailSettings(settings);
 
             Assert.True(File.Exists(Path.Combine(dir, "smtp.bin")));
@@ -68,7 +68,7 @@ namespace Libraries.ModelServices.Impl.Tests
             Assert.True(read.SecureConnection);
             Assert.Equal("board@example.org", read.EmailAddress);
             Assert.Equal("board", read.UserID);
-            Assert.Equal("p@ss word", read.Password);
+            Assert.Equal("p@ss=word", read.Password);
             Assert.Equal("10", read.TimeOut);
         }
 
