@@ -133,7 +133,7 @@ namespace TeldeNor
                 //編集中のページ情報を送る
                 int messagelen = System.Text.Encoding.Default.GetBytes(message).Length;
                 User32.COPYDATASTRUCT cds;
-                cds.dwData = 6;
+                cds.dwData = (IntPtr)6;
                 cds.lpData = Marshal.StringToHGlobalUni(message);
                 // Size from the Default-encoding byte count plus a terminator, doubled: "abc"
                 // gives (3 + 1) * 2 = 8 bytes.

@@ -52,7 +52,7 @@ namespace TeldeNor
         [StructLayout(LayoutKind.Sequential)]
         public struct COPYDATASTRUCT
         {
-            public int dwData;
+            public IntPtr dwData;
             public int cbData;
             public IntPtr lpData;
         }
