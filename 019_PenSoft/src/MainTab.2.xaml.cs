@@ -89,11 +89,10 @@ namespace PenSoft
             switch (((App)System.Windows.Application.Current).licenseContoller.GetLicenseType())
             {
             case LicenseRegistration.LicenseContoller.EnumLicenseType.Basic:
-            case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialExpired:
                 {
-                    // Without a licence (basic, or a trial that has run out) the key-entry view
-                    // opens, while trial and paid licences open the licence-type view; a true
-                    // result means the licence changed and the licence module must restart.
+                    // A basic licence opens the key-entry view, while trial (also expired) and paid
+                    // licences open the licence-type view; a true result means the licence changed
+                    // and the licence module must restart.
                     if (((App)System.Windows.Application.Current).licenseContoller.UpdateLicense(RegistrationProcess.EntryLicenseKey, window, leftValue2, App.AppMode.WideBoard == ((App)System.Windows.Application.Current).ApplicationMode))
                     {
                         MainTab.RestartLicenseModule(System.Windows.Window.GetWindow(this) as MainWindow);
@@ -101,6 +100,7 @@ namespace PenSoft
                     break;
                 }
             case LicenseRegistration.LicenseContoller.EnumLicenseType.Trial:
+            case LicenseRegistration.LicenseContoller.EnumLicenseType.TrialExpired:
             case LicenseRegistration.LicenseContoller.EnumLicenseType.Paid:
                 {
                     if (((App)System.Windows.Application.Current).licenseContoller.UpdateLicense(RegistrationProcess.ViewLicenseType, window, leftValue2, App.AppMode.WideBoard == ((App)System.Windows.Application.Current).ApplicationMode))
