@@ -80,6 +80,8 @@ namespace Sharp.RenbeTix.SHPenControl.FileAccess.SoftDss
                 {
                     return result;
                 }
+                // The engine writes the output and ends the job only on Fin.
+                control.Fin(jobId);
                 if (!finished.WaitOne(JobTimeout))
                 {
                     control.Cancel(jobId);
