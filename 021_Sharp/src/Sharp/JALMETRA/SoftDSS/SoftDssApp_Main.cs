@@ -3,14 +3,17 @@
 // The engine itself is not rebuilt here. This plain stand-in lets the wrapper's code run: it
 // reads each page file, reports its size and orientation, keeps the page and a preview copy, and
 // writes the pages into a simple PDF (JPEG pages embedded as images, other pages as blank A4
-// pages). No OCR, deskew or crop is done. Critical sections are .NET monitors, new/delete are
+// pages; an .spm page set gives one page per PNG or JPEG image it lists, at its size). No OCR,
+// deskew or crop is done. Critical sections are .NET monitors, new/delete are
 // Marshal.AllocHGlobal/FreeHGlobal.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Xml;
 
 namespace Sharp.JALMETRA.SoftDSS
 {
@@ -204,24 +207,48 @@ namespace Sharp.JALMETRA.SoftDSS
             }
 
             /// <summary>
+            /// A page of the PDF: its image, the folder that may hold its rotation.txt, and its size
+            /// in points from an .spm page set (0 when the image's own size is used).
+            /// </summary>
+            private class OutPage
+            {
+                public string Image;
+                public string Folder;
+                public double Width;
+                public double Height;
+            }
+
+            /// <summary>
             /// Writes the pages kept under pagesDir (folders P0001, P0002, ... each with one page
             /// file and perhaps a rotation.txt of "rotation skew") into outFilename as a PDF, with
-            /// the creator and producer (when not empty) and, when asked, the creation date.
+            /// the creator and producer (when not empty) and, when asked, the creation date. A kept
+            /// .spm page set (018's SpmConverter) stands for the page images it lists, in order.
             /// </summary>
             public static int SoftDssApp_OutGen(char* outFilename, char* pagesDir, char* pdfCreator, char* pdfProducer,
                 SoftDssApp_InfoCtrl* ptsParm)
             {
                 try
                 {
-                    List<string> pages = new List<string>();
+                    List<OutPage> pages = new List<OutPage>();
                     string[] dirs = Directory.GetDirectories(new string(pagesDir), "P????");
                     Array.Sort(dirs, StringComparer.Ordinal);
                     foreach (string dir in dirs)
                     {
                         string[] files = Directory.GetFiles(dir, "page.*");
-                        if (files.Length > 0)
+                        if (files.Length > 0 && string.Equals(Path.GetExtension(files[0]), ".spm", StringComparison.OrdinalIgnoreCase))
                         {
-                            pages.Add(files[0]);
+                            XmlDocument spm = new XmlDocument();
+                            spm.Load(files[0]);
+                            foreach (XmlElement page in spm.SelectNodes("/Spm/Page"))
+                            {
+                                pages.Add(new OutPage { Image = ((XmlElement)page.SelectSingleNode("Image")).GetAttribute("file"), Folder = dir,
+                                    Width = double.Parse(page.GetAttribute("width"), CultureInfo.InvariantCulture),
+                                    Height = double.Parse(page.GetAttribute("height"), CultureInfo.InvariantCulture) });
+                            }
+                        }
+                        else if (files.Length > 0)
+                        {
+                            pages.Add(new OutPage { Image = files[0], Folder = dir });
                         }
                     }
                     StringBuilder info = new StringBuilder();
@@ -274,7 +301,23 @@ namespace Sharp.JALMETRA.SoftDSS
                 }
             }
 
-            private static void WritePdf(string path, List<string> pages, string info)
+            /// <summary>A PNG page re-encoded as JPEG (the PDF embeds JPEG only); other data as it is.</summary>
+            private static byte[] PngToJpeg(byte[] data)
+            {
+                if (data.Length < 4 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G')
+                {
+                    return data;
+                }
+                using (MemoryStream input = new MemoryStream(data))
+                using (System.Drawing.Image image = System.Drawing.Image.FromStream(input))
+                using (MemoryStream output = new MemoryStream())
+                {
+                    image.Save(output, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    return output.ToArray();
+                }
+            }
+
+            private static void WritePdf(string path, List<OutPage> pages, string info)
             {
                 using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write))
                 {
@@ -297,9 +340,9 @@ namespace Sharp.JALMETRA.SoftDSS
                     for (int i = 0; i < pageCount; i++)
                     {
                         int pageObj = 3 + i * 3;
-                        byte[] data = File.ReadAllBytes(pages[i]);
+                        byte[] data = PngToJpeg(File.ReadAllBytes(pages[i].Image));
                         int rotate = 0;
-                        string rotationFile = Path.Combine(Path.GetDirectoryName(pages[i]), "rotation.txt");
+                        string rotationFile = Path.Combine(pages[i].Folder, "rotation.txt");
                         if (File.Exists(rotationFile))
                         {
                             rotate = (int.Parse(File.ReadAllText(rotationFile).Split(' ')[0]) - 1) * 90;
@@ -307,8 +350,8 @@ namespace Sharp.JALMETRA.SoftDSS
                         int w, h;
                         ReadImageSize(data, out w, out h);
                         bool jpeg = data.Length > 2 && data[0] == 0xFF && data[1] == 0xD8 && w > 0 && h > 0;
-                        int pw = jpeg ? w : 595;
-                        int ph = jpeg ? h : 842;
+                        string pw = pages[i].Width > 0 ? pages[i].Width.ToString(CultureInfo.InvariantCulture) : jpeg ? w.ToString() : "595";
+                        string ph = pages[i].Height > 0 ? pages[i].Height.ToString(CultureInfo.InvariantCulture) : jpeg ? h.ToString() : "842";
                         string content = jpeg ? "q " + pw + " 0 0 " + ph + " 0 0 cm /Im0 Do Q\n" : "";
                         begin(pageObj);
                         text("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 " + pw + " " + ph + "] /Rotate " + rotate + " /Contents " + (pageObj + 1) + " 0 R"
