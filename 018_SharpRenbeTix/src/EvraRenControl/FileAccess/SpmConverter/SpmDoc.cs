@@ -43,43 +43,57 @@ namespace Sharp.RenbeTix.SHPenControl.FileAccess.SpmConverter.Data
             }
             pages.Clear();
             sourcePdf = canPdfAnalyze ? note.GetData().OriginalFileName : null;
+            System.Windows.Threading.Dispatcher dispatcher = NoteManager.GetInstance().Dispatcher;
             int index = 0;
             foreach (PageId pageId in pageIds)
             {
                 index++;
                 Page page = note.GetPage(pageId);
-                page.OpenPage(true);
-                try
+                // Drawing a page builds WPF objects (its canvas), so it runs on the dispatcher thread,
+                // as Note.GetPageThumbnail does; the export runs on a worker thread.
+                Action draw = () =>
                 {
-                    BitmapSource bitmap = page.GetDrawBitmap();
-                    if (bitmap == null)
+                    page.OpenPage(true);
+                    try
                     {
-                        throw new SHPenException(SHPenException.Errors.Parameter);
+                        BitmapSource bitmap = page.GetDrawBitmap();
+                        if (bitmap == null)
+                        {
+                            throw new SHPenException(SHPenException.Errors.Parameter);
+                        }
+                        BackgroundSetting background = page.GetBackGround();
+                        if (background != null && background.BackgroundType == BackgroundTypes.Transparent && transparentBoardBackgroundImage != null)
+                        {
+                            bitmap = ImageUtility.GetSpecifiedBackgroundBitmapSource(bitmap, transparentBoardBackgroundImage, bitmap.DpiX, bitmap.DpiY);
+                        }
+                        else
+                        {
+                            bitmap = ImageUtility.GetWhiteBackgroundBitmapSource(bitmap, bitmap.DpiX, bitmap.DpiY);
+                        }
+                        string file = Path.Combine(SpmConverter.WorkingDirectory, TemporaryFile.GetTempFileNameWithoutExtension() + ".png");
+                        ImageUtility.SaveImage(file, bitmap, new PngBitmapEncoder());
+                        Size size = page.GetPageSize();
+                        pages.Add(new SpmPage
+                        {
+                            // 96 device-independent pixels per inch, 72 points per inch
+                            Width = size.Width * 72 / 96,
+                            Height = size.Height * 72 / 96,
+                            Image = file,
+                            SourcePage = index,
+                        });
                     }
-                    BackgroundSetting background = page.GetBackGround();
-                    if (background != null && background.BackgroundType == BackgroundTypes.Transparent && transparentBoardBackgroundImage != null)
+                    finally
                     {
-                        bitmap = ImageUtility.GetSpecifiedBackgroundBitmapSource(bitmap, transparentBoardBackgroundImage, bitmap.DpiX, bitmap.DpiY);
+                        page.ClosePage(false);
                     }
-                    else
-                    {
-                        bitmap = ImageUtility.GetWhiteBackgroundBitmapSource(bitmap, bitmap.DpiX, bitmap.DpiY);
-                    }
-                    string file = Path.Combine(SpmConverter.WorkingDirectory, TemporaryFile.GetTempFileNameWithoutExtension() + ".png");
-                    ImageUtility.SaveImage(file, bitmap, new PngBitmapEncoder());
-                    Size size = page.GetPageSize();
-                    pages.Add(new SpmPage
-                    {
-                        // 96 device-independent pixels per inch, 72 points per inch
-                        Width = size.Width * 72 / 96,
-                        Height = size.Height * 72 / 96,
-                        Image = file,
-                        SourcePage = index,
-                    });
+                };
+                if (dispatcher.CheckAccess())
+                {
+                    draw();
                 }
-                finally
+                else
                 {
-                    page.ClosePage(false);
+                    dispatcher.Invoke(draw);
                 }
             }
         }
