@@ -314,12 +314,13 @@ namespace PenSoft
         #region Mail
 
         /// <summary>
-        /// Mail can be sent when a mail server and account are set; otherwise the user is told so.
+        /// Mail can be sent when SharpMail has kept its server settings in the file passed to it
+        /// with -spath (smtp.dat, which it rewrites as smtp.bin); otherwise the user is told so.
         /// </summary>
         public static bool CheckMailServerSettings(Window owner)
         {
-            MailSettings mail = App.DefaultSettings.PensoftAppSettings.MailSettings;
-            if (mail != null && !string.IsNullOrEmpty(mail.MailServer) && !string.IsNullOrEmpty(mail.Account))
+            string settingsPath = Path.Combine(GetAppDataFolder(), "smtp.dat");
+            if (File.Exists(settingsPath) || File.Exists(Path.ChangeExtension(settingsPath, ".bin")))
                 return true;
             string message = PenSoft.Properties.Resources.MailServerNotSet;
             ShowPensoftMessage(message, MessageBoxButton.OK, MessageBoxImage.Warning, owner);
