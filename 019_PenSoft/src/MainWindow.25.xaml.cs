@@ -473,7 +473,7 @@ namespace PenSoft
 				case SquareMenuMode.AreaZoomMode:
 					if(e.MouseDevice.LeftButton == MouseButtonState.Pressed && CheckEventSource(e, eventType))
 					{
-						if (((App)Application.Current).ActiveWindow.IsCustomFileDialogOpened == false)
+						if (Globals.customFileDialogFlag == false)
 						{
 							HandleRectSelection(EventType.MouseMove, e.GetPosition(drawingCanvas), true, squareMenu);
 						}
@@ -483,7 +483,7 @@ namespace PenSoft
 				case SquareMenuMode.PointSelect:
 					if (e.MouseDevice.LeftButton == MouseButtonState.Pressed && CheckEventSource(e, eventType))
 					{
-						if (((App)Application.Current).ActiveWindow.IsCustomFileDialogOpened == false)
+						if (Globals.customFileDialogFlag == false)
 						{
 							HandleLassoSelect(EventType.MouseMove, pointerPosition, squareMenu, e.Source);
 						}

@@ -112,7 +112,7 @@ namespace PenSoft
 
             // A custom file dialog blocks most commands, as in the busy gate. WMAPP108 is not
             // exempt here, unlike in the busy gate, but activate-transparent is.
-            if (IsCustomFileDialogOpened
+            if (Globals.customFileDialogFlag
                 && externalAppCmdEventArgs.ExternalAppCommandType != ExternalAppCommands.WMAPP1050_CloseWhiteBoardWithoutConfirmationCommand
                 && externalAppCmdEventArgs.ExternalAppCommandType != ExternalAppCommands.WMAPP1051_CloseTransparentBoardWithoutConfirmationCommand
                 && externalAppCmdEventArgs.ExternalAppCommandType != ExternalAppCommands.WMAPP106_CloseWhiteboardOrTransparentCommand
@@ -914,7 +914,7 @@ namespace PenSoft
 
                     // This dialog check is repeated inside the case. The open, save and
                     // insert-file cases all skip their handler while a custom file dialog is open.
-                    if (!IsCustomFileDialogOpened)
+                    if (!Globals.customFileDialogFlag)
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
@@ -926,7 +926,7 @@ namespace PenSoft
                     HideAllSubmenuControls();
                     this.ActivateWindow();
 
-                    if (!IsCustomFileDialogOpened)
+                    if (!Globals.customFileDialogFlag)
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
@@ -938,7 +938,7 @@ namespace PenSoft
                     HideAllSubmenuControls();
                     this.ActivateWindow();
 
-                    if (!IsCustomFileDialogOpened)
+                    if (!Globals.customFileDialogFlag)
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                        {
@@ -950,7 +950,7 @@ namespace PenSoft
                 case ExternalAppCommands.WMAPP10151_SaveOverwriteCommand:
                     HideAllSubmenuControls();
                     this.ActivateWindow();
-                    if (!IsCustomFileDialogOpened)
+                    if (!Globals.customFileDialogFlag)
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                        {
@@ -962,7 +962,7 @@ namespace PenSoft
                 case ExternalAppCommands.WMAPP10152_SavePdfCommand:
                     HideAllSubmenuControls();
                     this.ActivateWindow();
-                    if (!IsCustomFileDialogOpened)
+                    if (!Globals.customFileDialogFlag)
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                        {
@@ -984,7 +984,7 @@ namespace PenSoft
                     HideAllSubmenuControls();
                     this.ActivateWindow();
 
-                    if (!IsCustomFileDialogOpened)
+                    if (!Globals.customFileDialogFlag)
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
@@ -1150,7 +1150,7 @@ namespace PenSoft
                     HideAllSubmenuControls();
                     this.ActivateWindow();
 
-                    if (!IsCustomFileDialogOpened)
+                    if (!Globals.customFileDialogFlag)
                     {
                         this.Dispatcher.Invoke(new Action(() =>
                         {
@@ -1389,7 +1389,7 @@ namespace PenSoft
                         // Boards close only when no file dialog, progress window or sleep block is
                         // active. Otherwise the sender is answered with 1 through
                         // ExternalAppCmdHandlerSendMessage.
-                        if (!IsCustomFileDialogOpened
+                        if (!Globals.customFileDialogFlag
                             && !LibProgressWindow.LibProgressWindow.bIsProgressRunning && !IsBlockingToSleep)
                         {
                             this.Dispatcher.Invoke(new Action(() =>

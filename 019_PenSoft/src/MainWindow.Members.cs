@@ -62,7 +62,6 @@ namespace PenSoft
         public bool isRestore;
         public bool isWindowMoving;
         public bool IsClassicMenuMode;
-        public bool IsCustomFileDialogOpened;
         public bool IsBackgroundCaptured;
         public bool IsCalledFromActivatedEvent;
         public bool PageSizeSet;
