@@ -485,11 +485,17 @@ namespace PenSoft
                 // flag is left set.
                 IsBlockingToSleep = true;
 
+                var boards = ((App)Application.Current).whiteBoardList.Values.Concat(((App)Application.Current).transparentBoardList.Values).ToList();
                 OpenFileInNewWindow(isTransparentBoardParam,
                             fileToOpen,
                             fileTypeToOpen,
                             OpenTypes.Import,
                             externalAppCmdEventArgs.isCustomFile);
+                // As at a first start with -nooverwrite, the board the file opened on keeps no
+                // path to save back to.
+                if (externalAppCmdEventArgs.IsNoOverwrite)
+                    foreach (MainWindow board in ((App)Application.Current).whiteBoardList.Values.Concat(((App)Application.Current).transparentBoardList.Values).Except(boards))
+                        board.openedfilePath = string.Empty;
 
                 IsBlockingToSleep = false;
             }

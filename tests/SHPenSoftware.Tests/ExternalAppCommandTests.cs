@@ -40,13 +40,16 @@ namespace SHPenSoftware.Tests
         }
 
         [Fact]
-        public void NoOverwriteOpenMarksTheFile()
+        public void NoOverwriteOpenIsMarkedNoOverwriteNotCustom()
         {
+            // A second start with -nooverwrite (App.OpenNewBoard) sends 16/17; the board then
+            // keeps no path to save to, while a custom item would save without the dialog.
             var plain = ExternalAppCommandParser.ParseCopyData(1, "a.swso");
             var noOverwrite = ExternalAppCommandParser.ParseCopyData(17, "a.swso");
             Assert.Equal(Commands.WMCOPYDATA_OpenTransparentBoardFileCommand, noOverwrite.ExternalAppCommandType);
-            Assert.False(plain.isCustomFile);
-            Assert.True(noOverwrite.isCustomFile);
+            Assert.False(plain.IsNoOverwrite);
+            Assert.True(noOverwrite.IsNoOverwrite);
+            Assert.False(noOverwrite.isCustomFile);
         }
 
         [Fact]

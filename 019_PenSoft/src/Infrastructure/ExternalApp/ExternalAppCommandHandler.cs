@@ -410,7 +410,7 @@ namespace PenSoft.UtilityWindows
             {
                 ExternalAppCommandType = command,
                 FilePath = path,
-                isCustomFile = dwData == 16 || dwData == 17,
+                IsNoOverwrite = dwData == 16 || dwData == 17,
             };
         }
     }

@@ -26,9 +26,15 @@ namespace PenSoft
         public IntPtr ReturnValue { get; set; }
 
         /// <summary>
-        /// The open command came with "do not overwrite": the file opens but saving asks for a new name.
+        /// Passed on to the isCustomFile of the board the file opens on.
         /// </summary>
         public bool isCustomFile;
+
+        /// <summary>
+        /// The open command came from a second start with -nooverwrite (16/17): the file opens but
+        /// saving asks for a new name.
+        /// </summary>
+        public bool IsNoOverwrite;
 
         /// <summary>
         /// Window of the BIGPAD1 area eraser (start command).
