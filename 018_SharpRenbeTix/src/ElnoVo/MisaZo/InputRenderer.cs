@@ -191,6 +191,9 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         /// </summary>
         public OutputControl GetOutputControl(int StylusDeviceId)
         {
+            // Device 0 on the canvas thread is the mouse, which draws with the canvas's mouse control.
+            if (StylusDeviceId == 0 && this.drawingCanvas.Dispatcher.CheckAccess())
+                return this.drawingCanvas.MouseOutputControl;
             if (this.IsBigPad2PenOn || IsBigPad1PenOn)
             {
                 if (IsBigPad1PenOn)

@@ -68,7 +68,10 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                 base.OnStylusMove(rawStylusInput);
             }
 
-            /// <summary>Ends the stroke: a pen stroke goes to the unsettled strokes on the UI thread.</summary>
+            /// <summary>
+            /// Ends the stroke: a pen stroke goes to the unsettled strokes on the UI thread, and the
+            /// pen timer starts that stores them on the page.
+            /// </summary>
             public void CallOnStylusUp(RawStylusInput rawStylusInput)
             {
                 lock (owner.st)
@@ -79,7 +82,12 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                 owner.CurrentStylusDeviceId = -1;
                 if (!erasing)
                 {
-                    owner.dispatcher.BeginInvoke(new Action(() => owner.BackupCurrentStroke(null)));
+                    int stylusDeviceId = rawStylusInput.StylusDeviceId;
+                    owner.dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        owner.BackupCurrentStroke(null);
+                        owner.inputdynamicRenderer.drawingCanvas.StartPenTimer(owner, stylusDeviceId);
+                    }));
                 }
                 erasing = false;
             }

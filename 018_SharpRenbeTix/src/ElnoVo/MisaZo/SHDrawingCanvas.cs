@@ -104,7 +104,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
 
         #region set up
 
-        /// <summary>Finger-or-other mode and the eraser canvas.</summary>
+        /// <summary>Finger-or-other mode, the eraser canvas and the input renderer that draws the live ink.</summary>
         public void InitializeDrawingCanvas(bool fingerOrOtherMode)
         {
             isFingerOrOther = fingerOrOtherMode;
@@ -113,6 +113,10 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                 erasercanvas = new EraserCanvas(this);
                 erasercanvas.edr.SetEraseBitmapCallBack(() => CreateCacheWithoutErasableImage());
                 Children.Add(erasercanvas);
+            }
+            if (inputdynamicRenderer == null)
+            {
+                AddStylusPlugin(new InputRenderer(Guid.NewGuid(), this));
             }
         }
 
@@ -327,15 +331,17 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         public void DisableOperationalMode() { isOperationalModeDisabled = true; }
         public void EnabelOperationalMode() { isOperationalModeDisabled = false; }
 
-        /// <summary>The pen id of a stylus event: the pen the input renderer found for its device, else the device id.</summary>
-        public int GetPenID(StylusEventArgs e)
+        public int GetPenID(StylusEventArgs e) { return GetPenID(e.StylusDevice.Id); }
+
+        /// <summary>The pen id of a stylus device: the pen the input renderer found for it, else the device id.</summary>
+        public int GetPenID(int stylusDeviceId)
         {
             int penId;
-            if (inputdynamicRenderer != null && inputdynamicRenderer.StylusIdtoPenIdforUI.TryGetValue(e.StylusDevice.Id, out penId))
+            if (inputdynamicRenderer != null && inputdynamicRenderer.StylusIdtoPenIdforUI.TryGetValue(stylusDeviceId, out penId))
             {
                 return penId;
             }
-            return e.StylusDevice.Id;
+            return stylusDeviceId;
         }
 
         /// <summary>Forgets which pens are drawing at the moment.</summary>
@@ -480,6 +486,15 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                 {
                     PenTimer.StartTimer(control, shCanvas, GetPenID(e));
                 }
+            }
+        }
+
+        /// <summary>A stroke of the control ended (pen-up): its unsettled strokes are stored on the page by its pen timer.</summary>
+        public void StartPenTimer(OutputControl control, int stylusDeviceId)
+        {
+            if (shCanvas != null && control.tempinkpresenter.Strokes.Count > 0)
+            {
+                PenTimer.StartTimer(control, shCanvas, GetPenID(stylusDeviceId));
             }
         }
 
