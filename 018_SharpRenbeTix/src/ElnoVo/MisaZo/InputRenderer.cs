@@ -357,6 +357,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                     outCtrl.da.IgnorePressure = drawingCanvas.GetIgnorePressureValue(StylusDeviceId);
                     outCtrl.da.FitToCurve = drawingCanvas.GetIsPenSmoothing(StylusDeviceId);                    
                     outCtrl.da.StylusTip = StylusTip.Ellipse;
+                    outCtrl.PenType = drawingCanvas.GetPenType(StylusDeviceId);
 
                 }
             else
