@@ -140,14 +140,15 @@ namespace PenSoft
         private ImageBrush backgroundImageBursh;
         private static BitmapImage image;
         private BackgroundWorker bckgroundSheetAnimation;
-        public EraserCanvas erasercanvas;
+        /// <summary>The drawing canvas's eraser canvas; the area eraser flag and size below are the canvas's too, as the input renderer reads them.</summary>
+        public EraserCanvas erasercanvas { get { return drawingCanvas.drawingCanvas.erasercanvas; } }
         public bool IsEraserStylusDown;
         public bool isAreaEraserdown;
         public bool isAreaEraserUsedInDigitizerMode;
         public bool StylusEraserEnabledFlag;
-        public int AreaEraserFlag;
-        public int AreaEraserWidth;
-        public int AreaEraserHeight;
+        public ref int AreaEraserFlag { get { return ref drawingCanvas.drawingCanvas.AreaEraserFlag; } }
+        public ref int AreaEraserWidth { get { return ref drawingCanvas.drawingCanvas.AreaEraserWidth; } }
+        public ref int AreaEraserHeight { get { return ref drawingCanvas.drawingCanvas.AreaEraserHeight; } }
         public bool isObjectTextBoxCreated;
         private Color previousColor;
         private int concurrentDrawingNumber;

@@ -59,7 +59,7 @@ namespace PenSoft
         int Window_id = -1;
         public System.Windows.Ink.DrawingAttributes daMain = new System.Windows.Ink.DrawingAttributes();
         public int MaxPenNum = 12;
-        public int AreaEraserReady = 1;
+        public ref int AreaEraserReady { get { return ref drawingCanvas.drawingCanvas.AreaEraserReady; } }
 
         /// <summary>
         /// Handles the One shot capture from canvas
