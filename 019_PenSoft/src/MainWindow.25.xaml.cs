@@ -481,6 +481,7 @@ namespace PenSoft
 					break;
 
 				case SquareMenuMode.PointSelect:
+				case SquareMenuMode.LassoSelect:
 					if (e.MouseDevice.LeftButton == MouseButtonState.Pressed && CheckEventSource(e, eventType))
 					{
 						if (Globals.customFileDialogFlag == false)
@@ -741,6 +742,7 @@ namespace PenSoft
 					break;
 
 				case SquareMenuMode.PointSelect:
+				case SquareMenuMode.LassoSelect:
 					{
 						if (CheckEventSource(e, EventType.MouseUp))
 						{

@@ -779,6 +779,11 @@ namespace PenSoft
                     {
                         return;
                     }
+                    // Sticky notes are created only with a valid license, as with the mouse.
+                    if (((App)App.Current).licenseContoller.GetIsLicenseValid() == false)
+                    {
+                        return;
+                    }
                     // If the window origin lies left of or above the multi-touch canvas, the note
                     // is placed within the page size from (0, 0). Otherwise it is placed within
                     // the working area from that origin.

@@ -400,9 +400,6 @@ namespace PenSoft
                 case SquareMenu.SquareMenuMode.Navi:
                     break;
 
-                case SquareMenu.SquareMenuMode.SelectionShape:
-                    break;
-
                 case SquareMenu.SquareMenuMode.None:
                     break;
             }

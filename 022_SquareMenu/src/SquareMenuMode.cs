@@ -66,7 +66,6 @@ namespace SquareMenu
         ConvertInk,
         ConvolController,
         CopyPaste,
-        CreateStickyNote,
         Cursor,
         Custom,
         CustomLaunchMode,
@@ -85,7 +84,6 @@ namespace SquareMenu
         EraseRegisterMark,
         ExternalApplication,
         ExternalApplicationLaunch,
-        FontControl,
         FontControlStickyEdit,
         FontSettingsMode,
         FunctionList,
@@ -134,9 +132,7 @@ namespace SquareMenu
         NewNoteVBar,
         NoOperation,
         NoteMode,
-        ObjectCreation,
         ObjectMode,
-        ObjectScaling,
         ObjectSelection,
         OBJECTTABMODE,
         Open,
@@ -168,7 +164,6 @@ namespace SquareMenu
         SELECT_IMAGERECT,
         selectarea,
         SelectInk,
-        SelectionShape,
         SelectSquareMenu,
         SelectSquareMenuExpanded,
         Selfie,
@@ -209,6 +204,12 @@ namespace SquareMenu
         ZOOM_OUT,
         ZoomInAlphaBar,
         ZoomInMagniferMode,
-        ZoomSubmenuMode
+        ZoomSubmenuMode,
+        // Names the program's handlers read for modes the menus set under the name after '='.
+        CreateStickyNote = StickyNoteMode,
+        FontControl = TextMode,
+        ObjectCreation = ShapeMode,
+        ObjectScaling = RectSelect,
+        SelectionShape = RectSelect
     }
 }
