@@ -1012,7 +1012,7 @@ namespace Sharp.RenbeTix.SHPenControl
             return RenderObjects(AllTopLevel().Where(x => x.GetObjectType() != ObjectTypes.Pen), true);
         }
 
-        /// <summary>The page for printing: the background colour only when asked, over the capture when given.</summary>
+        /// <summary>The page for printing: the background colour only when asked, over the capture when given, then the background image.</summary>
         public BitmapSource GetPrintImage(bool withBackgroundColor, BitmapData capture)
         {
             using (new OpenScope(this))
@@ -1033,6 +1033,7 @@ namespace Sharp.RenbeTix.SHPenControl
                     {
                         dc.DrawRectangle(Brushes.White, null, new Rect(size));
                     }
+                    new PageCanvas(size, GetBackGround(), 0).DrawBackgroundImage(dc);
                     foreach (var control in controls.Values.OrderBy(x => x.GetOrder()))
                     {
                         BitmapSource image = control.GetDrawBitmap();
@@ -1071,6 +1072,10 @@ namespace Sharp.RenbeTix.SHPenControl
                 if (withBackground && GetBackGround() != null && GetBackGround().GetColor() != null)
                 {
                     dc.DrawRectangle(new SolidColorBrush(GetBackGround().GetColor().Color), null, new Rect(size));
+                }
+                if (withBackground)
+                {
+                    new PageCanvas(size, GetBackGround(), 0).DrawBackgroundImage(dc);
                 }
                 foreach (var control in list.OrderBy(x => x.GetOrder()))
                 {

@@ -92,6 +92,19 @@ namespace Sharp.RenbeTix.SHPenControl
             }
         }
 
+        /// <summary>Draws the background image where SetBackground placed it (its colour is left to the caller).</summary>
+        public void DrawBackgroundImage(DrawingContext dc)
+        {
+            if (backgroundLayer.Background is ImageBrush)
+            {
+                dc.DrawRectangle(backgroundLayer.Background, null, new Rect(0, 0, Width, Height));
+            }
+            foreach (Image image in backgroundLayer.Children)
+            {
+                dc.DrawImage(image.Source, new Rect(GetLeft(image), GetTop(image), image.Width, image.Height));
+            }
+        }
+
         /// <summary>Grid lines every interval (0 hides them) in the given dash pattern.</summary>
         public void SetGrid(double interval, List<double> dash)
         {
