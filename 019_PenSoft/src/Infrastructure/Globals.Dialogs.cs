@@ -116,8 +116,8 @@ namespace PenSoft
 
             var accessPoints = new Collection<AccessPointData>
             {
-                new AccessPointData(DialogResult.StorageType.LocalStorage, null, localFolders),
-                new AccessPointData(DialogResult.StorageType.USBStorage, null, new Collection<AccessPointFolderData>(GetRemovableStorageList())),
+                new AccessPointData(DialogResult.StorageType.LocalStorage, new LocalStorage(), localFolders),
+                new AccessPointData(DialogResult.StorageType.USBStorage, new LocalStorage(), new Collection<AccessPointFolderData>(GetRemovableStorageList())),
             };
             if (localOnly)
                 return accessPoints;
@@ -126,13 +126,21 @@ namespace PenSoft
             {
                 DataCabinetOnlineSettings dco = settings.DataCabinetSettings;
                 var loginInfo = new DcoLoginInfo(dco.CompanyName, dco.UserName, DecryptPassword(dco.Password));
-                accessPoints.Add(new AccessPointData(DialogResult.StorageType.OnlineStorage, new DcoStorage(loginInfo, thumbnailFolder), new Collection<AccessPointFolderData>()));
+                accessPoints.Add(new AccessPointData(DialogResult.StorageType.OnlineStorage, new DcoStorage(loginInfo, thumbnailFolder), RootFolder(GallaVan.Properties.Resources.DCOName, "/")));
             }
-            accessPoints.Add(new AccessPointData(DialogResult.StorageType.GoogleStorage, new GoogleDriveStorage(thumbnailFolder), new Collection<AccessPointFolderData>()));
-            accessPoints.Add(new AccessPointData(DialogResult.StorageType.OneDriveStorage, new OneDriveStorage(thumbnailFolder), new Collection<AccessPointFolderData>()));
+            accessPoints.Add(new AccessPointData(DialogResult.StorageType.GoogleStorage, new GoogleDriveStorage(thumbnailFolder), RootFolder(GallaVan.Properties.Resources.GDName, "root")));
+            accessPoints.Add(new AccessPointData(DialogResult.StorageType.OneDriveStorage, new OneDriveStorage(thumbnailFolder), RootFolder(GallaVan.Properties.Resources.ODName, "root")));
             if (!string.IsNullOrEmpty(settings.CloudSettings.SiteURL))
-                accessPoints.Add(new AccessPointData(DialogResult.StorageType.SharePointStorage, new SharePointStorage(thumbnailFolder), new Collection<AccessPointFolderData>()));
+                accessPoints.Add(new AccessPointData(DialogResult.StorageType.SharePointStorage, new SharePointStorage(thumbnailFolder), RootFolder(GallaVan.Properties.Resources.SPName, "root")));
             return accessPoints;
+        }
+
+        /// <summary>
+        /// The root an online storage lists from, as its one access point.
+        /// </summary>
+        private static Collection<AccessPointFolderData> RootFolder(string name, string path)
+        {
+            return new Collection<AccessPointFolderData> { new AccessPointFolderData(name, path) };
         }
 
         private static Window DialogOwner
