@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using GallaVan.DaldaDor.GoogleStorage;
 using GallaVan.DaldaDor.OneDriveStorage;
 using GallaVan.DaldaDor.SharePointStorage;
@@ -124,9 +125,8 @@ namespace PenSoft
 
             if (settings.UseDataCabinetOnline)
             {
-                DataCabinetOnlineSettings dco = settings.DataCabinetSettings;
-                var loginInfo = new DcoLoginInfo(dco.CompanyName, dco.UserName, DecryptPassword(dco.Password));
-                accessPoints.Add(new AccessPointData(DialogResult.StorageType.OnlineStorage, new DcoStorage(loginInfo, thumbnailFolder), RootFolder(GallaVan.Properties.Resources.DCOName, "/")));
+                var dcoStorage = new DcoStorage(DcoLoginUI(settings.MoveOverlayBoardToFront, settings.ShowOnScreenKeyboard), thumbnailFolder);
+                accessPoints.Add(new AccessPointData(DialogResult.StorageType.OnlineStorage, dcoStorage, RootFolder(GallaVan.Properties.Resources.DCOName, "/")));
             }
             accessPoints.Add(new AccessPointData(DialogResult.StorageType.GoogleStorage, new GoogleDriveStorage(thumbnailFolder), RootFolder(GallaVan.Properties.Resources.GDName, "root")));
             accessPoints.Add(new AccessPointData(DialogResult.StorageType.OneDriveStorage, new OneDriveStorage(thumbnailFolder), RootFolder(GallaVan.Properties.Resources.ODName, "root")));
@@ -141,6 +141,39 @@ namespace PenSoft
         private static Collection<AccessPointFolderData> RootFolder(string name, string path)
         {
             return new Collection<AccessPointFolderData> { new AccessPointFolderData(name, path) };
+        }
+
+        /// <summary>
+        /// How DcoStorage asks for the Data Cabinet Online account (on the thread that builds this, the
+        /// UI thread): the account selected in the account dialog (LibDCOSetting, DCOAccount.xml) the
+        /// first time, the dialog itself after a refused sign-in or when no complete account is kept.
+        /// Null when the user cancels.
+        /// </summary>
+        internal static DcoStorage.OnDcoLoginUIDisplay DcoLoginUI(bool topMost, bool useSoftwareKeyboard)
+        {
+            Dispatcher ui = Dispatcher.CurrentDispatcher;
+            bool asked = false;
+            Func<DcoLoginInfo> ask = () =>
+            {
+                LibDCOSetting.LibDCOSetting.DCOAccountS accounts = LibDCOSetting.LibDCOSetting.LoadDCOAccount();
+                if (asked || !IsComplete(accounts.GetSelectedAccount()))
+                {
+                    bool save;
+                    if (!LibDCOSetting.LibDCOSetting.ShowDCOSettingDialog(IntPtr.Zero, out accounts, topMost, false, true, out save, -1, useSoftwareKeyboard))
+                        return null;
+                    if (save)
+                        LibDCOSetting.LibDCOSetting.SaveDCOAccount(accounts);
+                }
+                asked = true;
+                LibDCOSetting.LibDCOSetting.DCOAccount account = accounts.GetSelectedAccount();
+                return IsComplete(account) ? new DcoLoginInfo(account.GetCompanyID(), account.GetUserName(), account.GetPassword()) : null;
+            };
+            return () => ui.CheckAccess() ? ask() : (DcoLoginInfo)ui.Invoke(DispatcherPriority.Send, ask);
+        }
+
+        private static bool IsComplete(LibDCOSetting.LibDCOSetting.DCOAccount account)
+        {
+            return !string.IsNullOrEmpty(account.GetCompanyID()) && !string.IsNullOrEmpty(account.GetUserName()) && !string.IsNullOrEmpty(account.GetPassword());
         }
 
         private static Window DialogOwner
