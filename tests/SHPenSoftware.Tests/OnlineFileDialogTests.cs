@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -56,6 +57,23 @@ namespace SHPenSoftware.Tests
             };
             timer.Start();
             return timer;
+        }
+
+        [Fact]
+        public void SavedFileOpensAsLocalCopyWithSameBytes()
+        {
+            string saved = Path.Combine(dataHome, "note.swsx");
+            Directory.CreateDirectory(dataHome);
+            File.WriteAllBytes(saved, new byte[] { 0, 1, 2, 250, 13, 10 });
+            using (var storage = NewStorage(DcoServer.Password))
+            using (Answer())
+            {
+                Assert.True(Globals.UploadFileOnDCO(storage, saved, "/note.swsx"));
+                Collection<string> local = Globals.DownloadOnlineFiles(storage, new Collection<string> { storage.CombinePath("/", "note.swsx") });
+                Assert.Equal(File.ReadAllBytes(saved), File.ReadAllBytes(local.Single()));
+                Assert.StartsWith(dataHome, local[0]);
+            }
+            Assert.Equal(0, dialogs);
         }
 
         [Fact]

@@ -184,7 +184,7 @@ namespace PenSoft
         /// <summary>
         /// The program's file dialog for opening. The title is the resource named by titleKey, else
         /// "Merge" or "Open"; localOnly leaves out the online storages. Returns
-        /// the chosen files, or null when cancelled.
+        /// the chosen files (local copies of those on an online storage), or null when cancelled.
         /// </summary>
         public static Collection<string> OpenCustomDialog(List<string> extensions, string titleKey, bool isMerge, bool localOnly, bool multiSelect)
         {
@@ -194,7 +194,30 @@ namespace PenSoft
                 ?? PenSoft.Properties.Resources.ResourceManager.GetString(isMerge ? "Merge" : "Open");
             if (!string.IsNullOrEmpty(title))
                 dialog.Title = title;
-            return ShowFileDialog(dialog) ? dialog.Result.FileList : null;
+            if (!ShowFileDialog(dialog))
+                return null;
+            return dialog.SelectedStorage is LocalStorage ? dialog.Result.FileList : DownloadOnlineFiles(dialog.SelectedStorage, dialog.Result.FileList);
+        }
+
+        /// <summary>
+        /// Downloads files of an online storage ("folder/name" paths) into a new temporary folder and
+        /// returns the local copies; a file that can't be downloaded is left out.
+        /// </summary>
+        internal static Collection<string> DownloadOnlineFiles(IOnlineStorage storage, Collection<string> onlineFiles)
+        {
+            string folder = GetTempFolder(true);
+            var localFiles = new Collection<string>();
+            foreach (string onlineFile in onlineFiles)
+            {
+                int slash = onlineFile.LastIndexOf('/');
+                string name = onlineFile.Substring(slash + 1);
+                string localFile = Path.Combine(folder, name);
+                if (storage.DownloadFile(localFile, onlineFile.Substring(0, Math.Max(slash, 0)), name))
+                    localFiles.Add(localFile);
+                else
+                    Log(new IOException(onlineFile));
+            }
+            return localFiles;
         }
 
         /// <summary>
