@@ -230,7 +230,7 @@ namespace PenSoft
             var extensions = new List<string> { GetSaveExtension(fileType, isTransparent) };
             // Image formats write one file per sheet; the dialog is asked about each name.
             var dialog = new CustomFileDialog(GetAccessPoints(false), false, extensions, defaultFileName, false,
-                (owner, path, storage, existing) => existing == null || existing.Count == 0
+                (owner, path, storage, existing) => !((CustomFileDialog)owner).SelectedStorage.CheckSameFile(path, existing.ToList())
                     || ShowPensoftMessage(PenSoft.Properties.Resources.ResourceManager.GetString("Overwrite") + Environment.NewLine + path,
                         MessageBoxButton.YesNo, MessageBoxImage.Question, owner) == MessageBoxResult.Yes,
                 new CFDFavoriteListOperate(), App.DefaultSettings.PensoftAppSettings.FileSortTypeOrder);
