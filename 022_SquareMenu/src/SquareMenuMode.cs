@@ -162,7 +162,6 @@ namespace SquareMenu
         Search,
         SecondaryMenu,
         SELECT_IMAGERECT,
-        selectarea,
         SelectInk,
         SelectSquareMenu,
         SelectSquareMenuExpanded,
@@ -210,6 +209,7 @@ namespace SquareMenu
         FontControl = TextMode,
         ObjectCreation = ShapeMode,
         ObjectScaling = RectSelect,
-        SelectionShape = RectSelect
+        SelectionShape = RectSelect,
+        selectarea = AreaZoomMode
     }
 }

@@ -17,6 +17,7 @@ namespace SHPenSoftware.Tests
             Assert.Equal(SquareMenuMode.ShapeMode, SquareMenuMode.ObjectCreation);
             Assert.Equal(SquareMenuMode.StickyNoteMode, SquareMenuMode.CreateStickyNote);
             Assert.Equal(SquareMenuMode.TextMode, SquareMenuMode.FontControl);
+            Assert.Equal(SquareMenuMode.AreaZoomMode, SquareMenuMode.selectarea);
         }
     }
 }
