@@ -610,6 +610,8 @@ namespace PenSoft
                             }
                             else
                             {
+                                mainWindow.fileToOpen = fileName;
+                                mainWindow.fileTypeToOpen = fileType;
                                 mainWindow.createNewWindow = true;
                                 mainWindow.isCustomFile = isCustomFile;
                                 mainWindow.ExitWindowFormalities();
