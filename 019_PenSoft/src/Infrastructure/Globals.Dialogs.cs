@@ -328,7 +328,7 @@ namespace PenSoft
             if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
             {
                 files.AddRange(Directory.GetFiles(folder)
-                    .Where(f => SUPPORT_IMPORT_EXTENSION_WHITEBOARD.Contains(Path.GetExtension(f).ToLowerInvariant()))
+                    .Where(f => SUPPORT_IMPORT_EXTENSION_WHITEBOARD.Where(x => !x.StartsWith(".sws")).Contains(Path.GetExtension(f).ToLowerInvariant()))
                     .OrderBy(f => f, StringComparer.OrdinalIgnoreCase));
             }
             return files;

@@ -70,8 +70,8 @@ namespace PenSoft
 
         public static bool IsSharpMailRunning = false;
 
-        public static readonly string[] SUPPORT_IMPORT_EXTENSION_WHITEBOARD = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff", ".pdf" };
-        public static readonly string[] SUPPORT_IMPORT_EXTENSION_TRANSPARENTBOARD = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff" };
+        public static readonly string[] SUPPORT_IMPORT_EXTENSION_WHITEBOARD = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff", ".pdf", ".swsx", ".sws" };
+        public static readonly string[] SUPPORT_IMPORT_EXTENSION_TRANSPARENTBOARD = { ".bmp", ".jpg", ".jpeg", ".png", ".gif", ".tif", ".tiff", ".swso" };
 
         #region Folders
 
