@@ -228,9 +228,12 @@ namespace PenSoft
         {
             var myResult = new MyDialogResult();
             var extensions = new List<string> { GetSaveExtension(fileType, isTransparent) };
-            // Image formats write one file per sheet; the dialog is asked about each name.
+            // Bmp, Jpeg and Png write one file per sheet, <name>_0001 to <name>_<pageCount> (NoteManager.SaveNote);
+            // the user is asked when any of those names is taken.
+            bool perSheet = fileType == FileTypes.Bmp || fileType == FileTypes.Jpeg || fileType == FileTypes.Png;
             var dialog = new CustomFileDialog(GetAccessPoints(false), false, extensions, defaultFileName, false,
-                (owner, path, storage, existing) => !((CustomFileDialog)owner).SelectedStorage.CheckSameFile(path, existing.ToList())
+                (owner, path, storage, existing) => !(perSheet ? Enumerable.Range(1, pageCount).Select(i => Path.GetFileNameWithoutExtension(path) + "_" + i.ToString("D4") + Path.GetExtension(path)) : new[] { path })
+                    .Any(name => ((CustomFileDialog)owner).SelectedStorage.CheckSameFile(name, existing.ToList()))
                     || ShowPensoftMessage(PenSoft.Properties.Resources.ResourceManager.GetString("Overwrite") + Environment.NewLine + path,
                         MessageBoxButton.YesNo, MessageBoxImage.Question, owner) == MessageBoxResult.Yes,
                 new CFDFavoriteListOperate(), App.DefaultSettings.PensoftAppSettings.FileSortTypeOrder);
