@@ -396,10 +396,10 @@ namespace Sharp.CustomDialog.ZenriZa
         /// </summary>
         private void EnableOrDisableSelection(object sender)
         {
-            // The storage type of a tab is taken from its first folder, so a tab with an empty
-            // FolderDataList throws here. The tab handlers run this before they set IsSelected, so
+            // A tab's folders share its storage type; a tab without folders (USB with no drive and no
+            // history) is no cloud tab. The tab handlers run this before they set IsSelected, so
             // the check applies to the clicked tab, not the previous one.
-            if (storageTypes.Contains(((TopViewListData)((TabItem)sender).Content).FolderDataList[0].StorageType))
+            if (((TopViewListData)((TabItem)sender).Content).FolderDataList.Any(f => storageTypes.Contains(f.StorageType)))
             {
                 Window win = Window.GetWindow(this);
 
@@ -426,10 +426,9 @@ namespace Sharp.CustomDialog.ZenriZa
 
             // This check reads the tab in AccessPointListView.SelectedItem, not the tab of the
             // clicked folder. Only when the licence is invalid does it touch SelectedItem, and
-            // then a tab must be selected and its FolderDataList must not be empty, or the cast
-            // and [0] throw.
+            // then a tab must be selected; a tab without folders is no cloud tab.
             if (!(LicenseContoller.GetInstance().GetIsLicenseValid()) && 
-                storageTypes.Contains(((TopViewListData)AccessPointListView.SelectedItem).FolderDataList[0].StorageType))
+                ((TopViewListData)AccessPointListView.SelectedItem).FolderDataList.Any(f => storageTypes.Contains(f.StorageType)))
             {
                 canInvoke = false;
             }
@@ -829,7 +828,7 @@ namespace Sharp.CustomDialog.ZenriZa
                 {
                     // Defaults come first, then history. For example, 2 defaults and 3 history
                     // entries give 5 items with the defaults at 0 and 1. This is the list the
-                    // ListView binds to and that the [0] checks read.
+                    // ListView binds to and that the cloud-tab checks read.
                     concat = FolderDefultDataList.Concat(FolderAccessDataList).ToList();
                 }
                 else
