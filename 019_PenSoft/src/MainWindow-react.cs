@@ -490,9 +490,11 @@ namespace PenSoft
                             fileToOpen,
                             fileTypeToOpen,
                             OpenTypes.Import,
-                            externalAppCmdEventArgs.isCustomFile);
+                            externalAppCmdEventArgs.isCustomFile,
+                            externalAppCmdEventArgs.IsNoOverwrite);
                 // As at a first start with -nooverwrite, the board the file opened on keeps no
-                // path to save back to.
+                // path to save back to (a board it replaces later, after the save prompt, gets
+                // isNoOverwrite and is cleared in Window_Closing).
                 if (externalAppCmdEventArgs.IsNoOverwrite)
                     foreach (MainWindow board in ((App)Application.Current).whiteBoardList.Values.Concat(((App)Application.Current).transparentBoardList.Values).Except(boards))
                         board.openedfilePath = string.Empty;

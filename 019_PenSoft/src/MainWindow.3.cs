@@ -497,7 +497,7 @@ namespace PenSoft
             }
         }
 
-        public virtual void OpenFileInNewWindow(bool IsOverlay, string fileName, FileTypes fileType, OpenTypes openType, bool isCustomFile = false)
+        public virtual void OpenFileInNewWindow(bool IsOverlay, string fileName, FileTypes fileType, OpenTypes openType, bool isCustomFile = false, bool isNoOverwrite = false)
         {
             try
             {
@@ -539,6 +539,7 @@ namespace PenSoft
                             }
                             transparentWindow.createNewWindow = true;
                             transparentWindow.isCustomFile = isCustomFile;
+                            transparentWindow.isNoOverwrite = isNoOverwrite;
                             transparentWindow.Close();
                         }
                         else
@@ -614,6 +615,7 @@ namespace PenSoft
                                 mainWindow.fileTypeToOpen = fileType;
                                 mainWindow.createNewWindow = true;
                                 mainWindow.isCustomFile = isCustomFile;
+                                mainWindow.isNoOverwrite = isNoOverwrite;
                                 mainWindow.ExitWindowFormalities();
                             }
                         }
@@ -654,6 +656,7 @@ namespace PenSoft
                                 }
                                 mainWindow.createNewWindow = true;
                                 mainWindow.isCustomFile = isCustomFile;
+                                mainWindow.isNoOverwrite = isNoOverwrite;
                                 mainWindow.Close();
                             }
                         }

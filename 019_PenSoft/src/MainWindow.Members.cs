@@ -94,6 +94,10 @@ namespace PenSoft
 
         public FileTypes fileTypeToOpen;
         public bool isCustomFile;
+        /// <summary>
+        /// The file to open came with -nooverwrite: the replacement board keeps no path to save to.
+        /// </summary>
+        public bool isNoOverwrite;
         public Sharp.CustomDialog.DialogResult.StorageType storageType;
         public string tempPath;
         private const string DEFAULT_BACKGROUND_FILENAME = "DefaultBackgroundImage.png";

@@ -185,6 +185,8 @@ namespace PenSoft
                         Activate();
                         return;
                     }
+                    if (isNoOverwrite)
+                        newCreatedWindow.openedfilePath = string.Empty;
                 }
 
                 // The save dialog may still be showing at this point, so the close is deferred

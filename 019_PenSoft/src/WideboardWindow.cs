@@ -951,7 +951,7 @@ namespace PenSoft
         /// unsaved edits, it is given the file and closed with createNewWindow set. Otherwise a new
         /// board is created directly.
         /// </summary>
-        public override void OpenFileInNewWindow(bool IsOverlay, string fileName, FileTypes fileType, OpenTypes openType, bool isCustomFile = false)
+        public override void OpenFileInNewWindow(bool IsOverlay, string fileName, FileTypes fileType, OpenTypes openType, bool isCustomFile = false, bool isNoOverwrite = false)
         {
             MainWindow potentialMediator = null;
             MessageBoxResult result = System.Windows.MessageBoxResult.Yes;
