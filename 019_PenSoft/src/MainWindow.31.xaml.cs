@@ -228,6 +228,7 @@ namespace PenSoft
 
         // Change the properties of the stylus for drawing.
         outputControl.Changecolor(e.StylusDevice, squaremenu.squaremenuProperties.PenAttributes.PenColor, squaremenu.squaremenuProperties.PenAttributes.PenThickness, squaremenu.squaremenuProperties.PenAttributes.IgnorePressure, squaremenu.squaremenuProperties.PenAttributes.IsPenSmoothing, false);
+        outputControl.PenType = (Sharp.RenbeTix.ElnoVo.MisaZo.PenType)squaremenu.squaremenuProperties.PenAttributes.PenType;
         // The pen ID is read again here because the non-ModeB path never set it.
         deviceId = GetPenID(e);
         // With SelectWithFinger on, a finger (ID 0 or zero pressure) switches to a selection mode
