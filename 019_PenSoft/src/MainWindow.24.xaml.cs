@@ -622,8 +622,10 @@ namespace PenSoft
 
                     // Lifting the touch resets the latch and the renderer's started flag, then
                     // returns the menu to the saved mode, but only if nothing has changed it from
-                    // AreaEraser in the meantime.
-                    if (AreaEraserReady == 0 && AreaEraserFlag == 1 && ptouch.Action == TouchAction.Up)
+                    // AreaEraser in the meantime. The latch is the canvas's, which AreaEraserUp
+                    // (run from the plug-in's up, before this frame) has usually reset already, so
+                    // a menu still in AreaEraser also counts as a touch erase ending.
+                    if ((AreaEraserReady == 0 && AreaEraserFlag == 1 || squareMenuMainControl.Mode == SquareMenuMode.AreaEraser) && ptouch.Action == TouchAction.Up)
                     {
                         Interlocked.Exchange(ref AreaEraserFlag, 0);
                         Interlocked.Exchange(ref AreaEraserReady, 1);
