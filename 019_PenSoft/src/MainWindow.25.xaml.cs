@@ -287,9 +287,10 @@ namespace PenSoft
 				}
 			}
 
-			// Magnifier and area zoom checks may consume the event before any menu or selection
-			// state changes.
-			if (CheckForMagnifierandAreaZoomMode(squareMenu, 0))
+			// Magnifier checks may consume the event before any menu or selection state changes.
+			// Area zoom is not skipped: the check's area-zoom half drops a finger (pen id 0) in the
+			// stylus handlers, while the mouse draws the zoom rectangle in its AreaZoomMode cases.
+			if (SquareMenuMode.AreaZoomMode != squareMenu.squareMenuControl.Mode && CheckForMagnifierandAreaZoomMode(squareMenu, 0))
 			{
 				return;
 			}
@@ -417,7 +418,7 @@ namespace PenSoft
 				}
 			}
 
-			if (CheckForMagnifierandAreaZoomMode(squareMenu, 0))
+			if (SquareMenuMode.AreaZoomMode != squareMenu.squareMenuControl.Mode && CheckForMagnifierandAreaZoomMode(squareMenu, 0))
 			{
 				return;
 			}
@@ -646,7 +647,7 @@ namespace PenSoft
 				}
 			}
 
-			if (CheckForMagnifierandAreaZoomMode(squareMenu, 0))
+			if (SquareMenuMode.AreaZoomMode != squareMenu.squareMenuControl.Mode && CheckForMagnifierandAreaZoomMode(squareMenu, 0))
 			{
 				return;
 			}
