@@ -314,7 +314,9 @@ namespace PenSoft
             #endregion //Stop all Timers
             #region Clear out all the Outputted and Inputted Strokes
             // The output controls are recreated only when a drawing canvas exists. The list is
-            // copied first so Recreate can't disturb the dictionary while it is enumerated.
+            // copied first so Recreate can't disturb the dictionary while it is enumerated. Each
+            // pen's control first stores its unsettled strokes (the loops above reach only the
+            // mouse's control off BigPad2), as StopAllPenTimers does.
             if (null != drawingCanvas)
             {
                 System.Collections.Generic.List<SDKApp.OutputControl> outputControls =
@@ -322,6 +324,7 @@ namespace PenSoft
 
                 for (int i = 0; i < outputControls.Count; i++)
                 {
+                    PenTimer.StopTimerAndSetTemporaryStrokesToCanvas(outputControls[i], objectCanvas.drawingCanvas, null, false);
                     outputControls[i].Recreate(true);
                 }
             }
