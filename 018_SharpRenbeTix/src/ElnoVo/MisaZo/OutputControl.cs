@@ -56,7 +56,15 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                     owner.st.Clear();
                     AddPoints(rawStylusInput);
                 }
-                base.OnStylusDown(rawStylusInput);
+                // As in EraserDRend: a renderer being replaced on the UI thread (Recreate) may not
+                // be hosted yet, and its start must not end the pen thread.
+                try
+                {
+                    base.OnStylusDown(rawStylusInput);
+                }
+                catch
+                {
+                }
             }
 
             public void CallOnStylusMove(RawStylusInput rawStylusInput, int penId)
@@ -101,12 +109,31 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             }
         }
 
+        /// <summary>
+        /// Zero-size element whose stylus plug-ins hold the control's renderer, as EraserCanvas
+        /// hosts EraserDRend: only a hosted renderer is active for input and draws while a stroke
+        /// is made.
+        /// </summary>
+        public class RendererHost : UserControl
+        {
+            public void Host(OutputRenderer renderer)
+            {
+                StylusPlugIns.Clear();
+                if (renderer != null)
+                {
+                    StylusPlugIns.Add(renderer);
+                }
+            }
+        }
+
         public DrawingAttributes da;
         public OutputRenderer dr;
         /// <summary>Points of the stroke in progress.</summary>
         public StylusPointCollection st = new StylusPointCollection();
         /// <summary>Finished strokes that are not stored yet; also shows them.</summary>
         public InkPresenter tempinkpresenter;
+        /// <summary>Hosts the renderer; the drawing canvas holds it beside the presenter.</summary>
+        public RendererHost host = new RendererHost() { Width = 0, Height = 0 };
         public DispatcherTimer dispatcherTimer;
         /// <summary>When set, this control's strokes are settled by that control.</summary>
         public OutputControl destinationControl;
@@ -134,14 +161,22 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             tempinkpresenter = new InkPresenter() { IsHitTestVisible = false };
             dr = new OutputRenderer(this) { DrawingAttributes = da.Clone() };
             tempinkpresenter.AttachVisuals(dr.RootVisual, dr.DrawingAttributes);
+            host.Host(dr);
         }
 
-        /// <summary>Creates the settle timer; when it fires the unsettled strokes become a pen object of the canvas.</summary>
+        /// <summary>
+        /// Creates the settle timer; when it fires the unsettled strokes become a pen object of the
+        /// canvas and the renderer is replaced, so its live drawing of them goes.
+        /// </summary>
         public void RegisterTimer(SHCanvas canvas, int penID)
         {
             UnRegisterTimer();
             dispatcherTimer = new DispatcherTimer(DispatcherPriority.Normal, canvas.Dispatcher);
-            tick = (sender, e) => PenTimer.StopTimerAndSetTemporaryStrokesToCanvas(this, canvas, penID);
+            tick = (sender, e) =>
+            {
+                PenTimer.StopTimerAndSetTemporaryStrokesToCanvas(this, canvas, penID);
+                Recreate(false);
+            };
             dispatcherTimer.Tick += tick;
         }
 
@@ -279,6 +314,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             var renderer = new OutputRenderer(this) { DrawingAttributes = da.Clone() };
             dr = renderer;
             tempinkpresenter.AttachVisuals(dr.RootVisual, dr.DrawingAttributes);
+            host.Host(dr);
             if (reset)
             {
                 Reset();
@@ -291,6 +327,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             if (dr != null && tempinkpresenter != null)
             {
                 tempinkpresenter.DetachVisuals(dr.RootVisual);
+                host.Host(null);
             }
             destinationControl = null;
         }

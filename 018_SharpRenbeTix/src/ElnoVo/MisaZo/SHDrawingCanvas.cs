@@ -180,6 +180,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         {
             var control = new OutputControl(inputdynamicRenderer, new DrawingAttributes() { Color = defaults.Color, Width = defaults.Thickness, Height = defaults.Thickness, FitToCurve = defaults.IsSmoothing, IgnorePressure = defaults.IgnorePressure });
             Children.Add(control.tempinkpresenter);
+            Children.Add(control.host);
             return control;
         }
 
