@@ -526,10 +526,17 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                         if (this.IsBigPad2PenOn == false)
                         {
                             // While area erasing, any normal stroke already begun by this device
-                            // is ended so it does not keep drawing.
+                            // is dropped, not ended: ending it would store its points as ink.
+                            // The window replaced its renderer when the area erase began.
                             GetOutputControlByInputmethod(rawStylusInput.StylusDeviceId, rawStylusInput, out tempoutputCtrl);
                             if (tempoutputCtrl != null)
-                                tempoutputCtrl.dr.CallOnStylusUp(rawStylusInput);
+                            {
+                                lock (tempoutputCtrl.st)
+                                {
+                                    tempoutputCtrl.st.Clear();
+                                }
+                                tempoutputCtrl.CurrentStylusDeviceId = -1;
+                            }
                         }
                     }
                 }
