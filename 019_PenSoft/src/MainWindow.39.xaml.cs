@@ -201,6 +201,9 @@ using System.Windows.Interop;
 
             drawingCanvas.drawingCanvas.SetLongPressStatusChanged -= new SHDrawingCanvas.SetLongPressStatus(drawingCanvas_SetLongPressStatusChanged);
             drawingCanvas.drawingCanvas.SetLongPressStatusChanged += new SHDrawingCanvas.SetLongPressStatus(drawingCanvas_SetLongPressStatusChanged);
+            // The eraser's preview asks for the page from the dynamic-renderer thread; these render
+            // it on the UI thread, freeze and cache it (the overlay board's on a transparent board).
+            erasercanvas.edr.SetEraseBitmapCallBack(() => IsTransparent ? GetWithoutErasableImageForOverlayBoard() : GetWithoutErasableImage());
 
             // The cursor-switching handler is wired only when the mouse cursor setting is on.
             if (App.DefaultSettings.PensoftAppSettings.MouseCursor)

@@ -111,7 +111,8 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             if (erasercanvas == null)
             {
                 erasercanvas = new EraserCanvas(this);
-                erasercanvas.edr.SetEraseBitmapCallBack(() => CreateCacheWithoutErasableImage());
+                // The window hands the eraser its bitmap callback: the eraser draws on the
+                // dynamic-renderer thread, and only the UI thread may render the page.
                 Children.Add(erasercanvas);
             }
             if (inputdynamicRenderer == null)
