@@ -328,8 +328,9 @@ namespace PenSoft
                 PenTimer.StopTimerAndSetTemporaryStrokesToCanvas(this.inputdynamicRenderer.GetOutputControl(activeDeviceId), this.objectCanvas.drawingCanvas, null, false);
             }
             List<OutputControl> list = this.inputdynamicRenderer.outrendererDict.Values.ToList <OutputControl>();
-            // Every output control is recreated, not only the active ones, so no renderer keeps a
-            // stale preview after its strokes are committed.
+            list.Add(this.drawingCanvas.MouseOutputControl);
+            // Every output control is recreated, the mouse's too, not only the active ones, so no
+            // renderer keeps a stale preview after its strokes are committed.
             for (int i = 0; i < list.Count; i++)
             {
                 list[i].Recreate(false);

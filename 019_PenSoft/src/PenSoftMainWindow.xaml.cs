@@ -316,11 +316,13 @@ namespace PenSoft
             // The output controls are recreated only when a drawing canvas exists. The list is
             // copied first so Recreate can't disturb the dictionary while it is enumerated. Each
             // pen's control first stores its unsettled strokes (the loops above reach only the
-            // mouse's control off BigPad2), as StopAllPenTimers does.
+            // mouse's control off BigPad2), as StopAllPenTimers does; the mouse's control, held
+            // apart by the canvas, is recreated too.
             if (null != drawingCanvas)
             {
                 System.Collections.Generic.List<SDKApp.OutputControl> outputControls =
                         inputdynamicRenderer.outrendererDict.Values.ToList<SDKApp.OutputControl>();
+                outputControls.Add(drawingCanvas.MouseOutputControl);
 
                 for (int i = 0; i < outputControls.Count; i++)
                 {

@@ -245,7 +245,8 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                 if (ReplaceDynamicRenderer)
                 {
                     //Create a duplicate of the Dictionary inputDict so as to escape the "innerPointer" issue.
-                    List<OutputControl> outCtrlsList = outCtrl.inputdynamicRenderer.outrendererDict.Values.ToList();
+                    //The settled control is added: the canvas holds the mouse's apart from the dictionary.
+                    List<OutputControl> outCtrlsList = outCtrl.inputdynamicRenderer.outrendererDict.Values.Concat(new[] { outCtrl }).ToList();
 
                     for (int i = 0; i < outCtrlsList.Count; i++)
                     {
@@ -287,7 +288,8 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             if (ReplaceDynamicRenderer)
             {
                 //Create a duplicate of the Dictionary inputDict so as to escape the "innerPointer" issue.
-                List<OutputControl> outCtrlsList = outCtrl.inputdynamicRenderer.outrendererDict.Values.ToList();
+                //The settled control is added: the canvas holds the mouse's apart from the dictionary.
+                List<OutputControl> outCtrlsList = outCtrl.inputdynamicRenderer.outrendererDict.Values.Concat(new[] { outCtrl }).ToList();
 
                 for (int i = 0; i < outCtrlsList.Count; i++)
                 {
