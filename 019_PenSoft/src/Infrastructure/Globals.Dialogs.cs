@@ -227,7 +227,8 @@ namespace PenSoft
         public static MyDialogResult SaveCustomDialog(string defaultFileName, FileTypes fileType, bool isTransparent, int pageCount)
         {
             var myResult = new MyDialogResult();
-            var extensions = new List<string> { GetSaveExtension(fileType, isTransparent) };
+            // The dialog's list holds extensions without their dot, as FileDataControl.SaveAction compares them.
+            var extensions = new List<string> { GetSaveExtension(fileType, isTransparent).TrimStart('.') };
             // Bmp, Jpeg and Png write one file per sheet, <name>_0001 to <name>_<pageCount> (NoteManager.SaveNote);
             // the user is asked when any of those names is taken.
             bool perSheet = fileType == FileTypes.Bmp || fileType == FileTypes.Jpeg || fileType == FileTypes.Png;
