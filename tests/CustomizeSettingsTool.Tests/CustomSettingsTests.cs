@@ -55,6 +55,14 @@ namespace CustomizeSettingsTool.Tests
         }
 
         [Fact]
+        public void SaveThatCannotWriteReachesTheCaller()
+        {
+            Directory.CreateDirectory(settingsFile);
+
+            Assert.ThrowsAny<Exception>(() => SettingsUtilities.SerializeSettings(new CustomSettings()));
+        }
+
+        [Fact]
         public void LinkedFlagsStayOpposite()
         {
             var settings = new CustomSettings { HideSettingsIcon = true, DisableToOpenBackUpData = true, IsBackUpDataOpened = true, ConfirmToSaveDiscarded = true, IsDataNotToBeRemoved = true };

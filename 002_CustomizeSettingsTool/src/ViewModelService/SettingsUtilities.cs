@@ -30,7 +30,7 @@ namespace CustomizeSettingsTool.ViewModelService
             }
 
             appDataFolder = Path.Combine(appDataFolder, "CustomizeSettings.xml");
-            // Write failures are ignored, so the caller cannot tell whether the settings were
+            // Write failures reach the caller, so it can tell whether the settings were
             // saved.
             try
             {
@@ -42,7 +42,7 @@ namespace CustomizeSettingsTool.ViewModelService
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 

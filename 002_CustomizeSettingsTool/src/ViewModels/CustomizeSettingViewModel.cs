@@ -126,12 +126,20 @@ namespace CustomizeSettingsTool.ViewModels
                 Application.Current.MainWindow.Close();
             }, null);
 
-            // Saving happens before closing; a failed write is swallowed inside SerializeSettings,
-            // so the window closes either way.
+            // Saving happens before closing; a failed write is shown to the user and the window
+            // stays open.
             this.saveCmd = new DelegateCommand(parameter =>
             {
                 //serialize object and save it to location
-                SettingsUtilities.SerializeSettings(this.CustomizeSettingsData);
+                try
+                {
+                    SettingsUtilities.SerializeSettings(this.CustomizeSettingsData);
+                }
+                catch (System.Exception ex)
+                {
+                    SettingsUtilities.ShowPensoftMessage(ex.Message, MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                    return;
+                }
                 //close the application after saving.
                 closeCmd.Execute(null);
             }, null);
