@@ -17,6 +17,7 @@ namespace DataCabinetOnlineSDK
 
         #region メンバ変数
         private ProxyEx proxy;
+        private bool savedUseSystemProxy;
 
         private System.ComponentModel.IContainer components;
         private GroupBox groupBox1;
@@ -61,6 +62,14 @@ namespace DataCabinetOnlineSDK
             {
                 proxy = proxySettings;
             }
+            savedUseSystemProxy = proxy.UseSystemProxy;
+            FormClosed += delegate
+            {
+                if (DialogResult != DialogResult.OK)
+                {
+                    proxy.UseSystemProxy = savedUseSystemProxy;
+                }
+            };
             if (proxy != null)
             {
                 // Setting Checked raises that button's CheckedChanged handler. The handler sets
@@ -98,7 +107,7 @@ namespace DataCabinetOnlineSDK
         #region ボタンイベント
         /// <summary>
         /// These handlers write UseSystemProxy to the caller's object as soon as the selection
-        /// changes. Cancel does not restore the earlier value.
+        /// changes. Closing without OK restores the earlier value.
         /// </summary>
         private void rbIE_CheckedChanged(object sender, EventArgs e)
         {
