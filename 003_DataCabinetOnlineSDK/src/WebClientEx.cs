@@ -93,18 +93,17 @@ namespace DataCabinetOnlineSDK
             var httpReq = (HttpWebRequest)request;
             try
             {
-                // This issues a synchronous fetch of the same request just to capture Response,
-                // and any failure there is swallowed.
-                Response = base.GetWebResponse(httpReq);
+                // Captures the response of the asynchronous call as Response.
+                Response = base.GetWebResponse(httpReq, result);
             }
             catch (Exception)
             {
                 Response = null;
+                throw;
             }
 
-            // The actual async result still comes from the base implementation, so it may differ
-            // from the captured Response.
-            return base.GetWebResponse(request, result);
+            // The returned response is the same one kept in Response.
+            return Response;
         }
 
 
