@@ -22,8 +22,8 @@ namespace PensoftCLITool
 
         GettingFileExtension gettingFileExtension;
         /// <summary>
-        /// Any exception during setup is swallowed, which also leaves the application running
-        /// without exporting.
+        /// Any exception during setup ends the application with a non-zero exit code, without
+        /// exporting.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -38,25 +38,34 @@ namespace PensoftCLITool
                 {
                     gettingFileExtension = new GettingFileExtension(args);
                     InitialiseSettings();
-                    // With no stored notes no task starts, so Finish is never called and
-                    // Environment.Exit is never reached.
+                    // With no stored notes no task starts, so Finish is called directly.
                     if (ListofNoteIds.Count > 0)
                     {
                         var taskTeam = Task.Factory.StartNew(() =>
                          {
                              SaveNote();
                          });
-                        // Finish runs whether SaveNote completed or threw, so the controller is
-                        // always finished and the process exits with code 0 in both cases.
+                        // The controller is always finished; the process exits with code 1 if
+                        // SaveNote threw and with code 0 otherwise.
                         taskTeam.ContinueWith(result =>
                         {
+                            if (result.IsFaulted)
+                            {
+                                this.controller.Finish();
+                                Environment.Exit(1);
+                            }
                             Finish();
                         });
 
                     }
+                    else
+                    {
+                        Finish();
+                    }
                 }
                 catch (Exception)
                 {
+                    Environment.Exit(1);
                 }
             }
         }
