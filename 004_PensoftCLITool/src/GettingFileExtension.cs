@@ -63,7 +63,7 @@ namespace PensoftCLITool
             fileIndexValue = string.IsNullOrEmpty(fileIndexValue) ? string.Empty : "-" + fileIndexValue;
             // The original extension of the target path is dropped and replaced by the one chosen
             // for this note.
-            SavingFilePath = string.Format(@"{0}\{1}{2}{3}", Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath), fileIndexValue, this.extensionType);
+            SavingFilePath = string.Format(@"{0}{1}{2}{3}", string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) ? string.Empty : Path.GetDirectoryName(filePath) + @"\", Path.GetFileNameWithoutExtension(filePath), fileIndexValue, this.extensionType);
             // An existing file at the target path is deleted so the save always writes a fresh
             // file.
             if (File.Exists(SavingFilePath))

@@ -44,5 +44,14 @@ namespace PensoftCLITool.Tests
             Assert.Equal(dir + "\\notes.swsx", names.SavingFilePath);
             Assert.False(File.Exists(Path.Combine(dir, "notes.swsx")));
         }
+
+        [Fact]
+        public void BareFileNameStaysInTheCurrentFolder()
+        {
+            var names = new GettingFileExtension(new[] { "-savepdf", "notes.swsx" });
+
+            names.InitializeFileExtension(BackgroundTypes.White);
+            Assert.Equal("notes.pdf", names.SavingFilePath);
+        }
     }
 }
