@@ -80,13 +80,22 @@ namespace Libraries.ModelServices.Impl
 
         public void Write(string fName, IEnumerable<MailMember> mailMemberList)
         {
-            // Append mode: each call adds a separately encrypted section, with its own IV, after
-            // any bytes already in the file.
-            using (FileStream fs = new FileStream(fName, FileMode.Append, FileAccess.Write))
+            // Append mode: any content already in the file is read back and written again together
+            // with the new members as one encrypted section, with a single IV.
+            var savedDecriptionService = decriptionService;
+            List<string> existingLines = File.Exists(fName) && new FileInfo(fName).Length > 0
+                ? GetMemberList(new FileStream(fName, FileMode.Open, FileAccess.Read))
+                : new List<string>();
+            decriptionService = savedDecriptionService;
+            using (FileStream fs = new FileStream(fName, FileMode.Create, FileAccess.Write))
             {
                 encriptionService = new EncryptionService();
                 using (StreamWriter write = new StreamWriter(encriptionService.Init(fs), Encoding.Unicode))
                 {
+                    foreach (var line in existingLines)
+                    {
+                        write.WriteLine(line);
+                    }
                     foreach (var item in mailMemberList)
                     {
                         write.WriteLine();

@@ -41,6 +41,18 @@ namespace Libraries.ModelServices.Impl.Tests
         }
 
         [Fact]
+        public void FileHelperWriteTwiceReadsBackEveryLine()
+        {
+            string path = Path.Combine(dir, "addr.bin");
+            var helper = new FileHelper();
+            helper.Write(path, new[] { new MailMember("Ann", "Lee", "ann@example.org", "team") });
+            helper.Write(path, new[] { new MailMember("Bob", "Smith", "bob@example.org", "boss") });
+
+            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                Assert.Equal(new[] { "", "Ann,Lee,ann@example.org,team", "", "Bob,Smith,bob@example.org,boss" }, helper.GetMemberList(fs));
+        }
+
+        [Fact]
         public void OpenOfMissingFileIsFileNotFound()
         {
             Assert.Equal(RETURN_VALUE.FILE_NOT_FOUND, new FileHelper().Open(Path.Combine(dir, "none.bin")));
