@@ -28,7 +28,7 @@ namespace Libraries.ModelServices.Impl
             querySearchKeys.Add("ja-JP", new QueryAddress("DisplayName", "msDS-PhoneticDisplayName"));
 
             // Any culture other than en-US or ja-JP falls back to en-US, so the lookup in
-            // querySearchKeys has a key. The ja-JP case keeps the string unchanged.
+            // querySearchKeys has a key. The ja-JP case is normalized to the exact key.
             cultureName = Utilities.LicenseRTFCultureString;
             switch (cultureName.ToLower())
             {
@@ -36,6 +36,7 @@ namespace Libraries.ModelServices.Impl
                     cultureName = "en-US";
                     break;
                 case "ja-jp":
+                    cultureName = "ja-JP";
                     break;
                 default:
                     cultureName = "en-US"; // Always pass EN-US if culture does not match
@@ -86,8 +87,19 @@ namespace Libraries.ModelServices.Impl
             // attribute.
             propertyName = key == 0 ? querySearchKeys[cultureName].FirstName : querySearchKeys[cultureName].LastName;
             // Kept in a field so CancelFetchMailIDS can drop the result set.
-            collectionData = mailMemberService.FindAll(authenticationModel, string.Empty, propertyName, firstChar); 
-            return GetMailMemberList(collectionData);
+            SearchResultCollection fetchedData = mailMemberService.FindAll(authenticationModel, string.Empty, propertyName, firstChar);
+            collectionData = fetchedData;
+            try
+            {
+                return GetMailMemberList(fetchedData);
+            }
+            finally
+            {
+                if (fetchedData != null)
+                {
+                    fetchedData.Dispose();
+                }
+            }
         }     
         private List<MailMember> GetMailMemberList(SearchResultCollection collectionData)
         {
