@@ -122,19 +122,17 @@ namespace Libraries.ModelServices.Impl
                 }
 
                 // After this call addressBookFileName points at the .bin file, so later saves
-                // write there and a second call looks for "name.bin" as the legacy file.
-                addresBookDatFile = addressBookFileName;
+                // write there and a second call keeps the original legacy path.
+                if (!string.Equals(addressBookFileName, path, StringComparison.OrdinalIgnoreCase))
+                {
+                    addresBookDatFile = addressBookFileName;
+                }
                 addressBookFileName = path;
-                if (File.Exists(path))
-                {
-                    IsBinFile = true;
-                }
+                IsBinFile = File.Exists(path);
 
-                if (File.Exists(addresBookDatFile))
-                {
-                    IsDatFile = true;
-                }
+                IsDatFile = File.Exists(addresBookDatFile) && !string.Equals(addresBookDatFile, path, StringComparison.OrdinalIgnoreCase);
 
+                mailMembers = new List<MailMember>();
                 if (IsBinFile)
                 {
                     addressList = ConvertBinData(path);
@@ -162,12 +160,10 @@ namespace Libraries.ModelServices.Impl
                         }
                     }
 
-                    // The legacy file is deleted before the merged list is saved, so if the save
-                    // fails those entries exist only in memory.
+                    // The merged list replaces the .bin file, and the legacy file is deleted only
+                    // after that save succeeded.
+                    fileHelper.Edit(addressBookFileName, mailMembers);
                     File.Delete(addresBookDatFile);
-                    // Passing true makes FileHelper edit the existing .bin file rather than
-                    // rewrite it.
-                    SetMailMembers(mailMembers, true);
                 }
 
                 return mailMembers;
@@ -216,11 +212,12 @@ namespace Libraries.ModelServices.Impl
 
         /// <summary>
         /// Returns the decrypted lines of an encrypted file. A CryptographicException deletes the
-        /// file, and the previous contents of addressList are returned instead.
+        /// file, and an empty list is returned instead.
         /// </summary>
         private List<string> ConvertBinData(string addressBookFileName)
         {
             var fileHelper = new FileHelper();
+            var data = new List<string>();
 
             fileHelper.Open(addressBookFileName);
 
@@ -232,17 +229,17 @@ namespace Libraries.ModelServices.Impl
                 {
                     using (var fs = new FileStream(addressBookFileName, FileMode.Open, FileAccess.Read))
                     {
-                        addressList = fileHelper.GetMemberList(fs);
+                        data = fileHelper.GetMemberList(fs);
                     }
                 }
             }
             catch (System.Security.Cryptography.CryptographicException)
             {
                 File.Delete(addressBookFileName);
-                return addressList;
+                return new List<string>();
             }
 
-            return addressList;
+            return data;
         }
 
         /// <summary>
@@ -287,10 +284,10 @@ namespace Libraries.ModelServices.Impl
 
         public void AddMailMember(string firstName, string lastName, string email, string comment)
         {
-            // The new member is built but never added, so this call saves the current list
-            // unchanged.
+            // The new member is added to the current list and appended to the stored file.
             var editKeys = new MailMember(firstName, lastName, email, comment, false, false);
-            SetMailMembers(mailMembers, false);
+            mailMembers.Add(editKeys);
+            SetMailMembers(new[] { editKeys }, false);
         }
 
         /// <summary>

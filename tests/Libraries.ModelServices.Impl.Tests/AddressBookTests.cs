@@ -80,6 +80,31 @@ namespace Libraries.ModelServices.Impl.Tests
         }
 
         [Fact]
+        public void SecondLoadOnTheSameServiceGivesTheBookOnce()
+        {
+            string dat = Path.Combine(dir, "Addr.dat");
+            File.WriteAllLines(dat, new[] { "Bob,Smith,bob@example.org,boss" });
+            var service = new MailMemberService(dat);
+            service.GetMailMembers();
+
+            Assert.Equal(new[] { "bob@example.org" }, service.GetMailMembers().Select(m => m.EmailAddress));
+            Assert.False(service.IsDatPresent());
+        }
+
+        [Fact]
+        public void AddedMemberIsStoredAfterTheBook()
+        {
+            string dat = Path.Combine(dir, "Addr.dat");
+            File.WriteAllLines(dat, new[] { "Bob,Smith,bob@example.org,boss" });
+            var service = new MailMemberService(dat);
+            service.GetMailMembers();
+
+            service.AddMailMember("Ann", "Lee", "ann@example.org", "team");
+
+            Assert.Equal(new[] { "bob@example.org", "ann@example.org" }, new MailMemberService(dat).GetMailMembers().Select(m => m.EmailAddress));
+        }
+
+        [Fact]
         public void DamagedBinIsDeleted()
         {
             string bin = Path.Combine(dir, "Addr.bin");
