@@ -471,7 +471,7 @@ namespace Libraries.UI.ViewModels
                 // Members without an email address are dropped.
                 if (!String.IsNullOrEmpty(mailMemberItem.EmailAddress))
                 {
-                    Ldapmembers.Add(mailMemberItem);
+                    ldapmembers.Add(mailMemberItem);
                     Notify("Ldapmembers");
                 }
             }));
@@ -492,7 +492,7 @@ namespace Libraries.UI.ViewModels
                     grdContentCtrl.RowDefinitions[2].Height = new GridLength(25, GridUnitType.Pixel);
                 }
                 istaskBusy = false;
-                Ldapmembers.Clear();
+                ldapmembers.Clear();
                 Notify("Ldapmembers");
                 FillMail();
             }));
@@ -509,7 +509,7 @@ namespace Libraries.UI.ViewModels
             dispatcher.BeginInvoke(new Action(() =>
             {
                 istaskBusy = false;
-                Ldapmembers.Clear();
+                ldapmembers.Clear();
                 Notify("Ldapmembers");
             }));
 
