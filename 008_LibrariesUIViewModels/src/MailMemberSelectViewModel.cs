@@ -345,7 +345,15 @@ namespace Libraries.UI.ViewModels
             // SendMail.
             IEnumerable<MailMember> validAddressCollection = this.MailMembersCollection.ToList().Where(mailmemberItem => mailmemberItem.IsSelected);
             this.ShowCircularProgressBar = true;
-            object result = this.mailMemberService.SendMail(validAddressCollection);
+            object result;
+            try
+            {
+                result = this.mailMemberService.SendMail(validAddressCollection);
+            }
+            catch (Exception)
+            {
+                result = false;
+            }
             workerResult.Add(result);
             e.Result = workerResult;
             this.ShowCircularProgressBar = false;            
