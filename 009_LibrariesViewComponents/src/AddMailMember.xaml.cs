@@ -31,7 +31,7 @@ namespace Libraries.ViewComponents
 
         private void txtEmail_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The reset runs first because it re-enables OK on emptiness alone. The error calls
+            // The reset runs first because it re-enables OK when the fields pass. The error calls
             // after it must come later so they can turn OK off again.
             SetDefaultSettingsToControl(txtEmail);
             bool isValidEmail = Libraries.UI.Framework.Utilities.IsValidEmail(txtEmail.Text);
@@ -75,9 +75,9 @@ namespace Libraries.ViewComponents
         }
         private void ValidateMailMember()
         {
-            // Last name is optional and email format is not checked here. Format errors rely on
-            // ShowErrorMessage running after this.
-            OKbtn.IsEnabled = !string.IsNullOrEmpty(txtEmail.Text) && !string.IsNullOrEmpty(txtFirstName.Text);
+            // Last name is optional; email format is checked here as well as in txtEmail_TextChanged.
+            OKbtn.IsEnabled = !string.IsNullOrEmpty(txtEmail.Text) && !string.IsNullOrEmpty(txtFirstName.Text)
+                && Libraries.UI.Framework.Utilities.IsValidEmail(txtEmail.Text);
         }
         private void AddMailMember_Loaded(object sender, RoutedEventArgs e)
         {
