@@ -116,9 +116,11 @@ namespace Libraries.ViewComponents
         }
         private void ValidateAuthentication()
         {
-            // All four LDAP fields must be non-empty, and their format is left to the TextChanged
-            // checks. While the Google grid is shown, OK is always enabled.
-            OKbtn.IsEnabled = !string.IsNullOrEmpty(txtDomain.Text) && !string.IsNullOrEmpty(txtPort.Text) && !string.IsNullOrEmpty(txtUserName.Text) && !string.IsNullOrEmpty(pwdBx.Password);
+            // All four LDAP fields must be non-empty, and the user name and port must also be in a
+            // valid format. While the Google grid is shown, OK is always enabled.
+            OKbtn.IsEnabled = !string.IsNullOrEmpty(txtDomain.Text) && !string.IsNullOrEmpty(txtPort.Text) && !string.IsNullOrEmpty(txtUserName.Text) && !string.IsNullOrEmpty(pwdBx.Password)
+                && !string.IsNullOrWhiteSpace(txtPort.Text) && Libraries.UI.Framework.Utilities.IsValidPortNumber(txtPort.Text)
+                && Libraries.UI.Framework.Utilities.IsValidUserID(txtUserName.Text);
             OKbtn.IsEnabled = this.gridGoogleContactAuthentication.Visibility == Visibility.Collapsed ? OKbtn.IsEnabled : true;
         }
 
