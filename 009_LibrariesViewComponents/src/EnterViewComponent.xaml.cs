@@ -27,7 +27,7 @@ namespace Libraries.ViewComponents
 
         private void Email_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (!Regex.IsMatch(Email.Text, @"^([\w+-.%]+@[\w-.]+\.[A-Za-z]{1,4};?)+$"))
+            if (!Regex.IsMatch(Email.Text, @"^([\w+-.%]+@[\w-.]+\.[A-Za-z]+;?)+$"))
             {
                 // Opacity is also the validity flag that Validate reads, so it must be exactly 1
                 // only for valid input.
