@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Interactivity;
 
 namespace LicenseRegistration.Framework
@@ -28,7 +29,13 @@ namespace LicenseRegistration.Framework
         protected override void OnAttached()
         {
             base.OnAttached();
-            this.AssociatedObject.MouseDown += (sender, e) => Window.GetWindow(sender as FrameworkElement).DragMove();
+            this.AssociatedObject.MouseDown += (sender, e) =>
+            {
+                if (e.LeftButton == MouseButtonState.Pressed)
+                {
+                    Window.GetWindow(sender as FrameworkElement).DragMove();
+                }
+            };
             this.AssociatedObject.StylusDown += (sender, e) =>
             {
                 // Capture keeps StylusMove arriving when the pen leaves the element during a fast
