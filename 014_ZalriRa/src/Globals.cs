@@ -64,6 +64,7 @@ namespace ZalriRa
             try
             {
                 // Copy failures are swallowed; the method returns the source path either way.
+                Directory.CreateDirectory(Path.GetDirectoryName(saveFilePath));
                 File.Copy(sourceFilePath, saveFilePath);
             }
             catch (Exception)

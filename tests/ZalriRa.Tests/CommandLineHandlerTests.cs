@@ -26,5 +26,21 @@ namespace ZalriRa.Tests
             Assert.EndsWith("_photo.png", copied[0]);
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(copied[0]));
         }
+
+        [Fact]
+        public void SendToApplicationCreatesAMissingJpegFolder()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "zalrira-" + Guid.NewGuid().ToString("N"));
+            string dataFolder = Path.Combine(root, "data");
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
+            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SHARP\PenSoftware"))
+                key.SetValue("DataFolder", dataFolder);
+            string image = Path.Combine(Directory.CreateDirectory(root).FullName, "photo.png");
+            File.WriteAllBytes(image, new byte[] { 1, 2, 3 });
+
+            new CommandLineHandler().Execute(new[] { "-sendtoapplication", image });
+
+            Assert.Single(Directory.GetFiles(Path.Combine(dataFolder, "JPEG"), "*_photo.png"));
+        }
     }
 }
