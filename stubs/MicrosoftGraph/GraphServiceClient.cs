@@ -104,9 +104,6 @@ namespace Microsoft.Graph
         {
             if (string.IsNullOrEmpty(json))
                 return default(T);
-            // A collection response carries its items under "value".
-            if (typeof(T).IsGenericType && typeof(T).GetGenericTypeDefinition() == typeof(CollectionPage<>))
-                return JObject.Parse(json)["value"].ToObject<T>(JsonSerializer.Create(JsonSettings));
             return JsonConvert.DeserializeObject<T>(json, JsonSettings);
         }
     }
@@ -174,9 +171,15 @@ namespace Microsoft.Graph
 
         internal CollectionRequest(string url, GraphServiceClient client) { this.url = url; this.client = client; }
 
-        public async Task<IList<T>> GetAsync()
+        public async Task<CollectionPage<T>> GetAsync()
         {
-            return await client.SendJsonAsync<CollectionPage<T>>(HttpMethod.Get, url, null).ConfigureAwait(false);
+            // A collection response carries its items under "value", and the next page's URL under
+            // "@odata.nextLink" while more pages follow.
+            JObject json = await client.SendJsonAsync<JObject>(HttpMethod.Get, url, null).ConfigureAwait(false);
+            CollectionPage<T> page = json["value"].ToObject<CollectionPage<T>>(JsonSerializer.Create(GraphServiceClient.JsonSettings));
+            if (json["@odata.nextLink"] != null)
+                page.NextPageRequest = new CollectionRequest<T>((string)json["@odata.nextLink"], client);
+            return page;
         }
 
         public Task<T> AddAsync(T item) { return client.SendJsonAsync<T>(HttpMethod.Post, url, item); }

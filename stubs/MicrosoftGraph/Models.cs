@@ -74,5 +74,9 @@ namespace Microsoft.Graph
     /// </summary>
     public class CollectionPage<T> : List<T>
     {
+        /// <summary>
+        /// The request for the next page ("@odata.nextLink"); null on the last page.
+        /// </summary>
+        public CollectionRequest<T> NextPageRequest { get; internal set; }
     }
 }

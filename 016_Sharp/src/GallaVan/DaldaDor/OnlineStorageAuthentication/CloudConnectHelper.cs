@@ -175,6 +175,8 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
             // Graph method.
             TokenForUser = null;
             graphClient = null;
+            foreach (IAccount account in Task.Run(() => IdentityClientApp.GetAccountsAsync()).Result)
+                Task.Run(() => IdentityClientApp.RemoveAsync(account)).Wait();
             TokenCacheHelper.usertokenCache = null;
         }
 
@@ -312,11 +314,11 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
                 {
                     if (driveItem == null)
                     {
-                        folderFiles = graphClient.Drives[drive.Id].Items["root"].Children.Request().GetAsync().Result;
+                        folderFiles = ReadAllPages(graphClient.Drives[drive.Id].Items["root"].Children.Request().GetAsync().Result);
                     }
                     else
                     {
-                        folderFiles = graphClient.Drives[drive.Id].Items[driveItem.Id].Children.Request().GetAsync().Result;
+                        folderFiles = ReadAllPages(graphClient.Drives[drive.Id].Items[driveItem.Id].Children.Request().GetAsync().Result);
                     }
                 }
                 catch (Exception e)
@@ -330,6 +332,17 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
             }
 
             return folderFiles;
+        }
+
+        private static List<DriveItem> ReadAllPages(CollectionPage<DriveItem> page)
+        {
+            List<DriveItem> items = new List<DriveItem>(page);
+            while (page.NextPageRequest != null)
+            {
+                page = page.NextPageRequest.GetAsync().Result;
+                items.AddRange(page);
+            }
+            return items;
         }
 
         /// <summary>
@@ -546,11 +559,11 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
                 {
                     if (driveItem == null)
                     {
-                        folderFiles = graphClient.Me.Drive.Root.Children.Request().GetAsync().Result;
+                        folderFiles = ReadAllPages(graphClient.Me.Drive.Root.Children.Request().GetAsync().Result);
                     }
                     else
                     {
-                        folderFiles = graphClient.Me.Drive.Items[driveItem.Id].Children.Request().GetAsync().Result;
+                        folderFiles = ReadAllPages(graphClient.Me.Drive.Items[driveItem.Id].Children.Request().GetAsync().Result);
                     }
                 }
                 catch (Exception e)
@@ -768,7 +781,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
         /// </summary>
         /// <param name="name"></param>
         /// <param name="driveItem"></param>
-        public async void CreateFolderOneDrive(string name, DriveItem driveItem = null)
+        public void CreateFolderOneDrive(string name, DriveItem driveItem = null)
         {
             // An empty Folder facet is what makes the new item a folder rather than a file.
             DriveItem driveDetails = new DriveItem
@@ -783,11 +796,11 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
             {
                 if (driveItem==null)
                 {
-                    await graphClient.Me.Drive.Root.Children.Request().AddAsync(driveDetails);
+                    Task.Run(() => graphClient.Me.Drive.Root.Children.Request().AddAsync(driveDetails)).Wait();
                 }
                 else
                 {
-                    await graphClient.Me.Drive.Items[driveItem.Id].Children.Request().AddAsync(driveDetails);
+                    Task.Run(() => graphClient.Me.Drive.Items[driveItem.Id].Children.Request().AddAsync(driveDetails)).Wait();
                 }
 
             }
@@ -803,7 +816,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
         /// <param name="name"></param>
         /// <param name="drive"></param>
         /// <param name="driveItem"></param>
-        public async void CreateFolderSharePoint(string name,Drive drive, DriveItem driveItem = null)
+        public void CreateFolderSharePoint(string name,Drive drive, DriveItem driveItem = null)
         {
             DriveItem driveDetails = new DriveItem
             {
@@ -817,11 +830,11 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
             {
                 if (driveItem == null)
                 {
-                    await graphClient.Drives[drive.Id].Items["root"].Children.Request().AddAsync(driveDetails);
+                    Task.Run(() => graphClient.Drives[drive.Id].Items["root"].Children.Request().AddAsync(driveDetails)).Wait();
                 }
                 else
                 {
-                    await graphClient.Drives[drive.Id].Items[driveItem.Id].Children.Request().AddAsync(driveDetails);
+                    Task.Run(() => graphClient.Drives[drive.Id].Items[driveItem.Id].Children.Request().AddAsync(driveDetails)).Wait();
                 }
 
             }
