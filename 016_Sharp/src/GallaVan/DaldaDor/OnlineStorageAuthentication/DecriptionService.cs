@@ -75,7 +75,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
             //decryption
             cs = new CryptoStream(fs, decryptor, CryptoStreamMode.Read);
 
-            oRead = new StreamReader(fs, Encoding.Unicode);
+            oRead = new StreamReader(cs, Encoding.Unicode);
             return cs;
         }
 
