@@ -59,6 +59,7 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
             // A new decryption service per call reads a fresh IV from the start of fStream.
             decriptionService = new DecriptionService();
             System.Security.Cryptography.CryptoStream cs = decriptionService.Init(fStream);
+            readDataList = new List<string>();
             
             using (System.IO.StreamReader fileReader = new System.IO.StreamReader(cs, System.Text.Encoding.Unicode))
             {
@@ -78,8 +79,8 @@ namespace GallaVan.DaldaDor.OnlineStorageAuthentication
         /// <param name="loginInfoList"></param>
         public void Write(string fName, IEnumerable<LoginInfo> loginInfoList)
         {
-            // Append keeps existing bytes. Each call adds its own encrypted block after them.
-            FileStream fStream = new FileStream(fName, FileMode.Append, FileAccess.Write);
+            // Create replaces any existing bytes, so the file holds a single encrypted block.
+            FileStream fStream = new FileStream(fName, FileMode.Create, FileAccess.Write);
             encriptionService = new EncryptionService();
             System.Security.Cryptography.CryptoStream cs = encriptionService.Init(fStream);
             // Disposing the writer closes the CryptoStream, which writes the final padded block
