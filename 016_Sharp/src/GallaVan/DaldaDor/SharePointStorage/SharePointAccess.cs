@@ -77,6 +77,7 @@ namespace GallaVan.DaldaDor.SharePointStorage
             // Kept so that GetFolderFile can seed the cache of a child path with this listing,
             // which holds the child's own DriveItem.
             lstDriveItems = sharepoint.GetFoldersAndFiles(driveitem);
+            lstOfFileIDs.Remove(folderPath);
 
             foreach (DriveItem diskDriveItem in lstDriveItems)
             {
@@ -125,6 +126,7 @@ namespace GallaVan.DaldaDor.SharePointStorage
                 if (driveItem.Name.Equals(FolderCollections[folderPath].Name))
                 {
                     lstChildDriveItems = sharepoint.GetFoldersAndFiles(drive, driveItem);
+                    lstOfFileIDs.Remove(folderPath);
 
                     foreach (DriveItem childDriveItem in lstChildDriveItems)
                     {
