@@ -564,9 +564,9 @@ namespace Sharp.CustomDialog.ZenriZa
                 string extension = !String.IsNullOrEmpty(Path.GetExtension(fileName)) ? Path.GetExtension(fileName).TrimStart(new char[] { '.' }) : ""; //'.'が先頭につくのでトリムして取る
 
                 // 拡張子が指定の拡張子と一致しない場合は付与する
-                if (string.IsNullOrEmpty(extension) || !Information.Extension.Contains(extension))
+                if (string.IsNullOrEmpty(extension) || !Information.Extension.Any(x => string.Equals(x.TrimStart(new char[] { '.' }), extension, StringComparison.OrdinalIgnoreCase)))
                 {
-                    if (Information.Extension != null)
+                    if (Information.Extension != null && Information.Extension.Count > 0)
                     {
                         //リストの一番始めに登録されている拡張子を付ける
                         extension = Information.Extension.First();
