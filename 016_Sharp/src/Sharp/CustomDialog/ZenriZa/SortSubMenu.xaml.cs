@@ -17,16 +17,23 @@ namespace Sharp.CustomDialog.ZenriZa
         /// </summary>
         public SortBtnClick ClickHandler = null;
         
+        private ObjectDataProvider localizationProvider;
+
         public ObjectDataProvider LocalizationProvider
         {
-            get; set;
+            get { return localizationProvider; }
+            set
+            {
+                localizationProvider = value;
+                Resources["ResourcesInstance"] = value;
+            }
         }
 
         public SortSubMenu()
         {
             InitializeComponent();
-            // Copies the property's value at construction, so setting LocalizationProvider later
-            // does not update this resource.
+            // Copies the property's value at construction; setting LocalizationProvider later
+            // updates this resource through its setter.
             Resources["ResourcesInstance"] = LocalizationProvider;
             //最初はByDateDescend
             Button1.IsChecked = true;
