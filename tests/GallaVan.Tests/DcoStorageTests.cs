@@ -92,6 +92,20 @@ namespace GallaVan.Tests
         }
 
         [Fact]
+        public void FailedSignInIsTriedAgainWithGivenCredentials()
+        {
+            Directory.CreateDirectory(Path.Combine(server.Cabinet, "again"));
+            string address = Environment.GetEnvironmentVariable("DCO_SERVER");
+            using (var storage = NewStorage())
+            {
+                Environment.SetEnvironmentVariable("DCO_SERVER", "http://127.0.0.1:1/");
+                try { Assert.Null(List(storage, "/again")); }
+                finally { Environment.SetEnvironmentVariable("DCO_SERVER", address); }
+                Assert.NotNull(List(storage, "/again"));
+            }
+        }
+
+        [Fact]
         public void WrongPasswordIsReportedAsAuthenticationError()
         {
             using (var storage = NewStorage("wrong"))

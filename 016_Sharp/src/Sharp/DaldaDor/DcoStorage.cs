@@ -911,9 +911,12 @@ namespace Sharp.DaldaDor
                 {
                     setLastErrorMessage(result);
                     SetLoginResult(DcoLoginInfo.LoginResult.Failure);
-                    // Dropping the credentials after a failed login makes the next attempt ask
-                    // through the prompt delegate instead of repeating the rejected values.
-                    loginInfo = null;
+                    // In dialog mode, dropping the credentials after a failed login makes the next
+                    // attempt ask through the prompt delegate instead of repeating the rejected values.
+                    if (onDcoLoginUIDisplay != null)
+                    {
+                        loginInfo = null;
+                    }
                 }
 
                 return result;
