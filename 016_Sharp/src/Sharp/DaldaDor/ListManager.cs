@@ -408,20 +408,20 @@ namespace Sharp.DaldaDor
                     {
                         // キューに積む
                         Queue.Enqueue(request);
-                    }
-                    // The thread is created lazily, and only when none is running. DoWork clears
-                    // workThread on exit, so a later message starts a new one.
-                    if (workThread == null)
-                    {
-                        // スレッドを開始
-                        workThread = new Thread(new ThreadStart(this.DoWork));
-                        // スレッド名を設定
-                        workThread.Name = this.Name;
+                        // The thread is created lazily, and only when none is running. DoWork clears
+                        // workThread on exit, so a later message starts a new one.
+                        if (workThread == null)
+                        {
+                            // スレッドを開始
+                            workThread = new Thread(new ThreadStart(this.DoWork));
+                            // スレッド名を設定
+                            workThread.Name = this.Name;
 
-                        // A background thread does not keep the process alive at exit.
-                        workThread.IsBackground = true;
-                        // スレッド開始
-                        workThread.Start();
+                            // A background thread does not keep the process alive at exit.
+                            workThread.IsBackground = true;
+                            // スレッド開始
+                            workThread.Start();
+                        }
                     }
                 }
             }
@@ -434,10 +434,11 @@ namespace Sharp.DaldaDor
             public bool IsBusy(FileObject file)
             {
                 bool isBusy = false;
-                if (busyRequest != null && file != null)
+                Request current = busyRequest;
+                if (current != null && file != null)
                 {
                     // Requests are matched by RequestPath, not by object identity.
-                    if (busyRequest.File.RequestPath == file.RequestPath)
+                    if (current.File.RequestPath == file.RequestPath)
                     {
                         isBusy = true;
                     }
@@ -535,8 +536,8 @@ namespace Sharp.DaldaDor
                 string path = file.GetClickedFileTargetPath();
                 lock (cacheFileList)
                 {
-                    // The first list stored for a path is the caller's own list object, and later
-                    // batches are appended into that same list.
+                    // The first list stored for a path is a copy of the caller's list, and later
+                    // batches are appended into that copy.
                     if (cacheFileList.Keys.Contains(path))
                     {
                         // 既にある場合は追加する。
@@ -549,7 +550,7 @@ namespace Sharp.DaldaDor
                     else
                     {
                         // なければ普通に入れる。
-                        cacheFileList.Add(path, fileList);
+                        cacheFileList.Add(path, new List<OnlineFileBase>(fileList));
                     }
                 }
             }
@@ -562,12 +563,18 @@ namespace Sharp.DaldaDor
                 try
                 {
                     // スレッドキューがそこをつくまで繰り返す。
-                    while (Queue.Count > 0)
+                    while (true)
                     {
                         // Requests are handled one at a time. busyRequest is what IsBusy and
                         // Finish observe.
                         lock (Queue)
                         {
+                            if (Queue.Count == 0)
+                            {
+                                busyRequest = null;
+                                workThread = null;
+                                break;
+                            }
                             // キューからリクエストを取り出す
                             busyRequest = Queue.Dequeue();
                         }
@@ -602,8 +609,14 @@ namespace Sharp.DaldaDor
                 finally
                 {
                     // Clearing workThread lets SendMessage start a new thread for later requests.
-                    busyRequest = null;
-                    workThread = null;
+                    lock (Queue)
+                    {
+                        if (workThread == Thread.CurrentThread)
+                        {
+                            busyRequest = null;
+                            workThread = null;
+                        }
+                    }
                 }
             }
 
@@ -681,6 +694,10 @@ namespace Sharp.DaldaDor
                 }
                 // Finished is always sent, including after a failure or cancellation. For an empty
                 // folder the single callback carries FirstItem|Finished with an empty list.
+                lock (cacheFileList)
+                {
+                    busyRequest = null;
+                }
                 if (resultCallBack != null)
                 {
                     ResultParam param = ResultParam.CreateParam(status | FileListEventArgs.Status.Finished);
