@@ -283,6 +283,9 @@ namespace PenSoft
             finally
             {
                 SetCustomFileDialogFlag(false);
+                // The network listing of the dialog's LocalStorage access points ends with the dialog,
+                // as their Dispose would end it, and its cache with it; the next dialog lists afresh.
+                ListManager.Finish();
             }
         }
 

@@ -577,8 +577,7 @@ namespace Sharp.DaldaDor
 
         ~LocalStorage()
         {
-            // Lets the background listing stop even when Dispose is never called explicitly.
-            this.Dispose();
+            // ListManager is shared, so only an explicit Dispose stops the background listing.
         }
         
         public void Dispose()
@@ -586,6 +585,7 @@ namespace Sharp.DaldaDor
             // Stops ListManager's background listing. Results already queued may no longer reach
             // ResultFileInfo.
             ListManager.Finish();
+            GC.SuppressFinalize(this);
         }
     }
 }
