@@ -662,7 +662,7 @@ namespace ElnoVo.SHPenUtility.Test
 		/// </summary>
 		public static bool CompareNoteData(NoteData before, NoteData after)
 		{
-			bool isSame = false;
+			bool isSame = true;
 
 			// A null on either side is reported as different rather than equal, even when both are
 			// null.
@@ -671,17 +671,17 @@ namespace ElnoVo.SHPenUtility.Test
 				return false;
 			}
 
-			if (before.NoteIndex == after.NoteIndex)
-				isSame = true;
+			if (before.NoteIndex != after.NoteIndex)
+				isSame = false;
 
-			if (before.NoteName == after.NoteName)
-				isSame = true;
+			if (before.NoteName != after.NoteName)
+				isSame = false;
 
-			if (before.OriginalType == after.OriginalType)
-				isSame = true;
+			if (before.OriginalType != after.OriginalType)
+				isSame = false;
 
-			if (before.OriginalFileName == after.OriginalFileName)
-				isSame = true;
+			if (before.OriginalFileName != after.OriginalFileName)
+				isSame = false;
 
 			return isSame;
 		}
@@ -796,7 +796,7 @@ namespace ElnoVo.SHPenUtility.Test
 				return false;
 			}
 			if (
-					before.PageIndex != after.PageIndex &&
+					before.PageIndex == after.PageIndex &&
 					before.PageWidth == after.PageWidth &&
 					before.PageHeight == after.PageHeight &&
 					before.BoardType == after.BoardType
