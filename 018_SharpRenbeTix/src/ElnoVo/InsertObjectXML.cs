@@ -115,7 +115,7 @@ namespace Sharp.RenbeTix.ElnoVo {
 							} else if (xReader.LocalName.Equals("Objects")) {
 								using (XmlReader innerxmlReader = xReader.ReadSubtree()) {
 									while (innerxmlReader.Read()) {
-										if (innerxmlReader.LocalName.Equals("Object")) {
+										if (innerxmlReader.NodeType == XmlNodeType.Element && innerxmlReader.LocalName.Equals("Object")) {
 											if (innerxmlReader.HasAttributes) {
 												double tmpX = 0.0;
 												double tmpY = 0.0;
