@@ -81,10 +81,13 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         public bool ContainsValue(int keyValue)
         {
             bool IsContains = true;
-            IsContains = outrendererDictforUI.Keys.Contains(keyValue);
-            if (IsContains && outrendererDictforUI[keyValue] == null)
+            lock (this.outrendererLock)
             {
-                IsContains = false;
+                IsContains = outrendererDictforUI.Keys.Contains(keyValue);
+                if (IsContains && outrendererDictforUI[keyValue] == null)
+                {
+                    IsContains = false;
+                }
             }
             return IsContains;
         }
@@ -94,6 +97,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         public Dictionary<int, OutputControl> outrendererDictforStylusId = new Dictionary<int, OutputControl>();
 
         public Dictionary<int, OutputControl> outrendererDict = new Dictionary<int, OutputControl>();
+        private readonly object outrendererLock = new object();
         public Dictionary<int, int> StylusIdtoPenId = new Dictionary<int, int>();
                 public Dictionary<int, int> StylusIdtoPenIdforUI = new Dictionary<int, int>();
         public Dictionary<int, OutputControl> outrendererDictforUI = new Dictionary<int, OutputControl>();
@@ -229,8 +233,11 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                                 // Removing and re-adding inside the foreach is allowed only
                                 // because the loop breaks right after. Continuing the enumeration
                                 // would throw.
-                                outrendererDict.Remove(key);
-                                outrendererDict.Add(StylusDeviceId, outputCtrl2);
+                                lock (this.outrendererLock)
+                                {
+                                    outrendererDict.Remove(key);
+                                    outrendererDict.Add(StylusDeviceId, outputCtrl2);
+                                }
                                 break;
                             }
 
@@ -261,8 +268,11 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                         }
                         if (tempstylusId != -1)
                         {
-                            outrendererDict.Remove(tempstylusId);
-                            outrendererDict.Add(StylusDeviceId, tempoutput);
+                            lock (this.outrendererLock)
+                            {
+                                outrendererDict.Remove(tempstylusId);
+                                outrendererDict.Add(StylusDeviceId, tempoutput);
+                            }
                             outputCtrl = tempoutput;
                         }
                     }
@@ -280,7 +290,10 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                                 outputCtrl.Isusing = true;
                                 // On BigPad2 the control is also added under the new key, so it
                                 // stays under its old key as well.
-                                outrendererDict[StylusDeviceId] = outputCtrl2;
+                                lock (this.outrendererLock)
+                                {
+                                    outrendererDict[StylusDeviceId] = outputCtrl2;
+                                }
                                 break;
                             }
                         }
@@ -315,13 +328,16 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                         this.outrendererDictforStylusId.Remove(oldpenid);
                         this.outrendererDictforStylusId[penid] = tempoutopCtrlStylusId;
                         
-                        var temoutputCtrlUI = this.outrendererDictforUI[oldpenid];
-                        this.outrendererDictforUI.Remove(oldpenid);
-                        this.outrendererDictforUI[penid] = temoutputCtrlUI;
+                        lock (this.outrendererLock)
+                        {
+                            var temoutputCtrlUI = this.outrendererDictforUI[oldpenid];
+                            this.outrendererDictforUI.Remove(oldpenid);
+                            this.outrendererDictforUI[penid] = temoutputCtrlUI;
 
-                        var tempoutputControl = this.outrendererDict[oldpenid];
-                        this.outrendererDict.Remove(oldpenid);
-                        this.outrendererDict[penid] = tempoutputControl;
+                            var tempoutputControl = this.outrendererDict[oldpenid];
+                            this.outrendererDict.Remove(oldpenid);
+                            this.outrendererDict[penid] = tempoutputControl;
+                        }
 
                         outputCtrl = tempoutopCtrl;
                         outputCtrl.UniqueID = penid;
@@ -490,7 +506,7 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         /// </summary>
         private bool CheckForDigitizerPen(RawStylusInput rawStylusInput)
         {
-            if (this.PenDigitizerIdList.Equals(SHDeviceHelper.PenDigIdList) == false)
+            if (SHDeviceHelper.PenDigIdList != null && SHDeviceHelper.PenDigIdList.Equals(this.PenDigitizerIdList) == false)
                 this.PenDigitizerIdList = new List<int>(SHDeviceHelper.PenDigIdList);
             if (this.PenDigitizerIdList != null)
             {
@@ -878,7 +894,10 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
             OutputControl outCtrl;
             this.outrendererDictforAPIPenId.TryGetValue(penid, out outCtrl);
             StylusIdtoPenIdforUI[stylusId] = penid;
-            outrendererDictforUI[stylusId] = outCtrl;
+            lock (this.outrendererLock)
+            {
+                outrendererDictforUI[stylusId] = outCtrl;
+            }
         }
 
         public OutputControl GetOutputControl(int stylusid, bool IsAPI)
@@ -1203,7 +1222,10 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
                     // Here callbackData is known to be a boxed int, so the cast succeeds.
                     var stylusDeviceId2 = (int)callbackData;
                     OutputControl outCtrl;
-                    this.outrendererDict.TryGetValue(stylusDeviceId2, out outCtrl);
+                    lock (this.outrendererLock)
+                    {
+                        this.outrendererDict.TryGetValue(stylusDeviceId2, out outCtrl);
+                    }
                     if (outCtrl != null)
                     {
                         outCtrl.Isusing = false;
