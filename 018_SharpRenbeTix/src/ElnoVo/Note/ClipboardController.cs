@@ -73,7 +73,7 @@ namespace Sharp.RenbeTix.ElnoVo.Note
 
         /// <summary>
         /// The order of checks differs from GetClipboardDataType. PNG is preferred over Bitmap, and
-        /// page ids come last, after text.
+        /// page ids are checked right after page data.
         /// </summary>
         public object GetData()
         {
@@ -82,6 +82,8 @@ namespace Sharp.RenbeTix.ElnoVo.Note
             {
                 if (dataObj.GetDataPresent(typeof(PageClipboardData)))
                     return dataObj.GetData(typeof(PageClipboardData));
+                else if (dataObj.GetDataPresent(typeof(PageIdClipboardData)))
+                    return dataObj.GetData(typeof(PageIdClipboardData));
                 else if (dataObj.GetDataPresent(typeof(ObjectClipboardData)))
                     return dataObj.GetData(typeof(ObjectClipboardData));
                 else if (dataObj.GetDataPresent(SHPenDataFomats_Png))
@@ -90,8 +92,6 @@ namespace Sharp.RenbeTix.ElnoVo.Note
                     return System.Windows.Clipboard.GetImage();
                 else if (dataObj.GetDataPresent(System.Windows.DataFormats.Text))
                     return System.Windows.Clipboard.GetText();
-                else if (dataObj.GetDataPresent(typeof(PageIdClipboardData)))
-                    return dataObj.GetData(typeof(PageIdClipboardData));
 
             }
             return null;
@@ -99,12 +99,14 @@ namespace Sharp.RenbeTix.ElnoVo.Note
 
         public void SetObjectData(System.Collections.ObjectModel.Collection<SHPenControl.IObjectControl> controls)
         {
-            dataObject.SetData(CreateCopyData(controls));
+            var copyData = CreateCopyData(controls);
+            if (copyData == null)
+                return;
+            dataObject.SetData(copyData);
         }
 
         /// <summary>
-        /// Returns null for null or empty input, and SetObjectData passes that null straight to
-        /// DataObject.SetData.
+        /// Returns null for null or empty input, and SetObjectData then sets no object data.
         /// </summary>
         public static System.Collections.ObjectModel.Collection<SHPenControl.ObjectValue> CreateCopyData(System.Collections.ObjectModel.Collection<SHPenControl.IObjectControl> controls)
         {
