@@ -1371,6 +1371,7 @@ namespace Sharp.RenbeTix.ElnoVo.Note
                         if (p.X != 0 || p.Y != 0)
                         {
                             df =  ConvertPenStroke(df, p.X, p.Y);
+                            data.Strokes = new StrokeData(df);
                         }
                         // The location comes from the remaining strokes' top-left mapped from the
                         // InkCanvas into editCanvas.
@@ -3697,9 +3698,9 @@ namespace Sharp.RenbeTix.ElnoVo.Note
                     if (basisPenControl == null) { basisPenControl = control; }
                     if (src == null) { src = basisPenControl.GetObjectData(true) as PenData; }
                     //itemのMagnificationを... 1.0以外の何かだった場合 false
-                    if (basisPenControl.GetMagnification().X != 1 || basisPenControl.GetMagnification().Y != 1) { return false; }
+                    if (control.GetMagnification().X != 1 || control.GetMagnification().Y != 1) { return false; }
                     //itemのRatationを... 0以外の何かだった場合 false
-                    if (basisPenControl.GetRotation() != 0) { return false; }
+                    if (control.GetRotation() != 0) { return false; }
 
 
                     PenData penData = control.GetObjectData(true) as PenData;
