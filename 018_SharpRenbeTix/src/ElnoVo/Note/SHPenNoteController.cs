@@ -252,8 +252,15 @@ namespace Sharp.RenbeTix.ElnoVo.Note
             try
             {
                 UndoManager.Page().StartOperation(this.GetNoteId(), true);
-                Collection<PageId> result = this.PastePage(note.GetPageCount() + 1);
-                UndoManager.Page().EndOperation();
+                Collection<PageId> result;
+                try
+                {
+                    result = this.PastePage(note.GetPageCount() + 1);
+                }
+                finally
+                {
+                    UndoManager.Page().EndOperation();
+                }
 
                 return result;
             }
@@ -719,13 +726,13 @@ namespace Sharp.RenbeTix.ElnoVo.Note
                 // nothing.
                 if (!IsOpenedNote)
                 {
-                    // The flag is set before the arguments are checked. If they are invalid, the
-                    // controller stays marked as open even though no note was created.
-                    IsOpenedNote = true;
+                    // The flag is set after the arguments are checked, so invalid arguments leave
+                    // the controller not marked as open.
                     if (noteData == null || pageData == null || number < 0)
                     {
                         throw new SHPenException(SHPenException.Errors.Parameter);
                     }
+                    IsOpenedNote = true;
                     NoteManager noteManager = NoteManager.GetInstance();
                     result = noteManager.CreateNote(noteData, pageData, number);
                     this.note = noteManager.GetNote(result);
@@ -759,16 +766,15 @@ namespace Sharp.RenbeTix.ElnoVo.Note
                 }
 
                 // When a note is already open, this returns null without switching notes. When no
-                // note matches the ID, it also returns null and the flag stays set.
+                // note matches the ID, it also returns null and the flag stays cleared.
                 if (!IsOpenedNote)
                 {
-                    IsOpenedNote = true;
-
                     NoteManager noteManager = NoteManager.GetInstance();
                     note = noteManager.GetNote(id);
 
                     if (note != null)
                     {
+                        IsOpenedNote = true;
                         note.OpenNote();
                         note.SetViewDate(DateTime.UtcNow.Ticks);
                         results = note.GetSortedPages(SortTypes.Ascending);
@@ -1218,23 +1224,31 @@ namespace Sharp.RenbeTix.ElnoVo.Note
                 NoteId currentNoteId = this.GetNoteId();
                 Collection<ID> results = new Collection<ID>();
                 um.StartOperation(currentNoteId, true);
-                if (!um.IsEmpty(currentNoteId))
+                try
                 {
-                    if (um.IsRedoable(currentNoteId))
+                    if (!um.IsEmpty(currentNoteId))
                     {
-                        UndoCollection uas = um.PopRedo(currentNoteId);
-                        if (uas != null)
+                        if (um.IsRedoable(currentNoteId))
                         {
-                            // Undo 操作でメモリを確保する必要があるため、上限に達しているかを判定する。
-                            if (MonitorManager.IsLimitedMemory(uas.GetMByte()))
+                            UndoCollection uas = um.PopRedo(currentNoteId);
+                            if (uas != null)
                             {
-                                throw new SHPenException(SHPenException.Errors.OutOfMemory);
+                                // Undo 操作でメモリを確保する必要があるため、上限に達しているかを判定する。
+                                if (MonitorManager.IsLimitedMemory(uas.GetMByte()))
+                                {
+                                    // The popped entry is put back, so it can be redone later.
+                                    um.PopUndo(currentNoteId);
+                                    throw new SHPenException(SHPenException.Errors.OutOfMemory);
+                                }
+                                results = note.Redo(uas);
                             }
-                            results = note.Redo(uas);
                         }
                     }
                 }
-                um.EndOperation();
+                finally
+                {
+                    um.EndOperation();
+                }
                 return results;
             }
             catch (Exception ex)
