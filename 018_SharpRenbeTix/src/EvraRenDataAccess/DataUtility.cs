@@ -420,8 +420,8 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                     // ファイルアクセスに失敗している場合を考慮してここで最大cnt回まで繰り返してみる
                     int cnt = DataUtility.FILE_ACCESS_RETRY_MAX;
 
-                    // An IOException from the delete is only logged. cnt then still holds its
-                    // start value, so no FileLock is thrown for it.
+                    // An IOException from the delete is logged and cnt is set to 0, so a FileLock
+                    // is thrown for it.
                     try
                     {
                         // フォルダ内のすべてのファイル・フォルダの属性を削除
@@ -445,6 +445,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                     catch (IOException ex)
                     {
                         Logger.Exception(ex);
+                        cnt = 0;
                     }
 
                     // 時間をアレだけ進めても削除できなかった場合はとりあえずExceptionを返してみる
