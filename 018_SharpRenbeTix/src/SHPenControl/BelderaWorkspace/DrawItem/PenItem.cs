@@ -129,13 +129,13 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
                 writer.WriteStartElement(AcceptNodes.Object.ToString());
                 writer.WriteAttributeString(ObjectAttributes.id.ToString(), pen.Id.ToString());
                 writer.WriteAttributeString(ObjectAttributes.type.ToString(), "Pen");
-                writer.WriteAttributeString(ObjectAttributes.x.ToString(), pen.PosX.ToString());
-                writer.WriteAttributeString(ObjectAttributes.y.ToString(), pen.PosY.ToString());
-                writer.WriteAttributeString(ObjectAttributes.rotation.ToString(), pen.Rotation.ToString());
-                writer.WriteAttributeString(ObjectAttributes.width.ToString(), pen.Width.ToString());
-                writer.WriteAttributeString(ObjectAttributes.height.ToString(), pen.Height.ToString());
-                writer.WriteAttributeString(ObjectAttributes.magnification_x.ToString(), pen.StretchX + "%");
-                writer.WriteAttributeString(ObjectAttributes.magnification_y.ToString(), pen.StretchY + "%");
+                writer.WriteAttributeString(ObjectAttributes.x.ToString(), pen.PosX.ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString(ObjectAttributes.y.ToString(), pen.PosY.ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString(ObjectAttributes.rotation.ToString(), pen.Rotation.ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString(ObjectAttributes.width.ToString(), pen.Width.ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString(ObjectAttributes.height.ToString(), pen.Height.ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString(ObjectAttributes.magnification_x.ToString(), pen.StretchX.ToString(CultureInfo.InvariantCulture) + "%");
+                writer.WriteAttributeString(ObjectAttributes.magnification_y.ToString(), pen.StretchY.ToString(CultureInfo.InvariantCulture) + "%");
                 writer.WriteAttributeString(ObjectAttributes.linecolor.ToString(), DrawElement.GetColorString(pen.LineColor));
                 writer.WriteAttributeString(ObjectAttributes.thickness.ToString(), pen.Thickness.ToString());
                 writer.WriteAttributeString(ObjectAttributes.reverse.ToString(), "False");
@@ -155,15 +155,15 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
                     // Stored points are relative to Left/Top, so Left/Top is added back on write;
                     // reading subtracts it again, which needs the same x, y and width, height to
                     // be read first.
-                    writer.WriteAttributeString(VectorElementAttributes.x.ToString(), (first.X + pen.Left).ToString());
-                    writer.WriteAttributeString(VectorElementAttributes.y.ToString(), (first.Y + pen.Top).ToString());
+                    writer.WriteAttributeString(VectorElementAttributes.x.ToString(), (first.X + pen.Left).ToString(CultureInfo.InvariantCulture));
+                    writer.WriteAttributeString(VectorElementAttributes.y.ToString(), (first.Y + pen.Top).ToString(CultureInfo.InvariantCulture));
                     writer.WriteEndElement();
                     foreach (var p in v.StrokeElement)
                     {
                         // 一つのベクトルラインには、複数のLineToが含まれる
                         writer.WriteStartElement(AcceptNodes.LineTo.ToString());
-                        writer.WriteAttributeString(VectorElementAttributes.x.ToString(), (p.X + pen.Left).ToString());
-                        writer.WriteAttributeString(VectorElementAttributes.y.ToString(), (p.Y + pen.Top).ToString());
+                        writer.WriteAttributeString(VectorElementAttributes.x.ToString(), (p.X + pen.Left).ToString(CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString(VectorElementAttributes.y.ToString(), (p.Y + pen.Top).ToString(CultureInfo.InvariantCulture));
                         writer.WriteEndElement();
                     }
                 }
@@ -470,9 +470,8 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
             }
 
             gd.Geometry = gg;
-            // Unlike CreateShape, this casts LineColor without a null check, so a null color
-            // throws here.
-            gd.Pen = new Pen(new SolidColorBrush((Color)LineColor), Thickness);
+            // As in CreateShape, a null LineColor leaves the stroke without a pen.
+            gd.Pen = LineColor != null ? new Pen(new SolidColorBrush((Color)LineColor), Thickness) : null;
             dg.Opacity = Transparency;
             // The position and scale transform is applied to the drawing group, while CreateShape
             // leaves positioning to SetPos.
