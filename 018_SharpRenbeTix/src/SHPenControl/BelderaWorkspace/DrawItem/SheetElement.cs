@@ -212,9 +212,9 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
                 // 反転
                 if (Reverse)
                 {
-                    // A matrix of (-1, 0, 0, -1) turns the shape half a turn around the origin and
-                    // then shifts it by x, y after scaling and rotation.
-                    MatrixTransform local = new MatrixTransform(-1, 0, 0, -1, x, y);
+                    // A matrix of (-1, 0, 0, 1) mirrors the shape left-right about the vertical line
+                    // through the centre after scaling and rotation.
+                    MatrixTransform local = new MatrixTransform(-1, 0, 0, 1, 2 * x, 0);
                     newRenderTransform.Children.Add(local);
                 }
 
