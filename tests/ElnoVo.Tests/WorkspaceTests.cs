@@ -75,5 +75,31 @@ namespace ElnoVo.Tests
             File.WriteAllText(Path.Combine(dir, "wspace.xml"), File.ReadAllText(Path.Combine(dir, "wspace.xml")).Replace("sheet1.xml", "../sheet1.xml"));
             Assert.Throws<Sharp.RenbeTix.ElnoVo.SHPenException>(() => Cabinet.Create(dir));
         }
+
+        [Fact]
+        public void WrittenSheetWithoutBackgroundReadsBackWithItsSize()
+        {
+            string dir = Path.GetDirectoryName(StoreHelper.NewDbPath());
+            // as Sheet.WriteElements writes a sheet without an image background
+            Write(Path.Combine(dir, "sheet1.xml"), w =>
+            {
+                w.WriteStartElement("Sheet");
+                w.WriteAttributeString("Version", "1");
+                w.WriteAttributeString("sizex", "800");
+                w.WriteAttributeString("sizey", "600");
+                w.WriteStartElement("Properteis");
+                w.WriteEndElement();
+                w.WriteStartElement("Objects");
+                w.WriteEndElement();
+                w.WriteStartElement("Groups");
+                w.WriteEndElement();
+                w.WriteEndElement();
+            });
+
+            var sheet = Sheet.Create("sheet1.xml", new Cabinet { BaseDirectory = dir });
+            Assert.Null(sheet.backGround);
+            Assert.Equal(800, sheet.sizeX);
+            Assert.Equal(600, sheet.sizeY);
+        }
     }
 }

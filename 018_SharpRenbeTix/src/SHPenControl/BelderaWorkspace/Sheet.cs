@@ -199,8 +199,8 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
         /// <returns>作成したシート</returns>
         public static Sheet Create(string xmlFile, WorkspaceElement parent, string preview = null,int? sizeX = null, int? sizeY = null, FindWorkSpaceElement onFind = null,LoadWorkSpaceElement onLoad = null, LoadXmlComplete onComplete = null)
         {
-            // sizeX and sizeY are applied before loadXml, so sizes read during loading can still
-            // replace them.
+            // sizeX and sizeY are applied before loadXml; sizes read during loading fill only
+            // those still left at zero.
             writeConsole("Sheet読み込み開始");
             Sheet instance = new Sheet();
             instance.Parent = parent;
@@ -224,14 +224,15 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
 
         #region XmlParse
         /// <summary>
-        /// Decides per element whether a self-closing form is legal. Sheet, Properteis and Group
-        /// must have content; checkInState enforces this.
+        /// Decides per element whether a self-closing form is legal. Sheet and Group must have
+        /// content; checkInState enforces this. Properteis may be empty, as WriteElements writes it
+        /// for a sheet without an image background.
         /// </summary>
         private static readonly Dictionary<AcceptNodes, AcceptEmpty> acceptEmptyNode
             = new Dictionary<AcceptNodes, AcceptEmpty>
             {
                 { AcceptNodes.Sheet , AcceptEmpty.Deny},
-                { AcceptNodes.Properteis , AcceptEmpty.Deny},
+                { AcceptNodes.Properteis , AcceptEmpty.Allow},
                 { AcceptNodes.Background , AcceptEmpty.Allow},
                 { AcceptNodes.Data , AcceptEmpty.Allow},
                 { AcceptNodes.Objects , AcceptEmpty.Allow},
@@ -265,6 +266,11 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace
                     {
                         checkInState(reader.NodeType, acceptEmptyNode[node], reader, ref inSheet);
                         this.Version = reader.GetAttribute("Version");
+                        int readSize;
+                        if (this.sizeX == 0 && int.TryParse(reader.GetAttribute(SheetAttributes.sizex.ToString()), out readSize))
+                            this.sizeX = readSize;
+                        if (this.sizeY == 0 && int.TryParse(reader.GetAttribute(SheetAttributes.sizey.ToString()), out readSize))
+                            this.sizeY = readSize;
                     }
                     else
                         throw new SHPenException(SHPenException.Errors.Xml);
