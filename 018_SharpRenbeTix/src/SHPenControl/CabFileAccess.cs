@@ -246,7 +246,7 @@ namespace Sharp.RenbeTix.SHPenControl
                         //展開先のパスに漢字等が含まれると展開できない不具合の対応として
                         //一時フォルダにファイルをコピーして、そこから展開
                         dstPath = Path.Combine( Path.GetDirectoryName( dstFolderPath ), Path.GetRandomFileName() ) + Path.GetExtension( srcFilePath );
-                        if( !Sharp.RenbeTix.SHPenUtility.PageCanvasUtility.IsLetter( srcFilePath ) )
+                        if( fileList.Count == 0 && !Sharp.RenbeTix.SHPenUtility.PageCanvasUtility.IsLetter( srcFilePath ) )
                         {
                             try
                             {
@@ -541,12 +541,14 @@ namespace Sharp.RenbeTix.SHPenControl
                 // ディレクトリ名にdiskを含むものが対象
                 if( tmpDir.Name.Contains( "disk" ) )
                 {
+                    int diskNo = 0;
+                    bool copied = false;
                     try
                     {
                         string saveFileName;
                         // The text after "disk" must be an integer. disk1 becomes dstFilePath
                         // itself and diskN becomes a four-digit suffix, so disk3 gives ".0003".
-                        int diskNo = int.Parse( tmpDir.Name.Substring( "disk".Count() ) );
+                        diskNo = int.Parse( tmpDir.Name.Substring( "disk".Count() ) );
                         if( diskNo == 1 )
                         {
                             saveFileName = dstFilePath;
@@ -558,13 +560,19 @@ namespace Sharp.RenbeTix.SHPenControl
                         // Only the first file in each disk folder is copied, so each folder is
                         // expected to hold one cabinet.
                         File.Copy( tmpDir.GetFiles()[ 0 ].FullName, saveFileName, true );
+                        copied = true;
 
                         // tmpディレクトリはすぐ消しておく
                         Directory.Delete( tmpDir.FullName, true );
                     }
                     catch( Exception )
                     {
-                        // エラーは全て捨てるだけ
+                        // 分割分のコピー失敗は呼び出し元に返す
+                        if( 1 < diskNo && !copied )
+                        {
+                            throw;
+                        }
+                        // それ以外のエラーは捨てるだけ
                     }
                 }
             }
