@@ -140,8 +140,9 @@ namespace Sharp.RenbeTix.SHPenControl
             {
                 // Any initialization error is reported and leaves the module with no analyzer.
                 NoteManager.GetInstance().ErrorDispatcher(new SHPenException(SHPenException.Errors.RecognitionInitialize));
-                // CurrentRecognitionInterface is not reset here, so later calls may find a null
+                // CurrentRecognitionInterface is reset here, so later calls never find a null
                 // Analyzer.
+                CurrentRecognitionInterface = RecognitionInterface.NotUse;
                 finalize();
             }
         }
