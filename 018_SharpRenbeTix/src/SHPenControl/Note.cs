@@ -469,9 +469,9 @@ namespace Sharp.RenbeTix.SHPenControl
                 if ((pages.Count >= position) && (dataObject.PageData.PageType == SHPenData.Types.PageTypes.Normal))
                 {
                     System.Collections.ObjectModel.Collection<SHPenData.PageId> sorted = this.GetSortedPages(SHPenData.Types.SortTypes.Ascending);
-                    // This assumes position is 1-based. A position of 0 passes the check above but
-                    // makes Insert throw, because the index becomes -1.
-                    sorted.Insert(position - 1, page.GetPageId());
+                    // This assumes position is 1-based. The insert index is kept within the sorted
+                    // list, so a position of 0 inserts first and a position past the list appends.
+                    sorted.Insert(System.Math.Min(System.Math.Max(position - 1, 0), sorted.Count), page.GetPageId());
 
                     this.properties.Reorder(sorted);
                 }
@@ -541,16 +541,17 @@ namespace Sharp.RenbeTix.SHPenControl
 
         public System.Windows.Media.Imaging.BitmapSource GetPageThumbnail(SHPenData.PageId pageId, System.Windows.Size size = default(System.Windows.Size))
         {
+            System.Windows.Media.Imaging.BitmapSource bitmapSource = null;
+            System.Windows.Media.Imaging.BitmapSource thumbnail = null;
+            Page page = null;
+
             lock (this.thumbnail_locker)
             {
-                System.Windows.Media.Imaging.BitmapSource bitmapSource = null;
-                System.Windows.Media.Imaging.BitmapSource thumbnail = null;
-
                 if (!this.pages.ContainsKey(pageId))
                 {
                     throw new ElnoVo.SHPenException(ElnoVo.SHPenException.Errors.Parameter);
                 }
-                Page page = this.pages[pageId];
+                page = this.pages[pageId];
 
                 // A stored preview is read only for a closed page. An open page is drawn live from
                 // its canvas in GetPageThumbnailSub.
@@ -563,22 +564,25 @@ namespace Sharp.RenbeTix.SHPenControl
                 if (Dispatcher.CheckAccess())
                 {
                     thumbnail = GetPageThumbnailSub(bitmapSource, page, size);
+                    return thumbnail;
                 }
-                else
-                {
-                    Dispatcher.Invoke(new System.Action(() =>
-                    {
-                        // The page may have been removed before the dispatcher runs this. In that
-                        // case the method returns null.
-                        if (this.pages.ContainsKey(pageId))
-                        {
-                            thumbnail = GetPageThumbnailSub(bitmapSource, page, size);
-                        }
-                    }));
-                }
-
-                return thumbnail;
             }
+
+            // Other threads leave the lock before Invoke, so the dispatcher thread can take it.
+            Dispatcher.Invoke(new System.Action(() =>
+            {
+                lock (this.thumbnail_locker)
+                {
+                    // The page may have been removed before the dispatcher runs this. In that
+                    // case the method returns null.
+                    if (this.pages.ContainsKey(pageId))
+                    {
+                        thumbnail = GetPageThumbnailSub(bitmapSource, page, size);
+                    }
+                }
+            }));
+
+            return thumbnail;
         }
 
         public System.Windows.Media.Imaging.BitmapSource GetBookMarkPreview(SHPenData.PageId pageId, int bookMarkIndex)
