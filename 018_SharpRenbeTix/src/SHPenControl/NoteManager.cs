@@ -1498,7 +1498,7 @@ namespace Sharp.RenbeTix.SHPenControl
 
                 foreach (var item in noteIds)
                 {
-                    var restoreNoteFolderPath = Path.Combine(connection.AppFolderPath, item);
+                    var restoreNoteFolderPath = Path.Combine(connection.BackupFolderPath, item);
                     var backupNoteFolderPath = Path.Combine(dstNotePath, item);
                     DataUtility.DeleteDirectory(restoreNoteFolderPath);
                     Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(backupNoteFolderPath, restoreNoteFolderPath);
