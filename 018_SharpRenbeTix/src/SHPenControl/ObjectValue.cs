@@ -92,13 +92,13 @@ namespace Sharp.RenbeTix.SHPenControl
         #region ICloneable メンバ
 
         /// <summary>
-        /// A deep copy of the whole tree; it throws if ID or Data is null.
+        /// A deep copy of the whole tree; it throws if ID is null.
         /// </summary>
         public object Clone()
         {
             ObjectValue clone = new ObjectValue();
             clone.ID = this.ID.Clone() as ObjectId;
-            clone.Data = this.Data.Clone() as BaseData;
+            clone.Data = (this.Data != null) ? this.Data.Clone() as BaseData : null;
 
             foreach (ObjectValue groupObject in this.Group)
             {
