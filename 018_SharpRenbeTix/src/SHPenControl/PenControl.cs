@@ -314,7 +314,7 @@ namespace Sharp.RenbeTix.SHPenControl
         /// <returns></returns>
         public override BitmapSource GetMonochromeDrawBitmap(double dpiX, double dpiY, double scale = 1, bool captureFillImage = false)
         {
-            // This changes the object's own data for the capture. The finally block redraws from
+            // This changes a copy of the object's data for the capture. The finally block redraws from
             // penObject.GetData() so the normal look comes back even if capture throws.
             PenData penData = penObject.GetData() as PenData;
 
