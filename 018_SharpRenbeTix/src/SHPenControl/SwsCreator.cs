@@ -26,6 +26,7 @@ namespace Sharp.RenbeTix.SHPenControl
         /// </summary>
         public SwsCreator()
         {
+            WorkingDirectoryPath = Path.Combine(Path.GetTempPath(), WorkingDirectoryName);
         }
 
         /// <summary>
@@ -165,9 +166,12 @@ namespace Sharp.RenbeTix.SHPenControl
                         if (!string.IsNullOrEmpty(imageItem.FileName) && File.Exists(imageItem.FileName))
                         {
                             string fileName = Path.Combine(DirectoryPath, Path.GetFileName(imageItem.FileName));
-                            // File.Copy does not overwrite, so two images with the same file name
-                            // from different folders throw here, and the save fails with
-                            // Errors.System.
+                            // File.Copy does not overwrite, so a name already used in the working
+                            // folder is replaced with a unique one.
+                            if (File.Exists(fileName))
+                            {
+                                fileName = Path.Combine(DirectoryPath, Guid.NewGuid().ToString("N") + Path.GetExtension(imageItem.FileName));
+                            }
                             File.Copy(imageItem.FileName, fileName);
                             imageItem.FileName = fileName;
                         }
@@ -287,7 +291,7 @@ namespace Sharp.RenbeTix.SHPenControl
                     process.StartInfo.UseShellExecute = false;
                     process.StartInfo.CreateNoWindow = true;
                     string commandName = 
-                        "/D RptFileName=NUL /D InfFileName=NUL /F \"" + ListFilePath + "\"";
+                        "/D RptFileName=NUL /D InfFileName=NUL /D MaxDiskSize=0 /F \"" + ListFilePath + "\"";
                     process.StartInfo.Arguments = commandName;
                     process.Start();
                     process.WaitForExit();
