@@ -563,10 +563,10 @@ namespace Sharp.RenbeTix.SHPenControl
                     }
                 }
 
-                // If no group in a pass can be completed, childrenGroups is the same set again and
-                // the recursion never ends, for example when a group refers to an unknown group
+                // If no group in a pass can be completed, the recursion stops and the remaining
+                // groups are left out, for example when a group refers to an unknown group
                 // id.
-                if (childrenGroups.Count > 0)
+                if (childrenGroups.Count > 0 && childrenGroups.Count < groups.Count)
                 {
                     foreach (ObjectValue value in setGroup(childrenGroups, groupRoot, convertValues))
                     {
