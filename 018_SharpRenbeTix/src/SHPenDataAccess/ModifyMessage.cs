@@ -88,15 +88,17 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                             access.Delete(request.Query, request.Condition);
                             break;
                     }
-                    // Notification fires after each request runs but before the commit, so the
-                    // change may not yet be committed when it is observed.
+                }
+
+                access.Commit();
+                // Notifications fire only after the whole batch has been committed.
+                foreach (var request in requests)
+                {
                     if (request.Notification != null)
                     {
                         request.Notification.Notify();
                     }
                 }
-
-                access.Commit();
             }
         }
     }
