@@ -61,6 +61,22 @@ namespace ElnoVo.Tests
                 Assert.Null(dao.Select(pageId));
             }
         }
+
+        [Fact]
+        public void DeleteAllPagesAlsoRemovesStickyNotePages()
+        {
+            string db = StoreHelper.NewDbPath();
+            var noteId = new NoteId();
+            CreatePageAndBookmarkTables(noteId, db);
+            using (var dao = new PageDetailDao(noteId.Value.ToString(), db))
+            {
+                dao.Insert(new PageDetail { PageId = "sticky", PageWidth = 80, PageHeight = 60, BackgroundColor = "#FFFFFFFF", PageType = 1 });
+                StoreHelper.WaitWriter();
+                dao.Delete();
+                StoreHelper.WaitWriter();
+                Assert.Empty(dao.Select());
+            }
+        }
     
 
         [Fact]

@@ -197,9 +197,8 @@ namespace Sharp.RenbeTix.SHPenDataAccess
 
         /// <summary>
         /// A null or blank pageId leaves the where clause empty, so every page row is deleted. When
-        /// querys is supplied, requests are only appended for the caller to post, and the
-        /// sticky-note table is included only if it exists. The self-posted path deletes from
-        /// page_table alone.
+        /// querys is supplied, requests are only appended for the caller to post. On both paths the
+        /// sticky-note table is included only if it exists.
         /// </summary>
         public void Delete(INotifiable deleteNotify = null, string pageId = null, Collection<RequestQuery> querys = null)
         {
@@ -219,6 +218,8 @@ namespace Sharp.RenbeTix.SHPenDataAccess
             {
                 var ques = new Collection<RequestQuery>();
                 ques.Add(GetDeleteQuery("page_table", Where, deleteNotify));
+                if(1 == SyncDataController.TableExists(DatabasePath, "stickyNote_page_table"))
+                       ques.Add(GetDeleteQuery("stickyNote_page_table", Where, deleteNotify));
                 AsyncDataController.PostMessage(new ModifyMessage(noteId,DatabasePath, ques));
             }
         }
