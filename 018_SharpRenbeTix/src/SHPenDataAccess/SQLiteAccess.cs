@@ -300,6 +300,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                 {
                     yield return reader;
                 }
+                reader.Dispose();
                 reader = null;
             }
         }
