@@ -171,6 +171,9 @@ namespace Sharp.RenbeTix.SHPenExternal.Print {
 			Int32 marginX = (Int32)pd.DefaultPageSettings.HardMarginY;
 			Margins margins = new Margins(marginY, marginY, marginX, marginX);
 			pd.DefaultPageSettings.Margins = margins;
+			if (pageIds.Count == 0) {
+				return;
+			}
 			// Print raises pd_PrintPage once per sheet and returns when the job is spooled, so
 			// pageIds must stay filled until then.
 			pd.Print();
