@@ -106,7 +106,7 @@ namespace Sharp.RenbeTix.SHPenObject
                 }
                 catch (Exception ex)
                 {
-                    throw SHPenException.Get(ex);
+                    NoteManager.GetInstance().ErrorDispatcher(ex);
                 }
             });
         }
