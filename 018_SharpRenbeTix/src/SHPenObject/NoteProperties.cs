@@ -696,9 +696,10 @@ namespace Sharp.RenbeTix.SHPenObject
         {
             using (EndStatusDetailDao dao = new EndStatusDetailDao(this.noteId, this.NoteDataPath))
             {
-                // Deletes every saved status row for this note. The in-memory endStatusData is not
-                // cleared.
+                // Deletes every saved status row for this note. The in-memory endStatusData is
+                // cleared too.
                 dao.Delete();
+                this.endStatusData = new Collection<EndStatusData>();
             }
         }
 
