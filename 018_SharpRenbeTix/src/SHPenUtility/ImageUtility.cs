@@ -461,7 +461,9 @@ namespace Sharp.RenbeTix.SHPenUtility
 
             using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
-                image = ConvertFromStream(stream, decode);
+                var buffer = new MemoryStream();
+                stream.CopyTo(buffer);
+                image = ConvertFromStream(buffer, decode);
             }
             return image;
         }
@@ -547,7 +549,7 @@ namespace Sharp.RenbeTix.SHPenUtility
 
             // The int cast truncates fractional sizes. The bitmap is premultiplied so the
             // background shows through any transparent pixels.
-            target = new RenderTargetBitmap((int)canvas.ActualWidth, (int)canvas.ActualHeight, dpiX, dpiY, PixelFormats.Pbgra32);
+            target = new RenderTargetBitmap((int)(canvas.ActualWidth * dpiX / 96.0), (int)(canvas.ActualHeight * dpiY / 96.0), dpiX, dpiY, PixelFormats.Pbgra32);
             target.Render(canvas);
 
             // The result is frozen so it can be handed back across the Invoke to the calling
