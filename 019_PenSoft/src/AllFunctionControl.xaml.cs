@@ -983,7 +983,8 @@ namespace PenSoft
 
         private void btnDynamicSettings_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            HandleUp(sender, e.GetPosition(this).Y - e.GetPosition(sender as FrameworkElement).Y);
+            if (e.StylusDevice == null)
+                HandleUp(sender, e.GetPosition(this).Y - e.GetPosition(sender as FrameworkElement).Y);
             // Clears any row selection so the list shows nothing selected after the settings
             // button is used.
             AllFunctionView.SelectedIndex = -1;
