@@ -440,13 +440,17 @@ namespace PenSoft
             }
             catch (Exception ex)
             {
-                // Only Win32Exception shows the instance message and shuts down. For any other
-                // exception the rest of startup is skipped.
+                // Only Win32Exception shows the instance message. Any other exception is reported
+                // as an error. Either way the application shuts down.
                 if (ex is Win32Exception)
                 {
                     Globals.ShowPensoftMessage(PenSoft.Properties.Resources.PensoftInstance, MessageBoxButton.OK, MessageBoxImage.Information, ((App)Application.Current).ActiveWindow);
-                    Current.Shutdown();
                 }
+                else
+                {
+                    Globals.HandleException(PenSoft.Properties.Resources.DefaultErrorMessage, ex);
+                }
+                Current.Shutdown();
 
                 return;
             }
