@@ -92,14 +92,25 @@ namespace PenSoft
             // Unloaded.
             DCHelperPanRectangle = new DoubleClickHelper(PanRectangle, PanRectangle_DoubleClick);
             this.Unloaded += PanWindowControl_Unloaded;
+            this.Loaded += PanWindowControl_Loaded;
+        }
+
+        private void PanWindowControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (DCHelperPanRectangle == null)
+            {
+                DCHelperPanRectangle = new DoubleClickHelper(PanRectangle, PanRectangle_DoubleClick);
+                PanImage.SizeChanged += PanImage_SizeChanged;
+                this.Unloaded += PanWindowControl_Unloaded;
+            }
         }
 
         private void PanWindowControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // All handlers are detached on the first unload, so a control that is loaded a second
-            // time no longer reacts to double-clicks or image resizing.
+            // All handlers are detached on unload and registered again in Loaded.
             this.Unloaded -= PanWindowControl_Unloaded;
             DCHelperPanRectangle.Unregister(PanRectangle_DoubleClick);
+            DCHelperPanRectangle = null;
             PanImage.SizeChanged -= PanImage_SizeChanged;
         }
 
