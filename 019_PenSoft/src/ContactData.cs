@@ -156,6 +156,11 @@ namespace PenSoft
             return expectedResult;
         }
 
+        public override int GetHashCode()
+        {
+            return emailAddress == null ? 0 : emailAddress.GetHashCode();
+        }
+
         /// <summary>
         /// Comment and EmployeeNo are not considered here.
         /// </summary>
