@@ -371,11 +371,11 @@ namespace PenSoft
         }
         private void InputDegreesTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            text = (sender as TextBox).Text;
+            text = (sender is ComboBox) ? (sender as ComboBox).Text : (sender as TextBox).Text;
         }
         private void InputDegreesTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            string str = (sender as TextBox).Text.ToString();
+            string str = ((sender is ComboBox) ? (sender as ComboBox).Text : (sender as TextBox).Text).ToString();
             int textBoxDataInNumeric = 0;
             // Only single-digit input is let through, and only while the box holds fewer than
             // three characters.
