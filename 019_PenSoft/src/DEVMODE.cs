@@ -65,7 +65,7 @@ namespace PenSoft
 		[FieldOffset(76)]
 		public POINTL dmPosition;
 
-		[FieldOffset(78)]
+		[FieldOffset(84)]
 		public int dmDisplayOrientation;
 
 		[FieldOffset(88)]
@@ -87,12 +87,11 @@ namespace PenSoft
 		public short dmCollate;
 
 		/// <summary>
-		/// The form name begins at 102 in the native layout; 104 keeps 4-byte alignment, so later
-		/// offsets must stay consistent with this choice.
+		/// The form name begins at 102 in the native layout. A string field cannot sit there (a
+		/// reference must be pointer-aligned, or the type does not load), so it is a fixed buffer.
 		/// </summary>
-		[FieldOffset(104)]
-		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-		public string dmFormName;
+		[FieldOffset(102)]
+		public unsafe fixed char dmFormName[CCHFORMNAME];
 
 		[FieldOffset(166)]
 		public short dmLogPixels;

@@ -72,6 +72,15 @@ namespace SHPenSoftware.Tests
         }
 
         [Fact]
+        public void DevmodeLoadsWithTheNativeOffsets()
+        {
+            Assert.Equal(84, (int)Marshal.OffsetOf(typeof(DEVMODE), "dmDisplayOrientation"));
+            Assert.Equal(102, (int)Marshal.OffsetOf(typeof(DEVMODE), "dmFormName"));
+            Assert.Equal(166, (int)Marshal.OffsetOf(typeof(DEVMODE), "dmLogPixels"));
+            Assert.Equal(188, Marshal.SizeOf(typeof(DEVMODE)));
+        }
+
+        [Fact]
         public void SavedPasswordsAreNotPlainAndComeBack()
         {
             string saved = Globals.EncryptPassword("s3cret");
