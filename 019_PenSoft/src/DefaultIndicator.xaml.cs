@@ -158,7 +158,10 @@ namespace PenSoft
             // The same corner-offset point as stylus down is passed, with the move event type.
             Squaremenu t = parentWindow.RetrieveSquareMenu(e.StylusDevice.Id, new Point(Canvas.GetLeft(this) - ActualWidth/2, Canvas.GetTop(this) - ActualHeight/2), DeviceType.Stylus, MainWindow.EventType.StylusMove);
             //To add crossbar image on center of square menu when indicator is moved
-            parentWindow.SetOperationalMode(SquareMenuMode.IsMoveOnIndicator, t.squareMenuControl.DeviceId);
+            if (t != null && t.squareMenuControl != null)
+            {
+                parentWindow.SetOperationalMode(SquareMenuMode.IsMoveOnIndicator, t.squareMenuControl.DeviceId);
+            }
         }
         #endregion EventHandler For StylusMove
 
