@@ -54,6 +54,11 @@ namespace PenSoft
         /// never reset.
         /// </summary>
         private ExtAppLaunchControlEventArgs extapplauncheventargs = new ExtAppLaunchControlEventArgs();
+        /// <summary>
+        /// Set when a pen or touch release has started a program, so the Click that follows
+        /// from the promoted mouse events does not start it again.
+        /// </summary>
+        private bool launchedByStylusOrTouch;
         public ExtAppLaunchControl()
         {
             InitializeComponent();
@@ -134,6 +139,7 @@ namespace PenSoft
                 // The same fixed "0", empty string and false are passed from all three launch
                 // handlers.
                 Globals.RunExternalAppProcess(path, parameters, "0", "", false);
+                launchedByStylusOrTouch = true;
                 // The menu is unloaded before the closing event is raised, so subscribers see the
                 // panel already gone.
                 UnloadSubmenu();
@@ -154,6 +160,7 @@ namespace PenSoft
                 string path = ((App)(App.Current)).externalApplicationList[launcherbutton.launchIdentifier].ExternalAppPath;
                 string parameters = ((App)(App.Current)).externalApplicationList[launcherbutton.launchIdentifier].ExternalAppParameters;
                 Globals.RunExternalAppProcess(path, parameters, "0", "", false);
+                launchedByStylusOrTouch = true;
                 UnloadSubmenu();
                 PublishClosingEvent();
                 e.Handled = true;
@@ -167,6 +174,12 @@ namespace PenSoft
             {
                 //Receieved info abot all the dependent params of a app into the custom LauncherButton and launch based on that
                 LauncherButton launcherbutton = sender as LauncherButton;
+                if (launchedByStylusOrTouch)
+                {
+                    launchedByStylusOrTouch = false;
+                    e.Handled = true;
+                    return;
+                }
                 // Reads the list twice by key; both values come from the same entry.
                 string path = ((App)(App.Current)).externalApplicationList[launcherbutton.launchIdentifier].ExternalAppPath;    // get paramater - action to perform
                 string parameters = ((App)(App.Current)).externalApplicationList[launcherbutton.launchIdentifier].ExternalAppParameters;  // parameters for the external launch
@@ -258,6 +271,7 @@ namespace PenSoft
         {
             // Rebuilt before the base load so the panel opens with the current list.
             InitExtAppLaunch();
+            launchedByStylusOrTouch = false;
             // The passed refWidth and refHeight are dropped; the base gets its own defaults.
             base.LoadSubmenu(location);
         }
