@@ -103,8 +103,9 @@ namespace PenSoft
                     // last entry of FontColorItems is the custom colour button, because
                     // InitFontColorMenu appends it last when colour-vision-friendly mode is off
                     // and adds no "no fill" entry for text colour.
-                    FontColorItems[FontColorItems.Count - 1].ColorValue = fontDefaultControl.CustomFontColorButton.ColorValue;
-                    colorPicker.SelectedCurrentColor = fontDefaultControl.CustomFontColorButton.ColorValue;
+                    FontColorItems[FontColorItems.Count - 1].ColorValue = MainTab.currentSettings.PensoftAppSettings.FontSettings.FontColor;
+                    CustomFontColorButton.ColorValue = MainTab.currentSettings.PensoftAppSettings.FontSettings.FontColor;
+                    colorPicker.SelectedCurrentColor = MainTab.currentSettings.PensoftAppSettings.FontSettings.FontColor;
                     FontColorView.SelectedItem = FontColorItems[FontColorItems.Count - 1];
                 }
 
