@@ -163,6 +163,7 @@ namespace PenSoft
                         {
                             case "Custom00":
                             case "Custom01":
+                            case "Custom02":
                             case "Custom03":
                             case "Custom04":
                                 {
