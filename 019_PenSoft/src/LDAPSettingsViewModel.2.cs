@@ -243,6 +243,10 @@ namespace PenSoft
                 // only holds keys after a fetch has returned at least one contact.
                 columnName = columnName.Replace(" ", "").ToLower();
 
+                if (addressBookContactList == null || !sortDirections.ContainsKey(columnName))
+                {
+                    return;
+                }
                 List<ContactData> sortableList = addressBookContactList.ToList();
                 switch (columnName)
                 {
@@ -332,9 +336,9 @@ namespace PenSoft
                 // least one contact was loaded.
                 IsRecordsExtracted = false;
                 object[] parameters = (object[])parameter;
-                if(AddressBookContactList != null)
+                if(addressBookContactList != null)
                 {
-                    AddressBookContactList.Clear();
+                    addressBookContactList.Clear();
                 }
                 UILauncher interactor = UILauncher.GetInstance();
                 interactor.LaunchLDAPProgressBar();
@@ -543,7 +547,7 @@ namespace PenSoft
                     // EmployeeNo is a running number starting at 1, in the order the contacts are
                     // loaded. The sno column sorts by it.
                     contactData.EmployeeNo = addressBookContactList.Count + 1;
-                    AddressBookContactList.Add(contactData);
+                    addressBookContactList.Add(contactData);
                 }
                 else
                 {
@@ -553,7 +557,7 @@ namespace PenSoft
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {                            
                         contactData.EmployeeNo = addressBookContactList.Count + 1;
-                        AddressBookContactList.Add(contactData);
+                        addressBookContactList.Add(contactData);
                     }));
                     
                 }
