@@ -283,7 +283,7 @@ namespace PenSoft
                 writer.Close();
             }
 
-            string rebooterPath = Directory.GetCurrentDirectory();
+            string rebooterPath = AppDomain.CurrentDomain.BaseDirectory;
             rebooterPath = Path.Combine(rebooterPath, "SHPensoftRebooter.exe");
             Point scaling = Globals.GetCurrentScalingFactorForDPI();
             System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(Process.GetCurrentProcess().MainWindowHandle);
@@ -313,7 +313,7 @@ namespace PenSoft
                 arguments = string.Format("{0} {1} {2} {3}", (int)(mainWnd.Left * scaling.X), (int)(mainWnd.Top * scaling.Y), (int)mainWnd.Width, (int)mainWnd.Height);
             }
 
-            // If the rebooter executable is not beside the current directory, no process is
+            // If the rebooter executable is not in the application directory, no process is
             // started. The boot mode file has still been written by then.
             if (File.Exists(rebooterPath))
             {
