@@ -276,7 +276,7 @@ namespace PenSoft
                 // True means busy. While moving, opening a whiteboard file is refused in Tokoroten
                 // and WideBoard modes, and maximizing is refused in Normal mode; other commands in
                 // those modes are let through.
-                return isOperationValid;
+                return !isOperationValid;
             }
 
             return false;
