@@ -582,7 +582,7 @@ namespace PenSoft
             {
                 if (noteController.GetPageData(item).PageSize == sheetPropEventArgs.NewSheetSize)
                 {
-                    break;
+                    continue;
                 }
                 objectCanvas.ClosePage(true);
                 currentPageId = item;
@@ -676,6 +676,7 @@ namespace PenSoft
                 {
                     BitmapImage img = new BitmapImage();
                     img.BeginInit();
+                    img.CacheOption = BitmapCacheOption.OnLoad;
                     img.StreamSource = fs;
                     img.EndInit();
                     bgFitType = lstOfTempFiles[currentPageId.Value.ToString()].ImageFitType;
