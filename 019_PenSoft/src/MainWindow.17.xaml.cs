@@ -867,14 +867,14 @@ namespace PenSoft
                             localSquareMenu.squareMenuControl.ZoomOut();
                             break;
                         case SquareMenuMode.GroupButton:
+                            Squaremenu.SubSquareMenu groupEnum = Squaremenu.SubSquareMenu.Group00;
                             if (!string.IsNullOrEmpty(allFuncPropEvtArgs.CustomRegistryPath))
                             {
                                 // The last segment of the registry path names the group enum. A
                                 // segment that does not parse throws, and the outer catch ends
-                                // handling. The Group00 submenu is opened whichever group was
-                                // built.
+                                // handling. The submenu of the named group is opened, or Group00
+                                // when no group is named.
                                 var folderName = allFuncPropEvtArgs.CustomRegistryPath.Split('\\').Last();
-                                Squaremenu.SubSquareMenu groupEnum = Squaremenu.SubSquareMenu.Group00;
                                 if (!string.IsNullOrEmpty(folderName))
                                 {
                                     groupEnum = (Squaremenu.SubSquareMenu)Enum.Parse(typeof(Squaremenu.SubSquareMenu), folderName);
@@ -887,7 +887,7 @@ namespace PenSoft
                             
                             SquareMenuControl_OnallfunctionsubmenuClick(sender,
                                                                subMenuControlList,
-                                                               subMenuControlList[Squaremenu.SubSquareMenu.Group00],
+                                                               subMenuControlList[groupEnum],
                                                                allFuncPropEvtArgs.PositionY);
                             localSquareMenu.squareMenuControl.ZoomOut();
                             break;
