@@ -228,10 +228,10 @@ namespace PenSoft
                     outputControl.da.StylusTip = daMain.StylusTip = GetStylusTip(externalPenProperties.PenType);
                     outputControl.da.Color = daMain.Color = newColor;
                     outputControl.da.FitToCurve = daMain.FitToCurve = true;
+                    // The clone gives the dynamic renderer its own copy of the drawing attributes, so
+                    // later changes to outputControl.da do not reach strokes already being rendered.
+                    outputControl.dr.DrawingAttributes = outputControl.da.Clone();
                 }
-                // The clone gives the dynamic renderer its own copy of the drawing attributes, so
-                // later changes to outputControl.da do not reach strokes already being rendered.
-                outputControl.dr.DrawingAttributes = outputControl.da.Clone();
 
                 // Only PressureSensitive and Brush pens respond to pressure. Every other type
                 // draws at a fixed width.
@@ -276,7 +276,10 @@ namespace PenSoft
                 penSubmenu.CurrentPenAttributes.PenImage = imageFile;
                 // RelativeOrAbsolute accepts IconImageBasePath whether it is a relative path or a
                 // full path.
-                penSubmenu.IconImage = new BitmapImage(new Uri(imageFile, UriKind.RelativeOrAbsolute));
+                if (!string.IsNullOrEmpty(imageFile))
+                {
+                    penSubmenu.IconImage = new BitmapImage(new Uri(imageFile, UriKind.RelativeOrAbsolute));
+                }
                 squareMenu.squaremenuProperties.PenAttributes.PenColor = penSubmenu.CurrentPenAttributes.PenColor;
                 // Here the thickness comes from the submenu, so changing the type never changes
                 // the width.
@@ -455,7 +458,7 @@ namespace PenSoft
                                         allfuctionargs.SelectedAllFunctionSubmenuItem = AllFunctionSubmenuItems.Firstpen;
                                         break;
                                     case Squaremenu.SubSquareMenu.Pen2:
-                                        allfuctionargs.SelectedAllFunctionSubmenuItem = AllFunctionSubmenuItems.ScreenCapture;
+                                        allfuctionargs.SelectedAllFunctionSubmenuItem = AllFunctionSubmenuItems.Secondpen;
                                         break;
                                     case Squaremenu.SubSquareMenu.Pen3:
                                         allfuctionargs.SelectedAllFunctionSubmenuItem = AllFunctionSubmenuItems.Thirdpen;
