@@ -277,10 +277,10 @@ namespace PenSoft {
                 // editing also needs exactly one selected object.
                 if (source is ObjectSelectionControl.SelectionControl && originalSource != null && !(originalSource is ObjectSelectionControl.RotateThumb) && drawingCanvas.selectedObjectList.Count == 1) {
                     if (drawingCanvas.selectedObjectList.First().Key.Id.ObjectType == Sharp.RenbeTix.SHPenData.Types.ObjectTypes.Text) {
-                        // Only movement to the right and downward is accepted: a release at
+                        // Movement in any direction within the limit is accepted: a release at
                         // (103,102) after a press at (100,100) passes with the mouse limit of 3,
-                        // while (99,100) fails.
-                        if (((point.X - textDownPoint.X) >= 0 && (point.X - textDownPoint.X) <= limit && ((point.Y - textDownPoint.Y) >= 0 && (point.Y - textDownPoint.Y) <= limit))) {
+                        // as does (99,100).
+                        if (Math.Abs(point.X - textDownPoint.X) <= limit && Math.Abs(point.Y - textDownPoint.Y) <= limit) {
                             operationSuccess = true;
                             // The menu goes back to its previous mode before the text box opens,
                             // so the edit is not shown in selection mode.
