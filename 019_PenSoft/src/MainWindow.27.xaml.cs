@@ -382,6 +382,7 @@ namespace PenSoft
                 }
                 updateObject = pair.Key;
                 Point objectPoint = updateObject.Rectangle.Location;
+                double prevRotate = updateObject.Rotate;
                 updateObject.Rotate = selectionControl.RotateAngle;
                 Point newLocation = new Point();
                 // The new location is the object's location shifted by the frame's offset from it.
@@ -457,7 +458,7 @@ namespace PenSoft
                 }
                 else if (!Globals.IsDoubleValuesSame(objectPoint.X, selectionControlPoint.X) ||
                         !Globals.IsDoubleValuesSame(objectPoint.Y, selectionControlPoint.Y) ||
-                        !Globals.IsDoubleValuesSame(updateObject.Rotate, selectionControl.RotateAngle) ||
+                        !Globals.IsDoubleValuesSame(prevRotate, updateObject.Rotate) ||
                         !Globals.IsDoubleValuesSame(prevScaleX, updateObject.ScaleX) ||
                         !Globals.IsDoubleValuesSame(prevScaleY, updateObject.ScaleY))
                 {
