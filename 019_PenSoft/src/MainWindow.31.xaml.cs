@@ -517,8 +517,8 @@ namespace PenSoft
                 else if (settingsForCurrentWindow.PensoftAppSettings.MenuStyle != MenuStyle.SquareMenu)
                 {
                     // If no classic item holds a selection submenu, FirstOrDefault returns null,
-                    // and reading ClassicSubmenuCtrl from it throws.
-                    selectionControl = PSClassicMenuControl.ClassicMenuItemsList.Where(p => p.ClassicSubmenuCtrl is SelectionSubmenuControl).FirstOrDefault().ClassicSubmenuCtrl;
+                    // and selectionControl stays null so the default selection type is used.
+                    selectionControl = PSClassicMenuControl.ClassicMenuItemsList.Where(p => p.ClassicSubmenuCtrl is SelectionSubmenuControl).FirstOrDefault()?.ClassicSubmenuCtrl;
                 }
                 else
                 {
