@@ -41,11 +41,10 @@ namespace PenSoft
         private void drawingCanvas_PreviewStylusMove_1(object sender, StylusEventArgs e)
         {
             //Ignore for multitouch event
-            if ((e.StylusDevice == null && multitouchCanvas.MultiTouchModeEnabled) || (multitouchCanvas.IsOriginallyTouchDevice(e.StylusDevice.Id)))
+            if (e.StylusDevice == null || (multitouchCanvas.IsOriginallyTouchDevice(e.StylusDevice.Id)))
             {
-                // Input that began as touch, or a null device while multi-touch mode is on,
-                // belongs to the multi-touch canvas. The pen handler ignores it so a gesture is
-                // never handled twice.
+                // Input that began as touch, or a null device, is not pen input for this handler.
+                // The pen handler ignores it so a gesture is never handled twice.
                 return;
             }
             Point Position = e.GetPosition(objectCanvas);
@@ -722,8 +721,8 @@ namespace PenSoft
                     /*Handling Rectangle Selection of squaremenu mode- "Lasso Selection "*/
                     if (CheckEventSource(e, eventType))
                     {
-                        HandleLassoSelect(EventType.StylusUp, Position, squareMenu, e.Source);
-                        if (!HandleLassoSelect(EventType.StylusUp, Position, squareMenu, e.Source))
+                        bool lassoSelected = HandleLassoSelect(EventType.StylusUp, Position, squareMenu, e.Source);
+                        if (!lassoSelected)
                         {
                             if (true == isAreaEraserdown)
                             {
