@@ -225,7 +225,7 @@ namespace PenSoft
                         if (!((System.Windows.Media.Visual)this.drawingCanvas)
                             .TransformToAncestor(this)
                             .TransformBounds(LayoutInformation.GetLayoutSlot(this.drawingCanvas))
-                            .Contains(this.PointToScreen(e.GetPosition(drawingCanvas))))
+                            .Contains(e.GetPosition(this)))
                         {
                             if (IsBigPad2PenOn && !(App.Current as App).isDigitizerMode)
                             {
