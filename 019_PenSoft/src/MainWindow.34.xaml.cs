@@ -105,7 +105,10 @@ namespace PenSoft
                 return selectedRegion;
             }
             //3.7.0.9 Save の最中はCanvasを見えなくする
-            previousColor = op.da.Color;
+            if (op.da.Color != Colors.Transparent)
+            {
+                previousColor = op.da.Color;
+            }
             // The output layer turns transparent on every event. Only an up that produces a
             // non-empty region restores previousColor. A down or move, or an up with an empty
             // region, leaves it transparent.
