@@ -486,12 +486,13 @@ namespace PenSoft
                     // rounding gaps.
                     if (!Globals.IsDoubleValuesSame(workingArea.Location.X, initialWorkingArea.Location.X) || !Globals.IsDoubleValuesSame(workingArea.Location.Y, initialWorkingArea.Location.Y) || !Globals.IsDoubleValuesSame(workingArea.Width, initialWorkingArea.Width) || !Globals.IsDoubleValuesSame(workingArea.Height, initialWorkingArea.Height))
                     {
+                        bool wasEdited = noteController.IsEdited();
                         objectCanvas.SetPageSize(new Point(), workingArea.Size);
                         // The new area is stored so the same change is not applied twice.
                         initialWorkingArea = workingArea;
-                        // Resizing the page marks the note as edited. That mark is cleared because
-                        // a resize alone is not a user edit.
-                        if(noteController.IsEdited())
+                        // Resizing the page marks the note as edited. That mark is cleared when the
+                        // note had no edits before, because a resize alone is not a user edit.
+                        if(!wasEdited && noteController.IsEdited())
                         {
                             noteController.ClearEditedStatus();
                         }
