@@ -689,12 +689,13 @@ namespace PenSoft
                         if (settings != null)
                         {
                             // When Pen1 is not among the dynamic settings, the first Pen2 or Pen3
-                            // entry is used instead; if neither is present, index is -1 and the
-                            // list lookup throws.
+                            // entry is used instead; if neither is present, index is -1 and Pen1
+                            // is kept.
                             if (!(settings.dynamicSettingsList.Contains(Squaremenu.SubSquareMenu.Pen1)))
                             {
                                 index = settings.dynamicSettingsList.FindIndex(p => p == Squaremenu.SubSquareMenu.Pen2 || p == Squaremenu.SubSquareMenu.Pen3);
-                                penSubmenuControl = this.CreateSubmenuControl(squaremenucontrol.Value, settings.dynamicSettingsList[index]) as PenSubmenuControl;
+                                if (index >= 0)
+                                    penSubmenuControl = this.CreateSubmenuControl(squaremenucontrol.Value, settings.dynamicSettingsList[index]) as PenSubmenuControl;
                             }
                         }
                         squaremenucontrol.Value.squaremenuProperties.PenAttributes.PenColor = penSubmenuControl.CurrentPenAttributes.PenColor;
