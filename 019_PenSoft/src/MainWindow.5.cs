@@ -114,7 +114,10 @@ namespace PenSoft
                                 Globals.ShowPensoftMessage(string.Format(PenSoft.Properties.Resources.ImportMaximum, Constants.MaxNumberOfSheets.ToString()), MessageBoxButton.OK, MessageBoxImage.Hand, ((App)Application.Current).ActiveWindow);
                                 // This removes every file in the folder that holds the current
                                 // picture, not just the files still waiting in imageFiles.
-                                Globals.DeleteAllFiles(Path.GetDirectoryName(file));
+                                if (!isFormCommandLine)
+                                {
+                                    Globals.DeleteAllFiles(Path.GetDirectoryName(file));
+                                }
                                 break;
                             }
                             bool isNewPageAdded = false;
