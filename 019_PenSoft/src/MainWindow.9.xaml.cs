@@ -583,7 +583,7 @@ namespace PenSoft
                     }
                     else
                     {
-                        ClassicSubMenuLocation.X = PSClassicMenuControl.ClassicmenurootGrid.ActualWidth + classicMenuLocation.X * FactoringPoint.X + 20;
+                        ClassicSubMenuLocation.X = PSClassicMenuControl.ClassicmenurootGrid.ActualWidth * FactoringPoint.X + classicMenuLocation.X + 20;
                     }
                 }
                 // In the vertical layout, Y comes from the event position, not from the thumb.
