@@ -191,8 +191,8 @@ namespace PenSoft
 
         internal void DisablePreviousButton()
         {
-            // A null page list leaves every Previous button in its current state. An empty list is
-            // not checked, so indexing the first element throws there.
+            // A null page list leaves every Previous button in its current state. An empty list
+            // disables every Previous button.
             var tokoSortedPages = noteController.GetSortedPages(SortTypes.Ascending);
             foreach (var view in TokorotenMultipageController.tokorotenViews.Values)
             {
@@ -201,7 +201,7 @@ namespace PenSoft
                 {
                     // The button is disabled on the first page by page ID, or when the window has
                     // no current page.
-                    if (tokoSortedPages[0] == view.currentPageId || view.currentPageId == null)
+                    if (tokoSortedPages.Count == 0 || tokoSortedPages[0] == view.currentPageId || view.currentPageId == null)
                     {
                         tokoPrevButton.IsEnabled = false;
                         tokoPrevButton.Opacity = 0.5;
