@@ -405,7 +405,7 @@ namespace PenSoft
             // A null or empty path changes nothing.
             if (!String.IsNullOrEmpty(imagePath))
             {
-                String targetPath = null;
+                String targetPath = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
                 if (!File.Exists(DEFAULT_BACKGROUND_FILENAME))
                 {
                     targetPath = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
@@ -507,7 +507,7 @@ namespace PenSoft
                     mainWindow.ActivateWindow();
                     // Stops at the image object limit and shows a message. In that case the source
                     // file is not deleted.
-                    if (!(drawingCanvas.CanCreateImageObject(1)))
+                    if (!(mainWindow.drawingCanvas.CanCreateImageObject(1)))
                     {
                         Globals.ShowPensoftMessage(PenSoft.Properties.Resources.MaxImageLimitReached, MessageBoxButton.OK, MessageBoxImage.Asterisk, ((App)Application.Current).ActiveWindow, -1);
                         return;
@@ -517,7 +517,7 @@ namespace PenSoft
                     Rect imageArea = new Rect(this.insertImglocX, this.insertImglocY, bitmap.PixelWidth * bitmapSizeScale, bitmap.PixelHeight * bitmapSizeScale);
                     Rect scaleArea = new Rect(0, 0, bitmap.PixelWidth * m_scale, bitmap.PixelHeight * m_scale);
                     ImageInfoData imageInfoData = new ImageInfoData(imageArea, bitmapSizeScale, bitmapSizeScale, scaleArea);
-                    drawingCanvas.CreateImageObject(imageInfoData, bitmap, true, true);
+                    mainWindow.drawingCanvas.CreateImageObject(imageInfoData, bitmap, true, true);
 
                     // Hit-tests the centre of the new image and selects the last object hit, taken
                     // to be the object just created.
