@@ -2733,16 +2733,21 @@ namespace PenSoft
             }
         } 
         /// <summary>
-        /// The canvas is reset to the page's stored transform, and the whole accumulated shift is
-        /// applied in one step. Manipulation is briefly disabled because RescaleCanvasVisaully only
-        /// acts while it is enabled.
+        /// At the default scale the canvas is reset to the page's stored transform, and the whole
+        /// accumulated shift is applied in one step. Manipulation is briefly disabled while the page
+        /// transform is reset and reloaded. A zoomed page keeps its stored zoom; the pan sets its
+        /// transform afterwards.
         /// </summary>
         private void DragSheet(Point shift)
         {
             if (!pageSwitched_InPanOperation)
             {
                 this.IsManipulationEnabled = false;
-                RescaleCanvasVisaully();
+                if (Globals.IsDoubleValuesSame(GetCurrentScaleFactorX(), parentMainWindow.defaultScaleFactor))
+                {
+                    ResetCurrentPageTransformation();
+                    ReloadCurrentPageData();
+                }
                 this.IsManipulationEnabled = true;
                 Matrix matrix = matrixTransform.Matrix;
                 //Moving the sheet with tracking calculations 
