@@ -594,6 +594,7 @@ namespace PenSoft
             if (this.prevTouchId == 0)
             {
                 prevTouchId = e.StylusDevice.Id;
+                currentTouchId = e.StylusDevice.Id;
             }
             else
             {
@@ -610,6 +611,7 @@ namespace PenSoft
             if (this.prevTouchId == 0)
             {
                 prevTouchId = e.TouchDevice.Id;
+                currentTouchId = e.TouchDevice.Id;
             }
             else
             {
@@ -723,11 +725,15 @@ namespace PenSoft
         private void NoteThumbnailList_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             this.isNoteThumbnailDown = false;
+            this.prevTouchId = 0;
+            this.currentTouchId = 0;
         }
 
         private void NoteThumbnailList_StylusButtonUp(object sender, StylusButtonEventArgs e)
         {
             this.isNoteThumbnailDown = false;
+            this.prevTouchId = 0;
+            this.currentTouchId = 0;
         }
 
         private void NoteThumbnailList_TouchMove(object sender, TouchEventArgs e)
@@ -2303,15 +2309,22 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// Renumbers pages 1..n in list order. Separator Tags are not updated here.
+        /// Renumbers pages 1..n in list order. Each separator Tag takes its page's number.
         /// </summary>
         internal void UpdatePageNumbers(bool isMultiPageDelete = false)
         {
             int index = 0;
-            foreach (ThumbnailData data in this.ThumbnailListData.OfType<ThumbnailData>())
+            foreach (BasenoteData item in this.ThumbnailListData)
             {
-                index++;
-                data.PageNumber = index.ToString();
+                if (item is ThumbnailData)
+                {
+                    index++;
+                    ((ThumbnailData)item).PageNumber = index.ToString();
+                }
+                else if (item is SheetSeperatorButtonData)
+                {
+                    ((SheetSeperatorButtonData)item).Tag = index.ToString();
+                }
             }
 
             if (isMultiPageDelete == false)
