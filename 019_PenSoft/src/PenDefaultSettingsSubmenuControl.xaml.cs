@@ -28,7 +28,7 @@ namespace PenSoft
         private PenSettings mSettingPen2 = new PenSettings();
         private PenSettings mSettingPen3 = new PenSettings();
 
-        public PenDefaultSettingsSubmenuControl(PenIndexList Penselected)
+        public PenDefaultSettingsSubmenuControl(PenIndexList Penselected) : this()
         {
             PenIndex = Penselected;
         }
