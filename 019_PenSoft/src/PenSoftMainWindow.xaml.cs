@@ -98,6 +98,7 @@ namespace PenSoft
                         // The handler waits for the save dialog to go from visible to hidden and
                         // then raises the dialog's own Cancel click. It unsubscribes itself first
                         // so that the click can't re-enter this lambda.
+                        SaveExitControl.IsVisibleChanged -= SaveExitVisibilityEvent;
                         SaveExitVisibilityEvent = ((object sender1, System.Windows.DependencyPropertyChangedEventArgs eventArgs) =>
                         {
                             if (((bool)eventArgs.OldValue) && !(bool)eventArgs.NewValue)
