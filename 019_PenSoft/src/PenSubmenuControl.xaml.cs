@@ -304,8 +304,11 @@ namespace PenSoft
                 }
                 else
                 {
-                    this.CustomColorButton.ColorValue = externalPenProperties.PenColor;
-                    ColorView.SelectedItem = this.CustomColorButton;
+                    if (!Globals.IsCUD())
+                    {
+                        this.CustomColorButton.ColorValue = externalPenProperties.PenColor;
+                        ColorView.SelectedItem = this.CustomColorButton;
+                    }
                     ThicknessView.SelectedItem = null;
                     CustomThicknessButtonBorder.Style = this.Resources["CustomSelRectBorderStyle"] as Style;
 
@@ -1121,6 +1124,7 @@ namespace PenSoft
 
             propEventArgs.PenAttributes.PenType = CurrentPenAttributes.PenType;
             propEventArgs.PenAttributes.PenColor = Color.FromArgb(transparent, CurrentPenAttributes.PenColor.R, CurrentPenAttributes.PenColor.G, CurrentPenAttributes.PenColor.B);
+            CurrentPenAttributes.IsPenTranslucent = this.propEventArgs.PenAttributes.IsPenTranslucent;
             propEventArgs.PenAttributes.PenThickness = CurrentPenAttributes.PenThickness;
 
             OnPenPropertyAttributeChanged(this, propEventArgs);
