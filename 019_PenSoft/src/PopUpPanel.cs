@@ -126,9 +126,9 @@ namespace PenSoft
 
         private void parentWindow_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            // Closes only when the press lands on the panel itself and no child is hit at that
-            // point, so presses on the popup content keep it open.
-            if (e.OriginalSource == this && this.InputHitTest(e.GetPosition(this)) == null)
+            // Closes when no part of the popup is hit at the press point, so presses on the
+            // popup content keep it open.
+            if (this.InputHitTest(e.GetPosition(this)) == null)
                 IsOpen = false;
         }
 
