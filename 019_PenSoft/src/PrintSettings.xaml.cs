@@ -313,10 +313,13 @@ namespace PenSoft
             if (this.IsLoaded && listPrinters.Items.Count > 0)
             {
                 ps = ((App)Application.Current).printerList[listPrinters.SelectedItem.ToString()];
-                MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrinterName = listPrinters.SelectedItem.ToString();
-                // A zero pointer and size are passed when the printer changes, so driver settings
-                // stored for the old printer are not carried over to the new one.
-                MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.UpdatePublicDevmode(new IntPtr(0),0);
+                if (MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrinterName != listPrinters.SelectedItem.ToString())
+                {
+                    MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.PrinterName = listPrinters.SelectedItem.ToString();
+                    // A zero pointer and size are passed when the printer changes, so driver settings
+                    // stored for the old printer are not carried over to the new one.
+                    MainTab.currentSettings.PensoftAppSettings.PrintDataSettings.UpdatePublicDevmode(new IntPtr(0),0);
+                }
             }
         }
 
