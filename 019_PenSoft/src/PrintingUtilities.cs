@@ -66,7 +66,7 @@ namespace PenSoft
                      return;
             }
 
-            // The handle from OpenPrinter is not passed to a close call within this method.
+            // The handle from OpenPrinter is closed at the end of this method.
             if (!pInvoke.OpenPrinter(selectedPrinter, out h, IntPtr.Zero))
             {
                 return;
@@ -117,6 +117,7 @@ namespace PenSoft
                     }
                 }
             }
+            pInvoke.ClosePrinter(h);
         }
 
         /// <summary>
@@ -134,6 +135,7 @@ namespace PenSoft
                 {
                     Process proc = new Process();
                     proc.StartInfo = new ProcessStartInfo();
+                    proc.StartInfo.FileName = Path.Combine(Directory.GetCurrentDirectory(), "awake.exe");
                     proc.StartInfo.Arguments = "\"" + selectedPrinter + "\"";
                     proc.Start();
                 }
