@@ -69,7 +69,8 @@ namespace PenSoft
                 // The CUD default has to be in place before ResetPropertiesBasedOnCUDSettings
                 // reads it.
                 currentSettings.PensoftAppSettings.CUD = App.DefaultSettings.PensoftAppSettings.CUD;
-                window.ResetPropertiesBasedOnCUDSettings(currentSettings);
+                if (window != null)
+                    window.ResetPropertiesBasedOnCUDSettings(currentSettings);
 
                 // The file sort order is copied from the defaults explicitly rather than taken
                 // from the new settings object.
