@@ -118,6 +118,15 @@ namespace PenSoft
                     prgbarControl.Value = currentValue;
                 }), status, value);
             }
+            else
+            {
+                if (indeterminateTimer != null)
+                {
+                    indeterminateTimer.Enabled = false;
+                }
+                lblStatus.Content = status;
+                prgbarControl.Value = value;
+            }
         }
         #endregion
 
@@ -149,6 +158,20 @@ namespace PenSoft
                     indeterminateTimer.Enabled = true;
                     indeterminateTimer.Start();
                 }), message);
+            }
+            else
+            {
+                lblStatus.Content = message;
+
+                prgbarControl.Minimum = 0;
+                prgbarControl.Maximum = 100;
+
+                prgbarControl.Value = 0;
+
+                indeterminateTimer = new Timer(150);
+                indeterminateTimer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
+                indeterminateTimer.Enabled = true;
+                indeterminateTimer.Start();
             }
         }
         #endregion
@@ -201,6 +224,14 @@ namespace PenSoft
                                       }
                                    )
                                  );
+            }
+            else
+            {
+                if (indeterminateTimer != null)
+                {
+                    indeterminateTimer.Enabled = false;
+                }
+                Close();
             }
         }
         #endregion
