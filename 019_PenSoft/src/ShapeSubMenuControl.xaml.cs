@@ -303,9 +303,9 @@ namespace PenSoft
 
         private void UnRegisterForClick()
         {
-            // The handlers are only removed while a parent exists, so a menu already detached from
-            // its parent keeps any handlers it attached to the root grid.
-            if (this.Parent != null)
+            // The handlers are removed while a parent exists or while they are still attached to
+            // the root grid.
+            if (this.Parent != null || registeredEventHandlers)
             {
                 if(mainWnd != null)
                 {
@@ -779,10 +779,9 @@ namespace PenSoft
         }
         private void PublishClosingEvent()
         {
-            if (this.OnColorChanged != null)
+            if (this.OnColorChanged != null && StickyNoteColorView.SelectedItem != null)
             {
-                // Assumes an item is selected; with no selection the cast target is null and this
-                // throws.
+                // Raised only when an item is selected.
                 this.OnColorChanged(Id, ((StickyNoteColorMenuItem)StickyNoteColorView.SelectedItem).StickyNoteColorType, true);
             }
         }
