@@ -32,7 +32,7 @@ namespace PenSoft
                 FitDisplay();
                 MainWindow.isWindowStateChanged = false;
                 parentMainWindow.isNewPageAdded = false;
-                parentMainWindow.fileName = string.Empty;
+                parentMainWindow.fileName = null;
                 MainWindow.fileOpenedinTokoroten = string.Empty;
             }
             else if (currentPageInfo.IsEmpty && "OneHPDisplay" == App.DefaultSettings.PensoftAppSettings.SheetExpansionPercentage)
