@@ -374,6 +374,7 @@ namespace PenSoft
                     if (App.DefaultSettings.PensoftAppSettings.getMenuStyle(true) == MenuStyle.ClassicMenu)
                     {
                         mainwindow.PSClassicMenuControl.ShowClassicMenu(true);
+                        mainwindow.PSNoteManager.ShowNoteManager();
                     }
                 }
                 e.Handled = true;
