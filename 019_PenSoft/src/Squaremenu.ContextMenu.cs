@@ -86,7 +86,7 @@ namespace PenSoft
             // own value and is not raised to opaque.
             if (ev.ShapeTranslucent && ev.SelectedBorderLineColor != Colors.Transparent)
                 menu.contextMenulineData.LineColor.A = Globals.GetAlphaValue();
-            else
+            else if (ev.SelectedBorderLineColor != Colors.Transparent)
                 menu.contextMenulineData.LineColor.A = 255;
 
             if (this.drawingCanvas.selectedObjectList.Count() != 0)
