@@ -176,11 +176,12 @@ namespace PenSoft.StickyNotes
             if (panel == null)
                 return;
 
-            // Max throws if the note is the only child, since the sequence is then empty.
+            // If the note is the only child, the sequence is empty and 0 is used as the maximum.
             var maxZIndex = panel.Children
                 .OfType<UIElement>()
                 .Where(x => x != stickyNoteView)
                 .Select(x => Panel.GetZIndex(x))
+                .DefaultIfEmpty()
                 .Max();
             ((StickyNoteViewModel)stickyNoteView.DataContext).StickyNotePage.StickyNotePageDataInfo.ZIndex = maxZIndex + 1;
             Panel.SetZIndex(stickyNoteView, maxZIndex + 1);
