@@ -521,11 +521,10 @@ namespace PenSoft.StickyNotes.StickyNoteViewComponent
         {
             if (isSizing)
             {
-                // A move without a stylus device ends sizing but leaves the handlers attached
-                // until the next up event.
+                // A move without a stylus device ends sizing and unhooks the handlers.
                 if (e.StylusDevice == null)
                 {
-                    isSizing = false;
+                    StickynoteResizeComplete(sender);
                     return;
                 }
 
@@ -544,11 +543,11 @@ namespace PenSoft.StickyNotes.StickyNoteViewComponent
 
             if (isSizing)
             {
-                // Releasing the button outside an up event ends sizing without unhooking the
+                // Releasing the button outside an up event ends sizing and unhooks the
                 // handlers.
                 if (e.LeftButton != MouseButtonState.Pressed)
                 {
-                    isSizing = false;
+                    StickynoteResizeComplete(sender);
                     return;
                 }
                 MainWindow stickyNoteWin = StickyNoteView.GetParentWindow(stickyNote) as MainWindow;
