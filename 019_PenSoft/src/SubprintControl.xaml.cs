@@ -45,11 +45,12 @@ namespace PenSoft
         }
         /// <summary>
         /// Raises the copy count by one. A count below 1 is reset to 1 instead of being
-        /// incremented. Convert.ToInt32 throws on text that is not a whole number.
+        /// incremented. Text that is not a whole number is also reset to 1.
         /// </summary>
         private void AddMouseUp(object sender, MouseButtonEventArgs e)
         {
-            int val = Convert.ToInt32(txtNo.Text.ToString());
+            int val;
+            int.TryParse(txtNo.Text.ToString(), out val);
             if(val >= 1)
             {
                 val += 1;
@@ -67,7 +68,8 @@ namespace PenSoft
         /// </summary>
         private void SubtractMouseUp(object sender, MouseButtonEventArgs e)
         {
-            int val = Convert.ToInt32(txtNo.Text.ToString());
+            int val;
+            int.TryParse(txtNo.Text.ToString(), out val);
             if (val > 1)
             {
                 val -= 1;
