@@ -28,17 +28,17 @@ namespace PenSoft
                 // more, falls back to a single primary width.
                 if (allScreens.Count == 2)
                 {
-                    // The scaling factor is applied twice on width: once in wideBoardSize and
-                    // again here, so at 1.25 a 1920 wide primary gives 1920*1.25*2*1.25 = 6000.
-                    return new System.Windows.Size(wideBoardSize.Width * 2 * scalingFactor.X, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
+                    // The scaling factor is applied once on width, in wideBoardSize, so at 0.8
+                    // (125% scaling) a 1920 wide primary gives 1920*0.8*2 = 3072.
+                    return new System.Windows.Size(wideBoardSize.Width * 2, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
                 }
                 else if (allScreens.Count == 3)
                 {
-                    return new System.Windows.Size(wideBoardSize.Width * 3 * scalingFactor.X, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
+                    return new System.Windows.Size(wideBoardSize.Width * 3, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
                 }
                 else
                 {
-                    return new System.Windows.Size(wideBoardSize.Width * scalingFactor.X, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
+                    return new System.Windows.Size(wideBoardSize.Width, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
                 }
             }
             return new System.Windows.Size();
