@@ -195,7 +195,7 @@ namespace PenSoft
 						this.Actual_Flush_Function(storedEvents);
 					}
 					//実行中終了状態
-					if (this.isTerminated)
+					if (this.isTerminated && flushTaskBlocks.Count == 0)
 						break;
 				}
 			}
