@@ -345,7 +345,7 @@ namespace PenSoft
                 {
                     this.Children.Remove(squareMenu.squareMenuControl.LassoSelectionLine);
                 }
-                squareMenu.RectSelect = null;
+                squareMenu.squareMenuControl.LassoSelectionLine = null;
             }
             else
             {
