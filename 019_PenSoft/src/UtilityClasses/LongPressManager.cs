@@ -64,7 +64,7 @@ namespace PenSoft.UtilityClasses
 
             Point dpi = Globals.GetCurrentScalingFactor();
             // The menu's right edge is placed at the press point, converted to unscaled units.
-            double LongPressX = longpressPoint.X / dpi.X - (targetUIElement as FrameworkElement).ActualWidth;
+            double LongPressX = longpressPoint.X / dpi.X - (double)Application.Current.Dispatcher.Invoke(new Func<double>(() => (targetUIElement as FrameworkElement).ActualWidth));
             double LongPressY = longpressPoint.Y / dpi.Y;
 
             // die System.Windows.Application wird aufgebaut wegen dispatcher
