@@ -92,11 +92,16 @@ namespace PenSoft
             PSClassicMenuControl.onClassicmenuSelectedEventHandler += PSClassicMenuControl_onClassicmenuSelectedEventHandler;
             PSClassicMenuControl.OnClassicMenuOrientationChange += PSClassicMenuControl_OnClassicMenuOrientationChange;
             CompositionTarget.Rendering += CompositionTarget_Rendering;
+            this.Closed += (s, e) => CompositionTarget.Rendering -= CompositionTarget_Rendering;
             InitializeNoteManager(isTransparent, fileName, fileType, openType, inputnoteController);
 
             // When opening failed, InitializeNoteManager has already closed this window and may
             // have opened a blank board, so the rest of the setup must not run on it.
-            if (AbruptlyClosed) return;
+            if (AbruptlyClosed)
+            {
+                CompositionTarget.Rendering -= CompositionTarget_Rendering;
+                return;
+            }
 
             if (isTransparent)
             {
@@ -1234,10 +1239,8 @@ namespace PenSoft
             double LongPressX = App.DefaultSettings.PensoftAppSettings.classicMenuFloatingPosition.X;
             LongPressX = LongPressX + (PSClassicMenuControl.ClassicmenurootGrid.ActualWidth / 2);
             // Unlike GetClassicMenuXAxisCenterPosition, there is no clamp to the window width
-            // here, and the scaled centre is written back into the stored floating position.
+            // here; the stored floating position keeps its left edge.
             LongPressX *= ScalingFactorForDPI.X;
-            App.DefaultSettings.PensoftAppSettings.classicMenuFloatingPosition =
-                new Point(LongPressX, App.DefaultSettings.PensoftAppSettings.classicMenuFloatingPosition.Y);
 
             this.SetNoteManager(LongPressX);
         }
