@@ -13,6 +13,7 @@ namespace msclr.interop
             if (_ip != IntPtr.Zero)
             {
                 Marshal.FreeBSTR( _ip );
+                _ip = IntPtr.Zero;
             }
         }
 
