@@ -204,12 +204,12 @@ namespace JaltaVia
         {
             if (sslPolicyErrors.Equals(SslPolicyErrors.None))
             {
-                // SSL connection is always OK (WARNING: it is not suitable for production code.)
+                // SSL connection has no policy errors and is OK.
                 return true;
             }
             else
             {
-                return true;
+                return false;
             }
         }
 
@@ -356,6 +356,7 @@ namespace JaltaVia
                                 }
                                 if (filename == null)
                                     throw new MfpIfException(FaultCode.InvalidData, false, "No filename");
+                                filename = Path.GetFileName(filename);
                                 //  ファイル名から拡張子を求める
                                 FileInfo fileInfo = new FileInfo(filename);
                                 string extention = fileInfo.Extension;
@@ -419,10 +420,12 @@ namespace JaltaVia
                                 {
                                     file.Close();
                                 }
+                                res.Close();
                             }
                         }
                         else
                         {
+                            res.Close();
                             throw new MfpIfException(FaultCode.NetworkError, true, "No data received");
                         }
 
@@ -529,7 +532,7 @@ namespace JaltaVia
                                 }
                                 try
                                 {
-                                    req.GetResponse();
+                                    req.GetResponse().Close();
                                 }
                                 catch (WebException wx)
                                 {

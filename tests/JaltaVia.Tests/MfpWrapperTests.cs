@@ -53,6 +53,17 @@ namespace JaltaVia.Tests
         }
 
         [Fact]
+        public void ImportData_ThreeTimesInARow_AllComplete()
+        {
+            MfpIfWrapperImpl mfp = Mfpif(_device.Address);
+            string path = mfp.ExportData(new DeviceCloningData(new List<mfpif.CategoryItem> { mfpif.CategoryItem.all }), "");
+
+            var imports = System.Threading.Tasks.Task.Run(() => mfp.ImportData(path, "") && mfp.ImportData(path, "") && mfp.ImportData(path, ""));
+
+            Assert.True(imports.Wait(TimeSpan.FromSeconds(30)) && imports.Result);
+        }
+
+        [Fact]
         public void ImportData_TheDeviceRefusesTheFile_FaultsWithInvalidData()
         {
             Directory.CreateDirectory(_work);
