@@ -20,7 +20,7 @@ namespace GallaVan.DaldaDor.GoogleStorage
     public class GoogleDriveAccess
     {
         private const string FolderMimeType = "application/vnd.google-apps.folder";
-        private const string ListFields = "files(id,name,createdTime,modifiedTime,folderColorRgb,mimeType,webViewLink)";
+        private const string ListFields = "nextPageToken,files(id,name,createdTime,modifiedTime,folderColorRgb,mimeType,webViewLink)";
         private static readonly string[] Scopes = { DriveService.Scope.Drive };
 
         private DriveService service;
@@ -125,7 +125,14 @@ namespace GallaVan.DaldaDor.GoogleStorage
             request.Q = string.Format("'{0}' in parents and trashed = false", folderId);
             request.Fields = ListFields;
             request.PageSize = 1000;
-            return request.Execute().Files;
+            var files = new System.Collections.Generic.List<DriveFile>();
+            do
+            {
+                var page = request.Execute();
+                files.AddRange(page.Files);
+                request.PageToken = page.NextPageToken;
+            } while (!string.IsNullOrEmpty(request.PageToken));
+            return files;
         }
 
         /// <summary>
