@@ -291,8 +291,9 @@ namespace GallaVan.DaldaDor
         private void Grid_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             // WindowStyle is None, so this title grid is the only drag handle. Handled stops the
-            // press from reaching the outer grid.
-            this.DragMove();
+            // press from reaching the outer grid. DragMove throws unless the left button is down.
+            if (e.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
+                this.DragMove();
             e.Handled = true;
         }
         #endregion
