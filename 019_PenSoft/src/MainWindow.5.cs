@@ -525,7 +525,7 @@ namespace PenSoft
             else if (null != PSClassicMenuControl && 0 < PSClassicMenuControl.ClassicMenuItemsList.Count)
             {
                 // Classic menus are searched only when they have items.
-                selection = PSClassicMenuControl.ClassicMenuItemsList.Where(p => p.ClassicSubmenuCtrl is SelectionSubmenuControl).FirstOrDefault().ClassicSubmenuCtrl;
+                selection = PSClassicMenuControl.ClassicMenuItemsList.Where(p => p.ClassicSubmenuCtrl is SelectionSubmenuControl).FirstOrDefault()?.ClassicSubmenuCtrl;
             }
             return selection;
         }
