@@ -752,8 +752,6 @@ namespace PenSoft
 								return;
                             }
 
-							HandleLassoSelect(EventType.MouseUp, pointerPosition, squareMenu, e.Source);
-
 							if(!HandleLassoSelect(EventType.MouseUp, pointerPosition, squareMenu, e.Source))
                             {
 								if (IsPointSelectDistance(mouseDownPosition, pointerPosition))
