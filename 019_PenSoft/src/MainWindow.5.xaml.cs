@@ -527,8 +527,12 @@ namespace PenSoft
                                     Constants.MaxNumberOfSheets.ToString()), MessageBoxButton.OK,
                                     MessageBoxImage.Hand, ((App)App.Current).ActiveWindow);
                                 // Stopping at the sheet limit also deletes every file in the
-                                // image's folder, so the remaining queued imports are dropped.
-                                Globals.DeleteAllFiles(Path.GetDirectoryName(image));
+                                // image's folder, so the remaining queued imports are dropped;
+                                // command-line imports are never deleted.
+                                if (!isFormCommandLine)
+                                {
+                                    Globals.DeleteAllFiles(Path.GetDirectoryName(image));
+                                }
                                 break;
                             }
                             bool isLastPage = false;
