@@ -24,9 +24,9 @@ namespace PenSoft
                 if (menuStyle == MenuStyle.SquareMenu && mainWindow.updatedDynamicSettings.Count > 0)
                 {
                     // When Pen1 is configured, the passed control is kept and assigned to the Pen1
-                    // button. Otherwise a new control is built for the entry at index, so index
-                    // must be within updatedDynamicSettings.
-                    if (!mainWindow.updatedDynamicSettings.Contains(Squaremenu.SubSquareMenu.Pen1))
+                    // button. Otherwise a new control is built for the entry at index; with no Pen2
+                    // or Pen3 either, index is -1 and the passed control is kept.
+                    if (!mainWindow.updatedDynamicSettings.Contains(Squaremenu.SubSquareMenu.Pen1) && index >= 0)
                     {
                         penSubmenuControl = CreateSubmenuControl(mainWindow.localSquareMenu, mainWindow.updatedDynamicSettings[index]) as PenSubmenuControl;                                                                                         
                         mainWindow.UpdateSquareMenuButtonAssignmentList(mainWindow.localSquareMenu, penSubmenuControl, mainWindow.updatedDynamicSettings[index]);
