@@ -672,9 +672,9 @@ namespace PenSoft
         {
             if (!string.IsNullOrEmpty(imagePath))
             {
-                string destFileName = null;
-                // The target path is set only when no file with the default name exists in the
-                // current directory. Otherwise destFileName stays null when used below.
+                string destFileName = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
+                // The target is the app data folder whether or not a file with the default name
+                // exists in the current directory.
                 if (!File.Exists(DEFAULT_BACKGROUND_FILENAME))
                     destFileName = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
 
