@@ -185,7 +185,7 @@ namespace ZalriRa
 
             try
             {
-                string backgroundDefaultFileName = null;
+                string backgroundDefaultFileName = Path.Combine(GetPensoftDataFolder(), DEFAULT_BACKGROUND_FILENAME);
 
                 // DefaultBackgroundImage.pngがなかったら
                 if (!File.Exists(DEFAULT_BACKGROUND_FILENAME))
@@ -196,9 +196,7 @@ namespace ZalriRa
 
                 if (File.Exists(filePath))
                 {
-                    // Overwrites any existing file. The destination stays null when
-                    // DefaultBackgroundImage.png exists in the current directory, so Copy then
-                    // throws and the catch hides it.
+                    // Overwrites any existing file.
                     File.Copy(filePath, backgroundDefaultFileName, true);
                 }
             }
