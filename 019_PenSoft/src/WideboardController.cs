@@ -107,8 +107,7 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// Same sizing as TokorotenUtilityClass.GetWideBoardWorkingArea except that other display
-        /// counts return the scaled primary size with no second scaling.
+        /// Same sizing as TokorotenUtilityClass.GetWideBoardWorkingArea.
         /// </summary>
         public override System.Windows.Size GetTokorotenWorkingArea()
         {
@@ -122,11 +121,11 @@ namespace PenSoft
                 var wideBoardSize = new System.Windows.Size(width, height);
                 if (lstAllScreen.Count == 2)
                 {
-                    return new System.Windows.Size(wideBoardSize.Width * 2 * scalingFactor.X, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
+                    return new System.Windows.Size(wideBoardSize.Width * 2, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
                 }
                 else if (lstAllScreen.Count == 3)
                 {
-                    return new System.Windows.Size(wideBoardSize.Width * 3 * scalingFactor.X, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
+                    return new System.Windows.Size(wideBoardSize.Width * 3, Screen.PrimaryScreen.Bounds.Height * scalingFactor.Y);
                 }
                 else
                 {
