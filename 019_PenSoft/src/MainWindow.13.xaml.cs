@@ -638,10 +638,10 @@ namespace PenSoft
         {
             string scrcaptoolpath = string.Empty;
             generatedCapture = true;
-            scrcaptoolpath = Directory.GetCurrentDirectory();
+            scrcaptoolpath = AppDomain.CurrentDomain.BaseDirectory;
             string capLoc = string.Empty;
-            // The install folder from the registry is used first. When it is empty, the process's
-            // current directory is used instead.
+            // The install folder from the registry is used first. When it is empty, the
+            // application directory is used instead.
             capLoc = Globals.GetHKLMRegistryValue(@"Software\SHARP\CaptureTool", "InstallFolder");
             if (string.IsNullOrEmpty(capLoc))
             {
