@@ -127,15 +127,15 @@ namespace PenSoft
         internal static void AwakeSharpMFP(string selectedPrinter)
         {
             // The helper runs only for a printer flagged by GetPrinterDetails, which must run
-            // first, and only when awake.exe is in the current working directory. The printer name
+            // first, and only when awake.exe is in the application directory. The printer name
             // is quoted so that names with spaces arrive as one argument.
-            if (IsSharpPrinter && File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "awake.exe")))
+            if (IsSharpPrinter && File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "awake.exe")))
             {
                 try
                 {
                     Process proc = new Process();
                     proc.StartInfo = new ProcessStartInfo();
-                    proc.StartInfo.FileName = Path.Combine(Directory.GetCurrentDirectory(), "awake.exe");
+                    proc.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "awake.exe");
                     proc.StartInfo.Arguments = "\"" + selectedPrinter + "\"";
                     proc.Start();
                 }
