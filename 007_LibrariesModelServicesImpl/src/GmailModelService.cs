@@ -287,7 +287,7 @@ namespace Libraries.ModelServices.Impl
                             var cultureString = LicenseRTFCultureString;
                             // For Japanese, family name comes before given name, and the phonetic
                             // reading is stored as the last name.
-                            if (cultureString == "ja-JP")
+                            if (string.Equals(cultureString, "ja-JP", StringComparison.OrdinalIgnoreCase))
                             {
                                 if (item.Names != null && item.Names[0] != null)
                                 {
