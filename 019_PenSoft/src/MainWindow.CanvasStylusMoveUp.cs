@@ -242,7 +242,6 @@ namespace PenSoft
                 {
                     if (drawingCanvas.IsDigitizerPen == false)
                     {
-                        //For PS-821
                         SetDigitizerModeForTouchSelection(id, squareMenu);
                         SetCursorByMode(squareMenu, null);
                     }
@@ -502,11 +501,9 @@ namespace PenSoft
         /// <param name="e"></param>
         private void drawingCanvas_PreviewStylusUp_1(object sender, StylusEventArgs e)
         {
-            //PS-1086
             if (e.StylusDevice == null || multitouchCanvas.IsOriginallyTouchDevice(e.StylusDevice.Id))
                 return;
 
-            //PS-852,PS-1476
             if ((multitouchCanvas.MultiTouchModeEnabled) && (multitouchCanvas.GetTouchDeviceIds() < 1))
             {
                 // Multi-touch mode is shut down when the last touch lifts. Without this the next
@@ -530,7 +527,7 @@ namespace PenSoft
             {
                 // Clearing the flag here lets the next stroke on large pad 2 zoom the menu out
                 // again.
-                ActivePenBModeSquareMenuZoomOutFlag = false;                            //PS-744
+                ActivePenBModeSquareMenuZoomOutFlag = false;
 
                 inputdynamicRenderer.outrendererDictforUI.TryGetValue(e.StylusDevice.Id, out outputControl);
                 squareMenu = RetrieveSquareMenu(e.StylusDevice.Id, Position, SquareMenu.DeviceType.Stylus, EventType.None, null, null);
@@ -641,7 +638,7 @@ namespace PenSoft
                                 zoomWnd.Owner = this;
                                 if (zoomWnd.Validate())
                                 {
-                                    zoomWnd.ShowDialog();                                                       //PS-620
+                                    zoomWnd.ShowDialog();
                                 }
                             }
                         }
@@ -697,7 +694,7 @@ namespace PenSoft
                         UICanvas.RemoveSelectionRectangle(null);
                         if (true == isAreaEraserdown)
                         {
-                            isAreaEraserdown = false;                                                              //PS-585: AreaEraser Issue 5
+                            isAreaEraserdown = false;
                             return;
                         }
                         if (IsPointSelectDistance(stylusDownPosition, Position))
@@ -726,7 +723,7 @@ namespace PenSoft
                         {
                             if (true == isAreaEraserdown)
                             {
-                                isAreaEraserdown = false;                                                              //PS-585: AreaEraser Issue 5
+                                isAreaEraserdown = false;
                                 return;
                             }
                             if (IsPointSelectDistance(stylusDownPosition, Position))
@@ -764,7 +761,7 @@ namespace PenSoft
                     {
                         multitouchCanvas.HandlePanning(EventType.StylusUp, e.StylusDevice.GetPosition(SubGrid), e.StylusDevice.Id);
                     }
-                    // PS-899 - Update dashboard pan position and frame
+                    // Update dashboard pan position and frame
                     UpdateClassicmenuPanFrame();
                     break;
                 case SquareMenu.SquareMenuMode.TextMode:
@@ -800,7 +797,7 @@ namespace PenSoft
             SetBackToPenModeOnceInvertedButtonIsReleased(squareMenu, outputControl);
             ShowNavigationControl();
 
-            isClassicmenustylusDown = false;//PS-332
+            isClassicmenustylusDown = false;
             // Storing (-1, -1) marks "no long-press start yet" for the next stroke's move handler.
             squareMenuControlEvent.LongPressPreviousPoint = new Point(-1, -1);
             // After a finger selection in digitizer mode, a non-pen contact that is not in a
@@ -836,7 +833,6 @@ namespace PenSoft
         /// <summary>
         /// To remove selected strokes after drawing.
         /// Arg: squaremenu variable to check for the given mode
-        /// For PS-585
         /// </summary>
         private void RemoveSelectionStrokes(Squaremenu squareMenu)
         {

@@ -249,7 +249,7 @@ namespace PenSoft
                 SetAllSquaremenuMode(PSClassicMenuControl.currentSelected.classicmenuMode, squareMenu.squaremenuProperties, false);
                 SetCursor(classicmenueventargs.SelectedSubmenuControl.SubmenuCursor, null);
 
-                //Issue#428 to maintain thumb key pressed state properly
+                // To maintain thumb key pressed state properly
                 if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.CaptureMode ||
                     classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.SystemTools ||
                     classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.TrashBox ||
@@ -269,7 +269,7 @@ namespace PenSoft
                     }
                 }
 
-                //Issue#428 to maintain thumb key pressed state properly
+                // To maintain thumb key pressed state properly
                 if (classicmenueventargs.SelectedSubmenuControl.SubmenuSquareMenuMode == SquareMenuMode.White_ColorPopup)
                 {
                     SetAllSquaremenuMode(PSClassicMenuControl.secondPreviousSelected.classicmenuMode, squareMenu.squaremenuProperties, false);

@@ -137,7 +137,7 @@ namespace PenSoft
                                 ((App)Application.Current).transparentBoardList[0].Close();
                             }
                         }
-                        catch(Exception) // PS-20422
+                        catch(Exception)
                         {
                             // No handling for exception
                         }
