@@ -219,18 +219,18 @@ namespace PenSoft
                 case "RotateInputdegrees":
 
                     contextMenuEventArgs.SelectedContextMenuItem = ContextMenuMode.RotateInsertDegrees;
-                    string str1 = "";
+                    string degreesText = "";
                     // Spaces are removed before the check, so "1 80" reads as 180.
-                    str1 = InputDegreesTextBox.Text.ToString().Trim().Replace(" ", "");
-                    isNumber = IsTextNumeric(str1);
+                    degreesText = InputDegreesTextBox.Text.ToString().Trim().Replace(" ", "");
+                    isNumber = IsTextNumeric(degreesText);
                     // The pattern also matches an empty string, so the length test is what rejects
                     // an empty box; a sign or decimal point fails the pattern, resets the box to
                     // "0" and publishes nothing.
-                    if (isNumber && str1.Length > 0)
+                    if (isNumber && degreesText.Length > 0)
                     {
                         // The text holds only digits here, so the current culture cannot change
                         // the parse.
-                        rotateDegreesText = Convert.ToDouble(str1);
+                        rotateDegreesText = Convert.ToDouble(degreesText);
                     }
                     else
                     {

@@ -752,9 +752,9 @@ namespace PenSoft
                 // 1000x600 limit and a 2000x900 image give min(0.5, 0.667) = 0.5.
                 if ((bmp.PixelWidth > maxsize.Width || bmp.PixelHeight > maxsize.Height) | isImageWithNoMargin)
                 {
-                    double num = maxsize.Width / (double)bmp.PixelWidth;
-                    double num2 = maxsize.Height / (double)bmp.PixelHeight;
-                    min = Math.Min(num, num2);
+                    double widthScale = maxsize.Width / bmp.PixelWidth;
+                    double heightScale = maxsize.Height / bmp.PixelHeight;
+                    min = Math.Min(widthScale, heightScale);
                 }
             }
 
