@@ -195,17 +195,18 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace {
 		public Workspace Workspace { get { return this is Workspace ? (Workspace)this : Parent == null ? null : Parent is Workspace ? (Workspace)Parent : Parent.Workspace; } }
 		public Sheet Sheet { get { return this is Sheet ? (Sheet)this : Parent == null ? null : Parent is Sheet ? (Sheet)Parent : Parent.Sheet; } }
 		/// <summary>
-		/// Expects six hex digits as RGB pairs or "NONE". For example, "FF8000" parses as 255, 128,
-		/// 0. With alpha set, the alpha byte is 128 instead of 255.
+		/// Expects six hex digits as B, G, R pairs, the order DrawElement.GetColorString writes, or
+		/// "NONE". For example, "FF8000" gives R 0, G 128, B 255. With alpha set, the alpha byte is
+		/// 128 instead of 255.
 		/// </summary>
 		protected Color? ParseColor(string color, bool alpha = false) {
 			Color? result = null;
 			if (string.IsNullOrEmpty(color) == false && color.Length == 6) {
 				byte a = (byte)(alpha ? 128 : 255);
-				byte r = byte.Parse(color.Substring(0, 2), NumberStyles.HexNumber);
+				byte b = byte.Parse(color.Substring(0, 2), NumberStyles.HexNumber);
 				byte g = byte.Parse(color.Substring(2, 2), NumberStyles.HexNumber);
-				byte b = byte.Parse(color.Substring(4, 2), NumberStyles.HexNumber);
-				result = Color.FromArgb(a, b, g, r);
+				byte r = byte.Parse(color.Substring(4, 2), NumberStyles.HexNumber);
+				result = Color.FromArgb(a, r, g, b);
 			} else if (color.Equals("NONE", StringComparison.CurrentCultureIgnoreCase) == true)
 				result = null;
 			else

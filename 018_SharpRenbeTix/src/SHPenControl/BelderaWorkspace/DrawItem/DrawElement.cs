@@ -46,10 +46,10 @@ namespace Sharp.RenbeTix.SHPenControl.BelderaWorkspace.DrawItem
             if (color.Length != 6)
                 throw new SHPenException(SHPenException.Errors.Xml);
             byte a = (byte)(alpha ? 128 : 255);
-            byte r = byte.Parse(color.Substring(0, 2), NumberStyles.HexNumber);
+            byte b = byte.Parse(color.Substring(0, 2), NumberStyles.HexNumber);
             byte g = byte.Parse(color.Substring(2, 2), NumberStyles.HexNumber);
-            byte b = byte.Parse(color.Substring(4, 2), NumberStyles.HexNumber);
-            return Color.FromArgb(a, b, g, r);
+            byte r = byte.Parse(color.Substring(4, 2), NumberStyles.HexNumber);
+            return Color.FromArgb(a, r, g, b);
         }
 
         /// <summary>読み込む要素に親とイベントを渡し、reader の位置の要素を読む（各 Create の共通部分）。</summary>
