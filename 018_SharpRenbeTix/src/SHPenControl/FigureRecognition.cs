@@ -84,8 +84,8 @@ namespace Sharp.RenbeTix.SHPenControl
         /// <returns></returns>
         public static StrokeData ConvertPointArrayToStroke(Point[] pointArray)
         {
-            // The result always holds exactly one stroke; an empty array gives a stroke with no
-            // points.
+            // The result always holds exactly one stroke; an empty array makes the Stroke
+            // constructor throw, which keeps FigureControl from storing an empty figure.
             StrokeData retStroke = new StrokeData();
             StylusPointCollection workPoints = new StylusPointCollection();
 
