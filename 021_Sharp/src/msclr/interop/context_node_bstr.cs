@@ -18,11 +18,11 @@ namespace msclr.interop
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // Both paths free the BSTR, because it is unmanaged memory that no finalizer of
             // another object will release.
-            if (A_0)
+            if (disposing)
             {
                 FreeBstr();
             }

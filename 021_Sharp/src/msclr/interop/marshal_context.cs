@@ -42,11 +42,11 @@ namespace msclr.interop
             }
         }
 
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // When called from a finalizer (false), nothing is released, because the listed
             // managed objects may already be finalized.
-            if (A_0)
+            if (disposing)
             {
                 DisposeCleanUpList();
             }

@@ -645,7 +645,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 }
                 // Folder errors return the log error code if logging fails, otherwise 20. Moves
                 // already done are not undone.
-                return 20;
+                return SoftDSS_E_FOLDER;
             }
 
             int sourcePage;
@@ -686,7 +686,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         return errBak;
                     }
-                    return 20;
+                    return SoftDSS_E_FOLDER;
                 }
             }
 
@@ -710,7 +710,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     return errBak;
                 }
-                return 20;
+                return SoftDSS_E_FOLDER;
             }
 
             resFunc = 0;
@@ -919,7 +919,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         return errBak;
                     }
-                    return 20;
+                    return SoftDSS_E_FOLDER;
                 }
 
                 for (int page = sourcePageNum - 1; page >= destinationPageNum; page -= 1)
@@ -944,7 +944,7 @@ namespace Sharp.JALMETRA.SoftDSS
                         {
                             return errBak;
                         }
-                        return 20;
+                        return SoftDSS_E_FOLDER;
                     }
                 }
             }
@@ -986,7 +986,7 @@ namespace Sharp.JALMETRA.SoftDSS
                         {
                             return errBak;
                         }
-                        return 20;
+                        return SoftDSS_E_FOLDER;
                     }
                 }
 
@@ -1012,7 +1012,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     return errBak;
                 }
-                return 20;
+                return SoftDSS_E_FOLDER;
             }
 
             return resFunc;
@@ -1215,7 +1215,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     }
                     else
                     {
-                        return 20;
+                        return SoftDSS_E_FOLDER;
                     }
             }
             // Presence is checked again after Delete returns; a folder still there counts as a
@@ -1226,7 +1226,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 int errBak = m_workerlogFile.OutputLog(sErrMsg);
                 if (errBak == 0)
                 {
-                    return 20;
+                    return SoftDSS_E_FOLDER;
                 }
                 else {
                     return errBak;
@@ -1252,7 +1252,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 int errBak = m_workerlogFile.OutputLog(sErrMsg);
                 if (errBak == 0)
                 {
-                    return 20;
+                    return SoftDSS_E_FOLDER;
                 }
                 else
                 {
@@ -1305,7 +1305,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         return errBak;
                     }
-                    return 20;
+                    return SoftDSS_E_FOLDER;
                 }
             }
 
@@ -1353,7 +1353,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     return errBak;
                 }
-                return 20;
+                return SoftDSS_E_FOLDER;
             }
 
 

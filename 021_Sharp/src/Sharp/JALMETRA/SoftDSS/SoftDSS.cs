@@ -62,7 +62,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     throw new SoftDSSException("log output is Error.", num);
                 }
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
             set 
             {
@@ -79,7 +79,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     throw new SoftDSSException("log output is Error..", num);
                 }
-                throw new SoftDSSException("Given parameter is not valid.", 2); 
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS); 
             }
         }
 
@@ -98,7 +98,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                      throw new SoftDSSException("log output is Error..", num);	
                 }
-                throw new SoftDSSException("Given parameter is not valid.", 2); 
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS); 
             }
         }
 
@@ -145,7 +145,7 @@ namespace Sharp.JALMETRA.SoftDSS
                         throw new SoftDSSException("log output is Error..", num);
                     }
 
-                    throw new SoftDSSException("Given parameter is not valid.", 2);
+                    throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
                 }
 
                 m_AppNumber = value;
@@ -202,7 +202,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     throw new SoftDSSException("log output is Error..", num);
                 }
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
         }
 
@@ -221,7 +221,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                      throw new SoftDSSException("log output is Error..", num);	
                 }
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
             set 
             {
@@ -238,7 +238,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     throw new SoftDSSException("log output is Error..", num);
                 }
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
         }
 
@@ -266,7 +266,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                      throw new SoftDSSException("log output is Error..", num);	
                 }
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
             get 
             {
@@ -299,7 +299,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     throw new SoftDSSException("log output is Error..", num);
                 }
 
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
             get 
             {
@@ -387,7 +387,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     throw new SoftDSSException("log output is Error..", num);
                 }
 
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
         }
 
@@ -441,7 +441,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     throw new SoftDSSException("log output is Error..", num);
                 }
 
-                throw new SoftDSSException("Given parameter is not valid.", 2);              
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);              
             }
         }
 
@@ -478,7 +478,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     throw new SoftDSSException("log output is Error..", num);
                 }
 
-                throw new SoftDSSException("Given parameter is not valid.", 2);
+                throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
             }
         }
 
@@ -556,7 +556,7 @@ namespace Sharp.JALMETRA.SoftDSS
             {
                 // Code 5 is logged as a temp folder error. The job is cancelled while the lock is
                 // still held, and 5 is returned unless logging fails.
-                if (result == 5)
+                if (result == SoftDSS_E_TEMPFOLDER)
                 {
                     Cancel(jobHandler);
 
@@ -610,7 +610,7 @@ namespace Sharp.JALMETRA.SoftDSS
                         result = num;
                     }
                 }
-                else if (result == 5)
+                else if (result == SoftDSS_E_TEMPFOLDER)
                 {
                     Cancel(sourceJobHandler);
 
@@ -625,7 +625,7 @@ namespace Sharp.JALMETRA.SoftDSS
             {
                 // The source is checked first. Each early return here leaves the lock itself,
                 // because it skips the shared Leave call at the end.
-                if ((result = checkAvailableJobId(sourceJobHandler)) == 5)
+                if ((result = checkAvailableJobId(sourceJobHandler)) == SoftDSS_E_TEMPFOLDER)
                 {
                     Cancel(sourceJobHandler);
 
@@ -668,7 +668,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     }
                     else
                     {
-                        result = 15;
+                        result = SoftDSS_E_ADD;
 
                         dt = "!!!!!error!!!!!\r\nreturn Move : SoftDSS_E_ADD\r\n\toutpuFile(jpg) is invalid.";
 
@@ -678,7 +678,7 @@ namespace Sharp.JALMETRA.SoftDSS
                         }
                     }
                 }
-                else if (result == 5)
+                else if (result == SoftDSS_E_TEMPFOLDER)
                 {
                     Cancel(destinationJobHandler);
 
@@ -735,7 +735,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     }
                     else
                     {
-                        result = 15;
+                        result = SoftDSS_E_ADD;
 
                         dt = "!!!!!error!!!!!\r\nreturn Copy : SoftDSS_E_ADD\r\n\toutpuFile(jpg) is invalid.";
 
@@ -747,7 +747,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 }
                 else
                 {
-                    if (result == 5)
+                    if (result == SoftDSS_E_TEMPFOLDER)
                     {
                         Cancel(sourceJobHandler);
 
@@ -763,7 +763,7 @@ namespace Sharp.JALMETRA.SoftDSS
             {
                 // As in MovePage, the source is checked first, and each early return releases the
                 // id lock itself.
-                if ((result = checkAvailableJobId(sourceJobHandler)) == 5)
+                if ((result = checkAvailableJobId(sourceJobHandler)) == SoftDSS_E_TEMPFOLDER)
                 {
                     Cancel(sourceJobHandler);
 
@@ -804,7 +804,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     }
                     else
                     {
-                        result = 15;
+                        result = SoftDSS_E_ADD;
 
                         dt = "!!!!!error!!!!!\r\nreturn Copy : SoftDSS_E_ADD\r\n\toutpuFile(jpg) is invalid.";
 
@@ -814,7 +814,7 @@ namespace Sharp.JALMETRA.SoftDSS
                         }
                     }
                 }
-                else if (result == 5)
+                else if (result == SoftDSS_E_TEMPFOLDER)
                 {
                     Cancel(destinationJobHandler);
 
@@ -843,7 +843,7 @@ namespace Sharp.JALMETRA.SoftDSS
             int num;
             int result;
             Rotation rotation;
-            Int16 num2;
+            Int16 skewAngle;
 
             String dt = String.Format("call Rotate \r\n\t{0}\r\n\t{1}\r\n", targetPageNum, RotateAngle);
 
@@ -864,27 +864,27 @@ namespace Sharp.JALMETRA.SoftDSS
             {
                 // The angle is split into whole quarter turns of 9000 units and a remainder. For
                 // example, 13000 gives 1 quarter turn and a remainder of 4000.
-                int num3 = RotateAngle / 9000;
+                int wholeQuarters = RotateAngle / 9000;
 
-                int num4 = num3;
+                int quarterTurns = wholeQuarters;
 
-                num2 = (Int16)(RotateAngle - num3 * 9000);
+                skewAngle = (Int16)(RotateAngle - wholeQuarters * 9000);
 
                 // A remainder over half a quarter turn rounds up to the next quarter, and the
                 // remainder becomes negative. For example, 31600 gives 3 quarters and 4600, which
                 // becomes 4 quarters and -4400.
-                if (num2 > 4500)
+                if (skewAngle > 4500)
                 {
-                    num2 -= 9000;
-                    num4++;
+                    skewAngle -= 9000;
+                    quarterTurns++;
                 }
 
                 // Four quarter turns wrap back to upright, so 31600 ends as Rotation_Up with a
                 // skew of -4400. Because of the range check above, the quarter count here is
                 // always 0 to 3.
-                num4 = (num4 != 4) ? num4 : 0;
+                quarterTurns = (quarterTurns != 4) ? quarterTurns : 0;
 
-                switch (num4)
+                switch (quarterTurns)
                 {
                 case 0:
                     rotation = Rotation.Rotation_Up;
@@ -908,12 +908,12 @@ namespace Sharp.JALMETRA.SoftDSS
                         Module1.LeaveCriticalSection(m_pcsIdRequest);
                     }
 
-                    return (num == 0) ? 2 : num;
+                    return (num == 0) ? SoftDSS_E_INVALID_PARAMS : num;
                 }
 
                 // The quarter rotation and the leftover skew are logged before the job id is
                 // checked. A log failure here returns at once, so the engine is not called.
-                dt = String.Format("Setting RotateAngle \r\n\t{0}\r\n\t{1}\r\n", rotation, ((int)num2));
+                dt = String.Format("Setting RotateAngle \r\n\t{0}\r\n\t{1}\r\n", rotation, ((int)skewAngle));
 
                 if ((num = m_coreDLL.Log.OutputLog(dt)) != 0)
                 {
@@ -929,14 +929,14 @@ namespace Sharp.JALMETRA.SoftDSS
                 {
                     // The engine receives the coarse quarter-turn rotation and the signed fine
                     // skew separately, with the skew within -4500 to 4500.
-                    result = m_coreDLL.jobPageRotate(jobHandler, targetPageNum, rotation, num2);
+                    result = m_coreDLL.jobPageRotate(jobHandler, targetPageNum, rotation, skewAngle);
 
                     if ((num = m_coreDLL.Log.OutputLog("return Rotate : JobID[ " + jobHandler.ToString() + "]")) != 0)
                     {
                         result = num;
                     }
                 }
-                else if (result == 5)
+                else if (result == SoftDSS_E_TEMPFOLDER)
                 {
                     Cancel(jobHandler);
 
@@ -964,7 +964,7 @@ namespace Sharp.JALMETRA.SoftDSS
                 Module1.LeaveCriticalSection(m_pcsIdRequest);
             }
 
-            return (num == 0) ? 2 : num;
+            return (num == 0) ? SoftDSS_E_INVALID_PARAMS : num;
         }
 
         public virtual byte ucModeMkThumbnailImage
@@ -984,7 +984,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         throw new SoftDSSException("log output is Error..", num);
                     }
-                    throw new SoftDSSException("Given parameter is not valid.", 2);
+                    throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
                 }
 
                 m_coreDLL.ucModeMkThumbnailImage = value;
@@ -1007,7 +1007,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         throw new SoftDSSException("log output is Error..", num);
                     }
-                    throw new SoftDSSException("Given parameter is not valid.", 2);
+                    throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
                 }
 
                 m_coreDLL.usThumbnailImageResolutionX = value;
@@ -1030,7 +1030,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         throw new SoftDSSException("log output is Error..", num);
                     }
-                    throw new SoftDSSException("Given parameter is not valid.", 2);
+                    throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
                 }
 
                 m_coreDLL.usThumbnailImageResolutionY = value;
@@ -1054,7 +1054,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         throw new SoftDSSException("log output is Error..", num);
                     }
-                    throw new SoftDSSException("Given parameter is not valid.", 2);
+                    throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
                 }
 
                 m_coreDLL.usThumbnailImageMaxWidth = value;
@@ -1078,7 +1078,7 @@ namespace Sharp.JALMETRA.SoftDSS
                     {
                         throw new SoftDSSException("log output is Error..", num);
                     }
-                    throw new SoftDSSException("Given parameter is not valid.", 2);
+                    throw new SoftDSSException("Given parameter is not valid.", SoftDSS_E_INVALID_PARAMS);
                 }
 
                 m_coreDLL.usThumbnailImageMaxHeight = value;
@@ -1162,7 +1162,7 @@ namespace Sharp.JALMETRA.SoftDSS
         {
             int i;
             String language = m_coreDLL.SupportedLanguage();
-            String[] str;
+            String[] languageLines;
 
             if (language.Length > 0)
             {
@@ -1170,11 +1170,11 @@ namespace Sharp.JALMETRA.SoftDSS
                                 
                 // Lines are split on CRLF, CR or LF so that any line-ending style gives the same
                 // entries. Empty lines are dropped.
-                if ((str = language.Split(new String[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries)) != null)
+                if ((languageLines = language.Split(new String[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries)) != null)
                 {
-                    for (i = 0; i < (int)str.Length; i++)
+                    for (i = 0; i < languageLines.Length; i++)
                     {
-                        m_SupportedLanguages.Add(str[i]);
+                        m_SupportedLanguages.Add(languageLines[i]);
                     }
                 }               
             }
@@ -1186,44 +1186,44 @@ namespace Sharp.JALMETRA.SoftDSS
         /// </summary>
         private void makeVersionInfo()
         {
-            String[] str;
-            String[] str1;
-            String[] str2;
-            String str4;
-            String[] str5;
-            String str7;
-            String str8;
-            String str9;
+            String[] inHandlerFields;
+            String[] mainFields;
+            String[] outGenFields;
+            String separator;
+            String[] wrapperFields;
+            String mainVersion;
+            String inHandlerVersion;
+            String outGenVersion;
 
             FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
-            str7 = m_coreDLL.MainVersion();
-            str8 = m_coreDLL.InHandlerVersion();
-            str9 = m_coreDLL.OutGenVersion();
+            mainVersion = m_coreDLL.MainVersion();
+            inHandlerVersion = m_coreDLL.InHandlerVersion();
+            outGenVersion = m_coreDLL.OutGenVersion();
 
-            str4 = "\n";
+            separator = "\n";
 
-            m_Version = "SoftDSS Wrapper ver.  " + versionInfo.FileVersion + str4 + str7 + str4 + str8 + str4 + str9;
+            m_Version = "SoftDSS Wrapper ver.  " + versionInfo.FileVersion + separator + mainVersion + separator + inHandlerVersion + separator + outGenVersion;
 
             m_fWrapperVersionCheck = false;
 
-            str1 = str7.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
+            mainFields = mainVersion.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            str = str8.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
+            inHandlerFields = inHandlerVersion.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            str2 = str9.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
+            outGenFields = outGenVersion.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
 
             // The second and third dot- or comma-separated fields must match across all three
             // engine versions. Each string needs at least three fields, or the indexing throws.
-            if ((String.Compare(str1[1].Trim(), str[1].Trim()) == 0) && (String.Compare(str[1].Trim(), str2[1].Trim()) == 0) && (String.Compare(str1[2].Trim(), str[2].Trim()) == 0)
-                && (String.Compare(str[2].Trim(), str2[2].Trim()) == 0))
+            if ((String.Compare(mainFields[1].Trim(), inHandlerFields[1].Trim()) == 0) && (String.Compare(inHandlerFields[1].Trim(), outGenFields[1].Trim()) == 0) && (String.Compare(mainFields[2].Trim(), inHandlerFields[2].Trim()) == 0)
+                && (String.Compare(inHandlerFields[2].Trim(), outGenFields[2].Trim()) == 0))
             {
-                str5 = versionInfo.FileVersion.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
+                wrapperFields = versionInfo.FileVersion.Split(new String[] { ".", "," }, StringSplitOptions.RemoveEmptyEntries);
 
                 // The wrapper's first two file version fields must equal the engine's second and
                 // third fields. For example, wrapper 1.45.x.x matches a main version of the form
                 // n.1.45.
-                if ((String.Compare(str5[0].Trim(), str1[1].Trim()) == 0) && (String.Compare(str5[1].Trim(), str1[2].Trim()) == 0))
+                if ((String.Compare(wrapperFields[0].Trim(), mainFields[1].Trim()) == 0) && (String.Compare(wrapperFields[1].Trim(), mainFields[2].Trim()) == 0))
                 {
                     m_fWrapperVersionCheck = true;
                 }
@@ -1297,7 +1297,7 @@ namespace Sharp.JALMETRA.SoftDSS
             result = false;
             if (list.Length > 0)
             {
-                for (i = 0; i < (int)list.Length; i++)
+                for (i = 0; i < list.Length; i++)
                 {
                     String cur = list[i];
                     // ToLower uses the current culture, so under some cultures an extension may
