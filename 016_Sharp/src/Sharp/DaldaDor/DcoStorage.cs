@@ -66,7 +66,7 @@ namespace Sharp.DaldaDor
         private OnDcoLoginUIDisplay onDcoLoginUIDisplay;
         private OnDcoResponce onDcoLoginResponce;
 
-        //#9299 retry count is changed from 2 to 3 times
+        // retry count is changed from 2 to 3 times
         private static int RETRY_MAX = 3;
 
         private bool disposed = false;
@@ -243,11 +243,11 @@ namespace Sharp.DaldaDor
                             DcoAccess.Folder currentFolder = folderInfoList[0];
                             //カレントフォルダの親パスを取得
                             string abstractPath = folderPath;
-                            abstractPath = Utility.TrimEndFilePath(abstractPath);//-------------------------------------#49345
-                            string parentDirectoryPath = GetDirectoryName(abstractPath);//-------------------------------#49345
+                            abstractPath = Utility.TrimEndFilePath(abstractPath);
+                            string parentDirectoryPath = GetDirectoryName(abstractPath);
                             // ファイルの属性情報を作成する
                             var attribute = MakeDcoAttribute(currentFolder.registDateTime, currentFolder.updateDateTime,
-                                                             currentFolder.readOnly, GetExtention(currentFolder.name));//-----#66005
+                                                             currentFolder.readOnly, GetExtention(currentFolder.name));
                             // カレントフォルダ情報
                             returnOnlineFolderInfo = new OnlineFolderInfoEx(currentFolder.name, folderPath, !currentFolder.readOnly,
                                                                                 folderPath, folderPath, parentDirectoryPath, string.Empty, attribute);
@@ -263,12 +263,12 @@ namespace Sharp.DaldaDor
                                     {
                                         currentFolder = folderInfoList[i];
 
-                                        //#9299 サムネイルの更新時間をキャッシュキーに使用するように変更
+                                        // サムネイルの更新時間をキャッシュキーに使用するように変更
                                         var thumnail = GetThumbnail(folderPath, currentFolder.name, currentFolder.updateDateTime.ToString("yyyyMMddhhmmssfff"),
                                                                     currentFolder.isFolder);
                                         // ファイルの属性情報を作成する
                                         var fileattribute = MakeDcoAttribute(currentFolder.registDateTime, currentFolder.updateDateTime,
-                                                                             currentFolder.readOnly, GetExtention(currentFolder.name));//-----#66005
+                                                                             currentFolder.readOnly, GetExtention(currentFolder.name));
                                         if (currentFolder.isFolder)
                                         {
                                             // フォルダ情報
@@ -450,7 +450,7 @@ namespace Sharp.DaldaDor
             if (result == 0)
             {
                 string abstractPath = onlineFolderPath;
-                ResCode res = access.Upload(abstractPath, uploadLocalFilePath, onlineFileName, "True");//------------------#49345
+                ResCode res = access.Upload(abstractPath, uploadLocalFilePath, onlineFileName, "True");
                 return res;
             }
             return result;

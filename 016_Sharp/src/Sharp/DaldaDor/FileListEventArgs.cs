@@ -52,8 +52,7 @@ namespace Sharp.DaldaDor {
 
 		private bool isCheckStatus(Status target) {
 			// Flags combine. Status value 3 makes both IsFirstItem and IsFinished true.
-			bool item = (this.status & target) == target;
-			return item;
+			return (this.status & target) == target;
 		}
 
 		[Conditional("DEBUG")]
