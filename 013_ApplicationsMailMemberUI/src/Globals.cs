@@ -21,14 +21,14 @@ namespace Applications.MailMemberUI
         }
 
         /// <summary>
-        /// FullHD width
+        /// 4K width
         /// </summary>
-        private const int FULL_HD_WIDTH = 3840;
+        private const int WIDTH_4K = 3840;
 
         /// <summary>
-        /// FullHD height
+        /// 4K height
         /// </summary>
-        private const int FULL_HD_HEIGHT = 2160;
+        private const int HEIGHT_4K = 2160;
 
         /// <summary>
         /// 2K WIDTH
@@ -52,7 +52,7 @@ namespace Applications.MailMemberUI
                 // becomes 1920.
                 if (System.Windows.Forms.Screen.AllScreens[0].Bounds.Height > 1620)
                 {
-                    return (int)(3840 * GetCurrentScalingFactorForDPI().X);
+                    return (int)(WIDTH_4K * GetCurrentScalingFactorForDPI().X);
                 }
                 else
                 {
@@ -72,7 +72,7 @@ namespace Applications.MailMemberUI
                 // height always come from the same board size.
                 if (System.Windows.Forms.Screen.AllScreens[0].Bounds.Height > 1620)
                 {
-                    return (int)(2160 * GetCurrentScalingFactorForDPI().X);
+                    return (int)(HEIGHT_4K * GetCurrentScalingFactorForDPI().X);
                 }
                 else
                 {
@@ -158,8 +158,7 @@ namespace Applications.MailMemberUI
             var Width = SystemParameters.PrimaryScreenWidth;
             // Get Primary Screen Height
             var Height = SystemParameters.PrimaryScreenHeight;
-            Size size = new Size(Width, Height);
-            return size;
+            return new Size(Width, Height);
         }
 
         /// <summary>
@@ -176,8 +175,8 @@ namespace Applications.MailMemberUI
             // factor gives physical pixels, for example 1920 / 0.5 = 3840.
             double actualPrimaryScreenHeight = (GetPrimaryScreenResolution().Height / factor.Y);
             // The second test accepts a portrait screen, where width and height are swapped.
-            if ((FULL_HD_WIDTH <= actualPrimaryScreenWidth && FULL_HD_HEIGHT <= actualPrimaryScreenHeight) ||
-                (FULL_HD_HEIGHT <= actualPrimaryScreenWidth && FULL_HD_WIDTH <= actualPrimaryScreenHeight))
+            if ((WIDTH_4K <= actualPrimaryScreenWidth && HEIGHT_4K <= actualPrimaryScreenHeight) ||
+                (HEIGHT_4K <= actualPrimaryScreenWidth && WIDTH_4K <= actualPrimaryScreenHeight))
             {
                 return true;
             }

@@ -325,8 +325,8 @@ namespace TeldeNor
 
             //絶対倍率を相対値に戻した上、
             //プライマリ画面の中心を含むスクリーンを求める
-            var x = ((double)System.Windows.SystemParameters.PrimaryScreenWidth /2);
-            var y = ((double)System.Windows.SystemParameters.PrimaryScreenHeight /2);
+            var x = (System.Windows.SystemParameters.PrimaryScreenWidth /2);
+            var y = (System.Windows.SystemParameters.PrimaryScreenHeight /2);
             // The primary centre is converted to device pixels: a 1536-wide primary at 120 DPI has
             // ratio 0.8, so x = 768 / 0.8 = 960.
             x = x / ratio_x;

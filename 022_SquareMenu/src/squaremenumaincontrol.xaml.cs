@@ -825,7 +825,7 @@ namespace SquareMenu
             // high at scaling 1.5 gives (1080 + 10) / 1.5 = 726.67, rounded to 727.
             int intY = Convert.ToInt32((((UIElement)win.Content).RenderSize.Height + 10) / Globals.GetCurrentScalingFactor().X);
             int intX = Convert.ToInt32(((UIElement)win.Content).RenderSize.Width / Globals.GetCurrentScalingFactor().Y);
-            bool flag = false;
+            bool needsCorrection = false;
             Storyboard stBoundAnim = new Storyboard();
             EventHandler animCompleted = null;
 
@@ -841,7 +841,7 @@ namespace SquareMenu
                     stBoundAnim.Completed -= animCompleted;
                     foreach (var animItem in stBoundAnim.Children.OfType<DoubleAnimation>())
                     {
-                        var toValue = (double)animItem.To.Value;
+                        var toValue = animItem.To.Value;
                         // DependencyProperty.ToString gives the property name, here Top or Left.
                         string propertyPath = Storyboard.GetTargetProperty(animItem).PathParameters[0].ToString().ToLower() + "";
                         switch (propertyPath)
@@ -893,7 +893,7 @@ namespace SquareMenu
                 Storyboard.SetTargetName(daBndAnimTop, chkElmnt.Name);
                 Storyboard.SetTargetProperty(daBndAnimTop, new PropertyPath(Canvas.TopProperty));
                 stBoundAnim.Children.Add(daBndAnimTop);
-                flag = true;
+                needsCorrection = true;
             }
             else if ((intY < Convert.ToInt32(Canvas.GetTop(chkElmnt) + chkElmnt.Height + 70)))
             {
@@ -911,7 +911,7 @@ namespace SquareMenu
                 Storyboard.SetTargetName(daBndAnimBottom, chkElmnt.Name);
                 Storyboard.SetTargetProperty(daBndAnimBottom, new PropertyPath(Canvas.TopProperty));
                 stBoundAnim.Children.Add(daBndAnimBottom);
-                flag = true;
+                needsCorrection = true;
             }
 
             if (0 > Convert.ToInt32(Canvas.GetLeft(chkElmnt)))
@@ -927,7 +927,7 @@ namespace SquareMenu
                 Storyboard.SetTargetName(daBndAnimLeft, chkElmnt.Name);
                 Storyboard.SetTargetProperty(daBndAnimLeft, new PropertyPath(Canvas.LeftProperty));
                 stBoundAnim.Children.Add(daBndAnimLeft);
-                flag = true;
+                needsCorrection = true;
             }
             else if ((intX < Convert.ToInt32(Canvas.GetLeft(chkElmnt) + chkElmnt.Width)))
             {
@@ -944,9 +944,9 @@ namespace SquareMenu
                 Storyboard.SetTargetName(daBndAnimRight, chkElmnt.Name);
                 Storyboard.SetTargetProperty(daBndAnimRight, new PropertyPath(Canvas.LeftProperty));
                 stBoundAnim.Children.Add(daBndAnimRight);
-                flag = true;
+                needsCorrection = true;
             }
-            if (flag)
+            if (needsCorrection)
             {
                 // Beginning with isControllable true is what lets Stop(this) in the Completed
                 // handler act on this storyboard.

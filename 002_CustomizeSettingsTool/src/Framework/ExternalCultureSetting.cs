@@ -34,7 +34,7 @@ namespace CustomizeSettingsTool.Framework
 
                     using (StreamReader streamInstance = new StreamReader(result))
                     {
-                        var str = CultureInfo.GetCultures(CultureTypes.SpecificCultures | CultureTypes.InstalledWin32Cultures);
+                        var cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures | CultureTypes.InstalledWin32Cultures);
 
                         // Every line naming a known specific or installed culture replaces the one
                         // before, so the last valid line is used.
@@ -42,7 +42,7 @@ namespace CustomizeSettingsTool.Framework
                         {
                             if (!string.IsNullOrEmpty(language.Trim()))
                             {
-                                var cult = str.FirstOrDefault(c => c.Name.Equals(language.Trim(), StringComparison.OrdinalIgnoreCase));
+                                var cult = cultures.FirstOrDefault(c => c.Name.Equals(language.Trim(), StringComparison.OrdinalIgnoreCase));
                                 if (cult != null)
                                 {
                                     appName = language.Trim();
