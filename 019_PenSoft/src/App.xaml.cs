@@ -358,7 +358,7 @@ namespace PenSoft
             if (DefaultSettings.PensoftAppSettings.SheetDragLimit != 0.5 && DefaultSettings.PensoftAppSettings.SheetDragLimit != 0.25)
             {
                 DefaultSettings.PensoftAppSettings.SheetDragLimit = 0.5;                
-            }//Task # 72776 - Default value fix
+            }
                 
             UsageLog.Initialize();
             TraceLog.Initialize();
@@ -775,15 +775,14 @@ namespace PenSoft
                     DefaultSettings.PensoftAppSettings.ActivePenMode = UseActivePen.UseTouchPen;
                 }
 
-                //Task #72990 - Starts - Active Pen should be off if there is no pen digitzer and big pads
+                // Active Pen should be off if there is no pen digitzer and big pads
                 if (DefaultSettings.PensoftAppSettings.ActivePenMode == UseActivePen.UseTouchPen 
                     && !IsBigPad1Connected && !IsBigPad2Connected && !IsPenDigitizerConnected )
                 {
                     DefaultSettings.PensoftAppSettings.ActivePenMode = UseActivePen.DonotUseActivePen;
                 }
-                //Task #72990 - Ends
 
-                //Task # 88635 - Auto Pen/Eraser mode will be false by default if there is no Area Eraser/Big Pads connected. 
+                // Auto Pen/Eraser mode will be false by default if there is no Area Eraser/Big Pads connected. 
                 if (!IsAreaEraserTouchPanelConnected && !IsBigPad1Connected && !IsBigPad2Connected)
                 {
                     DefaultSettings.PensoftAppSettings.AutoPenEraserMode = false;
@@ -810,7 +809,6 @@ namespace PenSoft
 
                 #region
                 /* 
-                * Task #66950 GCI Changes
                  * Updater for GCI path
                 */
                 if (Globals.UpdaterAvailableCheck())
@@ -840,7 +838,6 @@ namespace PenSoft
                 DualTouch = DefaultSettings.PensoftAppSettings.DualTouch;
 
                 #region
-                //Task # 83703
                 if (IsBigPad2PenOn == true && IsBigPad1PenOn == false)
                 {
                     OnlyOneSquareMenu = false;
@@ -905,20 +902,19 @@ namespace PenSoft
                         }
                         var firstpage = oldNote.GetDefaultPageData(item);
                         oldNote.CloseNote();
-                        //Task# 88827 Handling of Snipping Backup: while relaunching
+                        // Handling of Snipping Backup: while relaunching
                         if (firstpage?.Background.BackgroundType == BackgroundTypes.Transparent && Globals.IsMichigan2STB() == true)
                         {
                             SHPenController.GetInstance().DeleteNote(item);
                             BackUpNotes.Remove(item);
                         }
-                        //Task# 85502
                         if (nonemptypages.Count == 0)
                         {
                             SHPenController.GetInstance().DeleteNote(item);
                             BackUpNotes.Remove(item);
                         }
                     }
-                    //Task # 88635 if the backup sheet is snipping pad, dont restore the backup data if the CommandLineArguments.OverlayMode is On
+                    // If the backup sheet is snipping pad, dont restore the backup data if the CommandLineArguments.OverlayMode is On
                     if (Globals.IsMichigan2STB() && cmdHandler.IsOverlayMode == true)
                     {
                         isBackUpFile = false;
@@ -1262,7 +1258,6 @@ namespace PenSoft
             if (System.Windows.Forms.Screen.PrimaryScreen != null)
                 refRect = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;//for fullscreentest
 
-            // Task #91398
             Screen[] screens = Screen.AllScreens;
 
             // Get the discovered screen where most of window located 
@@ -1278,8 +1273,8 @@ namespace PenSoft
 
             foreach (Screen sc in screens)
             {
-                // Task #161221. Scaled
-                Rectangle rc = new Rectangle((int)(rect.X), (int)(rect.Y), (int)(rect.Width), (int)(rect.Height));
+                // Scaled
+                Rectangle rc = new Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
                 Rectangle screenArea = new Rectangle((int)(sc.Bounds.X / scalefactor.X), (int)(sc.Bounds.Y / scalefactor.Y),
                     (int)(sc.Bounds.Width / scalefactor.X), (int)(sc.Bounds.Height / scalefactor.Y));
                 rc.Intersect(screenArea);
@@ -1296,7 +1291,6 @@ namespace PenSoft
            
             #region
 
-            // Task #91398
             // If the discovered screen was found,
             // Use of its working size instead of the saved one
             // to display board in most of window area automaticaly while splash appearance

@@ -459,7 +459,7 @@ namespace PenSoft
                                         && pageIDsToDelete.Count > 0)
                                     {
                                         savePropArgs.CustomSaveExePath = Globals.GetHKLMRegistryValue(allFuncPropEvtArgs.CustomRegistryPath, "CommandLine");
-                                        //#3421: Check if application is transparent or not
+                                        // Check if application is transparent or not
                                         if (isTransparent)
                                         {
                                             // SaveFormat "0" keeps the native format. Any other
