@@ -92,8 +92,9 @@ namespace PenSoft
                 if (!IsCalledFromActivatedEvent)
                 {
                     // IsBackgroundCaptured is set before the capture happens, so once it is true
-                    // only Michigan2STB boards fall through the condition above, and other boards
-                    // capture only once.
+                    // only boards other than Michigan2STB fall through the condition above (each
+                    // activation, with the capture left to GetTopLevelWindow), and a Michigan2STB
+                    // board captures only once.
                     IsBackgroundCaptured = true;
                     IsCalledFromActivatedEvent = true;
                     DispatcherTimer timer = null;
