@@ -346,7 +346,7 @@ namespace PenSoft
             // The saved settings are loaded first, then the registry language overwrites the saved
             // one.
             DefaultSettings = Globals.DeSerializeSettings(DefaultSettings);
-            //task:165722, application wide culture store to local application settings 
+            // application wide culture store to local application settings 
             DefaultSettings.PensoftAppSettings.Language = CurrentCultureString;
             customSettingsData = CustomizeSettingsTool.ViewModelService.SettingsUtilities.DeSerializeSettings();
             if (DefaultSettings.PensoftAppSettings.SelectType == SelectMode.None)
@@ -818,7 +818,7 @@ namespace PenSoft
                 }
                 else
                 {
-                    //Task 69105 : Update directory configured but update exe is not present
+                    // Update directory configured but update exe is not present
                     DefaultSettings.PensoftAppSettings.CheckUpdater = DownloaderState.None;
                 }
             #endregion
@@ -1207,7 +1207,7 @@ namespace PenSoft
         /// <param name="isOverlayMode"></param>
         private void ShowMesasgeBoxAnchorWindow(bool isOverlayMode)
         {
-            //task:129577, set shutdownmode temporarily to not shutdown pensoft when Yes\No button clicked
+            // set shutdownmode temporarily to not shutdown pensoft when Yes\No button clicked
             App.Current.ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown;
             transperancyWin = new Window();
             transperancyWin.Title = "PensoftTransparencyWindow";

@@ -351,7 +351,7 @@ namespace PenSoft
                 }
                 else if (menu == SubSquareMenu.ExternalApplicationLaunch)
                 {
-                    if (((App)App.Current).externalApplicationList != null && ((App)App.Current).externalApplicationList.Count != 0)//ticket-10622
+                    if (((App)App.Current).externalApplicationList != null && ((App)App.Current).externalApplicationList.Count != 0)
                     {
                         SubmenuTypeList.Add(new SubmenuType() { ImageSource = totalControlList[menu].IconImage, SubsquaremenuType = menu, IsGrayoutDisp = menuBtnTumbnailVisibility });
                     }
@@ -411,7 +411,7 @@ namespace PenSoft
                     {
                             SubmenuType item = new SubmenuType() { ImageSource = this.totalControlList[menu].IconImage, SubsquaremenuType = menu };
 
-                            if (((App)App.Current).externalApplicationList != null && ((App)App.Current).externalApplicationList.Count != 0 && extAppLaunchitemIndex == 0)//ticket-10622
+                            if (((App)App.Current).externalApplicationList != null && ((App)App.Current).externalApplicationList.Count != 0 && extAppLaunchitemIndex == 0)
                             {
                                 this.SubmenuTypeList.Add(item);
                             }
@@ -1243,7 +1243,6 @@ namespace PenSoft
                     }
             }
 
-            // for bug 10295
             if (MainTab.currentSettings.PensoftAppSettings.DynamicClassicSettings.Button.Count == 0 && this.mMenuSettingsList.Count > 0)
             {
                 // This assigns the same list instance, so later edits to mMenuSettingsList also

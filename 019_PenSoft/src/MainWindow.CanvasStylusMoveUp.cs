@@ -142,7 +142,7 @@ namespace PenSoft
                 }
             }
 
-            //Added for IMAGE IN EDIT TEXTBOX Bug No: 28115
+            //Added for IMAGE IN EDIT TEXTBOX
             squareMenu.previousPosition = Position;
 
             // Everything below works on this control, and its Mode drives the switch further down.

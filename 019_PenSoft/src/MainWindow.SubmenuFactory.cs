@@ -328,7 +328,7 @@ namespace PenSoft
             return custom;
         }
 
-        //SHPen-1556 Thumbnail page issue - temporary fix to show the background image ,background brush is assigned to dummpypagecanvas
+        // Thumbnail page issue - temporary fix to show the background image ,background brush is assigned to dummpypagecanvas
         private void DummyPageCanvas_Loaded_1(object sender, RoutedEventArgs e)
         {
             try
@@ -423,7 +423,7 @@ namespace PenSoft
             }
             else
             {
-                //SHPen-2309 (Page No update when Next/Previous is there after a page add/delete operation)
+                // Page No update when Next/Previous is there after a page add/delete operation
                 sheetNavigationControl.LblPageIndex.Visibility = System.Windows.Visibility.Visible;
             }
 
@@ -436,7 +436,7 @@ namespace PenSoft
             }
             else if (!IsActive)
             {
-                //SHPen-2362 - Issue in inactive state page navigation control should not be visible when click and select the option Open MisaZo.
+                // Issue in inactive state page navigation control should not be visible when click and select the option Open MisaZo.
                 sheetNavigationControl.Visibility = System.Windows.Visibility.Hidden;
             }
         }
@@ -474,7 +474,7 @@ namespace PenSoft
                     dummyWindow.DummyPageCanvas.Visibility = Visibility.Hidden;
             });
 
-            // SHPen-2109: To udate the List item in tokoroten mode open.
+            // To udate the List item in tokoroten mode open.
             UpdateSheetThumbnailCollection();
         }
 
@@ -563,7 +563,6 @@ namespace PenSoft
                     ResetCanvasSize();
                     CreateCacheWithoutErasableImage();
 
-                    //SHPen-2241:
                     TokorotenMultipageController.UpdateSheetNavControlState();
                 }
                 else

@@ -202,7 +202,7 @@ namespace PenSoft
                     // Shows the note manager when the square menu is not zoomed in, or whenever
                     // the app is pinned.
                     if ((item.localSquareMenu != null && !item.localSquareMenu.squareMenuControl.isZoomIn) || App.IsPinned)
-                    { //CMMR - 227958 -> Note manage out of screen when closing square menu
+                    { // Note manage out of screen when closing square menu
                         item.PSNoteManager.ShowNoteManager();
                         item.ShowHideMenu(true);
                     }
@@ -469,7 +469,7 @@ namespace PenSoft
             //Get current pointer location.
             Point DevicePoint = new Point();
 
-            //Update RTB 11754 - Rotation of more than 5 files imported through command line is wrong.
+            // Rotation of more than 5 files imported through command line is wrong.
             Collection<ObjectId> objIds = null;
 
             double scale = objectCanvas.GetScale();
@@ -666,7 +666,7 @@ namespace PenSoft
                         if (!isFormCommandLine)
                         {
                             // Since it is imported via workstyle, no need to delete the file.
-                            // RTB10080 - Since image not deleted, it can be re-used. If not delete automatically during shutdown
+                            // Since image not deleted, it can be re-used. If not delete automatically during shutdown
                             Globals.DeleteFile(image);
                         }
 

@@ -1840,7 +1840,7 @@ namespace PenSoft
 
             this.NextSheetMode = NoteManagerSheetMode.HideAll;
             this.NoteThumbnailList.SelectionMode = SelectionMode.Multiple;
-            //User story # 8953: Classic Menu not docked remains open on selecting Sheet List Fullscreen mode on Maximize of Pensoftware
+            // Classic Menu not docked remains open on selecting Sheet List Fullscreen mode on Maximize of Pensoftware
             if ((Visibility.Visible == parentWindow.PSClassicMenuControl.Visibility) &&
                 (Visibility.Collapsed == parentWindow.PSClassicMenuControl.BtnClassicMenuNavigation.Visibility) &&
                 (!parentWindow.PSClassicMenuControl.IsFloating() && parentWindow.IsActive))

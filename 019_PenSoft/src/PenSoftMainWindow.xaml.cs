@@ -252,7 +252,7 @@ namespace PenSoft
 
                 App.DefaultSettings.PensoftAppSettings.IsPinned = App.IsPinned;
 
-                // [Issue ID 0002209]J-4.2-PostProduct-10_再起動後の設定初期化[RC01]
+                // 再起動後の設定初期化
                 // To fix settings reinit, when MainTab is opened and Reboot operation is done
                 // no need to update the file
 

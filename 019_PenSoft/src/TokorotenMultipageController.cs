@@ -76,7 +76,7 @@ namespace PenSoft
                 }
                 else
                 {
-                    // td:757 open file which has been double clicked
+                    // open file which has been double clicked
                     OpenNote(CommandLineFilePath, fileType, openType);
                 }
 
@@ -126,7 +126,7 @@ namespace PenSoft
 
                 // Only the local parameter is cleared; the windows already got the path when they
                 // were made.
-                CommandLineFilePath = string.Empty; // td:757
+                CommandLineFilePath = string.Empty;
                 OpenPagesFromRight();
                 ShowWindows();
                 UpdateSheetNavControlState();
@@ -138,7 +138,7 @@ namespace PenSoft
             return true;
         }
 
-        protected void OpenNote(string fileName, FileTypes fileType, OpenTypes openType) //te:683 moved to a function for simplicity
+        protected void OpenNote(string fileName, FileTypes fileType, OpenTypes openType) // moved to a function for simplicity
         {
             if (fileType != FileTypes.Jpeg && fileType != FileTypes.Png &&
                 fileType != FileTypes.Bmp && fileType != FileTypes.Pdf)
@@ -146,7 +146,7 @@ namespace PenSoft
                 // Any error that escapes the inner handlers ends the application; the inner
                 // handlers catch every exception, so this is reached mostly when an error dialog
                 // or CreateNote throws.
-                try //te:683 if any opening issue is there from cmd line then we need to display open file error rather then a shut down :)
+                try // if any opening issue is there from cmd line then we need to display open file error rather then a shut down :)
                 {
                     if (!string.IsNullOrEmpty(fileName))
                     {
@@ -217,7 +217,7 @@ namespace PenSoft
         protected NoteId GetBackupNoteForTokoroten()
         {
             NoteId noteHasOnlyOnePage = null;
-            if (((App)App.Current).BackUpNotes.Count > 0) //te:1516 if multiple notes were backedup during MB before crash we need to loop through all notes and find the first note with only page
+            if (((App)App.Current).BackUpNotes.Count > 0) // if multiple notes were backedup during MB before crash we need to loop through all notes and find the first note with only page
             {
                 // The first backed-up note with a white default background is taken; the whole
                 // backup list is cleared either way, so the others are dropped.
@@ -306,7 +306,6 @@ namespace PenSoft
 
             // Keyed by screen; two boards on the same TokorotenScreen would make Add throw.
             tokorotenViews.Add(allScreens[screenNo], window);
-            //te:869
             ((App)Application.Current).whiteBoardList.Add(screenNo, window);
 
             // Registering the save/exit control blocks every other board while it is visible on
@@ -349,16 +348,16 @@ namespace PenSoft
             {
                 case TokorotenEventType.Activated:
 
-                    ///CI-00019569 - Getting PenSoft error if notemanager was pinned after loading settings.
+                    /// Getting PenSoft error if notemanager was pinned after loading settings.
                     window.ShowHideNotemanager();
                     window.ShowSingleRowSheetList();
                     window.ShowFullScreenSheetList();
                     window.HideFullScreenSheetListInOtherWindows();
                     window.SheetNavControlBtnState();
                     window.ShowSquareMenuInActivatedWindow();
-                    ///CI-00015876 -Objects not removed after deleting pages. Also added duplicate removal and selected pageid
+                    /// Objects not removed after deleting pages. Also added duplicate removal and selected pageid
                     window.RemovedObjectsFromOtherWindows();
-                    ///CI-00020073 - line thickness changes are not persistance across boards
+                    /// line thickness changes are not persistance across boards
                     window.RemoveShapeRectangleForOtherWindows();
                     window.UpdateEraserSize(window.multitouchCanvas.GetCurrentScaleFactorX());
                     window.CloseSettingsDialog();
@@ -376,7 +375,7 @@ namespace PenSoft
                 case TokorotenEventType.Deactivated:
                     window.HideSquareMenuInDeactivatedWindow();
                     window.HideZoomInSelection();
-                    //te:601 Issue with Deactivating of live status when saving in Tokoroten mode. For Dummy page - we will not update the page information
+                    // Issue with Deactivating of live status when saving in Tokoroten mode. For Dummy page - we will not update the page information
                     if (window.DummyPageCanvas.Visibility != Visibility.Visible && window.objectCanvas.IsOpenedPage)
                         window.UpdatePageIndexDetails();
                     break;
@@ -826,7 +825,6 @@ namespace PenSoft
             );
         }
 
-        // te:533 te:557 te:834
         internal void EngaugeStylusForOtherBoards()
         {
             foreach (var winEvent in tokorotenViews.Values)
@@ -838,7 +836,6 @@ namespace PenSoft
             }
         }
 
-        // te:533 te:852
         internal void DisEngaugeStylusForOtherBoards()
         {
             foreach (var otherWindow in tokorotenViews.Values)
@@ -894,7 +891,6 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// TD:456 
         /// A method which blocks UI for all other boards whenever a user control is visible on any one of the boards. User control will remain visible and blocking UI for other boards until the control is hidden.
         /// </summary>
         /// <param name="userControl"></param>
@@ -917,7 +913,6 @@ namespace PenSoft
                         break;
                     }
                 }
-                //te:718
                 if (someOtherPopupModalIsDisplayed == true)
                     return;
                 for (int i = 0; i < tokorotenViews.Values.Count; i++)
@@ -946,7 +941,6 @@ namespace PenSoft
         }
 
         /// <summary>
-        /// TD:456
         /// A method which unblocks UI for all other boards whenever a user control is hidden on any one of the boards.
         /// </summary>
         /// <param name="userControl"></param>
