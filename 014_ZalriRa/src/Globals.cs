@@ -187,13 +187,6 @@ namespace ZalriRa
             {
                 string backgroundDefaultFileName = Path.Combine(GetPensoftDataFolder(), DEFAULT_BACKGROUND_FILENAME);
 
-                // DefaultBackgroundImage.pngがなかったら
-                if (!File.Exists(DEFAULT_BACKGROUND_FILENAME))
-                {
-                    // パスを入れておく
-                    backgroundDefaultFileName = Path.Combine(GetPensoftDataFolder(), DEFAULT_BACKGROUND_FILENAME);
-                }
-
                 if (File.Exists(filePath))
                 {
                     // Overwrites any existing file.

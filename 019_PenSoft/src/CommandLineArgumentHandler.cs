@@ -675,8 +675,6 @@ namespace PenSoft
                 string destFileName = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
                 // The target is the app data folder whether or not a file with the default name
                 // exists in the current directory.
-                if (!File.Exists(DEFAULT_BACKGROUND_FILENAME))
-                    destFileName = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
 
                 if (File.Exists(imagePath))
                 {

@@ -406,10 +406,6 @@ namespace PenSoft
             if (!String.IsNullOrEmpty(imagePath))
             {
                 String targetPath = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
-                if (!File.Exists(DEFAULT_BACKGROUND_FILENAME))
-                {
-                    targetPath = Path.Combine(Globals.GetAppDataFolder(), DEFAULT_BACKGROUND_FILENAME);
-                }
 
                 if (File.Exists(imagePath))
                 {
