@@ -605,6 +605,10 @@ namespace PenSoft
             // minimized and maximized again.
             bool initialStateisMinimized = this.WindowState == System.Windows.WindowState.Minimized;
             PSNoteManager.PageThumbnailsControl.TemporaryHideAllContextMenus();
+            // The window is minimized before the wait so the capture shows only the desktop behind
+            // it.
+            if (!initialStateisMinimized)
+                WindowState = System.Windows.WindowState.Minimized;
             DispatcherFrame frame = new DispatcherFrame();
             Dispatcher.CurrentDispatcher.BeginInvoke(
                 System.Windows.Threading.DispatcherPriority.Background,
@@ -619,10 +623,6 @@ namespace PenSoft
             if (Globals.customFileDialogFlag)
                 ScreenCaptureDelayValue = 1000;
             Thread.Sleep(ScreenCaptureDelayValue + additionalwait);
-            // The window is minimized after the wait so the capture shows only the desktop behind
-            // it.
-            if (!initialStateisMinimized)
-                WindowState = System.Windows.WindowState.Minimized;
             try
             {
                 var WdwInteropHelper = new WindowInteropHelper(this);
