@@ -69,16 +69,15 @@ namespace Sharp.RenbeTix.ElnoVo.MisaZo
         public PenOperationalData(int penid, PenOperationalData penOperationalData)
             : this(penid)
         {
+            // Applying the mode resets the drawing attributes, so it comes before the colour and
+            // pressure setting copied below.
+            SetOperationalMode(penOperationalData.GetPenOperationalMode());
             this.SetPenColor(penOperationalData.GetPenColor());
             this.SetPenThickness(penOperationalData.GetPenThickness());
             this.SetPenType(penOperationalData.GetPenType());
             SetIsSmoothing(penOperationalData.GetIsPenSmoothing());
             SetIsTranslucent(penOperationalData.GetIsPenTranslucent());
             SetIgnorePressure(penOperationalData.GetIgnorePressureValue());
-            // Applying the mode resets the drawing attributes, so the colour copied above reaches
-            // the pen attributes but the drawing attributes go back to black for Pen or Eraser
-            // modes.
-            SetOperationalMode(penOperationalData.GetPenOperationalMode());
             SetEraserSize(penOperationalData.GetEraserSize());
         }
 
