@@ -79,10 +79,8 @@ namespace Sharp.RenbeTix.ElnoVo.Note
         /// </summary>
         public int AreaEraserHeight
         {
-            // Reads and writes AreaEraserFlag, not a height, so setting this property also changes
-            // the area eraser flag.
-            get { return drawingCanvas.AreaEraserFlag; }
-            set { drawingCanvas.AreaEraserFlag = value; }
+            get { return drawingCanvas.AreaEraserHeight; }
+            set { drawingCanvas.AreaEraserHeight = value; }
         }
 
         /// <summary>
@@ -91,10 +89,8 @@ namespace Sharp.RenbeTix.ElnoVo.Note
         /// </summary>
         public int AreaEraserWidth
         {
-            // Reads and writes AreaEraserFlag, not a width, so setting this property also changes
-            // the area eraser flag.
-            get { return drawingCanvas.AreaEraserFlag; }
-            set { drawingCanvas.AreaEraserFlag = value; }
+            get { return drawingCanvas.AreaEraserWidth; }
+            set { drawingCanvas.AreaEraserWidth = value; }
         }
 
         public bool IsDigitizerPen
