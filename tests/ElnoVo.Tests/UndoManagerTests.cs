@@ -90,5 +90,14 @@ namespace ElnoVo.Tests
             Assert.Equal(600, copy.PageData.PageSize.Height);
             Assert.Equal(page.Objects[0].ID, copy.Objects[0].ID);
         }
+
+        [Fact]
+        public void FirstImageUndoSnapshotIsSavedInItsNewFolder()
+        {
+            string temp = Path.Combine(Path.GetTempPath(), "elnovo-tests", System.Guid.NewGuid().ToString("N"));
+            var image = new ImageData(new System.Windows.Rect(0, 0, 10, 20), new Dimension(1, 1), 0, 1, 0, 0, System.Windows.Rect.Empty, null);
+            var undo = new BaseControl.UndoStructureObject(new ObjectId(new PageId(new NoteId()), ObjectTypes.Image), temp, image);
+            Assert.Equal(20, undo.data.ObjectRect.Height);
+        }
     }
 }

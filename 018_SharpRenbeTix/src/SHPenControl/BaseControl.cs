@@ -87,12 +87,12 @@ namespace Sharp.RenbeTix.SHPenControl
                 // The directory is set before the data, because the data setter writes image files
                 // into it.
                 directory = Path.Combine(tempDirectory, "stacks_obj");
-                this.data = data;
-                this.option = option;
                 if (!Directory.Exists(directory))
                 {
                     Directory.CreateDirectory(directory);
                 }
+                this.data = data;
+                this.option = option;
             }
         }
 
