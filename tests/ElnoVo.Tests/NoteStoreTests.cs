@@ -63,6 +63,19 @@ namespace ElnoVo.Tests
         }
 
         [Fact]
+        public void EmptyOldSchemaPageTableIsUpgradedOnInsert()
+        {
+            string db = StoreHelper.NewDbPath();
+            using (var dao = new PageDetailDao(new NoteId().Value.ToString(), db))
+            {
+                dao.Create();
+                dao.Insert(new PageDetail { PageId = "p1", PageWidth = 800, PageHeight = 600, BackgroundColor = "#FFFFFFFF" });
+                StoreHelper.WaitWriter();
+                Assert.Equal("p1", dao.Select().Single().PageId);
+            }
+        }
+
+        [Fact]
         public void DeleteAllPagesAlsoRemovesStickyNotePages()
         {
             string db = StoreHelper.NewDbPath();

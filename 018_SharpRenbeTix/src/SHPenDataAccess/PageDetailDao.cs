@@ -289,40 +289,29 @@ namespace Sharp.RenbeTix.SHPenDataAccess
         }
 
         /// <summary>
-        /// Infers the page_table schema from the column count of the first row that matches.
-        /// Example: with N Selector names and M SelectorScalingVersion names, N columns means
-        /// OldVersion and N+M means VersionWithScaling. An empty table, or an unrecognised count,
-        /// is taken as current, so no upgrade is run.
+        /// Infers the page_table schema from its column count, read from the table's definition,
+        /// so an empty table counts as well. Example: with N Selector names and M
+        /// SelectorScalingVersion names, N columns means OldVersion and N+M means
+        /// VersionWithScaling. An unrecognised count is taken as current, so no upgrade is run.
         /// </summary>
         PageDetail.SWSXVersion CheckSwsxVersion()
         {
             PageDetail.SWSXVersion version = PageDetail.SWSXVersion.VersionWithStickyNotes;
-            string[] Select_All = new string[] { "*" };
-            var Where = new Dictionary<string, object>() { { PageDetail.Selector.removed.ToString(), 0 } };
             string[] selectorNames = System.Enum.GetNames(typeof(PageDetail.Selector));
             string[] newselectorNames = System.Enum.GetNames(typeof(PageDetail.SelectorScalingVersion));
             int oldCount = selectorNames.Length;
             int newCount = oldCount + newselectorNames.Length;
             using (var access = new SyncDataController(DatabasePath))
             {
-                var Query = GetReadQuery(("page_table"), Select_All, Where);
-
-                var result = access.DataReader(Query.Query, Query.Condition);
-                if (result.Count() != 0)
+                // table_info gives one row per column of the table.
+                int columnCount = access.DataReader("pragma table_info(page_table)").Count();
+                if (oldCount == columnCount)
                 {
-                    foreach (var value in result)
-                    {
-                        if (oldCount == value.FieldCount)
-                        {
-                            version = PageDetail.SWSXVersion.OldVersion;
-                            break;
-                        }
-                        if (newCount == value.FieldCount)
-                        {
-                            version = PageDetail.SWSXVersion.VersionWithScaling;
-                            break;
-                        }
-                    }
+                    version = PageDetail.SWSXVersion.OldVersion;
+                }
+                else if (newCount == columnCount)
+                {
+                    version = PageDetail.SWSXVersion.VersionWithScaling;
                 }
             }
             // Order matters here. First page_table is upgraded, then the sticky-note table is
