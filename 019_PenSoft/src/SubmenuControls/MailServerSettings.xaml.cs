@@ -25,7 +25,11 @@ namespace PenSoft.SubmenuControls
             {
                 txtServer.Text = MainTab.currentSettings.PensoftAppSettings.MailSettings.MailServer;
                 txtAccount.Text = MainTab.currentSettings.PensoftAppSettings.MailSettings.Account;
-                txtPassword.Password = MainTab.currentSettings.PensoftAppSettings.MailSettings.Password;
+                // The password is kept protected; one saved in plain text earlier does not decrypt
+                // and is shown as it was saved.
+                string savedPassword = MainTab.currentSettings.PensoftAppSettings.MailSettings.Password;
+                string password = Globals.DecryptPassword(savedPassword);
+                txtPassword.Password = password.Length > 0 ? password : savedPassword;
             }
         }
         /// <summary>
@@ -74,7 +78,7 @@ namespace PenSoft.SubmenuControls
         {
             MainTab.currentSettings.PensoftAppSettings.MailSettings.MailServer = txtServer.Text;
             MainTab.currentSettings.PensoftAppSettings.MailSettings.Account = txtAccount.Text;
-            MainTab.currentSettings.PensoftAppSettings.MailSettings.Password = txtPassword.Password;
+            MainTab.currentSettings.PensoftAppSettings.MailSettings.Password = Globals.EncryptPassword(txtPassword.Password);
             this.Visibility = Visibility.Collapsed;
         }
     }
