@@ -219,7 +219,7 @@ namespace PenSoft
                     {
                         submenuIcon = WebSearchControl.GetImagePath(),
                         submenuTitle = WebSearchControl.GetTitle(),
-                        squareMenuMode = SquareMenu.SquareMenuMode.CeraseAll
+                        squareMenuMode = SquareMenu.SquareMenuMode.WebSearch
                     };
                     break;
                 case Squaremenu.SubSquareMenu.ExternalApplicationLaunch:
