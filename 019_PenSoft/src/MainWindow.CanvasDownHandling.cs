@@ -347,7 +347,7 @@ namespace PenSoft {
                     if (RemoveSelectionForPen(e))
                         return;
                     HandleShape(eventType, position, squareMenu, e);
-                    contextMenuMode = ContextMenuMode.PropertiesShape;
+                    contextMenuMode = squareMenu.SelectedShape == ShapeSubmenuControl.ShapeMode.Line ? ContextMenuMode.PropertiesLine : ContextMenuMode.PropertiesShape;
                     break;
                 case SquareMenu.SquareMenuMode.PointSelect:
                 case SquareMenu.SquareMenuMode.RectSelect:

@@ -62,12 +62,12 @@ namespace PenSoft
                     if (squareMenu.SelectedShape != ShapeSubmenuControl.ShapeMode.Line)
                     {
                         InitSelectAreaShape(squareMenu);
-                        this.contextMenuMode = ContextMenuMode.PropertiesLine;
+                        this.contextMenuMode = ContextMenuMode.PropertiesShape;
                     }
                     else
                     {
                         InitShapeLineAttributes(squareMenu);
-                        this.contextMenuMode = ContextMenuMode.PropertiesShape;
+                        this.contextMenuMode = ContextMenuMode.PropertiesLine;
                     }
                     break;
 
@@ -88,12 +88,12 @@ namespace PenSoft
                         if (squareMenu.SelectedShape != ShapeSubmenuControl.ShapeMode.Line)
                         {
                             InitSelectAreaShape(squareMenu);
-                            this.contextMenuMode = ContextMenuMode.PropertiesLine;
+                            this.contextMenuMode = ContextMenuMode.PropertiesShape;
                         }
                         else
                         {
                             InitShapeLineAttributes(squareMenu);
-                            this.contextMenuMode = ContextMenuMode.PropertiesShape;
+                            this.contextMenuMode = ContextMenuMode.PropertiesLine;
                         }
                     }
                     if (squareMenu.isDrawingShape)
