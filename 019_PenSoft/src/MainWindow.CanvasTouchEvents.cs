@@ -157,18 +157,21 @@ namespace PenSoft
                             }
                             // Pen1 is preferred as the starting pen; if it is not in the dynamic
                             // settings list, the first of Pen2 or Pen3 is used instead. If none of
-                            // them exist the index is -1 and ElementAt throws.
+                            // them exist the index is -1 and the menu keeps its pen and icons.
                             var pen1Index = settings.dynamicSettingsList.FindIndex(p => p == Squaremenu.SubSquareMenu.Pen1);
                             if (pen1Index < 0)
                                 pen1Index = settings.dynamicSettingsList.FindIndex(p => p == Squaremenu.SubSquareMenu.Pen2 || p == Squaremenu.SubSquareMenu.Pen3);
                             // SquareMenuIconList is indexed by position, so it is assumed to be
                             // ordered the same way as dynamicSettingsList.
-                            SquaremenuSubmenuInfo pen1Submenu = SquareMenuIconList.ElementAt(pen1Index).Value;
+                            SquaremenuSubmenuInfo pen1Submenu = pen1Index >= 0 ? SquareMenuIconList.ElementAt(pen1Index).Value : null;
 
-                            smenu.squareMenuControl.SetIndicatorIcon(pen1Submenu.submenuIcon, pen1Index);
-                            smenu.squareMenuControl.SetSelectedCenterIcon(pen1Submenu.submenuIcon);
-                            smenu.squareMenuControl.UpdateDefaultSquaremenuIcon(pen1Index, pen1Submenu.submenuIcon);
-                            smenu.squaremenuProperties.PenAttributes = GetPenSubmenuControlAttributes(Id, settings.dynamicSettingsList[pen1Index]);
+                            if (pen1Submenu != null)
+                            {
+                                smenu.squareMenuControl.SetIndicatorIcon(pen1Submenu.submenuIcon, pen1Index);
+                                smenu.squareMenuControl.SetSelectedCenterIcon(pen1Submenu.submenuIcon);
+                                smenu.squareMenuControl.UpdateDefaultSquaremenuIcon(pen1Index, pen1Submenu.submenuIcon);
+                                smenu.squaremenuProperties.PenAttributes = GetPenSubmenuControlAttributes(Id, settings.dynamicSettingsList[pen1Index]);
+                            }
                             // Individual pen settings are zero-based while pen Ids start at 1, so
                             // Id 1 reads Setting[0]; Id must not exceed the number of settings
                             // entries.
@@ -178,7 +181,8 @@ namespace PenSoft
                             // the same screen area; at a scale of 2, a default size of 40 becomes
                             // 40 / 2 = 20 canvas units.
                             smenu.squaremenuProperties.EraserSize = smenu.squaremenuProperties.DefaultEraserSize / multitouchCanvas.GetCurrentScaleFactorX();
-                            smenu.squareMenuControl.SquareMenuButtonAssignmentList.ElementAt(pen1Index).Value.IconImage = pen1Submenu.submenuIcon;
+                            if (pen1Submenu != null)
+                                smenu.squareMenuControl.SquareMenuButtonAssignmentList.ElementAt(pen1Index).Value.IconImage = pen1Submenu.submenuIcon;
                             SetSquareMenuIndicatorSettings(smenu);
                         }
                         App.UsageLog.TrackGeneric("Add a new indicator PenID=" + Id);

@@ -330,7 +330,8 @@ namespace PenSoft
                         index = settings.dynamicSettingsList.FindIndex(p => (p == Squaremenu.SubSquareMenu.Pen2 || p == Squaremenu.SubSquareMenu.Pen3));
                     }
 
-                    squareMenu.squareMenuControl.SelectedPenSubmenuControl = CreateSubmenuControl(squareMenu, settings.dynamicSettingsList[index]);
+                    if (index >= 0)
+                        squareMenu.squareMenuControl.SelectedPenSubmenuControl = CreateSubmenuControl(squareMenu, settings.dynamicSettingsList[index]);
                 }
 
                 //** determine the current penid to load appropiate pen style in square menu
