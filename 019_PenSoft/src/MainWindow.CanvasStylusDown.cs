@@ -602,11 +602,12 @@ namespace PenSoft
         /// <param name="outCtrl"></param>
         private void SetToEraserMode(StylusDownEventArgs e, Squaremenu squareMenu, OutputControl outCtrl)
         {
-            // Only DRAWING mode reacts to the eraser end. In every other mode neither branch runs,
-            // so an earlier eraser state is not reset here.
-            if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode)
-                if (e.Inverted)
+            // Only DRAWING mode reacts to the eraser end. The pen end goes back to pen mode from
+            // DRAWING or from the eraser mode that the eraser end set; other modes stay.
+            if (e.Inverted)
             {
+                if (squareMenu.squareMenuControl.Mode != SquareMenu.SquareMenuMode.PenMode)
+                    return;
                 // Setting this flag lets SetBackToPenModeOnceInvertedButtonIsReleased restore pen
                 // mode later.
                 StylusEraserEnabledFlag = true;
@@ -620,7 +621,7 @@ namespace PenSoft
                 // example, an EraserSize of 20.6 rounds to 21 by 21.
                 AreaEraserHeight = AreaEraserWidth = Convert.ToInt32(squareMenu.squaremenuProperties.EraserSize);
             }
-            else
+            else if (squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.PenMode || squareMenu.squareMenuControl.Mode == SquareMenu.SquareMenuMode.EraseMode)
             {
                 // Reset to pen mode if the inverted button is released.
                 SetBackToPenModeOnceInvertedButtonIsReleased(squareMenu, outCtrl);
