@@ -143,6 +143,7 @@ namespace Libraries.ModelServices.Impl
             string outData = null;
             outData += "Host=" + mailSettings.SmtpServerName + "\n";
             outData += "Port=" + mailSettings.SmtpPortNumber + "\n";
+            outData += "GMAILHost=" + mailSettings.GmailServerName + "\n";
             outData += "GMAIlPort=" + mailSettings.GmailPortNumber + "\n";
             string security = null;
             if (mailSettings.SecureConnection == true)
@@ -305,6 +306,10 @@ namespace Libraries.ModelServices.Impl
                 {
                     mailSettings.SmtpPortNumber = list[1];
                 }               
+                if (list[0].ToLower().Equals("gmailhost"))
+                {
+                    mailSettings.GmailServerName = list[1];
+                }
                 if (list[0].ToLower().Equals("gmailport"))
                 {
                     mailSettings.GmailPortNumber = list[1];

@@ -143,6 +143,15 @@ namespace Libraries.ModelServices.Impl.Tests
             Assert.Equal(RETURN_VALUE.CONNECTION_TIMEOUT, new MailKitService().SetupSMTPClient(SmtpSettings(FreePort())));
         }
 
+        [Fact]
+        public void GmailServerNameIsKeptOnReload()
+        {
+            string dat = Path.Combine(dir, "smtp.dat");
+            new MailSettingsService(dat).SetMailSettings(new MailSettings { MailProtocol = Utilities.eMAILSERVER.GOOGLE, GmailServerName = "smtp.example.org" });
+
+            Assert.Equal("smtp.example.org", new MailSettingsService(dat).GetMailSettings().ServerName);
+        }
+
         private static void WaitForPort(int port)
         {
             for (int i = 0; i < 100; i++)
