@@ -138,9 +138,9 @@ namespace Libraries.ModelServices.Impl
         public RETURN_VALUE SetupSMTPClient(MailSettings mailSettings)
         {
             RETURN_VALUE returnValue = RETURN_VALUE.SUCCESS;
-            // Only smtpClient is checked. Once an SMTP client exists, further calls change nothing
-            // and return SUCCESS. While none exists, Gmail setup runs again on every call.
-            if (smtpClient == null)
+            // Only smtpClient is checked. Once an SMTP client is connected, further calls change
+            // nothing and return SUCCESS. While none is, setup runs again on every call.
+            if (smtpClient == null || !smtpClient.IsConnected)
             {
                 if (mailSettings.MailProtocol == Utilities.eMAILSERVER.SMTP)
                 {
@@ -219,16 +219,19 @@ namespace Libraries.ModelServices.Impl
                         }
                         catch (MailKit.Security.AuthenticationException)
                         {
+                            smtpClient.Disconnect(true);
                             returnValue = RETURN_VALUE.AUTHENTICATION_FAIL;
                             return returnValue;
                         }
                         catch (MailKit.Net.Smtp.SmtpCommandException)
                         {
+                            smtpClient.Disconnect(true);
                             returnValue = RETURN_VALUE.COMMAND_ERROR;
                             return returnValue;
                         }
                         catch (MailKit.Net.Smtp.SmtpProtocolException)
                         {
+                            smtpClient.Disconnect(true);
                             returnValue = RETURN_VALUE.PROTOCOL_ERROR;
                             return returnValue;
                         }

@@ -152,6 +152,16 @@ namespace Libraries.ModelServices.Impl.Tests
             Assert.Equal("smtp.example.org", new MailSettingsService(dat).GetMailSettings().ServerName);
         }
 
+        [Fact]
+        public void FailedSmtpSetupIsTriedAgain()
+        {
+            var service = new MailKitService();
+            var settings = SmtpSettings(FreePort());
+            service.SetupSMTPClient(settings);
+
+            Assert.Equal(RETURN_VALUE.CONNECTION_TIMEOUT, service.SetupSMTPClient(settings));
+        }
+
         private static void WaitForPort(int port)
         {
             for (int i = 0; i < 100; i++)
