@@ -299,8 +299,8 @@ namespace Libraries.ModelServices.Impl
                             {
                                 if (item.Names != null && item.Names[0] != null)
                                 {
-                                    firstName = item.Names[0].GivenName;
-                                    lastName = item.Names[0].FamilyName;
+                                    firstName = item.Names[0].GivenName ?? string.Empty;
+                                    lastName = item.Names[0].FamilyName ?? string.Empty;
                                 }
                             }
 
@@ -349,9 +349,8 @@ namespace Libraries.ModelServices.Impl
                     {
                         this.pageToken = response.NextPageToken;
 
-                        // The recursive call's return value is discarded, so retVal holds only the
-                        // outermost page.
-                        FetchmailIDS(param);
+                        // The next pages are fetched recursively and added after this one.
+                        retVal.AddRange(FetchmailIDS(param));
                     }
                 }
             }

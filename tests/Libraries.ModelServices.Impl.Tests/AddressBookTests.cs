@@ -2,6 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Google.Apis.Http;
+using Google.Apis.PeopleService.v1;
+using Google.Apis.Services;
 using Libraries.Models;
 using Libraries.ModelServices.Impl;
 using Libraries.UI.Framework;
@@ -123,6 +132,51 @@ namespace Libraries.ModelServices.Impl.Tests
             new GmailModelService(null, null).FetchmailIDS(new List<object> { 0, null, "", new Action<MailMember>(got.Add) });
 
             Assert.Null(Assert.Single(got));
+        }
+
+        // Two pages of contacts, as the People API sends them: Bob (no given name), then Ann.
+        private class ContactPages : HttpClientFactory
+        {
+            protected override HttpMessageHandler CreateHandler(CreateHttpClientArgs args)
+            {
+                return new Pages();
+            }
+
+            private class Pages : HttpMessageHandler
+            {
+                protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+                {
+                    string json = request.RequestUri.Query.Contains("pageToken=p2")
+                        ? "{\"connections\":[{\"names\":[{\"givenName\":\"Ann\",\"familyName\":\"Lee\"}],\"emailAddresses\":[{\"value\":\"ann@example.org\"}]}]}"
+                        : "{\"connections\":[{\"names\":[{\"familyName\":\"Bob\"}],\"emailAddresses\":[{\"value\":\"bob@example.org\"}]}],\"nextPageToken\":\"p2\"}";
+                    return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json, Encoding.UTF8, "application/json") });
+                }
+            }
+        }
+
+        private static GmailModelService SignedInGmail()
+        {
+            var gmail = new GmailModelService(null, null);
+            typeof(GmailModelService).GetField("pplservice", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(gmail, new PeopleServiceService(new BaseClientService.Initializer { HttpClientFactory = new ContactPages() }));
+            return gmail;
+        }
+
+        [Fact]
+        public void GmailContactsOfEveryPageAreReturned()
+        {
+            var members = SignedInGmail().FetchmailIDS(new List<object> { 0, null, "", new Action<MailMember>(m => { }) });
+
+            Assert.Equal(new[] { "bob@example.org", "ann@example.org" }, members.Select(m => m.EmailAddress));
+        }
+
+        [Fact]
+        public void GmailFirstNameSearchGoesOnPastAContactWithoutGivenName()
+        {
+            var got = new List<MailMember>();
+            SignedInGmail().FetchmailIDS(new List<object> { 0, null, "ann", new Action<MailMember>(got.Add) });
+
+            Assert.Equal(new[] { "ann@example.org", null }, got.Select(m => m?.EmailAddress));
         }
 
         [Fact]
