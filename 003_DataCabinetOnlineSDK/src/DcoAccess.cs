@@ -1158,10 +1158,9 @@ namespace DataCabinetOnlineSDK
                 {
                     try
                     {
-                        // The format is parsed with the current culture, because the provider is
-                        // null. The "/" and ":" in "yyyy/MM/dd HH:mm:ss" are culture separators,
-                        // so the result depends on the machine's culture settings.
-                        res = DateTime.ParseExact(node.InnerText, format, null);
+                        // The "/" and ":" in "yyyy/MM/dd HH:mm:ss" are culture separators, so the
+                        // invariant culture keeps them as the server writes them.
+                        res = DateTime.ParseExact(node.InnerText, format, CultureInfo.InvariantCulture);
                     }
                     //無効な文字フォーマット
                     catch (FormatException)
