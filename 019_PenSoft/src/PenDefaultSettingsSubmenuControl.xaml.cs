@@ -747,30 +747,30 @@ namespace PenSoft
 
         /// <summary>
         /// IgnorePressure is true for every pen type except Brush and PressureSensitive. It is
-        /// written to the global Pen1–Pen3 settings, including when a per-stylus entry is being
-        /// edited. Any other penId updates Pen1.
+        /// written to the pen being edited: the global Pen1–Pen3 settings, or the per-stylus
+        /// entry at mTabIndex when one is loaded. Any other penId updates Pen1.
         /// </summary>
         private void SetIgnorePressureProperty(PenPropertyEventArgs.PenType penType, int penId)
         {
             switch (penId)
             {
                 case 1:
-                    MainTab.currentSettings.PensoftAppSettings.Pen1.IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
+                    (mTabIndex < 0 ? MainTab.currentSettings.PensoftAppSettings.Pen1 : MainTab.currentSettings.PensoftAppSettings.IndividualPenSettings.Setting[mTabIndex].Pen1).IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
                                                                                       && (penType != PenPropertyEventArgs.PenType.PressureSensitive)) ?
                         true : false;
                     break;
                 case 2:
-                    MainTab.currentSettings.PensoftAppSettings.Pen2.IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
+                    (mTabIndex < 0 ? MainTab.currentSettings.PensoftAppSettings.Pen2 : MainTab.currentSettings.PensoftAppSettings.IndividualPenSettings.Setting[mTabIndex].Pen2).IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
                                                                                       && (penType != PenPropertyEventArgs.PenType.PressureSensitive)) ?
                         true : false;
                     break;
                 case 3:
-                    MainTab.currentSettings.PensoftAppSettings.Pen3.IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
+                    (mTabIndex < 0 ? MainTab.currentSettings.PensoftAppSettings.Pen3 : MainTab.currentSettings.PensoftAppSettings.IndividualPenSettings.Setting[mTabIndex].Pen3).IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
                                                                                       && (penType != PenPropertyEventArgs.PenType.PressureSensitive)) ?
                         true : false;
                     break;
                 default:
-                    MainTab.currentSettings.PensoftAppSettings.Pen1.IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
+                    (mTabIndex < 0 ? MainTab.currentSettings.PensoftAppSettings.Pen1 : MainTab.currentSettings.PensoftAppSettings.IndividualPenSettings.Setting[mTabIndex].Pen1).IgnorePressure = ((penType != PenPropertyEventArgs.PenType.Brush)
                                                                                       && (penType != PenPropertyEventArgs.PenType.PressureSensitive)) ?
                         true : false;
                     break;
