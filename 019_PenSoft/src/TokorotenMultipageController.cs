@@ -272,11 +272,11 @@ namespace PenSoft
             // MaxNoOfBoardsInTokoroten. Example: 4 touch screens with a cap of 3 gives 3 pages.
             var numberOfPages = (((App)App.Current).ApplicationMode == App.AppMode.Tokoroten) ? (Math.Min(Constants.MaxNoOfBoardsInTokoroten, noOfTouchScreens)) : 1;
             // A backup note is reopened as it stands, and the new note data built above is not
-            // used; that path assumes _notecontroller is not null.
+            // used. A controller cleared after a failed open is rebuilt for either path.
+            if (_notecontroller == null)
+                _notecontroller = SHPenController.GetInstance().CreateNoteController();
             if (TokorotenBackUpNote == null)
             {
-                if (_notecontroller == null)
-                    _notecontroller = SHPenController.GetInstance().CreateNoteController();
                 _notecontroller.CreateNote(noteData, pageData, numberOfPages);
             }
             else
