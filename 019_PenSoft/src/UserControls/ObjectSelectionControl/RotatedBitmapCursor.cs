@@ -50,8 +50,8 @@ namespace PenSoft.UserControls.ObjectSelectionControl
             {
                 pngEncoder.Save(memoryStreetm);
                 System.Drawing.Bitmap bm = new System.Drawing.Bitmap(memoryStreetm);
-                memoryStreetm.Close();
                 cu = CreateCursor(bm, rotatedCursors, rotateAngle);
+                memoryStreetm.Close();
                 // This Dispose comes after the constructor has already disposed the bitmap through
                 // its using block.
                 bm.Dispose();
