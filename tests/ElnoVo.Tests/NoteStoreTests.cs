@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Sharp.RenbeTix.SHPenData;
@@ -116,6 +118,24 @@ namespace ElnoVo.Tests
             }
         }
     
+
+        [Fact]
+        public void CommitRefusedByALockedDatabaseThrows()
+        {
+            string db = StoreHelper.NewDbPath();
+            SyncDataController.SetVersion(db, 1);
+            using (var other = new SQLiteConnection("Data Source=" + db + ";Version=3"))
+            {
+                other.Open();
+                // Another connection's open read transaction holds a shared lock: the commit is refused.
+                using (var tx = other.BeginTransaction(IsolationLevel.ReadCommitted))
+                {
+                    new SQLiteCommand("select count(*) from sqlite_master", other, tx).ExecuteScalar();
+                    Assert.Throws<SQLiteException>(() => SyncDataController.SetVersion(db, 2));
+                }
+            }
+            Assert.Equal(1L, SyncDataController.GetVersion(db));
+        }
 
         /// <summary>
         /// The page and bookmark steps of DataUtility.CreateNoteDatabase (its object table step

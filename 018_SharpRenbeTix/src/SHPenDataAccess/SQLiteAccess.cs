@@ -121,9 +121,9 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                         }
                         catch (Exception e)
                         {
-                            // A failed commit is rolled back and both errors go to
-                            // SHPenException.Get instead of being thrown, so the caller gets no
-                            // exception here.
+                            // A failed commit is logged and rolled back, then rethrown so the
+                            // caller learns that nothing was saved; a failed rollback is only
+                            // logged.
                             SHPenException.Get(e);
                             try
                             {
@@ -133,6 +133,7 @@ namespace Sharp.RenbeTix.SHPenDataAccess
                             {
                                 SHPenException.Get(rolle);
                             }
+                            throw;
                         }
                         finally
                         {
