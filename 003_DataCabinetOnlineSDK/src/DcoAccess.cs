@@ -2192,7 +2192,8 @@ namespace DataCabinetOnlineSDK
                 if (method == Method.POST)
                 {
                     // POST sends the parameters as a form body. GET below sends them as a query
-                    // string on the shared client.
+                    // string on the shared client, so an empty one is set here first.
+                    wc.QueryString = new NameValueCollection();
                     responseData = wc.UploadValues(path, ps);
                 }
                 else

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 using static DataCabinetOnlineSDK.DcoResponse;
 
@@ -103,6 +106,31 @@ namespace DataCabinetOnlineSDK.Tests
 
             Assert.Equal(ResCode.SUCCESS, access.Delete(target));
             Assert.False(Directory.Exists(Path.Combine(server.Cabinet, target.TrimStart('/'))));
+        }
+
+        [Fact]
+        public async Task PostAfterAListingCarriesNoQueryString()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var requestLine = Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    var reader = new StreamReader(client.GetStream());
+                    string line = reader.ReadLine();
+                    while (reader.ReadLine() != "") { }
+                    var reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                    client.GetStream().Write(reply, 0, reply.Length);
+                    return line;
+                }
+            });
+            var access = new DcoAccess(DcoServerFixture.Tenant, DcoServerFixture.User, DcoServerFixture.Password);
+            access.GetFolderInfo("/");
+            access.setUri("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
+            access.Delete("/a");
+            listener.Stop();
+            Assert.Equal("POST /delete HTTP/1.1", await requestLine);
         }
 
         [Fact]
