@@ -356,6 +356,9 @@ namespace Libraries.ModelServices.Impl
             }
             catch (Exception)
             {
+                // A failed page gives null, not the contacts read so far; the calls above it then
+                // fail on AddRange and give null too.
+                retVal = null;
             }
             finally
             {

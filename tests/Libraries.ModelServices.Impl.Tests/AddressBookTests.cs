@@ -179,6 +179,33 @@ namespace Libraries.ModelServices.Impl.Tests
             Assert.Equal(new[] { "ann@example.org", null }, got.Select(m => m?.EmailAddress));
         }
 
+        // The People API refuses every request.
+        private class RefusingPeopleApi : HttpClientFactory
+        {
+            protected override HttpMessageHandler CreateHandler(CreateHttpClientArgs args)
+            {
+                return new Refuse();
+            }
+
+            private class Refuse : HttpMessageHandler
+            {
+                protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+                {
+                    return Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
+                }
+            }
+        }
+
+        [Fact]
+        public void GmailContactsFailedRequestGivesNullNotAnEmptyList()
+        {
+            var gmail = new GmailModelService(null, null);
+            typeof(GmailModelService).GetField("pplservice", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(gmail, new PeopleServiceService(new BaseClientService.Initializer { HttpClientFactory = new RefusingPeopleApi() }));
+
+            Assert.Null(gmail.FetchmailIDS(new List<object> { 0, null, "", new Action<MailMember>(m => { }) }));
+        }
+
         [Fact]
         public void LdapSignInDataRoundTripKeepsPasswordOnlyWhenRemembered()
         {
