@@ -143,6 +143,8 @@ namespace Libraries.ModelServices.Impl
             }
             catch (Exception)
             {                
+                // A failed read gives null, not the members read so far.
+                mailMemberList = null;
             }
             finally
             {
