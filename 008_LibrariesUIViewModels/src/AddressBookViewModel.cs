@@ -99,12 +99,13 @@ namespace Libraries.UI.ViewModels
                 try
                 {
                     // A failure reading saved recipients leaves an empty list, so the screen still
-                    // opens instead of failing construction.
+                    // opens instead of failing construction; that list is then never saved.
                     MailMembers = new ObservableCollection<MailMember>(mailMemberService.GetMailMembers(null));
                 }
                 catch (Exception)
                 {
                     MailMembers = new ObservableCollection<MailMember>();
+                    mailMembersRead = false;
                 }
 			
                 GetUserNameCommand = new DelegateCommand((parameter => 
@@ -162,7 +163,8 @@ namespace Libraries.UI.ViewModels
                             }
                             // Saves the reduced list only after the user confirmed; a No answer
                             // leaves both list and storage untouched.
-                            this.mailMemberService.SetMailMembers(MailMembers, true);
+                            if (mailMembersRead)
+                                this.mailMemberService.SetMailMembers(MailMembers, true);
 
                             //Initial setting for all the variables in view
                             EditEnableStatus = false;
@@ -244,8 +246,9 @@ namespace Libraries.UI.ViewModels
                     }
                 }
                 // Persists the whole list even when every entry was only replaced, so an import
-                // always rewrites storage.
-                mailMemberService.SetMailMembers(MailMembers, true);
+                // always rewrites storage (unless the saved recipients could not be read).
+                if (mailMembersRead)
+                    mailMemberService.SetMailMembers(MailMembers, true);
                 // Re-evaluates the button states, because imported items are deselected and
                 // replaced entries no longer carry the old selection.
                 this.MailMemberSelectionCommand.Execute(null);

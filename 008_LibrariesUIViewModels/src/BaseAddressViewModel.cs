@@ -33,6 +33,9 @@ namespace Libraries.UI.ViewModels
         #region Protected Properties
 
         protected IMailMemberService mailMemberService; 
+        // False when the saved recipients could not be read: the list shown is then not the
+        // stored book, so it is not saved over it.
+        protected bool mailMembersRead = true;
         private AuthenticationModel authenticationDataModel;
         private AuthenticationModel tempAuthenticationDataModel;
         private ObservableCollection<MailMember> mailMembers;
@@ -331,7 +334,8 @@ namespace Libraries.UI.ViewModels
                             return;
                         }
                         MailMembers.Add(SelectedMailMember);
-                        mailMemberService.SetMailMembers(MailMembers, true);
+                        if (mailMembersRead)
+                            mailMemberService.SetMailMembers(MailMembers, true);
                         break;
                     case MailMemberCommandType.Modify:
                         int index = MailMembers.ToList().FindIndex(member => member.IsSelected);
@@ -341,7 +345,8 @@ namespace Libraries.UI.ViewModels
                             return;
                         }
                         MailMembers[index] = SelectedMailMember;
-                        mailMemberService.SetMailMembers(MailMembers, true);
+                        if (mailMembersRead)
+                            mailMemberService.SetMailMembers(MailMembers, true);
                         break;
                     case MailMemberCommandType.None:
                         mailMemberCommand = MailMemberCommandType.NewMailMemberModified;

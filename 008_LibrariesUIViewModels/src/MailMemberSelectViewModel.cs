@@ -147,7 +147,9 @@ namespace Libraries.UI.ViewModels
         {
             this.baselms = baseLauncherModelService;
             this.MailMembers = new ObservableCollection<MailMember>();
-            this.MailMembersCollection = new ObservableCollection<MailMember>(this.mailMemberService.GetMailMembers(null) ?? new List<MailMember>());
+            IEnumerable<MailMember> savedMembers = this.mailMemberService.GetMailMembers(null);
+            this.mailMembersRead = savedMembers != null;
+            this.MailMembersCollection = new ObservableCollection<MailMember>(savedMembers ?? new List<MailMember>());
             this.SendButtonOpacity = 0.4;
             this.EnterButtonOpacity = 0.4;
 
@@ -309,15 +311,18 @@ namespace Libraries.UI.ViewModels
                 }
 
                 // On Yes the whole collection is saved. Otherwise only entries that are not new
-                // are saved, so the unsaved recipients are left out.
+                // are saved, so the unsaved recipients are left out. Nothing is saved when the
+                // saved recipients could not be read.
                 if (MessageBoxResult.Yes == msgResult)
                 {
-                    this.mailMemberService.SetMailMembers(this.MailMembersCollection, true);                    
+                    if (this.mailMembersRead)
+                        this.mailMemberService.SetMailMembers(this.MailMembersCollection, true);                    
                     this.MailMembers.Clear();                    
                 }
                 else
                 {
-                    this.mailMemberService.SetMailMembers(this.MailMembersCollection.ToList().FindAll(mailmember => !mailmember.IsNewRecord), true);                    
+                    if (this.mailMembersRead)
+                        this.mailMemberService.SetMailMembers(this.MailMembersCollection.ToList().FindAll(mailmember => !mailmember.IsNewRecord), true);                    
                     this.MailMembers.Clear();                    
                 }
 
