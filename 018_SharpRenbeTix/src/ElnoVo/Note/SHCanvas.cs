@@ -120,9 +120,8 @@ namespace Sharp.RenbeTix.ElnoVo.Note
 
         private void SHCanvas_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Removes the drawing canvas and the object canvas from this panel on unload; nothing
-            // here adds them back on a later Loaded, so a reloaded instance shows no child
-            // controls.
+            // Removes the drawing canvas and the object canvas from this panel on unload;
+            // SHCanvas_Loaded adds them back when the instance is loaded again.
             Children.Clear();
         }
 
@@ -139,6 +138,12 @@ namespace Sharp.RenbeTix.ElnoVo.Note
 
         private void SHCanvas_Loaded(object sender, RoutedEventArgs e)
         {
+            // Loaded fires again after an Unloaded (control moved, tab switched), which cleared
+            // the children, so they are put back here.
+            if (!Children.Contains(drawingCanvas))
+            {
+                AddControls();
+            }
             // Runs on Loaded rather than in the constructor, so the drawing canvas is only handed
             // this instance once it is part of the visual tree.
             InitializeDefaultSettings();
