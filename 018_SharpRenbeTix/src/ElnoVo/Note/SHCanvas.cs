@@ -1004,9 +1004,11 @@ namespace Sharp.RenbeTix.ElnoVo.Note
 
         public void SetOutputControlFitToCurve(int penID, bool fitToCurve)
         {
-            // Has no null check, unlike the other per-pen setters, so an unknown penID throws
-            // here.
-            drawingCanvas.inputdynamicRenderer.GetOutputControl(penID).da.FitToCurve = fitToCurve;
+            OutputControl oc = drawingCanvas.inputdynamicRenderer.GetOutputControl(penID);
+            if (oc != null)
+            {
+                oc.da.FitToCurve = fitToCurve;
+            }
         }
 
         public void SetOutputControlIgnorePressure(int penID, bool ignorePressure)
