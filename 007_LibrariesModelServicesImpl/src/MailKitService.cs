@@ -58,7 +58,9 @@ namespace Libraries.ModelServices.Impl
             // If neither client has been set up, nothing is sent and the result is still SUCCESS.
             if (smtpClient != null || gmailService != null)
             {
-                MimeMessage message = new MimeMessage();
+                // Disposing the message at the end of this block, also when sending throws,
+                // closes the attachment file.
+                using MimeMessage message = new MimeMessage();
                 // The display name is the first and last name joined by one space.
                 message.From.Add(new MailboxAddress(string.Format("{0} {1}", sender.FirstName,
                     sender.LastName), sender.EmailAddress));

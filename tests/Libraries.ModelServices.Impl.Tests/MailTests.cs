@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -160,6 +161,19 @@ namespace Libraries.ModelServices.Impl.Tests
             service.SetupSMTPClient(settings);
 
             Assert.Equal(RETURN_VALUE.CONNECTION_TIMEOUT, service.SetupSMTPClient(settings));
+        }
+
+        [Fact]
+        public void FailedSendReleasesTheAttachment()
+        {
+            var service = new MailKitService();
+            service.SetupSMTPClient(SmtpSettings(FreePort()));
+            string pdf = Path.Combine(dir, "board.pdf");
+            File.WriteAllText(pdf, "%PDF-1.4");
+
+            Assert.ThrowsAny<Exception>(() => service.SendMessage(new MailMember("Mail", "Sender", "board@example.org", ""),
+                new List<MailMember> { new MailMember("Ann", "Lee", "ann@example.org", "") }, "s", "b", pdf));
+            new FileStream(pdf, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         private static void WaitForPort(int port)
