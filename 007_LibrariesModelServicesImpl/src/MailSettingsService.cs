@@ -47,7 +47,7 @@ namespace Libraries.ModelServices.Impl
         }
         /// <summary>
         /// Returns null when no path is set or neither file exists. A decryption failure also gives
-        /// null and clears the cached settings.
+        /// null and resets the cached settings to the defaults, so a later save still works.
         /// </summary>
         public MailSettings GetMailSettings()
         {
@@ -84,12 +84,13 @@ namespace Libraries.ModelServices.Impl
             }
             catch (FileNotFoundException)
             {
-                mailSettings = null;
+                mailSettings = new MailSettings();
                 return null;
             }
             catch (CryptographicException)
             {
-                mailSettings = null;
+                mailSettings = new MailSettings();
+                return null;
             }
             return mailSettings;
         }

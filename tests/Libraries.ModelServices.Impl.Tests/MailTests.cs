@@ -176,6 +176,19 @@ namespace Libraries.ModelServices.Impl.Tests
             new FileStream(pdf, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
+        [Fact]
+        public void SettingsAreSavedAfterADamagedFile()
+        {
+            string dat = Path.Combine(dir, "smtp.dat");
+            File.WriteAllBytes(Path.Combine(dir, "smtp.bin"), new byte[40]);
+            var service = new MailSettingsService(dat);
+            Assert.Null(service.GetMailSettings());
+
+            service.SetMailSettings(SmtpSettings(2525));
+
+            Assert.Equal("2525", new MailSettingsService(dat).GetMailSettings().PortNumber);
+        }
+
         private static void WaitForPort(int port)
         {
             for (int i = 0; i < 100; i++)
