@@ -134,38 +134,58 @@ namespace Libraries.ModelServices.Impl.Tests
             Assert.Null(Assert.Single(got));
         }
 
-        // Two pages of contacts, as the People API sends them: Bob (no given name), then Ann.
-        private class ContactPages : HttpClientFactory
+        // A People API whose every request the given function answers.
+        private class PeopleApi : HttpClientFactory
         {
-            protected override HttpMessageHandler CreateHandler(CreateHttpClientArgs args)
+            private readonly Func<HttpRequestMessage, HttpResponseMessage> answer;
+
+            public PeopleApi(Func<HttpRequestMessage, HttpResponseMessage> answer)
             {
-                return new Pages();
+                this.answer = answer;
             }
 
-            private class Pages : HttpMessageHandler
+            protected override HttpMessageHandler CreateHandler(CreateHttpClientArgs args)
             {
+                return new Handler(answer);
+            }
+
+            private class Handler : HttpMessageHandler
+            {
+                private readonly Func<HttpRequestMessage, HttpResponseMessage> answer;
+
+                public Handler(Func<HttpRequestMessage, HttpResponseMessage> answer)
+                {
+                    this.answer = answer;
+                }
+
                 protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
                 {
-                    string json = request.RequestUri.Query.Contains("pageToken=p2")
-                        ? "{\"connections\":[{\"names\":[{\"givenName\":\"Ann\",\"familyName\":\"Lee\"}],\"emailAddresses\":[{\"value\":\"ann@example.org\"}]}]}"
-                        : "{\"connections\":[{\"names\":[{\"familyName\":\"Bob\"}],\"emailAddresses\":[{\"value\":\"bob@example.org\"}]}],\"nextPageToken\":\"p2\"}";
-                    return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json, Encoding.UTF8, "application/json") });
+                    return Task.FromResult(answer(request));
                 }
             }
         }
 
-        private static GmailModelService SignedInGmail()
+        // Two pages of contacts, as the People API sends them: Bob (no given name), then Ann.
+        private static HttpResponseMessage ContactPages(HttpRequestMessage request)
+        {
+            string json = request.RequestUri.Query.Contains("pageToken=p2")
+                ? "{\"connections\":[{\"names\":[{\"givenName\":\"Ann\",\"familyName\":\"Lee\"}],\"emailAddresses\":[{\"value\":\"ann@example.org\"}]}]}"
+                : "{\"connections\":[{\"names\":[{\"familyName\":\"Bob\"}],\"emailAddresses\":[{\"value\":\"bob@example.org\"}]}],\"nextPageToken\":\"p2\"}";
+            return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
+        }
+
+        private static GmailModelService SignedInGmail(Func<HttpRequestMessage, HttpResponseMessage> answer)
         {
             var gmail = new GmailModelService(null, null);
             typeof(GmailModelService).GetField("pplservice", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(gmail, new PeopleServiceService(new BaseClientService.Initializer { HttpClientFactory = new ContactPages() }));
+                .SetValue(gmail, new PeopleServiceService(new BaseClientService.Initializer { HttpClientFactory = new PeopleApi(answer) }));
             return gmail;
         }
 
         [Fact]
         public void GmailContactsOfEveryPageAreReturned()
         {
-            var members = SignedInGmail().FetchmailIDS(new List<object> { 0, null, "", new Action<MailMember>(m => { }) });
+            var members = SignedInGmail(ContactPages).FetchmailIDS(new List<object> { 0, null, "", new Action<MailMember>(m => { }) });
 
             Assert.Equal(new[] { "bob@example.org", "ann@example.org" }, members.Select(m => m.EmailAddress));
         }
@@ -174,34 +194,16 @@ namespace Libraries.ModelServices.Impl.Tests
         public void GmailFirstNameSearchGoesOnPastAContactWithoutGivenName()
         {
             var got = new List<MailMember>();
-            SignedInGmail().FetchmailIDS(new List<object> { 0, null, "ann", new Action<MailMember>(got.Add) });
+            SignedInGmail(ContactPages).FetchmailIDS(new List<object> { 0, null, "ann", new Action<MailMember>(got.Add) });
 
             Assert.Equal(new[] { "ann@example.org", null }, got.Select(m => m?.EmailAddress));
-        }
-
-        // The People API refuses every request.
-        private class RefusingPeopleApi : HttpClientFactory
-        {
-            protected override HttpMessageHandler CreateHandler(CreateHttpClientArgs args)
-            {
-                return new Refuse();
-            }
-
-            private class Refuse : HttpMessageHandler
-            {
-                protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-                {
-                    return Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
-                }
-            }
         }
 
         [Fact]
         public void GmailContactsFailedRequestGivesNullNotAnEmptyList()
         {
-            var gmail = new GmailModelService(null, null);
-            typeof(GmailModelService).GetField("pplservice", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(gmail, new PeopleServiceService(new BaseClientService.Initializer { HttpClientFactory = new RefusingPeopleApi() }));
+            // The People API refuses every request.
+            var gmail = SignedInGmail(request => new HttpResponseMessage(HttpStatusCode.InternalServerError));
 
             Assert.Null(gmail.FetchmailIDS(new List<object> { 0, null, "", new Action<MailMember>(m => { }) }));
         }
