@@ -18,6 +18,8 @@ using Xunit;
 
 namespace Libraries.ModelServices.Impl.Tests
 {
+    // Sets the static Utilities.LocalApplicationDataFolderPath, as MailTests does: one collection, so the two never run at once.
+    [Collection("LocalApplicationDataFolderPath")]
     public class AddressBookTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "addrbook-" + Guid.NewGuid().ToString("N"));

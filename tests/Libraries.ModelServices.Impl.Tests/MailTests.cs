@@ -14,6 +14,8 @@ using Xunit;
 
 namespace Libraries.ModelServices.Impl.Tests
 {
+    // Sets the static Utilities.LocalApplicationDataFolderPath, as AddressBookTests does: one collection, so the two never run at once.
+    [Collection("LocalApplicationDataFolderPath")]
     public class MailTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "mail-" + Guid.NewGuid().ToString("N"));
